@@ -1,0 +1,41 @@
+using TALDAREN;
+using UnityEngine;
+
+[RequireComponent(typeof(UIButton))]
+public class BrisanixShop_ReplaceFloorButton : MonoBehaviour
+{
+	/// <summary>
+	/// Starts true so the first frame outside Edit mode hides the button.
+	/// </summary>
+	bool isVisible = true;
+
+	void Update()
+	{
+		var isCorrectMode = SingletonMonoBehaviour<FloorManager>.instance.currentMode == FloorEditMode.Edit;
+		if (isCorrectMode)
+		{
+			// Toggle only when visibility changes, not every frame.
+			if (!isVisible)
+			{
+				NGUIBridge.ChangeUIWigetEnable(this.gameObject, true);
+				isVisible = true;
+			}
+			return;
+		}
+		if (isVisible)
+		{
+			NGUIBridge.ChangeUIWigetEnable(this.gameObject, false);
+			isVisible = false;
+		}
+	}
+
+	void OnClick()
+	{
+		// Without a selected floor, the click does nothing.
+		if (SingletonMonoBehaviour<FloorController>.instance.selected != null)
+		{
+			var floorID = SingletonMonoBehaviour<FloorManager>.instance.GetSelectedFloorID();
+			SingletonMonoBehaviour<BrisanixShopManager>.instance.OnReplaceFloorButtonClicked(floorID);
+		}
+	}
+}

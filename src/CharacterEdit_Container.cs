@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class CharacterEdit_Container : PageContainerBehaviour {
+    public static CharacterEdit_Container instanse;
+    private void Awake() {
+        // The first instance to wake keeps the shared slot; later copies are removed.
+        if (instanse == null) {
+            instanse = this;
+        } else {
+            Destroy(this.gameObject);
+        }       
+        // Destroy only takes effect after this frame's updates, so these registrations also run
+        // for a duplicate.
+        TALDAREN.SingletonMonoBehaviour<CharacterEditController>.instance.SetCharacterEditPrefab(this.gameObject);
+        TALDAREN.SingletonMonoBehaviour<CharacterEditController>.instance.pageContainer = this.gameObject;
+    }
+    // Use this for initialization
+    void Start() {
+    }
+
+    // Update is called once per frame
+    void Update() {
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+using TALDAREN;
+using TALDAREN.Logic;
+using TALDAREN.File;
+using TALDAREN.Pelrotix.ModelEvent;
+
+using OriginalDownloaderHelper.FileIO;
+
+using GameServer.Protocol;
+
+public class Develop_SkillChanger_BackButton : MonoBehaviour {
+
+    void OnClick(){
+        // NGUI calls this on click to leave the developer page.
+        Develop_SkillChangerController.instance.Back();
+    }
+}

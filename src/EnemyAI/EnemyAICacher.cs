@@ -1,0 +1,17 @@
+using EnemyAI;
+using TALDAREN.Network.CommonResponse;
+using TALDAREN.Serialize;
+using ICSharpCode.SharpZipLib.Zip;
+using Network;
+using UnityEngine;
+
+namespace EnemyAI
+{
+    /// <summary>
+    /// Holds loaded EnemyAIMain data through the shared cacher.
+    /// </summary>
+    public class EnemyAICacher : DataCacher<EnemyAIMain>
+    {
+        
+    }
+}

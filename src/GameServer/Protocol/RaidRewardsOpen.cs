@@ -1,0 +1,10 @@
+namespace GameServer.Protocol {
+	public class RaidRewardsOpen {
+		public class Request {
+			public string id;
+		}
+		
+		public class Response {
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace GameServer.Protocol {
+	public class RookieLoginBonusesAcquisition {
+		public class Request {
+		}
+		
+		public class Response {
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using TALDAREN;
+using Player.Employ.Data;
+using Network;
+using Player.Friend;
+using GUI;
+using GameLib;
+using GameLib.Protocol;
+using Brisanix;
+
+public class GuildMakePromotion_Container : PageContainerBehaviour
+{
+	void Awake()
+	{
+		SingletonMonoBehaviour<GuildMakePromotionController>.instance.pageContainer = gameObject;
+		// Back from the announcement returns to the guild page.
+		SingletonMonoBehaviour<GuildMakePromotionController>.instance.beforePageController = SingletonMonoBehaviour<GuildController>.instance;
+	}
+}

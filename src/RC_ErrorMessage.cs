@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// エラー表示
+/// </summary>
+public class RC_ErrorMessage : MonoBehaviour
+{
+
+}

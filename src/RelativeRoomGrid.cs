@@ -1,0 +1,12 @@
+using UnityEngine;
+using DeviceKit;
+
+/// <summary>
+/// フロア内での相対ルームグリッド
+/// </summary>
+public class RelativeRoomGrid
+{
+    public int floorID;
+    public int roomGridX;
+    public int roomGridZ;
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public class SpyEyeTrap : TrapBase
+{
+	protected override void TrapExecute(int viewID)
+	{
+		PlayerCtrl pCtrl = BattleSceneCtrl.instance.myPlayer.GetComponent<PlayerCtrl>();
+		// Only the player whose view triggered the trap gets aggro up and defence down.
+		if (pCtrl.photonView.viewID == viewID)
+		{
+			float effectTIme = System.Convert.ToSingle(master.level_info[status.level - 1].property.effect_last_time);
+			float rate = System.Convert.ToSingle(master.level_info[status.level - 1].property.effect_coefficient);
+			if (!pCtrl.status._trapImmune)
+			{
+				pCtrl.SetCondition(CommonDefine.Condition.HateUp, effectTIme, 0);
+				pCtrl.SetCondition(CommonDefine.Condition.DefenceDown, effectTIme, rate);
+			}
+		}
+		// A fixed 2-second life regardless of level.
+		activateTime = 2f;
+
+		if (seHandle > -1)
+		{
+			BattleSEPlayer.instance.StopSe(seHandle);
+		}
+		this.seHandle = BattleSEPlayer.instance.SETryPlayLoop(1178, this.transform.position);
+		// This second loop's handle is not kept, so the stop calls here do not end it.
+		BattleSEPlayer.instance.SETryPlayLoop(1179, this.transform.position);
+	}
+
+	protected override void TrapBeforeDeactivate()
+	{
+		if (this.seHandle > -1)
+		{
+			BattleSEPlayer.instance.StopSe(this.seHandle);
+		}
+	}
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		if (seHandle > -1)
+		{
+			BattleSEPlayer.instance.StopSe(seHandle);
+		}
+	}
+}

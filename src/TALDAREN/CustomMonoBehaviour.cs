@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace TALDAREN
+{
+	public class CustomMonoBehaviour : MonoBehaviour 
+	{
+		void Start()
+		{
+
+		}
+
+		void Update()
+		{
+
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TALDAREN
+{
+	public class GameSystemManagers : SingletonGameObject<GameSystemManagers>
+	{
+	}
+}
