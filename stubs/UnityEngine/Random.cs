@@ -1,0 +1,79 @@
+// Stands in for the Unity engine's Random (seedable; one shared generator).
+using System;
+
+namespace UnityEngine
+{
+	public static class Random
+	{
+		static int s_seed = Environment.TickCount;
+		static System.Random s_random = new System.Random(s_seed);
+
+		public static int seed
+		{
+			get { return s_seed; }
+			set { InitState(value); }
+		}
+
+		public static void InitState(int seed)
+		{
+			s_seed = seed;
+			s_random = new System.Random(seed);
+		}
+
+		// Inclusive of both ends, as the engine's float Range.
+		public static float Range(float min, float max)
+		{
+			return min + (float)s_random.NextDouble() * (max - min);
+		}
+
+		// Max exclusive, as the engine's int Range; min when max <= min.
+		public static int Range(int min, int max)
+		{
+			if (max <= min) return min;
+			return s_random.Next(min, max);
+		}
+
+		public static float value { get { return (float)s_random.NextDouble(); } }
+
+		public static Vector2 insideUnitCircle
+		{
+			get
+			{
+				float angle = Range(0f, Mathf.PI * 2f);
+				float r = Mathf.Sqrt(value);
+				return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
+			}
+		}
+
+		public static Vector3 onUnitSphere
+		{
+			get
+			{
+				float z = Range(-1f, 1f);
+				float angle = Range(0f, Mathf.PI * 2f);
+				float r = Mathf.Sqrt(1f - z * z);
+				return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
+			}
+		}
+
+		public static Vector3 insideUnitSphere
+		{
+			get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); }
+		}
+
+		public static Quaternion rotation
+		{
+			get
+			{
+				float u1 = value, u2 = value, u3 = value;
+				float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
+				return new Quaternion(a * Mathf.Sin(2f * Mathf.PI * u2), a * Mathf.Cos(2f * Mathf.PI * u2), b * Mathf.Sin(2f * Mathf.PI * u3), b * Mathf.Cos(2f * Mathf.PI * u3));
+			}
+		}
+
+		public static Color ColorHSV()
+		{
+			return Color.HSVToRGB(value, value, value);
+		}
+	}
+}
