@@ -120,7 +120,7 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in t.GetFields(Flags))
 			{
-				if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) continue;
+				if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 				if (!all && !f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
 				object v = CopyValue(f.GetValue(src), map, all, depth);
 				if (v != Skip) f.SetValue(dst, v);
@@ -169,7 +169,7 @@ namespace UnityEngine
 					foreach (FieldInfo f in t.GetFields(Flags))
 					{
 						if (f.IsLiteral) continue;
-						bool serialized = !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+						bool serialized = !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
 						object fv = f.GetValue(v);
 						object nv = serialized ? CopyValue(fv, map, true, depth + 1) : fv;
 						f.SetValue(copy, nv == Skip ? fv : nv);
