@@ -36,7 +36,7 @@ namespace UnityEngine
 		}
 
 		// Registry.
-		internal static void Register(Object o) { s_objects.Add(o); }
+		internal static void Register(Object o) { lock (s_objects) s_objects.Add(o); }
 		internal static void Unregister(Object o) { o.m_Destroyed = true; }
 		internal static void AddGameObject(GameObject go) { s_gameObjects.Add(go); }
 
@@ -48,7 +48,9 @@ namespace UnityEngine
 
 		internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
 		{
-			foreach (Object o in s_objects.ToArray())
+			Object[] all;
+			lock (s_objects) all = s_objects.ToArray();
+			foreach (Object o in all)
 			{
 				if (o.m_Destroyed || !type.IsInstanceOfType(o)) continue;
 				GameObject go = o as GameObject;
@@ -318,7 +320,7 @@ namespace UnityEngine
 
 		static void Prune()
 		{
-			s_objects.RemoveAll(o => o.m_Destroyed);
+			lock (s_objects) s_objects.RemoveAll(o => o.m_Destroyed);
 			s_gameObjects.RemoveAll(o => o.m_Destroyed);
 			s_components.RemoveAll(o => o.m_Destroyed);
 		}
@@ -361,8 +363,9 @@ namespace UnityEngine
 			return condition();
 		}
 
-		// Loads a scene by name: every root object not kept by DontDestroyOnLoad goes, then sceneLoaded is raised.
-		public static void LoadScene(string name)
+		// Loads a scene by name: every root object not kept by DontDestroyOnLoad goes, then sceneLoaded is raised
+		// and OnLevelWasLoaded(buildIndex) is sent to the behaviours that are left and those the handlers made.
+		public static void LoadScene(string name, int buildIndex = -1)
 		{
 			foreach (GameObject go in SceneGameObjects())
 			{
@@ -374,6 +377,22 @@ namespace UnityEngine
 			Time.LevelLoaded();
 			Action<string> handler = sceneLoaded;
 			if (handler != null) handler(activeSceneName);
+			SendMessageToAll("OnLevelWasLoaded", buildIndex);
+		}
+
+		// Sends a message (OnApplicationPause, OnApplicationQuit...) to every MonoBehaviour of the active scene objects.
+		public static void SendMessageToAll(string methodName, object value = null)
+		{
+			foreach (GameObject go in SceneGameObjects())
+				if (!go.m_Destroyed && go.activeInHierarchy) Messenger.Send(go, methodName, value);
+		}
+
+		// Asks the program to end: sends OnApplicationQuit once and sets quitRequested.
+		public static void Quit()
+		{
+			if (quitRequested) return;
+			quitRequested = true;
+			SendMessageToAll("OnApplicationQuit");
 		}
 
 		// Destroys everything and sets the clock back, for tests.
@@ -381,8 +400,11 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in s_gameObjects.ToArray())
 				if (!go.m_Destroyed && go.m_Transform.m_Parent == null) DestroyNow(go);
-			foreach (Object o in s_objects) o.m_Destroyed = true;
-			s_objects.Clear();
+			lock (s_objects)
+			{
+				foreach (Object o in s_objects) o.m_Destroyed = true;
+				s_objects.Clear();
+			}
 			s_gameObjects.Clear();
 			s_components.Clear();
 			s_pendingStart.Clear();
