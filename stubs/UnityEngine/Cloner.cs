@@ -74,7 +74,7 @@ namespace UnityEngine
 				Component nc;
 				if (c is Transform)
 				{
-					nc = c.GetType() == typeof(Transform) ? go.transform : go.AddComponent(c.GetType());
+					nc = c.GetType() == typeof(Transform) ? go.transform : go.AddComponent(c.GetType(), false);
 					Transform t = (Transform)nc;
 					Transform s = (Transform)c;
 					t.localPosition = s.localPosition;
@@ -83,7 +83,7 @@ namespace UnityEngine
 				}
 				else
 				{
-					nc = go.AddComponent(c.GetType());
+					nc = go.AddComponent(c.GetType(), false);
 					if (nc == null) continue;
 				}
 				map[c] = nc;

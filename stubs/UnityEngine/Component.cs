@@ -9,6 +9,7 @@ namespace UnityEngine
 		internal GameObject m_GameObject;
 		internal bool m_Awoken;
 		internal bool m_Started;
+		internal bool m_EnableSent;
 
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject != null ? m_GameObject.m_Transform : null; } }

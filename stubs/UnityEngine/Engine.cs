@@ -106,16 +106,24 @@ namespace UnityEngine
 				c.m_Awoken = true;
 				Messenger.Call(c, "Awake");
 			}
-			if (!c.m_Destroyed && IsEnabled(c) && c.m_GameObject.activeInHierarchy)
+			if (!c.m_Destroyed && !c.m_EnableSent && IsEnabled(c) && c.m_GameObject.activeInHierarchy)
 			{
+				c.m_EnableSent = true;
 				Messenger.Call(c, "OnEnable");
 				if (!c.m_Started) s_pendingStart.Add(c);
 			}
 		}
 
+		static void Disable(Component c)
+		{
+			if (!c.m_EnableSent) return;
+			c.m_EnableSent = false;
+			Messenger.Call(c, "OnDisable");
+		}
+
 		static void Sleep(Component c)
 		{
-			if (c.m_Awoken && IsEnabled(c)) Messenger.Call(c, "OnDisable");
+			Disable(c);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null) Coroutines.StopAll(mb);
 		}
@@ -149,7 +157,7 @@ namespace UnityEngine
 		{
 			if (s_building > 0 || !b.m_GameObject.activeInHierarchy) return;
 			if (enabled) Wake(b);
-			else if (b.m_Awoken) Messenger.Call(b, "OnDisable");
+			else Disable(b);
 		}
 
 		// Destroying.
@@ -194,7 +202,6 @@ namespace UnityEngine
 			{
 				foreach (GameObject g in all)
 				{
-					if (!g.activeInHierarchy) continue;
 					foreach (Component c in g.m_Components.ToArray())
 						if (!c.m_Destroyed && !(c is Transform)) Sleep(c);
 				}
@@ -231,9 +238,7 @@ namespace UnityEngine
 				return;
 			}
 			GameObject go = c.m_GameObject;
-			if (go != null && go.activeInHierarchy) Sleep(c);
-			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb != null) Coroutines.StopAll(mb);
+			Sleep(c);
 			if (c.m_Awoken) Messenger.Call(c, "OnDestroy");
 			if (go != null) go.m_Components.Remove(c);
 			c.m_Destroyed = true;

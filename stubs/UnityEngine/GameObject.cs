@@ -63,6 +63,8 @@ namespace UnityEngine
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 
+		public bool GetActive() { return activeInHierarchy; }
+
 		public bool activeInHierarchy
 		{
 			get
@@ -93,18 +95,24 @@ namespace UnityEngine
 		// Components.
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-		public Component AddComponent(Type componentType)
+		public Component AddComponent(Type componentType) { return AddComponent(componentType, true); }
+
+		internal Component AddComponent(Type componentType, bool addRequired)
 		{
 			if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
 			{
 				Debug.LogError("AddComponent asking for invalid type " + componentType);
 				return null;
 			}
-			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+			if (typeof(Transform).IsAssignableFrom(componentType) && m_Transform.GetType() == componentType) return m_Transform;
+			if (addRequired)
 			{
-				foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+				foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				{
-					if (t != null && GetComponent(t) == null && !t.IsAbstract) AddComponent(t);
+					foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+					{
+						if (t != null && GetComponent(t) == null && !t.IsAbstract) AddComponent(t);
+					}
 				}
 			}
 			if (componentType.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(componentType) != null)
