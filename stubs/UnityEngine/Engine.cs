@@ -78,9 +78,16 @@ namespace UnityEngine
 		}
 
 		// A GameObject outside the scene (a loaded prefab): no messages, not found by Find; Instantiate makes scene copies.
-		public static GameObject CreateAsset(string name)
+		// With a parent, it becomes a child of that (asset) object.
+		public static GameObject CreateAsset(string name, Transform parent = null)
 		{
-			return new GameObject(name, true);
+			GameObject go = new GameObject(name, true);
+			if (parent != null)
+			{
+				go.transform.SetParent(parent, false);
+				go.m_IsAsset = false;
+			}
+			return go;
 		}
 
 		static bool IsEnabled(Component c)
@@ -296,7 +303,14 @@ namespace UnityEngine
 				if (op.allowSceneActivation)
 				{
 					s_asyncOperations.Remove(op);
-					op.Finish();
+					try
+					{
+						op.Finish();
+					}
+					catch (Exception e)
+					{
+						Debug.LogException(e);
+					}
 				}
 			}
 		}
@@ -381,7 +395,20 @@ namespace UnityEngine
 			activeSceneName = name ?? "";
 			Time.LevelLoaded();
 			Action<string> handler = sceneLoaded;
-			if (handler != null) handler(activeSceneName);
+			if (handler != null)
+			{
+				foreach (Action<string> h in handler.GetInvocationList())
+				{
+					try
+					{
+						h(activeSceneName);
+					}
+					catch (Exception e)
+					{
+						Debug.LogException(e);
+					}
+				}
+			}
 			SendMessageToAll("OnLevelWasLoaded", buildIndex);
 		}
 
