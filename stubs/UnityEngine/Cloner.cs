@@ -116,14 +116,51 @@ namespace UnityEngine
 		}
 
 		// Public and [SerializeField] fields as the engine serializes them; the stand-ins' own classes keep all their fields.
+		// Delegates (event subscribers) are never shared with the copy.
 		static void CopyFields(Type t, object src, object dst, Dictionary<Object, Object> map, bool all, int depth)
 		{
 			foreach (FieldInfo f in t.GetFields(Flags))
 			{
-				if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-				if (!all && !f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
-				object v = CopyValue(f.GetValue(src), map, all, depth);
+				if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+				if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+				if (!all && (f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)))) continue;
+				object sv = f.GetValue(src);
+				if (f.IsInitOnly)
+				{
+					FillCollection(sv, f.GetValue(dst), map, depth);
+					continue;
+				}
+				object v = CopyValue(sv, map, all, depth);
 				if (v != Skip) f.SetValue(dst, v);
+			}
+		}
+
+		// A readonly list or dictionary of a stand-in gets the source's entries.
+		static void FillCollection(object src, object dst, Dictionary<Object, Object> map, int depth)
+		{
+			if (src == null || dst == null || ReferenceEquals(src, dst)) return;
+			IList sl = src as IList;
+			IList dl = dst as IList;
+			if (sl != null && dl != null && !dl.IsFixedSize)
+			{
+				dl.Clear();
+				foreach (object e in sl)
+				{
+					object ne = CopyValue(e, map, true, depth + 1);
+					dl.Add(ne == Skip ? e : ne);
+				}
+				return;
+			}
+			IDictionary sd = src as IDictionary;
+			IDictionary dd = dst as IDictionary;
+			if (sd != null && dd != null)
+			{
+				dd.Clear();
+				foreach (DictionaryEntry e in sd)
+				{
+					object nv = CopyValue(e.Value, map, true, depth + 1);
+					dd[e.Key] = nv == Skip ? e.Value : nv;
+				}
 			}
 		}
 
@@ -163,20 +200,28 @@ namespace UnityEngine
 			}
 			if (vt.Assembly == typeof(Object).Assembly && vt.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(vt))
 			{
-				object copy = RuntimeHelpers.GetUninitializedObject(vt);
+				object copy = vt.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					? Activator.CreateInstance(vt, true)
+					: RuntimeHelpers.GetUninitializedObject(vt);
 				for (Type t = vt; t != null && t != typeof(object); t = t.BaseType)
 				{
 					foreach (FieldInfo f in t.GetFields(Flags))
 					{
-						if (f.IsLiteral) continue;
-						bool serialized = !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
-						object fv = f.GetValue(v);
-						object nv = serialized ? CopyValue(fv, map, true, depth + 1) : fv;
-						f.SetValue(copy, nv == Skip ? fv : nv);
+						if (f.IsLiteral || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+						if (f.IsDefined(typeof(NonSerializedAttribute), false) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
+						object nv = CopyValue(f.GetValue(v), map, false, depth + 1);
+						if (nv != Skip) f.SetValue(copy, nv);
 					}
 				}
 				return copy;
 			}
+			if (shallowFallback && v is IDictionary && vt.GetConstructor(Type.EmptyTypes) != null)
+			{
+				IDictionary nd = (IDictionary)Activator.CreateInstance(vt);
+				FillCollection(v, nd, map, depth);
+				return nd;
+			}
+			if (v is Delegate) return Skip;
 			return shallowFallback ? v : Skip;
 		}
 
