@@ -56,7 +56,7 @@ namespace UnityEngine
 			s_unscaledDeltaTime = dt;
 			s_unscaledTime += dt;
 			s_steppedRealtime += dt;
-			s_frameDeltaTime = Mathf.Min(dt, maximumDeltaTime) * s_timeScale;
+			s_frameDeltaTime = dt * s_timeScale;
 			s_deltaTime = s_frameDeltaTime;
 			s_time += s_frameDeltaTime;
 		}
