@@ -105,10 +105,11 @@ namespace UnityEngine
 				Coroutines.Start(mb, routine, null);
 		}
 
-		// SendMessage: every MonoBehaviour of the object with a method of that name (enabled or not).
+		// SendMessage: every MonoBehaviour of an active object with a method of that name (enabled or not).
 		public static bool Send(GameObject go, string methodName, object value)
 		{
 			bool received = false;
+			if (!go.activeInHierarchy) return false;
 			foreach (Component c in go.m_Components.ToArray())
 			{
 				if (c.m_Destroyed || !(c is MonoBehaviour)) continue;
