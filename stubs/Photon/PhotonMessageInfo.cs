@@ -1,0 +1,16 @@
+// Stands in for Photon PUN's PhotonMessageInfo, what a receiver learns about a message.
+public struct PhotonMessageInfo
+{
+	private readonly int serverTimestamp;
+
+	public PhotonMessageInfo(int serverTimestamp)
+	{
+		this.serverTimestamp = serverTimestamp;
+	}
+
+	/// <summary>Server time of sending, in seconds.</summary>
+	public double timestamp
+	{
+		get { return (uint)this.serverTimestamp / 1000.0; }
+	}
+}
