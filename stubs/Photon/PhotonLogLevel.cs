@@ -1,7 +1,5 @@
 // Stands in for Photon PUN's PhotonLogLevel, the setting for how much the client logs.
 public enum PhotonLogLevel
 {
-	ErrorsOnly,
-	Informational,
-	Full
+	ErrorsOnly
 }

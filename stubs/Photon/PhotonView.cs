@@ -58,12 +58,21 @@ public class PhotonView : UnityEngine.MonoBehaviour
 		get { return this.viewIdField / MaxViewIds == PhotonNetwork.player.ID || (this.owner == null && PhotonNetwork.isMasterClient); }
 	}
 
+	/// <summary>The view of that id; one not registered (the list was reset) is looked for among the active objects.</summary>
 	public static PhotonView Find(int viewID)
 	{
 		PhotonView view;
 		if (views.TryGetValue(viewID, out view) && view != null)
 		{
 			return view;
+		}
+		foreach (PhotonView found in UnityEngine.Object.FindObjectsOfType<PhotonView>())
+		{
+			if (found.viewIdField == viewID && viewID != 0)
+			{
+				views[viewID] = found;
+				return found;
+			}
 		}
 		return null;
 	}
