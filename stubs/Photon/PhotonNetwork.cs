@@ -387,14 +387,14 @@ public static class PhotonNetwork
 	}
 
 	/// <summary>
-	/// In offline mode a callback is sent at once; else it comes as the server's answer does, in a later frame
+	/// A callback goes by name to every behaviour of every active object, as PUN sends it. In offline mode it is sent at once; else it comes as the server's answer does, in a later frame
 	/// (held while the message queue is not running).
 	/// </summary>
 	private static void SendCallback(string methodName)
 	{
 		if (offline)
 		{
-			SendToBehaviours(methodName);
+			Engine.SendMessageToAll(methodName);
 			return;
 		}
 		callbacks.Enqueue(methodName);
@@ -409,20 +409,7 @@ public static class PhotonNetwork
 	{
 		while (isMessageQueueRunning && callbacks.Count > 0)
 		{
-			SendToBehaviours(callbacks.Dequeue());
-		}
-	}
-
-	/// <summary>Sends a callback by name to every behaviour of every active object, as PUN does.</summary>
-	private static void SendToBehaviours(string methodName)
-	{
-		HashSet<GameObject> reached = new HashSet<GameObject>();
-		foreach (UnityEngine.MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<UnityEngine.MonoBehaviour>())
-		{
-			if (reached.Add(behaviour.gameObject))
-			{
-				behaviour.gameObject.SendMessage(methodName, SendMessageOptions.DontRequireReceiver);
-			}
+			Engine.SendMessageToAll(callbacks.Dequeue());
 		}
 	}
 }
