@@ -64,6 +64,14 @@ namespace Apex.Common
 		/// </summary>
 		public static readonly AttributeMask All = ~0;
 
+		// The game's own attributes. SyncroState and SyncroStateAction give the same finder ~(Player | Unit) and ~0x11.
+		public static readonly AttributeMask Player = 0x01;
+		public static readonly AttributeMask Default = 0x02;
+		public static readonly AttributeMask Enemy = 0x04;
+		public static readonly AttributeMask Dynamic = 0x08;
+		public static readonly AttributeMask Unit = 0x10;
+		public static readonly AttributeMask NonWalkable = 0x20;
+
 		public int value;
 
 		public bool Equals(AttributeMask other) { return this == other; }

@@ -1,0 +1,10 @@
+// Stand-in for Apex Path's IGameObjectComponent.
+using UnityEngine;
+
+namespace Apex.Common
+{
+	public interface IGameObjectComponent
+	{
+		GameObject gameObject { get; }
+	}
+}

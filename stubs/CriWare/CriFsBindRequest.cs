@@ -1,0 +1,19 @@
+// Stand-in for CRI File System's CriFsBindRequest: a bind that is done at once.
+using System.Collections;
+using UnityEngine;
+
+public class CriFsBindRequest
+{
+	public uint bindId;
+	public string error;
+
+	public bool isDone
+	{
+		get { return true; }
+	}
+
+	public IEnumerator WaitForDone(MonoBehaviour mb)
+	{
+		yield break;
+	}
+}
