@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SocialPlatforms.GameCenter;
 using System;
 public class GameCenter {
 	private static Action<bool> bmp;
