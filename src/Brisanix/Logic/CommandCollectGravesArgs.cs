@@ -1,4 +1,4 @@
-using GameServer.Protocol.Command;
+using Commands = GameServer.Protocol.Command.Commands;
 
 namespace Brisanix.Logic
 {

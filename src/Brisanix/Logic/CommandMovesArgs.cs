@@ -1,6 +1,6 @@
 using TALDAREN;
 using TALDAREN.Logic;
-using GameServer.Protocol.Command;
+using Commands = GameServer.Protocol.Command.Commands;
 using System.Collections.Generic;
 
 namespace Brisanix.Logic

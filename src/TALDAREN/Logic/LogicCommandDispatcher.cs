@@ -218,14 +218,14 @@ namespace TALDAREN.Logic
                     break;
 
                 // Monster索敵
-                case CommandType.MonsterSpEnhancersResearch:
+                case CommandType.UserEnhancersResearch:
                     {
                         CommandEnhancersResearchArgs args = (CommandEnhancersResearchArgs)command.arg;
                         res = unit.CommandEnhancersResearch(args);
                     }
                     break;
                 // Monsters削除
-                case CommandType.MonsterSpMonsterRemove:
+                case CommandType.MonstersRemove:
                     {
                         LogicLog.Log("CommandMoster");
 
@@ -235,7 +235,7 @@ namespace TALDAREN.Logic
                     break;
 
                 // Monster探索
-                case CommandType.MonsterSpEnhancersFinish:
+                case CommandType.UserEnhancersFinish:
                     {
                         CommandEnhancersFinishArgs args = (CommandEnhancersFinishArgs)command.arg;
                         res = unit.CommandEnhancersFinish(args);
@@ -290,7 +290,7 @@ namespace TALDAREN.Logic
                     break;
 
                 // トラップ売却
-                case CommandType.TrapSell:
+                case CommandType.Sell:
                     {
                         CommandSellArgs args = (CommandSellArgs)command.arg;
                         res = unit.CommandSell(args);
@@ -298,7 +298,7 @@ namespace TALDAREN.Logic
                     break;
 
                 // ブーストダノルード
-                case CommandType.BoostDownLoad:
+                case CommandType.Boost:
                     {
                         CommandBoostArgs args = (CommandBoostArgs)command.arg;
                         res = unit.CommandBoost(args);
@@ -306,14 +306,14 @@ namespace TALDAREN.Logic
                     break;
 
                 // トラップ再装填
-                case CommandType.TrapRearm:
+                case CommandType.Recycle:
                     {
                         CommandRecycleArgs args = (CommandRecycleArgs)command.arg;
                         res = unit.CommandRecycle(args);
                     }
                     break;
                 // トラップ再装填(ID指定)
-                case CommandType.TrapAllRearm:
+                case CommandType.AllRecycle:
                     {
                         CommandAllRecycleArgs args = (CommandAllRecycleArgs)command.arg;
                         res = unit.CommandAllRecycle(args);
@@ -321,7 +321,7 @@ namespace TALDAREN.Logic
                     break;
 
                 // デバッグ用 トラップのダウン解除
-                case CommandType.CheatTrapBreaking:
+                case CommandType.CheatsBreakingTraps:
                     {
                         CommandCheatsBreakingTrapsArgs args = (CommandCheatsBreakingTrapsArgs)command.arg;
                         res = unit.CommandCheatsBreakingTraps(args);
@@ -329,13 +329,13 @@ namespace TALDAREN.Logic
                     break;
 
                 // The assembly commands use the forging args types from Brisanix.Logic.
-                case CommandType.AssemblyCreate:
+                case CommandType.Forging:
                     {
                         Brisanix.Logic.CommandForgingArgs args = (Brisanix.Logic.CommandForgingArgs)command.arg;
                         res = unit.CommandForging(args);
                     }
                     break;
-                 case CommandType.AssemblyQuickFinish:
+                 case CommandType.ForgingQuickFinish:
                     {
                         Brisanix.Logic.CommandForgingQuickFinishArgs args = (Brisanix.Logic.CommandForgingQuickFinishArgs)command.arg;
                         res = unit.CommandForgingQuickFinish(args);

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using GameServer.Protocol;
-using GameMessage.Private;
 
 namespace TALDAREN.Logic
 {

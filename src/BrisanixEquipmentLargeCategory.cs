@@ -1,0 +1,6 @@
+public enum BrisanixEquipmentLargeCategory
+{
+	Weapon = 1,
+	Armor = 2,
+	Accessory = 3
+}

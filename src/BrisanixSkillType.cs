@@ -1,0 +1,5 @@
+public enum BrisanixSkillType
+{
+	Active = 0,
+	Passive = 1
+}

@@ -1,0 +1,26 @@
+using System;
+
+/// <summary>施設のマスターデータ</summary>
+[Serializable]
+public class BuildingMaster
+{
+	public int building_id;
+	/// <summary>施設種別(BrisanixUnitCategory)</summary>
+	public int building_type_id;
+	public string name;
+	public string description;
+	public string atlas;
+	public string sprite_name;
+	public string prefabs;
+	public int size_x;
+	public int size_z;
+	public int building_maxnum;
+	/// <summary>1なら移動できる</summary>
+	public int movable;
+	/// <summary>1なら戦闘で壊せる</summary>
+	public int breakable;
+	public int floor_cost;
+	public float drop_rate;
+	/// <summary>レベル1から順に並ぶ(添字 = レベル - 1)</summary>
+	public BuildingLevelInfo[] level_info;
+}

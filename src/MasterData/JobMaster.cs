@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>ジョブのマスターデータ</summary>
+[Serializable]
+public class JobMaster
+{
+	public int id;
+	/// <summary>BrisanixJobType</summary>
+	public int job_type;
+	public int job_lv;
+}

@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>ジョブのパラメータのマスターデータ</summary>
+[Serializable]
+public class JobParamMaster
+{
+	public int id;
+}

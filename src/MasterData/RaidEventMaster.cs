@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>レイドイベントのマスターデータ</summary>
+[Serializable]
+public class RaidEventMaster
+{
+	public int id;
+	public DateTime start_at;
+	public DateTime end_at;
+	public string boss_info_dialog_name;
+}

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>ストーリーのマスターデータ</summary>
+[Serializable]
+public class StoryMaster
+{
+	public uint id;
+	public string title;
+}
