@@ -5,7 +5,6 @@ using TALDAREN;
 using TALDAREN.Logic;
 using Worker;
 using GameServer.Protocol;
-using Brisanix;
 
 /// <summary>
 /// バッグ拡張Process

@@ -66,7 +66,7 @@ public class GameServerConnectionService : GameServerConnectionServiceProcessBas
         OpenSendPacket(req, "/user_units/list", callback);
     }
 
-    public void ServerTime(ServerTime.Request req, AsyncCallback<ServerTime.Response> callback)
+    public void ServerTime(GameServer.Protocol.ServerTime.Request req, AsyncCallback<GameServer.Protocol.ServerTime.Response> callback)
     {
         // The server time route lets the client read the current time from the server.
         OpenSendPacket(req, "/servertime", callback);

@@ -1,4 +1,3 @@
-using ExitGames.Client.Photon.Lite;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using GameServer.Protocol.COMMON.BATTLE.RESULT;
+using static GameServer.Protocol.COMMON.BATTLE.RESULT;
 
 namespace GameServer.Protocol {
 

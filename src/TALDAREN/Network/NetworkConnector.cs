@@ -8,8 +8,6 @@ using System.Diagnostics;
 using GameServer;
 using GameServer.Protocol;
 using Newtonsoft.Json;
-using TALDAREN.Script;
-using P31.Http;
 
 
 namespace TALDAREN.Network
