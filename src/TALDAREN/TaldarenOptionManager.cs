@@ -31,7 +31,7 @@ namespace TALDAREN
 			// pressed.
 			DialogManager.DialogBase dialog = new TaldarenOptionDialog();
 		
-			StartCoroutine(SingletonMonoBehaviour<DialogManager>.instance.Exec(dialog, false, delegate(int buttonNo){}));
+			StartCoroutine(SingletonMonoBehaviour<DialogManager>.instance.Exec(dialog, false, delegate(string buttonName){}));
 		}
 
 
