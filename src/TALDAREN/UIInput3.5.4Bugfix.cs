@@ -5,8 +5,6 @@ using System.Globalization;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using TALDAREN;
-using MasterDataTable;
-using Tox;
 using Worker;
 
 namespace TALDAREN

@@ -1,0 +1,40 @@
+// Stands in for NGUI's TweenColor: tweens the colour of the widget on its object.
+using UnityEngine;
+
+public class TweenColor : UITweener
+{
+	public Color from = Color.white;
+	public Color to = Color.white;
+
+	UIWidget mWidget;
+	Color mValue = Color.white;
+
+	public Color value
+	{
+		get
+		{
+			if (mWidget == null)
+			{
+				mWidget = GetComponent<UIWidget>();
+			}
+			return mWidget != null ? mWidget.color : mValue;
+		}
+		set
+		{
+			if (mWidget == null)
+			{
+				mWidget = GetComponent<UIWidget>();
+			}
+			mValue = value;
+			if (mWidget != null)
+			{
+				mWidget.color = value;
+			}
+		}
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		value = Color.Lerp(from, to, factor);
+	}
+}

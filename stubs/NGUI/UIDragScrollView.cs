@@ -1,0 +1,23 @@
+// Stands in for NGUI's UIDragScrollView: passes drags on its object to the scroll view above it.
+using UnityEngine;
+
+public class UIDragScrollView : MonoBehaviour
+{
+	public UIScrollView scrollView;
+
+	protected virtual void Start()
+	{
+		if (scrollView == null)
+		{
+			scrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
+		}
+	}
+
+	void OnDrag(Vector2 delta)
+	{
+		if (scrollView != null && enabled)
+		{
+			scrollView.Drag(delta);
+		}
+	}
+}
