@@ -1,0 +1,40 @@
+// Stands in for the Unity engine's GUIStyle, GUIStyleState and GUISkin (debug GUI looks that keep their values).
+namespace UnityEngine
+{
+	public class GUIStyleState
+	{
+		public Color textColor = Color.black;
+		public Texture2D background;
+	}
+
+	public class GUIStyle
+	{
+		public GUIStyleState normal = new GUIStyleState();
+		public int fontSize;
+		public TextAnchor alignment;
+		public bool richText;
+		public Font font;
+
+		public GUIStyle()
+		{
+		}
+
+		public GUIStyle(GUIStyle other)
+		{
+			normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
+			fontSize = other.fontSize;
+			alignment = other.alignment;
+			richText = other.richText;
+			font = other.font;
+		}
+	}
+
+	public class GUISkin : Object
+	{
+		public GUIStyle box = new GUIStyle();
+		public GUIStyle label = new GUIStyle();
+		public GUIStyle button = new GUIStyle();
+		public GUIStyle[] customStyles = new GUIStyle[] { new GUIStyle() };
+		public Font font;
+	}
+}

@@ -1,0 +1,62 @@
+// Stands in for the Unity engine's uGUI InputField, Dropdown and ScrollRect: they keep values and fire their events when changed.
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+	public class InputField : Selectable
+	{
+		public class SubmitEvent : UnityEvent<string>
+		{
+		}
+
+		public SubmitEvent onEndEdit = new SubmitEvent();
+		public string text = "";
+
+		// How a run types into the field: the text is set and the edit ends.
+		public void Submit(string value)
+		{
+			text = value;
+			onEndEdit.Invoke(value);
+		}
+	}
+
+	public class Dropdown : Selectable
+	{
+		public class OptionData
+		{
+			public string text;
+			public Sprite image;
+		}
+
+		public class DropdownEvent : UnityEvent<int>
+		{
+		}
+
+		public List<OptionData> options = new List<OptionData>();
+		public DropdownEvent onValueChanged = new DropdownEvent();
+
+		int current;
+
+		public int value
+		{
+			get { return current; }
+			set
+			{
+				int next = options.Count == 0 ? 0 : Mathf.Clamp(value, 0, options.Count - 1);
+				if (current == next)
+				{
+					return;
+				}
+				current = next;
+				onValueChanged.Invoke(next);
+			}
+		}
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public class ScrollRect : MonoBehaviour
+	{
+		public float verticalNormalizedPosition;
+	}
+}
