@@ -59,6 +59,7 @@ namespace UnityEngine
 	public struct AnimatorClipInfo
 	{
 		public AnimationClip clip { get { return null; } }
+		public float weight { get { return 0f; } }
 	}
 
 	public class Animator : Behaviour

@@ -14,6 +14,7 @@ namespace UnityEngine
 		public TextAnchor alignment;
 		public bool richText;
 		public Font font;
+		public float fixedHeight;
 
 		public GUIStyle()
 		{
@@ -26,6 +27,7 @@ namespace UnityEngine
 			alignment = other.alignment;
 			richText = other.richText;
 			font = other.font;
+			fixedHeight = other.fixedHeight;
 		}
 	}
 
@@ -34,6 +36,8 @@ namespace UnityEngine
 		public GUIStyle box = new GUIStyle();
 		public GUIStyle label = new GUIStyle();
 		public GUIStyle button = new GUIStyle();
+		public GUIStyle horizontalSlider = new GUIStyle();
+		public GUIStyle horizontalSliderThumb = new GUIStyle();
 		public GUIStyle[] customStyles = new GUIStyle[] { new GUIStyle() };
 		public Font font;
 	}

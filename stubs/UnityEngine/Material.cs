@@ -18,8 +18,10 @@ namespace UnityEngine
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		readonly Dictionary<string, Vector2> textureOffsets = new Dictionary<string, Vector2>();
 		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+		readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
 		public Shader shader;
+		public Vector2 mainTextureScale = Vector2.one;
 
 		public Material(Shader shader)
 		{
@@ -32,6 +34,8 @@ namespace UnityEngine
 			colors = new Dictionary<string, Color>(source.colors);
 			textureOffsets = new Dictionary<string, Vector2>(source.textureOffsets);
 			floats = new Dictionary<string, float>(source.floats);
+			textures = new Dictionary<string, Texture>(source.textures);
+			mainTextureScale = source.mainTextureScale;
 		}
 
 		public Color color
@@ -56,10 +60,15 @@ namespace UnityEngine
 			floats[propertyName] = value;
 		}
 
+		public void SetTexture(string propertyName, Texture value)
+		{
+			textures[propertyName] = value;
+		}
+
 		// No shader source is loaded: a property is known once a value has been given for it.
 		public bool HasProperty(string propertyName)
 		{
-			return colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName) || textureOffsets.ContainsKey(propertyName);
+			return colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName) || textures.ContainsKey(propertyName) || textureOffsets.ContainsKey(propertyName);
 		}
 
 		public void SetTextureOffset(string propertyName, Vector2 offset)

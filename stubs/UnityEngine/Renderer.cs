@@ -6,6 +6,9 @@ namespace UnityEngine
 		public bool enabled = true;
 		public int sortingOrder;
 
+		// Nothing is drawn, so no camera sees it.
+		public bool isVisible { get { return false; } }
+
 		Material[] materialList;
 
 		public Material[] materials
