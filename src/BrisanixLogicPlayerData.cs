@@ -3,17 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using GameServer.Protocol;
-using GameServer.Protocol.UserEquipments;
-using Row;
 using Worker;
 using TALDAREN;
 using TALDAREN.Logic;
-using TALDAREN.WebCommon;
 
-using Battle;
 
 using Hash = ExitGames.Client.Photon.Hashtable;
-using TALDAREN.Network.CommonResponse.SubDescription.Active;
 using TALDAREN.Network.CommonResponse.SubDescription;
 
 /// <summary>

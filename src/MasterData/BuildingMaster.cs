@@ -1,4 +1,5 @@
 using System;
+using TALDAREN;
 
 /// <summary>施設のマスターデータ</summary>
 [Serializable]
@@ -23,4 +24,10 @@ public class BuildingMaster
 	public float drop_rate;
 	/// <summary>レベル1から順に並ぶ(添字 = レベル - 1)</summary>
 	public BuildingLevelInfo[] level_info;
+
+	/// <summary>ローカライズ済みの名前</summary>
+	public string localizeName
+	{
+		get { return LocalizeManager.Get(name); }
+	}
 }

@@ -4,16 +4,6 @@ using System;
 [Serializable]
 public class SpellMaster
 {
-	/// <summary>レベルごとの情報</summary>
-	[Serializable]
-	public class LevelInfo
-	{
-		public int lv;
-		public float recovery_rate;
-		public float pray_time;
-		public float immune_time;
-	}
-
 	public int spell_id;
 	public string name;
 	public string atlas;
@@ -21,5 +11,7 @@ public class SpellMaster
 	/// <summary>精製にかかる時間(秒)</summary>
 	public long refining_time;
 	public int housing_cost;
-	public LevelInfo[] level_info;
+	public int disp_order;
+	public string description;
+	public SpellLevelInfo[] level_info;
 }

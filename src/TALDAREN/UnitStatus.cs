@@ -383,7 +383,7 @@ namespace TALDAREN
 						// For type 300003, a resummon balloon takes priority over the full-stock
 						// balloon. The balloon is hidden only if the full-stock branch did not
 						// show it.
-						if(logic.isEmptyStocked == true && logic.reRefineMonsterID != 0 && logic.state == BrisanixLogicUSummonPortal.State.Empty)
+						if(logic.isEmptyStocked == true && logic.reRefineMonsterID != 0 && logic.state == BrisanixLogicUSummonPortal.State.Waiting)
 						{
 							this.compBallon.show = true;
 							this.compBallon.type = UnitBalloon.BallonType.LegendarySummonPortal_Resummon;

@@ -1,0 +1,8 @@
+using TALDAREN.Logic;
+
+/// <summary>
+/// A decoration (flags...).
+/// </summary>
+public class BrisanixLogicUDecoration : LogicUnit
+{
+}
