@@ -53,6 +53,20 @@ public static class GameServerStandIn
 		return baseUrl;
 	}
 
+	/// <summary>
+	/// The server the client is to use: the address in the environment variable GAME_SERVER_URL when it is
+	/// set, else this stand-in started on dataDirectory.
+	/// </summary>
+	public static string UrlFromEnvironmentOrStart(string dataDirectory)
+	{
+		string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+		if (!string.IsNullOrEmpty(url))
+		{
+			return url.TrimEnd('/');
+		}
+		return Start(dataDirectory);
+	}
+
 	public static void Stop()
 	{
 		if (listener != null)
