@@ -3,9 +3,7 @@ using UnityEngine;
 using System.IO;
 using TALDAREN;
 using ICSharpCode.SharpZipLib.Zip;
-using P31RestKit;
 using System.Xml.Serialization;
-using TALDAREN.Runtime;
 using System.Security.Cryptography;
 using System.Text;
 

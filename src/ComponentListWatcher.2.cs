@@ -156,6 +156,48 @@ where TCompare : System.IComparable<TCompare>
 
 
     /// <summary>
+    /// Compares the targets now with the last snapshot: a target whose compare value is new comes
+    /// back with its component (and the value already held for its key, if any); a compare value
+    /// that is gone comes back with a null component and the value held for it. With onlyChanged
+    /// false the unchanged targets come back too.
+    /// </summary>
+    private List<GetDataValues> GetData(bool onlyChanged)
+    {
+        var result = new List<GetDataValues>();
+        var current = new HashSet<TCompare>();
+        foreach (var target in getTargets())
+        {
+            TCompare compareValue;
+            if (!compareMethod(target, out compareValue) || !current.Add(compareValue))
+            {
+                continue;
+            }
+            if (onlyChanged && compareList.Contains(compareValue))
+            {
+                continue;
+            }
+            TDataKey key = getDataKey(compareValue);
+            TDataValue value;
+            data.TryGetValue(key, out value);
+            result.Add(new GetDataValues(target, key, value));
+        }
+        foreach (var compareValue in compareList)
+        {
+            if (current.Contains(compareValue))
+            {
+                continue;
+            }
+            TDataKey key = getDataKey(compareValue);
+            TDataValue value;
+            if (data.TryGetValue(key, out value))
+            {
+                result.Add(new GetDataValues(null, key, value));
+            }
+        }
+        return result;
+    }
+
+    /// <summary>
     /// GetDataで返す対象・Key・DataValueの組
     /// </summary>
     public class GetDataValues
