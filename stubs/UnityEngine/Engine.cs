@@ -36,7 +36,7 @@ namespace UnityEngine
 		}
 
 		// Registry.
-		internal static void Register(Object o) { s_objects.Add(o); }
+		internal static void Register(Object o) { lock (s_objects) s_objects.Add(o); }
 		internal static void Unregister(Object o) { o.m_Destroyed = true; }
 		internal static void AddGameObject(GameObject go) { s_gameObjects.Add(go); }
 
@@ -48,7 +48,9 @@ namespace UnityEngine
 
 		internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
 		{
-			foreach (Object o in s_objects.ToArray())
+			Object[] all;
+			lock (s_objects) all = s_objects.ToArray();
+			foreach (Object o in all)
 			{
 				if (o.m_Destroyed || !type.IsInstanceOfType(o)) continue;
 				GameObject go = o as GameObject;
@@ -76,9 +78,16 @@ namespace UnityEngine
 		}
 
 		// A GameObject outside the scene (a loaded prefab): no messages, not found by Find; Instantiate makes scene copies.
-		public static GameObject CreateAsset(string name)
+		// With a parent, it becomes a child of that (asset) object.
+		public static GameObject CreateAsset(string name, Transform parent = null)
 		{
-			return new GameObject(name, true);
+			GameObject go = new GameObject(name, true);
+			if (parent != null)
+			{
+				go.transform.SetParent(parent, false);
+				go.m_IsAsset = false;
+			}
+			return go;
 		}
 
 		static bool IsEnabled(Component c)
@@ -104,16 +113,24 @@ namespace UnityEngine
 				c.m_Awoken = true;
 				Messenger.Call(c, "Awake");
 			}
-			if (!c.m_Destroyed && IsEnabled(c) && c.m_GameObject.activeInHierarchy)
+			if (!c.m_Destroyed && !c.m_EnableSent && IsEnabled(c) && c.m_GameObject.activeInHierarchy)
 			{
+				c.m_EnableSent = true;
 				Messenger.Call(c, "OnEnable");
 				if (!c.m_Started) s_pendingStart.Add(c);
 			}
 		}
 
+		static void Disable(Component c)
+		{
+			if (!c.m_EnableSent) return;
+			c.m_EnableSent = false;
+			Messenger.Call(c, "OnDisable");
+		}
+
 		static void Sleep(Component c)
 		{
-			if (c.m_Awoken && IsEnabled(c)) Messenger.Call(c, "OnDisable");
+			Disable(c);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null) Coroutines.StopAll(mb);
 		}
@@ -147,7 +164,7 @@ namespace UnityEngine
 		{
 			if (s_building > 0 || !b.m_GameObject.activeInHierarchy) return;
 			if (enabled) Wake(b);
-			else if (b.m_Awoken) Messenger.Call(b, "OnDisable");
+			else Disable(b);
 		}
 
 		// Destroying.
@@ -192,7 +209,6 @@ namespace UnityEngine
 			{
 				foreach (GameObject g in all)
 				{
-					if (!g.activeInHierarchy) continue;
 					foreach (Component c in g.m_Components.ToArray())
 						if (!c.m_Destroyed && !(c is Transform)) Sleep(c);
 				}
@@ -229,9 +245,7 @@ namespace UnityEngine
 				return;
 			}
 			GameObject go = c.m_GameObject;
-			if (go != null && go.activeInHierarchy) Sleep(c);
-			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb != null) Coroutines.StopAll(mb);
+			Sleep(c);
 			if (c.m_Awoken) Messenger.Call(c, "OnDestroy");
 			if (go != null) go.m_Components.Remove(c);
 			c.m_Destroyed = true;
@@ -289,7 +303,14 @@ namespace UnityEngine
 				if (op.allowSceneActivation)
 				{
 					s_asyncOperations.Remove(op);
-					op.Finish();
+					try
+					{
+						op.Finish();
+					}
+					catch (Exception e)
+					{
+						Debug.LogException(e);
+					}
 				}
 			}
 		}
@@ -318,7 +339,7 @@ namespace UnityEngine
 
 		static void Prune()
 		{
-			s_objects.RemoveAll(o => o.m_Destroyed);
+			lock (s_objects) s_objects.RemoveAll(o => o.m_Destroyed);
 			s_gameObjects.RemoveAll(o => o.m_Destroyed);
 			s_components.RemoveAll(o => o.m_Destroyed);
 		}
@@ -361,8 +382,9 @@ namespace UnityEngine
 			return condition();
 		}
 
-		// Loads a scene by name: every root object not kept by DontDestroyOnLoad goes, then sceneLoaded is raised.
-		public static void LoadScene(string name)
+		// Loads a scene by name: every root object not kept by DontDestroyOnLoad goes, then sceneLoaded is raised
+		// and OnLevelWasLoaded(buildIndex) is sent to the behaviours that are left and those the handlers made.
+		public static void LoadScene(string name, int buildIndex = -1)
 		{
 			foreach (GameObject go in SceneGameObjects())
 			{
@@ -373,7 +395,36 @@ namespace UnityEngine
 			activeSceneName = name ?? "";
 			Time.LevelLoaded();
 			Action<string> handler = sceneLoaded;
-			if (handler != null) handler(activeSceneName);
+			if (handler != null)
+			{
+				foreach (Action<string> h in handler.GetInvocationList())
+				{
+					try
+					{
+						h(activeSceneName);
+					}
+					catch (Exception e)
+					{
+						Debug.LogException(e);
+					}
+				}
+			}
+			SendMessageToAll("OnLevelWasLoaded", buildIndex);
+		}
+
+		// Sends a message (OnApplicationPause, OnApplicationQuit...) to every MonoBehaviour of the active scene objects.
+		public static void SendMessageToAll(string methodName, object value = null)
+		{
+			foreach (GameObject go in SceneGameObjects())
+				if (!go.m_Destroyed && go.activeInHierarchy) Messenger.Send(go, methodName, value);
+		}
+
+		// Asks the program to end: sends OnApplicationQuit once and sets quitRequested.
+		public static void Quit()
+		{
+			if (quitRequested) return;
+			quitRequested = true;
+			SendMessageToAll("OnApplicationQuit");
 		}
 
 		// Destroys everything and sets the clock back, for tests.
@@ -381,8 +432,11 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in s_gameObjects.ToArray())
 				if (!go.m_Destroyed && go.m_Transform.m_Parent == null) DestroyNow(go);
-			foreach (Object o in s_objects) o.m_Destroyed = true;
-			s_objects.Clear();
+			lock (s_objects)
+			{
+				foreach (Object o in s_objects) o.m_Destroyed = true;
+				s_objects.Clear();
+			}
 			s_gameObjects.Clear();
 			s_components.Clear();
 			s_pendingStart.Clear();
