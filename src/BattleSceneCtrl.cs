@@ -716,7 +716,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
 
     public bool bossKilled;
 
-    public BattleSceneResources battleResources;
+    public BattleSceneResources battleResources = new BattleSceneResources();
     public string resultGoldIcon;
     public string resultManaIcon;
     public string resultDarkManaIcon;
