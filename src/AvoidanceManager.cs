@@ -3,37 +3,10 @@ using UnityEngine;
 /// <summary>
 /// 回避行動の移動先を決める
 /// </summary>
-public class AvoidanceManager : MonoBehaviour
+public class AvoidanceManager : TALDAREN.SingletonMonoBehaviour<AvoidanceManager>
 {
-	private static AvoidanceManager _instance;
-
-	public static AvoidanceManager instance
-	{
-		get
-		{
-			if (_instance == null)
-			{
-				new GameObject("AvoidanceManager").AddComponent<AvoidanceManager>();
-			}
-			return _instance;
-		}
-	}
-
 	// フロアの一辺の長さ (ワールド座標)
 	public float floorSize = CommonDefine.FLOOR_GRID_WIDTH * FloorGridUtil.gridSize;
-
-	void Awake()
-	{
-		_instance = this;
-	}
-
-	void OnDestroy()
-	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
-	}
 
 	/// <summary>
 	/// avoidFrom から minDistance～maxDistance 離れた、フロア内の位置を返す.

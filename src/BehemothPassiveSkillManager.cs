@@ -4,10 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// ベヒモスのパッシブスキル: 攻撃側のダメージ倍率を上げる. 攻撃者ごとの加算倍率を持つ
 /// </summary>
-public class BehemothPassiveSkillManager
+public class BehemothPassiveSkillManager : TALDAREN.Singleton<BehemothPassiveSkillManager>
 {
-	public static readonly BehemothPassiveSkillManager instance = new BehemothPassiveSkillManager();
-
 	private Dictionary<GameObject, float> plusDamages = new Dictionary<GameObject, float>();
 
 	public void SetPlusDamage(GameObject attacker, float rate)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CommonDefine;
+using static CommonDefine;
 using Brisanix;
 using UnityEngine;
 using Worker;

@@ -4,7 +4,7 @@ using System;
 using UnityEngine;
 using EnemyAI;
 using UnityEngine.UI;
-using CommonDefine;
+using static CommonDefine;
 using Apex.Common;
 using Apex.LoadBalancing;
 using System.IO;
@@ -1167,7 +1167,7 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 			{
 				for ( int i = 0; i < damageInfo.conditions.Length; ++i )
 				{
-					if ( damageInfo.conditions[ i ] != (int)Condition.Invalid )
+					if ( damageInfo.conditions[ i ] != (int)Condition.None )
 					{
 						RPCManager.RPC( photonView, "SetConditionClientSide", PhotonTargets.All, viewId, damageInfo.conditions[ i ], damageInfo.time[ i ], damageInfo.effect[ i ] );
 					}

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// 光竜のパッシブスキル: 攻撃と防御の倍率を上げる. 対象ごとの加算倍率を持つ
 /// </summary>
-public class LightDragonPassiveSkillManager
+public class LightDragonPassiveSkillManager : TALDAREN.Singleton<LightDragonPassiveSkillManager>
 {
-	public static readonly LightDragonPassiveSkillManager instance = new LightDragonPassiveSkillManager();
-
 	private Dictionary<GameObject, Vector2> plusRates = new Dictionary<GameObject, Vector2>();
 
 	public void SetPlusDamage(GameObject target, float attackRate, float defenceRate)

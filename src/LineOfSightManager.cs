@@ -4,35 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// 射線 (LineOfSight) を作り、射線を遮るキャラクターを調べる
 /// </summary>
-public class LineOfSightManager : MonoBehaviour
+public class LineOfSightManager : TALDAREN.SingletonMonoBehaviour<LineOfSightManager>
 {
-	private static LineOfSightManager _instance;
-
-	public static LineOfSightManager instance
-	{
-		get
-		{
-			if (_instance == null)
-			{
-				new GameObject("LineOfSightManager").AddComponent<LineOfSightManager>();
-			}
-			return _instance;
-		}
-	}
-
-	void Awake()
-	{
-		_instance = this;
-	}
-
-	void OnDestroy()
-	{
-		if (_instance == this)
-		{
-			_instance = null;
-		}
-	}
-
 	/// <summary>
 	/// owner の子に射線を作る
 	/// </summary>

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// フェニックスのパッシブスキル: 味方への状態付与の時間を延ばす. 対象ごとの延長秒を持つ
 /// </summary>
-public class PhoenixPassiveSkillManager
+public class PhoenixPassiveSkillManager : TALDAREN.Singleton<PhoenixPassiveSkillManager>
 {
-	public static readonly PhoenixPassiveSkillManager instance = new PhoenixPassiveSkillManager();
-
 	private Dictionary<GameObject, float> plusTimes = new Dictionary<GameObject, float>();
 
 	public void SetPlusTime(GameObject target, float time)
