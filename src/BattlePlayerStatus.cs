@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using TALDAREN.Network.CommonResponse.SubDescription;
-using GameServer.Protocol.PlayersTargetStatus;
+using static GameServer.Protocol.PlayersTargetStatus;
 using UnityEngine;
 
 public class BattlePlayerStatus : MonoBehaviour

@@ -6,8 +6,6 @@ using GameServer.Protocol.COMMON;
 using TALDAREN;
 using TALDAREN.Logic;
 using GameServer.Protocol.COMMON.BATTLE;
-using GameServer.Protocol.COMMON.CONTROLLER;
-using GameServer.Protocol.RESULT;
 
 public class BattleRaidListViewController : PageControllerBase<BattleRaidListViewController>
 {

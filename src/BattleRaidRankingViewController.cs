@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using TALDAREN;
 using GameServer;
 using GameServer.Protocol;
-using GameServer.Protocol.COMMON.BATTLE.RESULT;
+using static GameServer.Protocol.COMMON.BATTLE.RESULT;
 using UnityEngine;
 using Worker;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GameServer.Protocol.ReplaysList;
+using static GameServer.Protocol.ReplaysList;
 
 /// <summary>
 /// Log list with attack, defence and guild modes; entries come from one ReplaysList response, and
