@@ -1,8 +1,6 @@
 using EnemyAI;
 using TALDAREN.Network.CommonResponse;
-using TALDAREN.Serialize;
 using ICSharpCode.SharpZipLib.Zip;
-using Network;
 using UnityEngine;
 
 namespace EnemyAI
