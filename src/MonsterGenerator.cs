@@ -102,10 +102,10 @@ public class MonsterGenerator : Photon.MonoBehaviour
 		// Instantiation data is read positionally as monster id, summoner or spawner id, then
 		// level; this order must match whatever reads it on the spawned monster.
 		RPCManager.Instantiate (
-			name: MonsterPrefabPath + "/" + IdToPrefabName(monster.id, monster.lv),
+			prefabName: MonsterPrefabPath + "/" + IdToPrefabName(monster.id, monster.lv),
 			position: spawnVector,
 			rotation: Quaternion.Euler (0, UnityEngine.Random.Range (-180f, 180f), 0),
-			instantationData: instantiationData);
+			optdata: instantiationData);
 
 		return true;
 	}
@@ -135,10 +135,10 @@ public class MonsterGenerator : Photon.MonoBehaviour
 		instantiationData [2] = lv;
 
 		GameObject summoned = RPCManager.Instantiate (
-			name: prefab,
+			prefabName: prefab,
 			position: spawnVector,
 			rotation: Quaternion.Euler (0, UnityEngine.Random.Range (-180f, 180f), 0),
-			instantationData: instantiationData);
+			optdata: instantiationData);
 
 		return summoned.GetComponent<EnemyCtrl> ();
 	}
