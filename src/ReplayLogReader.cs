@@ -7,6 +7,7 @@ using System.IO;
 using System.Text;
 using System;
 using System.Diagnostics;
+using System.Linq;
 
 [RequireComponent (typeof(RPCManager))]
 public partial class ReplayLogReader : Photon.MonoBehaviour
@@ -922,6 +923,18 @@ public partial class ReplayLogReader : Photon.MonoBehaviour
 		}
 
 		return ret;
+	}
+
+	/// <summary>
+	/// A JArray made into an array: all integers give int[], anything else object[] of plain values (nested JArrays too).
+	/// </summary>
+	object JArraytoArray (object param)
+	{
+		var array = (JArray)param;
+		if (array.Count > 0 && array.All (t => t.Type == JTokenType.Integer)) {
+			return array.Select (t => t.Value<int> ()).ToArray ();
+		}
+		return array.Select (t => (t.Type == JTokenType.Array) ? JArraytoArray (t) : ((JValue)t).Value).ToArray ();
 	}
 
 	/// <summary>
