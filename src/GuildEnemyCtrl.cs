@@ -9,7 +9,6 @@ using TALDAREN.Network.CommonResponse;
 using TALDAREN.Network.CommonResponse.SubDescription;
 using TALDAREN;
 #if COM_ANLYZER
-using ComAnlyzer;
 #endif
 
 public class GuildEnemyCtrl : EnemyCtrl

@@ -2,13 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using TALDAREN;
-using TALDAREN.GameResource;
 using TALDAREN.Logic;
-using TALDAREN.NetWork;
-using TALDAREN.Network2;
-using TALDAREN.UIResource;
-using GameData;
-using GameModel;
 using GameServer.Protocol;
 using UnityEngine;
 

@@ -287,7 +287,7 @@ public class SummoningPortalCtrl : EnemyUnitCtrl
 		// Guards against re-entering the Closed state when the buffered RPC arrives more than
 		// once.
 		if (state != "Closed")
-			ChangeState("Closed", StateInfo.Transition.GOTO);
+			ChangeState("Closed", (int)StatePriority.Normal);
 	}
 
 	/// <summary>
