@@ -1,18 +1,8 @@
-using Crest;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Map;
 using TALDAREN;
-using TALDAREN.Instantiation;
 using Worker;
-using AnimationSetting;
-using EventSetup;
-using Quest;
-using DateSystem;
-using GuildQuest;
-using Unit;
-using Battle.Standby;
 using System;
 
 public class RaidBossCtrl : EnemyCtrl

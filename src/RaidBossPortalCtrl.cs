@@ -1,15 +1,7 @@
-using Crest;
 using UnityEngine;
 using System.Linq;
-using Map;
 using Worker;
-using AnimationSetting;
-using EventSetup;
-using TALDAREN.Instantiation;
 using TALDAREN;
-using Quest;
-using GuildQuest;
-using Unit;
 
 //　レイドボス用の魔法陣クラス
 public class RaidBossPortalCtrl : SummoningPortalCtrl

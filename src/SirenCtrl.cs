@@ -1,16 +1,8 @@
-using Crest;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Map;
-using Animates;
-using AnimationSetting;
 using Worker;
 using TALDAREN;
-using TALDAREN.Instantiation;
-using EventSetup;
-using DateSystem;
-using Unit;
 
 public class SirenCtrl : EnemyCtrl
 {

@@ -1,17 +1,8 @@
-using Crest;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Map;
-using Animates;
-using LitJson;
 using TALDAREN;
 using Worker;
-using TALDAREN.Instantiation;
-using AnimationSetting;
-using EventSetup;
-using DateSystem;
-using Unit;
 
 // スケルトンボンバー
 public class SkeletonBomberCtrl : EnemyCtrl

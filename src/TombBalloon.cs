@@ -1,6 +1,5 @@
 using UnityEngine;
 using TALDAREN;
-using BrisanixLogic;
 
 /// <summary>
 /// Opens one enemy balloon over a grave once its tomb data is found. The component removes itself
