@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 using TALDAREN;
 
-using GameServer.Protocol.COMMON.BATTLE.RESULT;
+using static GameServer.Protocol.COMMON.BATTLE.RESULT;
 
 public class ResultUIContainer : MonoBehaviour
 {
