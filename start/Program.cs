@@ -1,7 +1,115 @@
+// The start: plays the engine's part for the first scene (scenes are not written), then steps the frame loop.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
 public static class Program
 {
+	// The class that starts each scene, by the scene's name (the names BrisanixSceneChangeManager loads).
+	public static readonly Dictionary<string, string> sceneStartClasses = new Dictionary<string, string>()
+	{
+		{ "Title",               "TitleManager" },
+		{ "CharacterCreate",     "CharacterCreationManager" },
+		{ "TutorialMainGame",    "TutorialMainGameSceneManager" },
+		{ "MainGame",            "TALDAREN.EditRoomSceneManager" },
+		{ "ViewRoom",            "TALDAREN.EditRoomSceneManager" },
+		{ "EditFloor",           "EditFloorSceneController" },
+		{ "BattleGame_Hakoniwa", "BattleSceneCtrl" },
+	};
+
+	// The objects the title scene holds for its code to find: the game-wide holders that take their
+	// instance in Awake, and the loader the title looks up.
+	static readonly string[] titleSceneObjects =
+	{
+		"GameInfoBrisanix",
+		"TALDAREN.GameSystemManager",
+		"TALDAREN.WorkerMasterData",
+		"BrisanixGameLoad",
+	};
+
 	public static int Main(string[] args)
 	{
+		int frames = 3000;
+		for (int i = 0; i + 1 < args.Length; i++)
+		{
+			if (args[i] == "--frames") frames = int.Parse(args[++i]);
+			else if (args[i] == "--data") Application.SetDataRoot(args[++i]);
+		}
+		string serverUrl = GameServerStandIn.UrlFromEnvironmentOrStart(Application.dataPath);
+		Console.WriteLine("[start] data folder " + Application.dataRoot + ", game server " + serverUrl);
+
+		Engine.sceneLoaded += (name) => StartScene(name, serverUrl);
+		Engine.LoadScene("Title");
+
+		while (!Engine.quitRequested && Engine.frameCount < frames)
+		{
+			Engine.Step();
+		}
+		Console.WriteLine("[start] ended at frame " + Engine.frameCount + " in scene " + Engine.activeSceneName);
+		GameServerStandIn.Stop();
 		return 0;
+	}
+
+	// What a scene holds for its code to start: the "/scene_singleton" folder that SingletonMonoBehaviour
+	// looks in, with an object for each singleton, and the scene's start class.
+	public static void StartScene(string name, string serverUrl)
+	{
+		Console.WriteLine("[start] scene " + name);
+		GameObject folder = new GameObject("scene_singleton");
+		foreach (Type type in typeof(Program).Assembly.GetTypes())
+		{
+			if (IsSceneSingleton(type) && GameObject.Find("/scene_singleton/" + type.Name) == null)
+			{
+				new GameObject(type.Name).transform.parent = folder.transform;
+			}
+		}
+		if (name == "Title")
+		{
+			foreach (string holder in titleSceneObjects)
+			{
+				AddSceneObject(holder);
+			}
+		}
+		// The client is pointed at this machine's server in every scene (the connector is the scene's).
+		Type connectorType = typeof(Program).Assembly.GetType("TALDAREN.Network.NetworkConnector");
+		if (connectorType != null)
+		{
+			object connector = connectorType.BaseType.GetProperty("instance").GetValue(null);
+			connectorType.GetField("overrideUrl").SetValue(connector, serverUrl);
+		}
+		string startClass;
+		if (sceneStartClasses.TryGetValue(name, out startClass))
+		{
+			AddSceneObject(startClass);
+		}
+	}
+
+	static bool IsSceneSingleton(Type type)
+	{
+		for (Type t = type.BaseType; t != null; t = t.BaseType)
+		{
+			if (t.IsGenericType && t.GetGenericTypeDefinition().FullName == "TALDAREN.SingletonMonoBehaviour`1")
+			{
+				return !type.IsAbstract && !type.IsGenericTypeDefinition;
+			}
+		}
+		return false;
+	}
+
+	// Finds the class by name and puts it on an object of its own, unless the scene already has one.
+	static Component AddSceneObject(string className)
+	{
+		Type type = typeof(Program).Assembly.GetType(className);
+		if (type == null)
+		{
+			Console.WriteLine("[start] " + className + " is not in the build");
+			return null;
+		}
+		UnityEngine.Object found = UnityEngine.Object.FindObjectOfType(type);
+		if (found != null)
+		{
+			return (Component)found;
+		}
+		return new GameObject(type.Name).AddComponent(type);
 	}
 }
