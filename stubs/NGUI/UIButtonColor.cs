@@ -1,4 +1,4 @@
-// Stands in for NGUI's UIButtonColor: colours the target widget by state (normal, hover, pressed, disabled) as press and hover messages arrive.
+// Stands in for NGUI's UIButtonColor: colours the target widget by state (normal, hover, pressed, disabled) as press, hover and drag messages arrive.
 using UnityEngine;
 
 public class UIButtonColor : MonoBehaviour
@@ -102,6 +102,22 @@ public class UIButtonColor : MonoBehaviour
 		if (isEnabled)
 		{
 			SetState(isPressed ? State.Pressed : State.Normal, false);
+		}
+	}
+
+	protected virtual void OnDragOver()
+	{
+		if (isEnabled && UICamera.currentTouch != null && UICamera.currentTouch.pressed == gameObject)
+		{
+			SetState(State.Pressed, false);
+		}
+	}
+
+	protected virtual void OnDragOut()
+	{
+		if (isEnabled)
+		{
+			SetState(State.Normal, false);
 		}
 	}
 
