@@ -50,6 +50,10 @@ public class BuildingLevelInfo
 	public uint reuse_cost_type;
 	public uint reuse_cost;
 	public uint build_count;
+	/// <summary>撤去の費用と時間(障害物)</summary>
+	public uint remove_cost_type;
+	public uint remove_cost;
+	public uint remove_time;
 	public int hp;
 	public uint durability;
 	public uint damage_per_sec;

@@ -11,4 +11,6 @@ public class FloorItem
 	public int[][] pattern;
 	/// <summary>上・右・下・左(CommonDefine.FloorDirection)の隣の床へ通れるか</summary>
 	public bool[] passableFlags;
+	/// <summary>この床に置ける施設の床コストの合計</summary>
+	public uint max_units_cost;
 }
