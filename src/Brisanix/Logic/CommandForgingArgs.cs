@@ -31,7 +31,7 @@ namespace Brisanix.Logic
             request.time = (uint)time;
             BrisanixServiceManager.service.gsConnection.UserForgesForge(request, delegate(UserForgesForge.Response response, AsyncRequestError err)
             {
-                if (err == AsyncRequestError.AsyncRequest_Success)
+                if (err == AsyncRequestError.Success)
                 {
                     // On success the local forge receives the equipment and bonus rolled by the
                     // server. The cast assumes unitID refers to a forge.
