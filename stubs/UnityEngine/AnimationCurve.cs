@@ -10,11 +10,6 @@ namespace UnityEngine
 		public float inTangent;
 		public float outTangent;
 
-		public Keyframe(float time, float value)
-			: this(time, value, 0f, 0f)
-		{
-		}
-
 		public Keyframe(float time, float value, float inTangent, float outTangent)
 		{
 			this.time = time;
@@ -36,19 +31,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Keyframe[] keys
-		{
-			get { return keyList.ToArray(); }
-			set
-			{
-				keyList.Clear();
-				foreach (Keyframe key in value)
-				{
-					AddKey(key);
-				}
-			}
-		}
-
 		public int length { get { return keyList.Count; } }
 
 		public Keyframe this[int index] { get { return keyList[index]; } }
@@ -57,11 +39,6 @@ namespace UnityEngine
 		{
 			float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 
 		// Keys stay in time order; a key at a time already held is refused (-1).
@@ -78,11 +55,6 @@ namespace UnityEngine
 			}
 			keyList.Insert(index, key);
 			return index;
-		}
-
-		public int AddKey(float time, float value)
-		{
-			return AddKey(new Keyframe(time, value));
 		}
 
 		public void RemoveKey(int index)

@@ -12,10 +12,7 @@ namespace UnityEngine
 	public class CharacterController : Collider
 	{
 		public float radius = 0.5f;
-		public float height = 2f;
 		public Vector3 center;
-		public float slopeLimit = 45f;
-		public float stepOffset = 0.3f;
 
 		public Vector3 velocity { get; private set; }
 		public bool isGrounded { get; private set; }

@@ -44,6 +44,5 @@ namespace UnityEngine
 	{
 		public Vector3 center;
 		public float radius = 0.5f;
-		public float height = 2f;
 	}
 }

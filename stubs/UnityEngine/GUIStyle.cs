@@ -13,7 +13,6 @@ namespace UnityEngine
 		public int fontSize;
 		public TextAnchor alignment;
 		public bool richText;
-		public Font font;
 		public float fixedHeight;
 
 		public GUIStyle()
@@ -26,7 +25,6 @@ namespace UnityEngine
 			fontSize = other.fontSize;
 			alignment = other.alignment;
 			richText = other.richText;
-			font = other.font;
 			fixedHeight = other.fixedHeight;
 		}
 	}

@@ -33,7 +33,6 @@ namespace UnityEngine
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public TouchPhase phase;
-		public int tapCount;
 	}
 
 	// What a run queues is seen on the next frame that reads Input; a pressed key, button or mouse button is

@@ -1,4 +1,5 @@
 // Stands in for the Unity engine's UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T>): listeners really called.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -7,6 +8,8 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+	// Serializable as the engine's are: a copied object gets its own event, without the listeners added at run time.
+	[Serializable]
 	public class UnityEvent
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
@@ -35,6 +38,7 @@ namespace UnityEngine.Events
 		}
 	}
 
+	[Serializable]
 	public class UnityEvent<T0>
 	{
 		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();

@@ -5,7 +5,6 @@ namespace UnityEngine.UI
 	public class Graphic : MonoBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
@@ -13,9 +12,6 @@ namespace UnityEngine.UI
 	public class Text : Graphic
 	{
 		public string text = "";
-		public Font font;
-		public int fontSize = 14;
-		public TextAnchor alignment;
 	}
 
 	public class Image : Graphic

@@ -1,4 +1,5 @@
 // Stands in for the Unity engine's uGUI InputField, Dropdown and ScrollRect: they keep values and fire their events when changed.
+using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -6,6 +7,7 @@ namespace UnityEngine.UI
 {
 	public class InputField : Selectable
 	{
+		[Serializable]
 		public class SubmitEvent : UnityEvent<string>
 		{
 		}
@@ -23,12 +25,13 @@ namespace UnityEngine.UI
 
 	public class Dropdown : Selectable
 	{
+		[Serializable]
 		public class OptionData
 		{
 			public string text;
-			public Sprite image;
 		}
 
+		[Serializable]
 		public class DropdownEvent : UnityEvent<int>
 		{
 		}

@@ -1,4 +1,5 @@
 // Stands in for the Unity engine's uGUI controls (Selectable, Button, Toggle, Slider): they keep values and fire their events when pressed or changed.
+using System;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -6,11 +7,11 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class Selectable : MonoBehaviour
 	{
-		public bool interactable = true;
 	}
 
 	public class Button : Selectable
 	{
+		[Serializable]
 		public class ButtonClickedEvent : UnityEvent
 		{
 		}
@@ -20,7 +21,7 @@ namespace UnityEngine.UI
 		// How a run presses the button.
 		public void Press()
 		{
-			if (isActiveAndEnabled && interactable)
+			if (isActiveAndEnabled)
 			{
 				onClick.Invoke();
 			}
@@ -29,6 +30,7 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable
 	{
+		[Serializable]
 		public class ToggleEvent : UnityEvent<bool>
 		{
 		}
@@ -54,6 +56,7 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
+		[Serializable]
 		public class SliderEvent : UnityEvent<float>
 		{
 		}
@@ -61,7 +64,6 @@ namespace UnityEngine.UI
 		public SliderEvent onValueChanged = new SliderEvent();
 		public float minValue;
 		public float maxValue = 1f;
-		public bool wholeNumbers;
 
 		float current;
 
@@ -71,10 +73,6 @@ namespace UnityEngine.UI
 			set
 			{
 				float next = Mathf.Clamp(value, minValue, maxValue);
-				if (wholeNumbers)
-				{
-					next = Mathf.Round(next);
-				}
 				if (current == next)
 				{
 					return;
