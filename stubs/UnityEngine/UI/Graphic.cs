@@ -2,9 +2,14 @@
 namespace UnityEngine.UI
 {
 	[RequireComponent(typeof(RectTransform))]
-	public class Graphic : MonoBehaviour
+	public abstract class Graphic : MonoBehaviour
 	{
 		public Color color = Color.white;
+
+		// Nothing is drawn, so there is no mesh to rebuild.
+		public void SetVerticesDirty()
+		{
+		}
 
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
@@ -12,6 +17,11 @@ namespace UnityEngine.UI
 	public class Text : Graphic
 	{
 		public string text = "";
+		public Font font;
+
+		public void FontTextureChanged()
+		{
+		}
 	}
 
 	public class Image : Graphic
