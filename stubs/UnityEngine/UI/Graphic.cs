@@ -2,10 +2,14 @@
 namespace UnityEngine.UI
 {
 	[RequireComponent(typeof(RectTransform))]
-	public class Graphic : MonoBehaviour
+	public abstract class Graphic : MonoBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
+
+		// Nothing is drawn, so there is no mesh to rebuild.
+		public void SetVerticesDirty()
+		{
+		}
 
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
@@ -14,8 +18,10 @@ namespace UnityEngine.UI
 	{
 		public string text = "";
 		public Font font;
-		public int fontSize = 14;
-		public TextAnchor alignment;
+
+		public void FontTextureChanged()
+		{
+		}
 	}
 
 	public class Image : Graphic
