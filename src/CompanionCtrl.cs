@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TALDAREN.Network.CommonRequest;
 using TALDAREN.Network.CommonResponse;
-using Apex.AI.Components;
 
 /// <summary>
 /// 3人目以降のプレイヤーを制御.

@@ -4,7 +4,6 @@ using TALDAREN;
 using TALDAREN.Logic;
 
 using UnityEngine;
-using TALDAREN.Battle;
 
 public class DefensiveUnitGen : MonoBehaviour
 {

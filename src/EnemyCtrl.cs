@@ -6,7 +6,6 @@ using EnemyAI;
 using UnityEngine.UI;
 using static CommonDefine;
 using Apex.Common;
-using Apex.LoadBalancing;
 using System.IO;
 
 public class EnemyCtrl : ActorCtrl, ITargetCondate

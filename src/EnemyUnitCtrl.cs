@@ -8,7 +8,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using TALDAREN;
 using TALDAREN.Network;
-using CommonDefine = CommonDefineMaster.CommonDefine;
+using CommonResponse = TALDAREN.Network.CommonResponse;
 
 [RequireComponent(typeof(CharacterStatus))]
 [RequireComponent(typeof(PhotonView))]
