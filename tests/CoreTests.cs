@@ -16,7 +16,8 @@ namespace Game.Tests
 		[Fact]
 		public void SceneChangeUnloadsWhatIsNotKeptAndKeepsTheManager()
 		{
-			new GameObject("scene_singleton");
+			GameObject folder = new GameObject("scene_singleton");
+			new GameObject("BrisanixSceneChangeManager").transform.parent = folder.transform;
 			GameObject sceneObject = new GameObject("title object");
 			BrisanixSceneChangeManager manager = BrisanixSceneChangeManager.instance;
 
