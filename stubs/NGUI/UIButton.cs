@@ -19,7 +19,7 @@ public class UIButton : UIButtonColor
 	[SerializeField] string mPressedSprite;
 	[SerializeField] string mDisabledSprite;
 
-	bool mIsEnabled = true;
+	[SerializeField] bool mIsEnabled = true;
 	bool mIsGray = false;
 	UISprite mSprite;
 	Dictionary<UIWidget, Color> mWidgetColors;

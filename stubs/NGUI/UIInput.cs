@@ -15,7 +15,7 @@ public class UIInput : MonoBehaviour
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] protected string mValue;
-	protected string mDefaultText = "";
+	[SerializeField] protected string mDefaultText = "";
 	protected int mSelectionStart = 0;
 	protected int mSelectionEnd = 0;
 
