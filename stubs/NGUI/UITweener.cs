@@ -82,6 +82,8 @@ public abstract class UITweener : MonoBehaviour
 		float delta = ignoreTimeScale ? RealTime.deltaTime : Time.deltaTime;
 		if (!mStarted)
 		{
+			// The frame a tween starts on only samples its current value.
+			delta = 0f;
 			mStarted = true;
 			mDelayLeft = delay;
 		}
@@ -260,7 +262,12 @@ public abstract class UITweener : MonoBehaviour
 		{
 			mAmountPerDelta = -mAmountPerDelta;
 		}
-		enabled = true;
+		if (!enabled)
+		{
+			enabled = true;
+			mStarted = false;
+		}
+		Update();
 	}
 
 	public void Toggle()
