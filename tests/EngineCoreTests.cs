@@ -9,6 +9,7 @@ namespace Game.Tests
 {
 	public class SingletonProbe : MonoBehaviour { }
 	public class AutoSingletonProbe : MonoBehaviour { }
+	public class CoroutineRunner : MonoBehaviour { }
 
 	public class EngineCoreTests
 	{
