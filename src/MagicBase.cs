@@ -25,7 +25,7 @@ public abstract class MagicBase : Photon.MonoBehaviour
 	}
 
 	/// <summary>スペルマスターのレベル情報 (無ければ null)</summary>
-	protected SpellMaster.LevelInfo levelInfo
+	protected SpellLevelInfo levelInfo
 	{
 		get
 		{

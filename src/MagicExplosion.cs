@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 爆発の魔法 (2002): まわりの敵と敵の施設に、自分の攻撃力の爆発ダメージを与える
+/// 爆発の魔法 (2002): まわりの敵と敵の施設に、スペルの damage の爆発ダメージを与える
 /// </summary>
 public class MagicExplosion : MagicBase
 {
@@ -12,7 +12,12 @@ public class MagicExplosion : MagicBase
 
 	protected override void Execute()
 	{
-		int power = status._Power;
+		SpellLevelInfo info = levelInfo;
+		if (info == null)
+		{
+			return;
+		}
+		int power = (int)info.damage;
 		foreach (EnemyCtrl enemy in EnemiesInRange())
 		{
 			enemy.MagicExplosion(photonView.viewID, power);

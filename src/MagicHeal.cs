@@ -1,5 +1,5 @@
 /// <summary>
-/// 回復の魔法 (2001): 最大HPの recovery_rate 分だけ HP を戻す
+/// 回復の魔法 (2001): recovery と最大HPの recovery_rate 分だけ HP を戻す
 /// </summary>
 public class MagicHeal : MagicBase
 {
@@ -10,10 +10,10 @@ public class MagicHeal : MagicBase
 
 	protected override void Execute()
 	{
-		SpellMaster.LevelInfo info = levelInfo;
+		SpellLevelInfo info = levelInfo;
 		if (info != null)
 		{
-			status.RecoverHP((int)(status._MaxHP * info.recovery_rate), true);
+			status.RecoverHP(info.recovery + (int)(status._MaxHP * info.recovery_rate), true);
 		}
 	}
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// 反射の魔法 (2004): 自分に反射をかけ、受けたダメージを相手に返す
+/// 反射の魔法 (2004): 自分にスペルの effect_time 秒の反射をかけ、受けたダメージの reflex_damage 倍を相手に返す
 /// </summary>
 public class MagicReflection : MagicBase
 {
@@ -10,7 +10,12 @@ public class MagicReflection : MagicBase
 
 	protected override void Execute()
 	{
-		status.reflectionRate = BattleParams.instance.bonusParamReflectionDamageRate;
-		RPCManager.RPC(photonView, "SetConditionClientSide", PhotonTargets.All, photonView.viewID, (int)CommonDefine.Condition.Reflection, BattleParams.instance.bonusParamReflectionTime, 0.0f);
+		SpellLevelInfo info = levelInfo;
+		if (info == null)
+		{
+			return;
+		}
+		status.reflectionRate = info.reflex_damage;
+		RPCManager.RPC(photonView, "SetConditionClientSide", PhotonTargets.All, photonView.viewID, (int)CommonDefine.Condition.Reflection, info.effect_time, 0.0f);
 	}
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// 技封じの魔法 (2003): まわりの敵に技封印をかける
+/// 技封じの魔法 (2003): まわりの敵にスペルの effect_time 秒の技封印をかける
 /// </summary>
 public class MagicSkillBind : MagicBase
 {
@@ -10,9 +10,14 @@ public class MagicSkillBind : MagicBase
 
 	protected override void Execute()
 	{
+		SpellLevelInfo info = levelInfo;
+		if (info == null)
+		{
+			return;
+		}
 		foreach (EnemyCtrl enemy in EnemiesInRange())
 		{
-			RPCManager.RPC(enemy.photonView, "SetConditionClientSide", PhotonTargets.All, enemy.photonView.viewID, (int)CommonDefine.Condition.SkillBind, BattleParams.instance.ConditionSkillBindTime, 0.0f);
+			RPCManager.RPC(enemy.photonView, "SetConditionClientSide", PhotonTargets.All, enemy.photonView.viewID, (int)CommonDefine.Condition.SkillBind, info.effect_time, 0.0f);
 		}
 	}
 }
