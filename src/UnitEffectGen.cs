@@ -11,7 +11,7 @@ public class UnitEffectGen : MonoBehaviour
 
         public bool useBuildingType;
 
-        public BrisanixBuildingTypes buildingType;
+        public int buildingType;		// BrisanixBuildingTypes
 
         public GameObject effect;
 
