@@ -405,6 +405,25 @@ public partial class AssetBundleManager: MonoBehaviour
         }
     }
     
+    /// <summary>
+    /// Loads over frames from the bundle already known to hold the prefab; otherwise the bundles
+    /// are searched as Load does. The callback gets the asset, or null when no bundle holds it.
+    /// </summary>
+    public IEnumerator LoadAsync(string prefabName, System.Type t, Action<Object> callback)
+    {
+        AssetBundle bundle = SearchInBundleMarker(prefabName);
+        if (bundle == null)
+        {
+            Object prefab = Load(prefabName, t);
+            if (callback != null)
+            {
+                callback(prefab);
+            }
+            yield break;
+        }
+        yield return StartCoroutine(LoadAsyncWait(bundle.LoadAssetAsync(prefabName, t), callback));
+    }
+
     public IEnumerator LoadAsync<T>(string prefabName, Action<Object> callback) where T : UnityEngine.Object
     {
         yield return StartCoroutine(LoadAsync(prefabName, typeof(T), callback));

@@ -1,6 +1,6 @@
 using System;
 using TALDAREN;
-using TALDAREN.DialogManager;
+using static TALDAREN.DialogManager;
 using TALDAREN.Logic;
 
 /// <summary>
