@@ -6,7 +6,6 @@ using Brisanix;
 using Brisanix.Logic;
 using TALDAREN;
 using TALDAREN.Logic;
-using Header;
 
 public class BrisanixCommandManager : SingletonMonoBehaviour<BrisanixCommandManager>
 {

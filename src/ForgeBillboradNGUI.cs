@@ -1,6 +1,5 @@
 using UnityEngine;
 using TALDAREN;
-using BrisanixLogic;
 
 /// <summary>
 /// Forge balloon, shown only while the forge is alive and idle and a balloon material is chosen.
@@ -40,7 +39,7 @@ public class ForgeBillboradNGUI : BillboradNGUIBase
 
         // Hidden while the forge is not alive or busy, which also disables its collider so it
         // cannot be clicked.
-        if( ( logicForge.status != BaseUnitStatus.Alive || logicForge.state != BrisanixLogicUForge.LogicState.Idle ) )
+        if( ( logicForge.status == TALDAREN.Logic.LogicUnitStatus.Broken || logicForge.state != BrisanixLogicUForge.State.Waiting ) )
         {
             compBallonSprite.gameObject.SetActive(false);
             compLabel.gameObject.SetActive(false);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TALDAREN;
-using BrisanixLogic;
 using TALDAREN.Logic;
 
 /// <summary>

@@ -3,12 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 
 using TALDAREN;
-using TALDAREN.Graphql.Enums;
-using TALDAREN.MiniJSON;
 
 using UnityEngine;
 
-using GameBase;
 
 public class InventoryController : PageControllerBase<InventoryController>
 {

@@ -4,7 +4,6 @@ using TALDAREN;
 
 using GameServer;
 
-using CommonDefine;
 
 using Worker;
 

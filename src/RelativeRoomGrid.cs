@@ -1,5 +1,4 @@
 using UnityEngine;
-using DeviceKit;
 
 /// <summary>
 /// フロア内での相対ルームグリッド

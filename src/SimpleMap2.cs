@@ -1,4 +1,3 @@
-using TALDAREN.Generic;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

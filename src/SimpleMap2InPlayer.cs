@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TALDAREN.Battle;
 
 /// <summary>
 /// 簡易マップ：プレイヤー位置管理クラスのフロア内表示

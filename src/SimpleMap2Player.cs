@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TALDAREN;
-using TALDAREN.Resource;
-using TALDAREN.Battle;
 
 /// <summary>
 /// 簡易マップ：プレイヤー位置管理クラス

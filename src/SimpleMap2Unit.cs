@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TALDAREN;
-using TALDAREN.Resource;
 using TALDAREN.Logic;
-using TALDAREN.Battle;
 
 /// <summary>
 /// 簡易マップ：マップ上に表示するユニットのデータクラス

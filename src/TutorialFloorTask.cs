@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using TALDAREN;
 using GameServer.Protocol;
-using Tutorial;
 using UnityEngine;
 
 /// <summary>

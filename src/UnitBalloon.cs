@@ -1,7 +1,6 @@
 using UnityEngine;
 using TALDAREN;
 using TALDAREN.Logic;
-using BrisanixLogic;
 
 /// <summary>
 /// Per-frame driver for building balloons. It opens, updates and closes each building's balloon by
@@ -152,7 +151,7 @@ public class UnitBalloon : MonoBehaviour {
         BrisanixLogicUResourceGenerator generator = (BrisanixLogicUResourceGenerator)unit.logic;
  		// The balloon is opened only when the generator has stock, and the sprite type is recorded
  		// so later frames change it only when the state changes.
- 		if ( unit.status == BaseUnitStatus.Alive && collectBalloon == null && generator.state != ResourceGeneratorStockStatus.NotEnoughStock )
+ 		if ( unit.logic.status != LogicUnitStatus.Broken && collectBalloon == null && generator.state != ResourceGeneratorStockStatus.NotEnoughStock )
         {
             collectBalloon = Instantiate(collectBalloonPrefab).GetComponent<CollectBillboradNGUI>();
             collectBalloon.target = this.transform;

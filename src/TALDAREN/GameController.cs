@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TALDAREN.Logic;
-using TutorialDataObjecs;
 using UnityEngine;
 
 namespace TALDAREN
@@ -1194,7 +1193,7 @@ namespace TALDAREN
             if (operationalUnit != null)
             {
                 PlaceUnitError Error = operationalUnit.CanPlaceUnit(operationalUnit.gridX, operationalUnit.gridZ);
-                if (PlaceUnitError.None == Error)
+                if (PlaceUnitError.Null == Error)
                 {
                     operationalUnit.ApplyPosition();
                     if (beforeUnitDesc.x != operationalUnit.gridX || beforeUnitDesc.z != operationalUnit.gridZ)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TALDAREN.Logic;
-using UIData;
 
 namespace TALDAREN
 {

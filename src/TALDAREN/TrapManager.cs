@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using TALDAREN;
 using TALDAREN.Logic;
-using TALDAREN.Constants;
 
 namespace TALDAREN
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TALDAREN;
 using TALDAREN.Logic;
-using TALDAREN.Blueprint;
 
 namespace TALDAREN
 {
