@@ -39,7 +39,7 @@ namespace TALDAREN
 			base.Start();
 			ResetPosition();
 			
-			if (isTomb || defaultUnit != UnitType.NONE) {
+			if (isTomb || defaultUnit != (int)BrisanixUnitTypes.None) {
 				int gridW, gridH;
 				GetUnitSize(out gridW, out gridH);
 				
@@ -124,7 +124,7 @@ namespace TALDAREN
 		protected virtual void runSelectUnitAction()
 		{
 			switch(_logic.unitType){
-			case UnitType.UNIT_FORGE:
+			case (int)BrisanixUnitTypes.Forge:
 				var _logicFrg = (BrisanixLogicUForge)_logic;
 				switch (_logicFrg.GetSelectAction()) {
 				case BrisanixLogicUForge.SelectAction.StartAnimation:
@@ -154,7 +154,7 @@ namespace TALDAREN
 			}
 
 			switch(_logic.buildingType){
-			case Worker.Building.RESOURCE_PRODUCE:
+			case 200:	// resource producers (building id / 1000)
 				var canCollect = Collect();
 				if (canCollect) {
 					var nowResourceVal = (long)0;
@@ -162,25 +162,13 @@ namespace TALDAREN
 					var maxResource = (long)0;
 					var haveResource = (long)0;
 					switch(_logic.unitType) {
-					case UnitType.RESOURCE_GOLD_GENERATE:
+					case (int)BrisanixUnitTypes.Mine:
 						nowResourceVal = logic.GetStock(ResourceType.Gold);
 						haveResource   = Singleton<TALDAREN.Logic.LogicResource>.instance.GetStock(ResourceType.Gold);
 						maxResource    = Singleton<TALDAREN.Logic.LogicResource>.instance.GetCapacity(ResourceType.Gold);
 						resourceType   = 0;
 						break;
-					case UnitType.RESOURCE_GOLD_TOTEM:
-						nowResourceVal = logic.GetStock(ResourceType.Gold);
-						haveResource   = Singleton<TALDAREN.Logic.LogicResource>.instance.GetStock(ResourceType.Gold);
-						maxResource    = Singleton<TALDAREN.Logic.LogicResource>.instance.GetCapacity(ResourceType.Gold);
-						resourceType   = 0;
-						break;
-					case UnitType.RESOURCE_MANA_TOTEM:
-						nowResourceVal = logic.GetStock(ResourceType.Mana);
-						haveResource   = Singleton<TALDAREN.Logic.LogicResource>.instance.GetStock(ResourceType.Mana);
-						maxResource    = Singleton<TALDAREN.Logic.LogicResource>.instance.GetCapacity(ResourceType.Mana);
-						resourceType   = 1;
-						break;
-					case UnitType.RESOURCE_MANA_GENERATE:
+					case (int)BrisanixUnitTypes.ManaProcessor:
 						nowResourceVal = logic.GetStock(ResourceType.Mana);
 						haveResource   = Singleton<TALDAREN.Logic.LogicResource>.instance.GetStock(ResourceType.Mana);
 						maxResource    = Singleton<TALDAREN.Logic.LogicResource>.instance.GetCapacity(ResourceType.Mana);
