@@ -3,10 +3,10 @@ using TALDAREN;
 
 public class EditFloor_EditCancelButton : MonoBehaviour {
 	/// <summary>
-	/// Starts as None, so if the mode is already NewFloorSetting, the first Update counts it as a
+	/// Starts as None, so if the mode is already Build, the first Update counts it as a
 	/// change.
 	/// </summary>
-	private FloorEditMode lastCheckEditMode;
+	private EditFloorMode lastCheckEditMode;
 
 	//private
 	private bool isAble = false;
@@ -19,7 +19,7 @@ public class EditFloor_EditCancelButton : MonoBehaviour {
 //-----------------------------------
 
 	private void Awake() {
-		lastCheckEditMode = FloorEditMode.None;
+		lastCheckEditMode = EditFloorMode.None;
 	}
 
 	private void Start() {
@@ -27,10 +27,10 @@ public class EditFloor_EditCancelButton : MonoBehaviour {
 	}
 
 	private void Update() {
-		if (lastCheckEditMode != FloorManager.instance.currentMode) {
+		if (lastCheckEditMode != EditFloorProcess.instance.currentMode) {
 			// Runs only on the frame the mode enters NewFloorSetting; force hides the widgets even
 			// when isVisible already reads false.
-			if (FloorManager.instance.currentMode == FloorEditMode.NewFloorSetting) {
+			if (EditFloorProcess.instance.currentMode == EditFloorMode.Build) {
 				//とりあえず消しておくか
 				ChangeVisible(false,true);
 			}
@@ -38,7 +38,7 @@ public class EditFloor_EditCancelButton : MonoBehaviour {
 
 		// In Edit mode the button hides while a floor is selected. ChangeVisible skips calls that
 		// repeat the current state.
-		if (FloorManager.instance.currentMode == FloorEditMode.Edit) {
+		if (EditFloorProcess.instance.currentMode == EditFloorMode.Edit) {
 			if (TALDAREN.FloorController.instance.selected != null) {
 				ChangeVisible(false);
 			} else {
@@ -46,7 +46,7 @@ public class EditFloor_EditCancelButton : MonoBehaviour {
 			}
 		}
 
-		lastCheckEditMode = FloorManager.instance.currentMode;
+		lastCheckEditMode = EditFloorProcess.instance.currentMode;
 	}
 
 	private void SetObjectReference() {
@@ -55,7 +55,7 @@ public class EditFloor_EditCancelButton : MonoBehaviour {
 	}
 
 	private void OnClick() {
-		FloorEditSceneManager.instance.OnEditCancelButtonClicked();
+		EditFloorProcess.instance.OnEditCancelButtonClicked();
 	}
 
 	/// <summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using TALDAREN;
 
 public class EditFloor_EditSaveButton : MonoBehaviour {
-	private FloorEditMode lastCheckEditMode;
+	private EditFloorMode lastCheckEditMode;
 
 	//private
 	private bool isEnable = false;
@@ -18,7 +18,7 @@ public class EditFloor_EditSaveButton : MonoBehaviour {
 	//-----------------------------------
 
 	private void Awake() {
-		lastCheckEditMode = FloorEditMode.None;
+		lastCheckEditMode = EditFloorMode.None;
 	}
 
 	private void Start() {
@@ -28,8 +28,8 @@ public class EditFloor_EditSaveButton : MonoBehaviour {
 	}
 
 	private void Update() {
-		if (lastCheckEditMode != FloorManager.instance.currentMode) {
-			if (FloorManager.instance.currentMode == FloorEditMode.NewFloorSetting) {
+		if (lastCheckEditMode != EditFloorProcess.instance.currentMode) {
+			if (EditFloorProcess.instance.currentMode == EditFloorMode.Build) {
 				//とりあえず消しておくか
 				ChangeVisible(false,true);
 			}
@@ -37,13 +37,13 @@ public class EditFloor_EditSaveButton : MonoBehaviour {
 
 		// Save state is checked every frame, but only while nothing is selected. A selected floor
 		// hides the button, and its enabled state is left as it was.
-		if (FloorManager.instance.currentMode == FloorEditMode.Edit) {
+		if (EditFloorProcess.instance.currentMode == EditFloorMode.Edit) {
 			if (TALDAREN.FloorController.instance.selected != null) {
 				ChangeVisible(false);
 			} else {
 				ChangeVisible(true);
 
-				bool canSave = FloorManager.instance.CanSave();
+				bool canSave = FloorChecker.CanSave();
 
 				if (canSave) {
 					// ChangeAble and ChangeDisable return early when the state is unchanged, so
@@ -55,7 +55,7 @@ public class EditFloor_EditSaveButton : MonoBehaviour {
 			}
 		}
 
-		lastCheckEditMode = FloorManager.instance.currentMode;
+		lastCheckEditMode = EditFloorProcess.instance.currentMode;
 	}
 
 	private void SetObjectReference() {
@@ -71,9 +71,9 @@ public class EditFloor_EditSaveButton : MonoBehaviour {
 	/// </summary>
 	private void OnClick() {
 		if (isEnable) {
-			FloorEditSceneManager.instance.OnEditSaveButtonClicked();
+			EditFloorProcess.instance.OnEditSaveButtonClicked();
 		} else {
-			bool canSave = FloorManager.instance.CanSave();
+			bool canSave = FloorChecker.CanSave();
 			
 			if (!canSave) {
 				BrisanixShortMessageController.instance.Register(LocalizeManager.Get("Castle_001_007"));

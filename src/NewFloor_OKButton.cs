@@ -22,7 +22,7 @@ public class NewFloor_OKButton : MonoBehaviour {
 	/// change only when the result flips.
 	/// </summary>
 	private void Update() {
-		bool ableToPutFloor = FloorManager.instance.CanPlaceNewFloor();
+		bool ableToPutFloor = FloorChecker.CanPlaceNewFloor();
 		if (ableToPutFloor == false) {
 			ChangeDisable();
 		} else {
