@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameServer.Protocol.PlayersStatus;
-using GameServer.Protocol.PlayersStatus.Response;
+using static GameServer.Protocol.PlayersStatus;
+using static GameServer.Protocol.PlayersStatus.Response;
 using TALDAREN;
 
 public class BattleMenuChallengeController : PageControllerBase<BattleMenuChallengeController> 

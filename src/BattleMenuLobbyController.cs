@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using WebCommon;
-using TransitionResere;
 using TALDAREN;
 using TALDAREN.Logic;
 using Worker;

@@ -3,14 +3,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TALDAREN;
-using TALDAREN.Animation;
-using TALDAREN.AnimationMore;
-using TALDAREN.Bridge;
-using TALDAREN.GameSystem;
 using TALDAREN.Logic;
 using TALDAREN.Network;
 using GameServer.Protocol;
-using AsyncRequestError = TALDAREN.Network.GameObject.AsyncRequestError;
 
 public class BattleMenuRaidController : PageControllerBase<BattleMenuRaidController>
 {

@@ -5,7 +5,6 @@ using ExitGames.Client.Photon;
 using UnityEngine;
 using GameServer.Protocol;
 using TALDAREN.Network;
-using TALDAREN.MasterData;
 using CommonResponse = TALDAREN.Network.CommonResponse;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 using TALDAREN.Logic;

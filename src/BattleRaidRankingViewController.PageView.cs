@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using TALDAREN;
 using GameServer.Protocol;
-using GameServer.Protocol.COMMON.BATTLE.RESULT;
+using static GameServer.Protocol.COMMON.BATTLE.RESULT;
 
 public partial class BattleRaidRankingViewController : PageControllerBase<BattleRaidRankingViewController>
 {

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TALDAREN;
 using GameServer.Protocol;
-using GameServer.Protocol.COMMON.BATTLE.RESULT;
+using static GameServer.Protocol.COMMON.BATTLE.RESULT;
 using Worker;
 
 public partial class BattleRaidReplayViewController : PageControllerBase<BattleRaidReplayViewController>

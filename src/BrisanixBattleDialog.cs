@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TALDAREN;
-using TALDAREN.DialogManager;
+using static TALDAREN.DialogManager;
 using TALDAREN.Logic;
 using TALDAREN.Network.CommonResponse.SubDescription;
 using GameServer;

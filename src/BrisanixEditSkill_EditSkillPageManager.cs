@@ -4,10 +4,7 @@ using System.Collections.Generic;
 using System;
 using TALDAREN;
 using TALDAREN.Logic;
-using TALDAREN.File;
-using TALDAREN.Pelrotix.ModelEvent;
 
-using OriginalDownloaderHelper.FileIO;
 
 using GameServer.Protocol;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using TALDAREN;
-using TALDAREN.DialogManager;
+using static TALDAREN.DialogManager;
 using TALDAREN.Logic;
 
 // モンスターのスキル詳細ダイアログ

@@ -4,9 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using TALDAREN;
-using TALDAREN.DialogManager;
+using static TALDAREN.DialogManager;
 using TALDAREN.Logic;
-using TALDAREN.EffectManager;
 
 /// <summary>
 /// Preview dialog for the equipment-cost research. It reuses the 3D character container and hides

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TALDAREN;
 using TALDAREN.Logic;
-using TALDAREN.Scene;
 using System.Collections;
 
 public class BrisanixForge_MagicInfoDialog : TALDAREN.DialogManager.DialogBase

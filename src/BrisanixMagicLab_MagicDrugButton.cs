@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using TALDAREN;
 using TALDAREN.Logic;
-using TALDAREN.Scene;
 
 /// <summary>
 /// One button prefab serves three roles; type decides which parts are shown and whether a click

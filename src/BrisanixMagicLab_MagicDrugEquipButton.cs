@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using TALDAREN;
 using TALDAREN.Logic;
-using TALDAREN.Scene;
 /// <summary>
 /// One equipped slot; index picks which capacity slot it stands for, and the slot unlocks at the
 /// level the manager gives for it.
