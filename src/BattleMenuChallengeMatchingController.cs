@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using TALDAREN;
 using TALDAREN.Network;
+using CommonResponse = TALDAREN.Network.CommonResponse;
 using TALDAREN.Logic;
 using Worker;
 using GameServer.Protocol;

@@ -5,7 +5,7 @@ using TALDAREN;
 using TALDAREN.Logic;
 using Worker;
 
-public partial class BrisanixForge_EnhancePage : TALDAREN.PageControllerBase<BrisanixForge_EnhancePage> {
+public partial class BrisanixForge_EnhancePage : PageControllerBase<BrisanixForge_EnhancePage> {
     public class Controller {
         public ForgingMaterialSort currentFilter = ForgingMaterialSort.Weapon;
         public SortType currentSortType;
