@@ -1,13 +1,10 @@
-using GameMsg.Internal;
-using P31RestKit;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using TALDAREN.Logic.LogicUnit;
+using static TALDAREN.Logic.LogicUnit;
 using TALDAREN;
-using TALDAREN.Util;
 
 /// <summary>
 /// Info page for a summon portal: header, capacity, range, stocked monsters marked for removal,

@@ -1,16 +1,8 @@
 using System.Xml.Serialization;
 using UnityEngine;
-using GameMsg.Internal;
-using LMF;
-using LMF.B2BridgeC;
-using LMF.Facebook;
-using LMF.Adjust;
-using P31RestKit;
-using ServerPacket;
 
-using TALDAREN.Logic.LogicUnit;
+using static TALDAREN.Logic.LogicUnit;
 using TALDAREN;
-using TALDAREN.Util;
 
 /// <summary>
 /// Slot button for a legendary monster being refined. It redraws only when the monster, the

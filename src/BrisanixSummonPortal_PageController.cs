@@ -5,7 +5,6 @@ using TALDAREN;
 using TALDAREN.Logic;
 using GameServer.Protocol;
 using Defines = CommonDefine;
-using TALDAREN.Enums;
 
 /// <summary>
 /// Summon page: lists creatures the current portal can summon, the ones in progress, capacity,

@@ -2,12 +2,10 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using TALDAREN.Utility;
+using static TALDAREN.Utility;
 using TALDAREN.Logic;
 using GameServer.Protocol.UsersCreater;
-using TALDAREN.Table;
 using TALDAREN;
-using TALDAREN.Define;
 using Worker;
 
 public class CharacterEditController : PageControllerBase<CharacterEditController>

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 using TALDAREN;
 using GameServer.Protocol;
-using GameServer.Protocol.COMMON.BATTLE.RESULT;
+using static GameServer.Protocol.COMMON.BATTLE.RESULT;
 
 /// <summary>
 /// 友だち設定ページのコントローラ.

@@ -1,11 +1,7 @@
 using UnityEngine;
 using TALDAREN;
-using Player.Employ.Data;
-using Player.Quest.Data;
-using DefensiveUnit;
 using GameServer.Protocol;
 using Worker;
-using GameLib;
 using Brisanix;
 using UnityEngine.Events;
 

@@ -1,11 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameLib.Protocol;
 using TALDAREN;
-using GUI;
 using Brisanix;
-using Player.Friend;
 
 //作成お知らせ
 public class GuildMakePromotionController : PageControllerBase<GuildMakePromotionController>

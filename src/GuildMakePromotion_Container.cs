@@ -1,11 +1,6 @@
 using UnityEngine;
 using TALDAREN;
-using Player.Employ.Data;
 using Network;
-using Player.Friend;
-using GUI;
-using GameLib;
-using GameLib.Protocol;
 using Brisanix;
 
 public class GuildMakePromotion_Container : PageContainerBehaviour

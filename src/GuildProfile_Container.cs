@@ -1,5 +1,4 @@
 using TALDAREN;
-using TALDAREN.Graphql;
 
 using UnityEngine;
 

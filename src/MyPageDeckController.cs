@@ -6,7 +6,6 @@ using TALDAREN;
 using TALDAREN.Logic;
 using GameServer.Protocol;
 using Brisanix;
-using Battle;
 
 using Logic = TALDAREN.Logic;
 using UnitManager = TALDAREN.UnitManager;

@@ -1,5 +1,3 @@
-using GameServer.Protocol.Ranking;
-using JsonCSharp.LocalProtocol;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

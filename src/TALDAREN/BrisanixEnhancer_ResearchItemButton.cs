@@ -1,11 +1,10 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Module;
+using GameServer;
 using Logic;
 using GameServer.Protocol;
 using TALDAREN.Logic;
-using GameServer;
 
 namespace TALDAREN
 {

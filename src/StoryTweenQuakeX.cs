@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Shakes the object along x: the local x position goes from "from" to "to" on the tween's curve.
+/// </summary>
+public class StoryTweenQuakeX : UITweener
+{
+	public float from;
+	public float to;
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		Vector3 pos = cachedTransform.localPosition;
+		pos.x = from * (1f - factor) + to * factor;
+		cachedTransform.localPosition = pos;
+	}
+}
