@@ -67,7 +67,7 @@ public class BrisanixSummonPortalManager : SingletonMonoBehaviour<BrisanixSummon
             if (currentUnit == null)
                 return false;
 
-            if (currentUnit.unitType == BrisanixLogicUnitType.LEGEND_SUMMON_PORTAL)
+            if (currentUnit.unitType == (int)BrisanixUnitTypes.LegendarySummoningPortal)
                 return true;
 
             return false;
@@ -131,7 +131,7 @@ public class BrisanixSummonPortalManager : SingletonMonoBehaviour<BrisanixSummon
             {
                 // Only regular and cash portals are counted, and level 0 is treated as not yet
                 // built; legendary portals never make this true.
-                return (_unit.unitType == BrisanixLogicUnitType.SUMMON_PORTAL || _unit.unitType == BrisanixLogicUnitType.CASH_SUMMON_PORTAL) && _unit.level > 0;
+                return (_unit.unitType == (int)BrisanixUnitTypes.SummoningPortal || _unit.unitType == (int)BrisanixUnitTypes.MiniSummoningPortal) && _unit.level > 0;
             });
 
         if (unit != null)
@@ -275,7 +275,7 @@ public class BrisanixSummonPortalManager : SingletonMonoBehaviour<BrisanixSummon
     /// </summary>
     public IEnumerator AllResummon()
     {
-        var legendaryPortal = LogicDataBase.instance.FindAllLogicUnitsByUnitType(BrisanixLogicUnitType.LEGEND_SUMMON_PORTAL);
+        var legendaryPortal = LogicDataBase.instance.FindAllLogicUnitsByUnitType((int)BrisanixUnitTypes.LegendarySummoningPortal);
         if (legendaryPortal.Count <= 0)
             yield break;
 
