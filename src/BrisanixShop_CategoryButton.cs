@@ -1,5 +1,6 @@
 using UnityEngine;
 using TALDAREN;
+using TALDAREN.Logic;
 
 /// <summary>
 /// One category on the shop's category page: its name and icon, a badge with the number of unseen
@@ -25,8 +26,8 @@ public class BrisanixShop_CategoryButton : MonoBehaviour
 		NGUIBridge.ChangeParent(parent, go);
 		var button = go.GetOrAddComponent<BrisanixShop_CategoryButton>();
 		button.categoryID = categoryID;
-		var info = Singleton<LogicShop>.instance.GetCategoryInfo(categoryID);
-		if (info != null)
+		ShopCategoryInfo info;
+		if (LogicDataBase.instance.GetShopCategoryTabel().TryGetValue(categoryID.ToString(), out info))
 		{
 			NGUIBridge.ChangeLabel(go, "CategoryLabel", info.name);
 			UISprite icon = Utility.GetComponentDeep<UISprite>(go, "CategoryIconSprite");
