@@ -561,7 +561,7 @@ public class DamageUtil
         return AttributeDamage;
     }
 
-    private static CommonDefine.AttributeRelevance CheckAttribute(CommonDefine.EquipAttribute attacker, CommonDefine.EquipAttribute defencer)
+    internal static CommonDefine.AttributeRelevance CheckAttribute(CommonDefine.EquipAttribute attacker, CommonDefine.EquipAttribute defencer)
     {
         CommonDefine.AttributeRelevance result = CommonDefine.AttributeRelevance.None;
 

@@ -174,7 +174,7 @@ namespace EnemyAI
             if (wmd == null) return false;
             // The far-skill group is looked up by the enum value as an index into the master
             // data's grouped skills.
-            var farActives = wmd.activeSkillGroupDevide[(int)Worker.WorkerMasterManager.ActiveSkillGroup.FarSkill];
+            var farActives = wmd.activeSkillGroupDevide[(int)CommonDefine.SkillGroupCategory.LongRangeAttack];
             var activeSkills = target.status.activeSkills;
             foreach (var skill in activeSkills)
             {

@@ -23,8 +23,8 @@ namespace EnemyAI
 			{
 				return true;
 			}
-			CommonResponse.SubDescription.Skills[] activeSkills = owner.status.activeSkills;
-			foreach (CommonResponse.SubDescription.Skills skills in activeSkills)
+			TALDAREN.Network.CommonResponse.SubDescription.Skills[] activeSkills = owner.status.activeSkills;
+			foreach (TALDAREN.Network.CommonResponse.SubDescription.Skills skills in activeSkills)
 			{
 				if (skills.id == skillId && skills.lv == skillLv)
 				{
