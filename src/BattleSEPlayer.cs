@@ -6,6 +6,28 @@ using TALDAREN;
 /// </summary>
 public class BattleSEPlayer : MonoBehaviour {
   /// <summary>
+  /// バトルのSE(番号は Brisanix.SE のキューに続く)
+  /// </summary>
+  public enum SE {
+    DamageSlash = 500,
+    DamageSlashCritical,
+    DamageAxe,
+    DamageAxeCritical,
+    DamageKnax,
+    DamageKnaxCritical,
+    DamageBow,
+    DamageBowCritical,
+    DamageSilk,
+    DamageSilkCritical,
+    DamageExplode,
+    DamageExplosion,
+    CounterSuccess,
+    EnemyIdle,
+    GlowSymbolSweat,
+    HP_Ippatu_Effect
+  }
+
+  /// <summary>
   /// Distance in world units at which volume reaches zero.
   /// </summary>
   public float soundRange = 18.0f;

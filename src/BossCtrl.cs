@@ -152,7 +152,7 @@ public class BossCtrl : EnemyCtrl
 	/// </summary>
 	private void SetBonusParameter()
 	{
-		CommonResponse.TARGET_PLAYER_STATUS player_status = GameInfoBrisanix.instance.matchingInfo.player_status;
+		TALDAREN.Network.CommonResponse.TARGET_PLAYER_STATUS player_status = GameInfoBrisanix.instance.matchingInfo.player_status;
 		Equipments equipments = player_status.equipments;
 		status.CreateBonusParamArray();
 		status.SetBonusParameter(equipments.wpn_info.bonus_params);
@@ -183,7 +183,7 @@ public class BossCtrl : EnemyCtrl
 
 	private IEnumerator ChangeModels()
 	{
-		CommonResponse.TARGET_PLAYER_STATUS bossInfo = GameInfoBrisanix.instance.matchingInfo.player_status;
+		TALDAREN.Network.CommonResponse.TARGET_PLAYER_STATUS bossInfo = GameInfoBrisanix.instance.matchingInfo.player_status;
 		if (bossInfo == null)
 		{
 			yield break;

@@ -125,50 +125,30 @@ public class CharacterStatus : MonoBehaviour
 	public int dps;
 
 	int hp;
-	int maxHp;
 	int mp;
-	int maxMp;
-	int power;
-	int defence;
+	public int _MaxHP;
+	public int _maxMp;
+	public int _Power;
+	public int _defence;
 
 	public int _HP
 	{
 		get { return hp; }
 		set { hp = Mathf.Max(value, 0); }
 	}
-	public int _MaxHP
-	{
-		get { return maxHp; }
-		set { maxHp = value; }
-	}
 	public int _mp
 	{
 		get { return mp; }
 		set { mp = Mathf.Max(value, 0); }
 	}
-	public int _maxMp
-	{
-		get { return maxMp; }
-		set { maxMp = value; }
-	}
-	public int _Power
-	{
-		get { return power; }
-		set { power = value; }
-	}
-	public int _defence
-	{
-		get { return defence; }
-		set { defence = value; }
-	}
 
 	// 表示・同期用の値
 	public int _np_HP { get { return hp; } }
-	public int _np_MaxHP { get { return maxHp; } }
+	public int _np_MaxHP { get { return _MaxHP; } }
 	public int _np_mp { get { return mp; } }
-	public int _np_maxMp { get { return maxMp; } }
-	public int _np_Power { get { return power; } }
-	public int _np_defence { get { return defence; } }
+	public int _np_maxMp { get { return _maxMp; } }
+	public int _np_Power { get { return _Power; } }
+	public int _np_defence { get { return _defence; } }
 	public float _np_criticalRate { get { return criticalRate; } }
 	public float _np_evasionRate { get { return _evasionRate; } }
 
@@ -192,7 +172,7 @@ public class CharacterStatus : MonoBehaviour
 	/// <summary>HPが瀕死ライン(BattleParams.DyingValue)以下</summary>
 	public bool dying
 	{
-		get { return !died && maxHp > 0 && hp <= maxHp * BattleParams.instance.DyingValue; }
+		get { return !died && _MaxHP > 0 && hp <= _MaxHP * BattleParams.instance.DyingValue; }
 	}
 	public float dyingPower;
 	public float dyingDefence;
@@ -328,7 +308,6 @@ public class CharacterStatus : MonoBehaviour
 	int mvpSkillLevel;
 
 	bool bonusAdded;
-	bool paramCalced;
 
 	void Awake()
 	{
@@ -438,7 +417,6 @@ public class CharacterStatus : MonoBehaviour
 			_HP = _MaxHP;
 			_mp = _maxMp;
 		}
-		paramCalced = true;
 	}
 
 	static EquipmentDescMaster FindEquipment(EquipInfo info)
@@ -507,19 +485,16 @@ public class CharacterStatus : MonoBehaviour
 
 	/// <summary>
 	/// ボーナスパラメータを能力値に加える(一度だけ)
-	/// waitCalcParam が立っている時は装備からの計算が終わるのを待つ
+	/// returnHealthCheck が立っている時は最大HPが変わってもHPの割合を保つ
 	/// </summary>
-	public IEnumerator AddStatusBonusParameter(bool waitCalcParam)
+	public IEnumerator AddStatusBonusParameter(bool returnHealthCheck)
 	{
-		while (waitCalcParam && !paramCalced)
-		{
-			yield return null;
-		}
 		if (bonusAdded || bonusParams == null)
 		{
 			yield break;
 		}
 		bonusAdded = true;
+		int oldMaxHP = _MaxHP;
 		_Power = (_Power * (1f + GetBonusParameter(CommonDefine.BonusParam.AttackUp))).ToInt() + GetBonusParameter(CommonDefine.BonusParam.PLUS_ATTACK).ToInt();
 		_defence = (_defence * (1f + GetBonusParameter(CommonDefine.BonusParam.DefenseUp))).ToInt() + GetBonusParameter(CommonDefine.BonusParam.PLUS_DEFENSE).ToInt();
 		_MaxHP = (_MaxHP * (1f + GetBonusParameter(CommonDefine.BonusParam.MaxHpUp))).ToInt();
@@ -532,6 +507,10 @@ public class CharacterStatus : MonoBehaviour
 		dyingDefence = GetPassiveSkillValue(CommonDefine.PassiveSkillType.DyingDefenseUp, 0);
 		AddConditionRates(conditionGiveRate, CommonDefine.BonusParam.ConditionConfusionAttack);
 		AddConditionRates(conditionToleranceRate, CommonDefine.BonusParam.ConditionConfusionDefense);
+		if (returnHealthCheck && oldMaxHP > 0)
+		{
+			_HP = (_MaxHP * ((float)_HP / oldMaxHP)).ToInt();
+		}
 		_HP = Mathf.Min(_HP, _MaxHP);
 		_mp = Mathf.Min(_mp, _maxMp);
 	}

@@ -174,7 +174,9 @@ public class CommonDefine
 		TwinBlade = 3,
 		Knuckles = 4,
 		Bow = 5,
-		Staff = 6
+		Staff = 6,
+		TwoSword = 7,
+		Spear = 8
 	}
 
 	public enum SkillTarget
@@ -320,7 +322,15 @@ public class CommonDefine
 		PLUS_ATTACK,
 		PLUS_DEFENSE,
 		PLUS_CRITICAL_RATE,
-		PLUS_EVASION_RATE
+		PLUS_EVASION_RATE,
+		MonsterParamAllUp,
+		MonsterAttackUp,
+		MonsterDefenseUp,
+		MonsterMaxHpUp,
+		MonsterAttributeAttack,
+		MonsterAttributeDefense,
+		MonsterCriticalUp,
+		StrengthenDefenceMonsters
 	}
 
 	/// <summary>ダメージボーナスの対象になる敵の種類</summary>

@@ -130,7 +130,7 @@ public class DamageUI : MonoBehaviour
         this.UpdateCurrent();
     }
 
-    public void SetDamagePanel(int damage, bool isCritical,Color fontcolor,bool scaleFlag)
+    public void SetDamagePanel(int damage, bool isCritical,Color fontcolor,bool scaleFlag = false)
     {
         if ((iconCtrl == null) || (!iconCtrl.IsVisible()))
         {

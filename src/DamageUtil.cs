@@ -689,8 +689,8 @@ public class DamageUtil
     }
     private static void SetUp(){
         if (DebugDamageValueChecker.instance != null) {
-            DebugDamageValueChecker.instance.Setup(debugAttackerName, debugDefenderName, debugBaseDamage, debugComboDamage,
-            debugAttributeDamage, debugCriticalDamage, debugLastDamage, debugEvasion,debugCondition,debugCritical,debugHP);
+            DebugDamageValueChecker.instance.Setup(new object[] { debugAttackerName, debugDefenderName, debugBaseDamage, debugComboDamage,
+            debugAttributeDamage, debugCriticalDamage, debugLastDamage, debugEvasion,debugCondition,debugCritical,debugHP });
 
         }
         // Reset

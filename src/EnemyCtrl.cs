@@ -1119,7 +1119,7 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 			{
 				//条件を消す
 				int condition = 0;
-				for ( int i = (int)Condition.ConditionStart; i < (int)Condition.ConditionEnd; ++i )
+				for ( int i = (int)Condition.Confusion; i < (int)Condition.Num; ++i )
 				{
 					condition |= (1 << i);
 				}

@@ -29,4 +29,18 @@ public class FloorGateCtrl : MonoBehaviour
 			}
 		}
 	}
+
+	/// <summary>
+	/// 観戦(死亡後のカメラ移動)用に全ての出入り口を開ける
+	/// </summary>
+	public void EnableAudience()
+	{
+		foreach (Gate gate in gates)
+		{
+			if (gate.collider != null)
+			{
+				gate.collider.enabled = false;
+			}
+		}
+	}
 }

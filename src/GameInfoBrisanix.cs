@@ -52,7 +52,7 @@ public class GameInfoBrisanix : MonoBehaviour
     public BrisanixGameLoad gameLoadInstance;
     public Scene currentScene;
     public bool develMatchingCheatMode;
-    public CommonResponse.MATCHING_USER_INFO matchingInfo;
+    public TALDAREN.Network.CommonResponse.MATCHING_USER_INFO matchingInfo;
     public RAID_ROOM_BOSS_INFO raidMatchingInfo;
     public string roomID;
     public BattleMode battleMode;
@@ -969,7 +969,7 @@ public class GameInfoBrisanix : MonoBehaviour
             });
         }
     }
-    public List<CommonResponse.SubDescription.UnitInfo> GetUnits()
+    public List<TALDAREN.Network.CommonResponse.SubDescription.UnitInfo> GetUnits()
     {
         if (isRaid)
         {
@@ -983,7 +983,7 @@ public class GameInfoBrisanix : MonoBehaviour
     #endregion
 
     #region MATCHING_USER_INFO
-    public CommonResponse.MATCHING_USER_INFO GetMatchingInfo()
+    public TALDAREN.Network.CommonResponse.MATCHING_USER_INFO GetMatchingInfo()
     {
         return matchingInfo;
     }

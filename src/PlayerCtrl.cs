@@ -49,7 +49,7 @@ public class PlayerCtrl : ActorCtrl
     public float axeTargetLockLength;
     private int floorID = -1;
 
-    private CommonResponse.SubDescription.Magics[] magicSlot;
+    private TALDAREN.Network.CommonResponse.SubDescription.Magics[] magicSlot;
     private bool[] setMagicSlot = new bool[4];
     private bool[] isUseSkill = new bool[4];
     private UISprite[] skillSprites = new UISprite[4];
@@ -978,7 +978,7 @@ public class PlayerCtrl : ActorCtrl
         }
     }
 
-    private MagicBase GetMagic(CommonResponse.SubDescription.Magics magic)
+    private MagicBase GetMagic(TALDAREN.Network.CommonResponse.SubDescription.Magics magic)
     {
         MagicBase m = null;
         switch (magic.id)
@@ -1002,7 +1002,7 @@ public class PlayerCtrl : ActorCtrl
         return m;
     }
 
-    private MagicBase GetMagicInResulection(CommonResponse.SubDescription.Magics magic)
+    private MagicBase GetMagicInResulection(TALDAREN.Network.CommonResponse.SubDescription.Magics magic)
     {
         MagicBase m = null;
         switch (magic.id)
@@ -1677,7 +1677,7 @@ public class PlayerCtrl : ActorCtrl
             {
                 for (int i = 0; i < damageInfo.conditions.Length; ++i)
                 {
-                    if (damageInfo.conditions[i] != CommonDefine.Condition.None
+                    if (damageInfo.conditions[i] != (int)CommonDefine.Condition.None
                     )
                     {
                         RPCManager.RPC(this.photonView, "SetConditionClientSide", PhotonTargets.All, viewID, (int)damageInfo.conditions[i], damageInfo.time[i], damageInfo.effect[i]);
@@ -2501,7 +2501,7 @@ public class PlayerCtrl : ActorCtrl
         OnDestroy();
     }
 
-    public void SetMagicSlot(int slotID, CommonResponse.SubDescription.Magics mgc)
+    public void SetMagicSlot(int slotID, TALDAREN.Network.CommonResponse.SubDescription.Magics mgc)
     {
         if (magicSlot == null) return;
 
@@ -2509,11 +2509,11 @@ public class PlayerCtrl : ActorCtrl
         // must be between 0 and 3.
         if (BattlePlayerStatus.instance.playerStatus.equipments.mgc.Length == 0)
         {
-            BattlePlayerStatus.instance.playerStatus.equipments.mgc = new CommonResponse.SubDescription.Magics[4];
+            BattlePlayerStatus.instance.playerStatus.equipments.mgc = new TALDAREN.Network.CommonResponse.SubDescription.Magics[4];
         }
         if (magicSlot.Length == 0)
         {
-            magicSlot = new CommonResponse.SubDescription.Magics[4];
+            magicSlot = new TALDAREN.Network.CommonResponse.SubDescription.Magics[4];
         }
 
         BattlePlayerStatus.instance.playerStatus.equipments.mgc[slotID] = mgc;

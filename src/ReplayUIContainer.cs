@@ -538,7 +538,7 @@ public class ReplayUIContainer : BattleUIInterface {
     // 요새의 골드양과 마나의 양을 갱신시킴
     public void UpdateFortressResources() {
         ReplayLogReader replayLogReader = ReplayLogReader.instance;
-        CommonResponse.RESOURCERATIO resourceRatio = ReplayLogReader.instance.resourceRatio;
+        TALDAREN.Network.CommonResponse.RESOURCERATIO resourceRatio = ReplayLogReader.instance.resourceRatio;
         BattleResourceCounterUIManager battleResourceCounterUIManager = BattleResourceCounterUIManager.instance;
         
         // 골드랑 마나에 각각 요새의 골드양, 요새의 마나양을 집어넣음

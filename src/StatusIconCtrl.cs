@@ -201,13 +201,13 @@ public class StatusIconCtrl : MonoBehaviour
         }
     }
 
-    public void VisibleObject(bool flag, string[] bossSpawnDisableObjectNames)
+    public void VisibleObject(bool visibleFlag, string[] bossSpawnDisableObjectNames)
     {
         for (int i = 0; i < bossSpawnDisableObjectNames.Length; ++i)
         {
             var objectName = TALDAREN.Utility.FindComponentAll<Transform>(this.gameObject, bossSpawnDisableObjectNames[i]);
             // Every listed name must be found, or accessing gameObject throws.
-            objectName.gameObject.SetActive(flag);
+            objectName.gameObject.SetActive(visibleFlag);
         }
     }
 }

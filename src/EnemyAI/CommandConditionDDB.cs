@@ -213,7 +213,7 @@ namespace EnemyAI
             // only on an empty candidate list.
             if (wmd == null) return false;
             var groupDevide = wmd.activeSkillGroupDevide;
-            var nearActives = groupDevide[(int)Worker.WorkerMasterManager.ActiveSkillGroup.NearSkill];
+            var nearActives = groupDevide[(int)CommonDefine.SkillGroupCategory.CloseRangeAttack];
             var activeSkills = target.status.activeSkills;
             foreach (var skill in activeSkills)
             {

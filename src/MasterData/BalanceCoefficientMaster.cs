@@ -43,4 +43,19 @@ public class BalanceCoefficientMaster
 	public float maxhp_product_building;
 	public float def_strength_building;
 	public float maxhp_strength_building;
+
+	/// <summary>係数を足し合わせる(基本の係数＋リーグの係数)</summary>
+	public static BalanceCoefficientMaster operator +(BalanceCoefficientMaster a, BalanceCoefficientMaster b)
+	{
+		BalanceCoefficientMaster r = new BalanceCoefficientMaster();
+		r.id = a.id;
+		foreach (System.Reflection.FieldInfo f in typeof(BalanceCoefficientMaster).GetFields())
+		{
+			if (f.FieldType == typeof(float))
+			{
+				f.SetValue(r, (float)f.GetValue(a) + (float)f.GetValue(b));
+			}
+		}
+		return r;
+	}
 }
