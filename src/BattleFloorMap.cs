@@ -303,6 +303,23 @@ public class BattleFloorMap : MonoBehaviour
 		return floorMapping[x, z].Value;
 	}
 
+	/// <summary>
+	/// オブジェクトの居る部屋 ID. 部屋がなければ 0
+	/// </summary>
+	public int SearchFloorId(GameObject obj)
+	{
+		Vector3 pos = obj.transform.position;
+		return SearchFloorIdAtGrid(World2FloorGrid(true, pos.x, pos.z));
+	}
+
+	/// <summary>
+	/// オブジェクトが user_floor_id の部屋に居るか
+	/// </summary>
+	public bool IsOnFloor(GameObject obj, int user_floor_id)
+	{
+		return obj != null && SearchFloorId(obj) == user_floor_id;
+	}
+
 	private bool InMapping(int x, int z)
 	{
 		return floorMapping != null && 0 <= x && x < floorMapping.GetLength(0) && 0 <= z && z < floorMapping.GetLength(1);

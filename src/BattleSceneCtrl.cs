@@ -1556,7 +1556,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
         
 
         uint aiid = raidMaster.ai_table_id;
-        uint lv = raidMaster.lv;
+        uint lv = (uint)raidMaster.lv;
         
         RaidBossAITable aiTableMaster = null;
         if (!WorkerMasterData.instance.raidBossAITable.TryGetValue(aiid, out aiTableMaster))

@@ -1,6 +1,5 @@
 using TALDAREN;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 public class FloorConfig
 {

@@ -22,6 +22,8 @@ public class SkillMaster
 		public float value;
 		public int unit;
 		public int hang;
+		/// <summary>武器の種類(job_type)が合う時だけ効く</summary>
+		public bool exclusive;
 	}
 
 	public int id;

@@ -9,7 +9,7 @@ namespace GameServer.Protocol {
 		/// these fields as is.
 		/// </summary>
 		public List<UnitInfo> unit_list;
-		public List<Floor> floor_list;
+		public List<TALDAREN.Network.CommonResponse.SubDescription.Floor> floor_list;
 		public RAID_BOSS_INFO raid_boss;
 		/// <summary>
 		/// Signed int here, while the skin ID beside it is uint; keep each type as it is when

@@ -10,7 +10,7 @@ namespace TALDAREN.Network.CommonResponse
         // ユニット情報(他人プロフ)
         public List<UnitInfo> unit_list;
 
-        public List<Floor> floor_list;
+        public List<SubDescription.Floor> floor_list;
 
         // 対象PlayerStatus
         public TARGET_PLAYER_STATUS player_status;
