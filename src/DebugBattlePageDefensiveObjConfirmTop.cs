@@ -3,13 +3,9 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 
 using System.Collections.Generic;
-using Extensions;
 using TALDAREN;
-using TALDAREN.Management;
 using TALDAREN.Logic;
-using TALDAREN.Unit;
 using TALDAREN.Network;
-using TALDAREN.Scene.Battle;
 
 /// <summary>
 /// Confirm page for a placed building or trap, adding Level and Resource buttons that open pages

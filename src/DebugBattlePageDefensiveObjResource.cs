@@ -3,12 +3,9 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 
 using System;
-using Extensions;
 using TALDAREN;
 using TALDAREN.Logic;
-using TALDAREN.Unit;
 using TALDAREN.Network;
-using TALDAREN.Scene.Battle;
 using TALDAREN.Network.CommonResponse.SubDescription;
 using Worker;
 

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 
 using System.Collections.Generic;
-using Extensions;
 using TALDAREN;
 
 /// <summary>

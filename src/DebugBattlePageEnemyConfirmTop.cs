@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 
 using System.Collections.Generic;
-using Extensions;
 
 /// <summary>
 /// Confirm page for a monster chosen by its initial name, adding Level and Motion buttons.

@@ -1,6 +1,5 @@
 using TALDAREN;
 using TALDAREN.Logic;
-using GameServer.Network;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System;
 
 using TALDAREN;
 using TALDAREN.Logic;
-using TALDAREN.Pelrotix.ModelEvent;
 
 using GameServer.Protocol;
 

@@ -2,10 +2,7 @@ using UnityEngine;
 
 using TALDAREN;
 using TALDAREN.Logic;
-using TALDAREN.File;
-using TALDAREN.Pelrotix.ModelEvent;
 
-using OriginalDownloaderHelper.FileIO;
 
 using GameServer.Protocol;
 

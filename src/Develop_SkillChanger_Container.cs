@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using TALDAREN;
-using TALDAREN.Pelrotix.ModelEvent;
 
 public class Develop_SkillChanger_Container : MonoBehaviour {
 

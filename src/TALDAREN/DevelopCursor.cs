@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Boss;
 
 namespace TALDAREN
 {
