@@ -85,6 +85,10 @@ public class DevelopUnitBase : MonoBehaviour
 		viewPosition.sizeX = fixedPosition.sizeX;
 		viewPosition.sizeZ = fixedPosition.sizeZ;
 		SetGridPosition(fixedPosition.grid.x, fixedPosition.grid.z);
+		if (null != goModel)
+		{
+			goModel.transform.localRotation = Quaternion.Euler(0.0f, fixedPosition.direction * 90.0f, 0.0f);
+		}
 	}
 
 	public virtual bool Select()
@@ -94,6 +98,25 @@ public class DevelopUnitBase : MonoBehaviour
 
 	public virtual void Deselect()
 	{
+	}
+
+	/// <summary>
+	/// Turns the unit a quarter (two directions: the footprint's sides swap) and places it so when
+	/// it fits there.
+	/// </summary>
+	public void ChangeDirection()
+	{
+		int direction = viewPosition.direction == 0 ? 1 : 0;
+		SetupPosition(viewPosition.grid.x, viewPosition.grid.z, direction);
+		if (null != goModel)
+		{
+			goModel.transform.localRotation = Quaternion.Euler(0.0f, direction * 90.0f, 0.0f);
+		}
+		changedOrientation = true;
+		if (CanPlaceUnit() == PlaceResult.Success)
+		{
+			ApplyPosition();
+		}
 	}
 
 	public void OnCursorRefreshed()
