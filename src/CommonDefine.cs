@@ -180,7 +180,8 @@ public class CommonDefine
 	public enum SkillTarget
 	{
 		Enemy = 0,
-		Supporter = 1
+		Supporter = 1,
+		OwnerOnly = 2
 	}
 
 	public enum SkillParamUpTiming

@@ -17,7 +17,7 @@ public class SirenCtrl : EnemyCtrl
 
 		// 自己回復スキルかそうでなければ、フロアのエネミーすべてをturgetMonsterリスト
 		List<EnemyCtrl> targetMonster = new List<EnemyCtrl>();
-		if (param.target == CommonDefine.TargetType.Self)
+		if (param.target == CommonDefine.SkillTarget.OwnerOnly)
 		{
 			targetMonster.Add(this);
 		}
