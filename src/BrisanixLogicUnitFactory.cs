@@ -66,6 +66,7 @@ public class BrisanixLogicUnitFactory{
   public LogicUnit RestoreUnit(int unitType, int unitID){
     var newLogic = CreateBuildingLogic(unitType, unitID);
     newLogic.unitID = unitID;
+    newLogic.unitType = unitType;
     // When the database already holds a unit with this ID, the existing instance is returned and
     // the new one is dropped, so callers always get the registered object.
     if(!LogicDataBase.instance.AddLogicUnit(newLogic)) {

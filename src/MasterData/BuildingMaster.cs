@@ -25,6 +25,12 @@ public class BuildingMaster
 	/// <summary>レベル1から順に並ぶ(添字 = レベル - 1)</summary>
 	public BuildingLevelInfo[] level_info;
 
+	/// <summary>建設費用 (レベル1の作成費用)</summary>
+	public Cost buildingCost
+	{
+		get { return new Cost(level_info[0].creation_cost_type, level_info[0].creation_cost); }
+	}
+
 	/// <summary>ローカライズ済みの名前</summary>
 	public string localizeName
 	{

@@ -94,7 +94,7 @@ namespace TALDAREN.Logic
             {
                 // The unit is created only after CanConstruct passes. A null result makes the
                 // command fail.
-                LogicUnit unit = LogicUnitFactory.instance.RestoreUnit(args.buildingID, args.unitID);
+                LogicUnit unit = BrisanixLogicUnitFactory.instance.RestoreUnit(args.buildingID, args.unitID);
                 if (unit != null)
                 {
                     CommandResult ret = unit.CommandBuild(args);

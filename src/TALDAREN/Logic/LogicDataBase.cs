@@ -206,6 +206,14 @@ namespace TALDAREN.Logic
 			return null;
 		}
 		
+		/// <summary>
+		/// 施設の種類ごとの情報 (建設・解体時間など)
+		/// </summary>
+		public LogicUnitInfo GetUnitInfo(int unitType)
+		{
+			return new LogicUnitInfo(Worker.WorkerMasterData.instance.buildingMaster[unitType]);
+		}
+
 		public bool RemoveUnitObject(int unitID)
 		{
 			if(unitObjectHash.ContainsKey((object)unitID))
