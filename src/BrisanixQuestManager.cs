@@ -99,7 +99,7 @@ public class BrisanixQuestManager : SingletonMonoBehaviour<BrisanixQuestManager>
 			BrisanixServiceManager.service.gsConnection.QuestsSuccess(request, (response, err) =>
 			{
 				finish = true;
-				if (err == null)
+				if (err == AsyncRequestError.None)
 				{
 					SetComplete(questID);
 				}
