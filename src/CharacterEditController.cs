@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using static TALDAREN.Utility;
 using TALDAREN.Logic;
-using GameServer.Protocol.UsersCreater;
+using static GameServer.Protocol.UsersCreater;
 using TALDAREN;
 using Worker;
 

@@ -7,7 +7,7 @@ using TALDAREN.Logic;
 using TALDAREN.Network;
 using TALDAREN.Network.CommonResponse;
 using Worker;
-using GameServer.Protocol.PlayersStatus.Response;
+using static GameServer.Protocol.PlayersStatus.Response;
 
 public static class CharacterViewHelper
 {

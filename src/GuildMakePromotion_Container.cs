@@ -1,6 +1,5 @@
 using UnityEngine;
 using TALDAREN;
-using Network;
 using Brisanix;
 
 public class GuildMakePromotion_Container : PageContainerBehaviour

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using GameServer;
-using Logic;
 using GameServer.Protocol;
 using TALDAREN.Logic;
 
