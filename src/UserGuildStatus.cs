@@ -4,7 +4,6 @@
 public enum UserGuildStatus
 {
 	None = 0,
-	Applying = 1,
 	Approved = 2,
 	Active = 3,
 }
