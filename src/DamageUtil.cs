@@ -561,7 +561,7 @@ public class DamageUtil
         return AttributeDamage;
     }
 
-    private static CommonDefine.AttributeRelevance CheckAttribute(CommonDefine.EquipAttribute attacker, CommonDefine.EquipAttribute defencer)
+    internal static CommonDefine.AttributeRelevance CheckAttribute(CommonDefine.EquipAttribute attacker, CommonDefine.EquipAttribute defencer)
     {
         CommonDefine.AttributeRelevance result = CommonDefine.AttributeRelevance.None;
 
@@ -689,8 +689,8 @@ public class DamageUtil
     }
     private static void SetUp(){
         if (DebugDamageValueChecker.instance != null) {
-            DebugDamageValueChecker.instance.Setup(debugAttackerName, debugDefenderName, debugBaseDamage, debugComboDamage,
-            debugAttributeDamage, debugCriticalDamage, debugLastDamage, debugEvasion,debugCondition,debugCritical,debugHP);
+            DebugDamageValueChecker.instance.Setup(new object[] { debugAttackerName, debugDefenderName, debugBaseDamage, debugComboDamage,
+            debugAttributeDamage, debugCriticalDamage, debugLastDamage, debugEvasion,debugCondition,debugCritical,debugHP });
 
         }
         // Reset
