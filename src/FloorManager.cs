@@ -228,8 +228,8 @@ public class FloorManager : SingletonMonoBehaviour<FloorManager> {
 
         FloorSkinController.instance.Close();
 
-        uiDirectory[Directory.SampleMap].DestroyChildren();
-        uiDirectory[Directory.PlayerMap].DestroyChildren();
+        Utility.DestroyChildren(uiDirectory[Directory.SampleMap]);
+        Utility.DestroyChildren(uiDirectory[Directory.PlayerMap]);
         uiDirectory[Directory.SampleMap].SetActive(false);
         uiDirectory[Directory.PlayerMap].SetActive(false);
 
@@ -238,7 +238,7 @@ public class FloorManager : SingletonMonoBehaviour<FloorManager> {
         // PlayerMap was just deactivated, so this always hides unit models here.
         EditFloorProcess.instance.ShowUnitModel( uiDirectory[Directory.PlayerMap].activeSelf );
 
-        uiDirectory[Directory.EditModeRoot].DestroyChildren();
+        Utility.DestroyChildren(uiDirectory[Directory.EditModeRoot]);
 
         this.Load();
         EditFloorSceneController.instance.Open();
@@ -259,8 +259,8 @@ public class FloorManager : SingletonMonoBehaviour<FloorManager> {
 
         EditFloorSceneController.instance.Close();
 
-        uiDirectory[Directory.SampleMap].DestroyChildren();
-        uiDirectory[Directory.PlayerMap].DestroyChildren();
+        Utility.DestroyChildren(uiDirectory[Directory.SampleMap]);
+        Utility.DestroyChildren(uiDirectory[Directory.PlayerMap]);
 
         FloorSkinController.instance.Open();
 
