@@ -140,9 +140,9 @@ public class NewBuildingController : PageControllerBase<NewBuildingController>
             BuilderActionProcess.Create().Exec(
 			    cost,
 				delegate(BuilderActionProcess.Result result) {
-				// On any non-OK builder result the temporary building is removed and the screen
+				// On any builder result but Success the temporary building is removed and the screen
 				// closes.
-				if (result != BuilderActionProcess.Result.OK)
+				if (result != BuilderActionProcess.Result.Success)
 				{
 					Destroy(temporaryBuilding);
 					Close();

@@ -196,7 +196,7 @@ public class ReplaceFloorTask : EditFloorTaskBase {
 
 		// お金が足りなければキャンセル
 		yield return EditFloorProcess.instance.StartCoroutine(BrisanixResourceCostProcess.Create().Exec(cost, true, (BrisanixResourceCostProcess.Result result) => {
-			if (result == BrisanixResourceCostProcess.Result.Sucess) {
+			if (result == BrisanixResourceCostProcess.Result.Success) {
 				isSuccess = true;
 			}
 			else {
@@ -260,7 +260,7 @@ public class ReplaceFloorTask : EditFloorTaskBase {
 
 		// お金が足りなければ戻る
 		yield return EditFloorProcess.instance.StartCoroutine(BrisanixResourceCostProcess.Create().Exec(cost, true, (BrisanixResourceCostProcess.Result result) => {
-			if (result == BrisanixResourceCostProcess.Result.Sucess) {
+			if (result == BrisanixResourceCostProcess.Result.Success) {
 				isSuccess = true;
 			} else {
 				isSuccess = false;

@@ -107,7 +107,7 @@ namespace TALDAREN
 			// 購入済み商品.
 			if (p.purchased_shops != null) {
 				for (int i = 0; i < p.purchased_shops.Length; ++i) {
-					ShopItemInfo item = ShopDataHelper.FindItem(p.purchased_shops[i].shop_id, false);
+					global::ShopItemInfo item = ShopDataHelper.FindItem(p.purchased_shops[i].shop_id, false);
 					// Shop IDs that are not found are skipped silently.
 					if (item != null) {
 						item.purchased_count = p.purchased_shops[i].purchased_count;

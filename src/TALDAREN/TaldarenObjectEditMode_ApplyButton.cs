@@ -37,7 +37,7 @@ namespace TALDAREN
 			// Clicks do nothing when no UIButton was found in Start.
 			if(uiButton != null)
 			{
-				GameController.instance.ApplyObjectEditMode( delegate() { });
+				GameController.instance.ApplyObjectEditMode();
 			}
 		}
 	}
