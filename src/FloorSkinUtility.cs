@@ -1,6 +1,7 @@
 using UnityEngine;
 using TALDAREN;
 using TALDAREN.Network;
+using CommonResponse = TALDAREN.Network.CommonResponse;
 using Worker;
 
 public class FloorSkinUtility{
