@@ -73,15 +73,15 @@ public class CompanionCtrl : MonoBehaviour, ActorCtrl.PlayerInput
         }
     }
 
-    Apex.Units.NavigationUnit _NavigationUnit;
+    NavigationUnit _NavigationUnit;
     /// <summary>
     /// Handlers are attached only when the component is found. If it is missing, each access
     /// searches again.
     /// </summary>
-    private Apex.Units.NavigationUnit mNavigationUnit {
+    private NavigationUnit mNavigationUnit {
         get {
             if (_NavigationUnit == null) {
-                _NavigationUnit = GetComponent<Apex.Units.NavigationUnit>() as Apex.Units.NavigationUnit;
+                _NavigationUnit = GetComponent<NavigationUnit>() as NavigationUnit;
                 if (_NavigationUnit != null) {
                     _NavigationUnit.onMoveTo += OnMoveTo;
                     _NavigationUnit.onArrive += OnArrive;
@@ -91,11 +91,11 @@ public class CompanionCtrl : MonoBehaviour, ActorCtrl.PlayerInput
         }
     }
 
-    Apex.Units.NavigationObstacle _NavigationObstacle;
-    private Apex.Units.NavigationObstacle mNavigationObstacle {
+    NavigationObstacle _NavigationObstacle;
+    private NavigationObstacle mNavigationObstacle {
         get {
             if (_NavigationObstacle == null) {
-                _NavigationObstacle = GetComponent<Apex.Units.NavigationObstacle>() as Apex.Units.NavigationObstacle;
+                _NavigationObstacle = GetComponent<NavigationObstacle>() as NavigationObstacle;
                 if (_NavigationObstacle != null) {
                     _NavigationObstacle.SetFloor(mPlayerCtrl.onFloor);
                     _NavigationObstacle.Toggle(false);
@@ -485,7 +485,7 @@ public class CompanionCtrl : MonoBehaviour, ActorCtrl.PlayerInput
                     go.transform.position = mTransform.position + dic * 2;
                     var collider = go.GetComponent<SphereCollider>();
                     collider.radius = mCharacterController.radius * 2;
-                    var no = go.GetComponent<Apex.Units.NavigationObstacle>();
+                    var no = go.GetComponent<NavigationObstacle>();
                     no.exceptionsMask = Apex.Common.AttributeMask.NonWalkable;
                     no.SetFloor(mPlayerCtrl.onFloor);
                     no.Toggle(true);

@@ -1,5 +1,5 @@
 using System;
-using CommonDefine;
+using static CommonDefine;
 using UnityEngine;
 
 /// <summary>

@@ -17,6 +17,19 @@ public class NavigationManager : MonoBehaviour {
 	/// </summary>
 	public static NavigationManager instance { get; private set; }
 
+	/// <summary>歩ける場所の種類(Apex.Common.AttributeMask のビット)</summary>
+	[System.Flags]
+	public enum AreaMask
+	{
+		Player = 0x01,
+		Default = 0x02,
+		Enemy = 0x04,
+		Dynamic = 0x08,
+		Unit = 0x10,
+		NonWalkable = 0x20,
+		BrisanixStone = 0x40
+	}
+
 	protected Dictionary<int, List<GridComponent>> GridDictionary;
 
 	private void Awake() {

@@ -18,6 +18,10 @@ public class NavigationUnit : MonoBehaviour {
 
 	public int floorID { get; private set; }
 	public bool saveArrive { get; private set; }
+	/// <summary>次の経路点へ向かう時</summary>
+	public event System.Action<Vector3> onMoveTo;
+	/// <summary>経路の終わりに着いた時</summary>
+	public event System.Action onArrive;
 	public Vector3 saveDestinationForNotDirectMove { get; private set; }
 	public bool saveDestinationForNotDirectMoveUsed { get; private set; }
 	public IPathRequest currentRequest { get; private set; }
@@ -171,10 +175,12 @@ public class NavigationUnit : MonoBehaviour {
 			currentPath = null;
 			saveArrive = true;
 			saveDestinationForNotDirectMoveUsed = true;
+			if (onArrive != null) onArrive();
 			return;
 		}
 
 		var point = currentPath.PeekFront(0).position;
+		if (onMoveTo != null) onMoveTo(point);
 		if (notDirectMove) {
 			saveDestinationForNotDirectMove = point;
 			saveDestinationForNotDirectMoveUsed = false;
