@@ -1,6 +1,7 @@
 // The start: plays the engine's part for the first scene (scenes are not written), then steps the frame loop.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public static class Program
@@ -27,6 +28,12 @@ public static class Program
 		"BrisanixGameLoad",
 	};
 
+	// The player's answers: each --press NAME goes, in order, to the next dialog that waits on the screen,
+	// as the button of that name (the dialogs' art is not here, so there is nothing to click on).
+	public static readonly Queue<string> presses = new Queue<string>();
+	static object shownDialog;
+	static int shownFrames;
+
 	public static int Main(string[] args)
 	{
 		int frames = 3000;
@@ -34,6 +41,7 @@ public static class Program
 		{
 			if (args[i] == "--frames") frames = int.Parse(args[++i]);
 			else if (args[i] == "--data") Application.SetDataRoot(args[++i]);
+			else if (args[i] == "--press") presses.Enqueue(args[++i]);
 		}
 		string serverUrl = GameServerStandIn.UrlFromEnvironmentOrStart(Application.dataPath);
 		Console.WriteLine("[start] data folder " + Application.dataRoot + ", game server " + serverUrl);
@@ -44,6 +52,7 @@ public static class Program
 		while (!Engine.quitRequested && Engine.frameCount < frames)
 		{
 			Engine.Step();
+			AnswerDialog();
 		}
 		Console.WriteLine("[start] ended at frame " + Engine.frameCount + " in scene " + Engine.activeSceneName);
 		GameServerStandIn.Stop();
@@ -82,6 +91,25 @@ public static class Program
 		{
 			AddSceneObject(startClass);
 		}
+	}
+
+	// Presses the next answer on the dialog that has waited on the screen for a few frames.
+	public static void AnswerDialog()
+	{
+		Type managerType = typeof(Program).Assembly.GetType("TALDAREN.DialogManager");
+		object manager = managerType == null ? null : UnityEngine.Object.FindObjectOfType(managerType);
+		object dialog = manager == null ? null : managerType.GetField("activeDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+		if (dialog != shownDialog)
+		{
+			shownDialog = dialog;
+			shownFrames = 0;
+			if (dialog != null) Console.WriteLine("[start] dialog " + dialog.GetType().Name + " waits");
+			return;
+		}
+		if (dialog == null || presses.Count == 0 || ++shownFrames < 10) return;
+		string button = presses.Dequeue();
+		Console.WriteLine("[start] pressed " + button);
+		dialog.GetType().GetMethod("OnClick", new Type[] { typeof(string) }).Invoke(dialog, new object[] { button });
 	}
 
 	static bool IsSceneSingleton(Type type)
