@@ -42,6 +42,16 @@ public class BrisanixLogicUForge : LogicUnit
 		}
 	}
 
+	/// <summary>鍛造の残り時間の割合(1から0へ)</summary>
+	public float GetNormalizedRemainTime()
+	{
+		if (currentForgingItem == null)
+			return 0;
+		long remainTime = currentForgingItem.endTime - Clock.instance.GetTime();
+		float totalTime = Worker.WorkerMasterData.instance.forgingMaterialMaster[currentForgingItem.materialID].training_time;
+		return remainTime <= 0 ? 0 : remainTime / totalTime;
+	}
+
 	public override void RestoreForge(UserUnitsList.Forge forge)
 	{
 		if (forge.material_id == 0)

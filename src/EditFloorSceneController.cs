@@ -174,7 +174,7 @@ public class EditFloorSceneController : PageControllerBase<EditFloorSceneControl
                     if (SingletonMonoBehaviour<FloorController>.instance.selected == null)
                     {
                         DialogManager.MessageDialog dialog2 = new DialogManager.MessageDialog("Common/BrisanixMessageDialogContainer", LocalizeManager.Get("Castle_014_001"));
-                        base.StartCoroutine(SingletonMonoBehaviour<DialogManager>.instance.Exec(dialog2, false));
+                        base.StartCoroutine(SingletonMonoBehaviour<DialogManager>.instance.Exec(dialog2));
                     }
                     else
                     {
@@ -222,7 +222,7 @@ public class EditFloorSceneController : PageControllerBase<EditFloorSceneControl
                             if (!string.IsNullOrEmpty(text))
                             {
                                 DialogManager.MessageDialog dialog4 = new DialogManager.MessageDialog("Common/BrisanixMessageDialogContainer", LocalizeManager.Get(text));
-                                base.StartCoroutine(SingletonMonoBehaviour<DialogManager>.instance.Exec(dialog4, false));
+                                base.StartCoroutine(SingletonMonoBehaviour<DialogManager>.instance.Exec(dialog4));
                             }
                         }
                     }

@@ -37,7 +37,7 @@ public class VaultCtrlBattle : EnemyUnitCtrl
 
     protected void SetResource()
     {
-        int num = vaultUnitCapacity(resourceElement.droppedResouce);
+        int num = vaultUnitCapacity(resourceElement.deprived);
         droppedResource = num;
         AnimationState animationState = anim[anim.clip.name];
         animationState.speed = 0f;
@@ -48,7 +48,7 @@ public class VaultCtrlBattle : EnemyUnitCtrl
 
     protected void CheckResource()
     {
-        int num = vaultUnitCapacity(resourceElement.droppedResouce);
+        int num = vaultUnitCapacity(resourceElement.deprived);
         // Only re-samples when the dropped amount has changed.
         if (droppedResource != num)
         {

@@ -13,6 +13,8 @@ public class BuildingMaster
 	public string atlas;
 	public string sprite_name;
 	public string prefabs;
+	/// <summary>戦闘で使うネットワークオブジェクトのプレハブ</summary>
+	public string battle_prefabs;
 	public int size_x;
 	public int size_z;
 	public int building_maxnum;
@@ -35,5 +37,34 @@ public class BuildingMaster
 	public string localizeName
 	{
 		get { return LocalizeManager.Get(name); }
+	}
+
+	/// <summary>建設に必要なオブリメ石のレベル</summary>
+	public uint buildTriggerLv
+	{
+		get { return level_info[0].townhall_lv; }
+	}
+
+	/// <summary>レベルのモデル ("[level]" は2桁のレベルになる)</summary>
+	public string GetPrefabName(int lv)
+	{
+		return ("Buildings/" + prefabs).Replace("[level]", string.Format("{0:D2}", lv));
+	}
+
+	/// <summary>表示範囲 (添字 lv の性能)</summary>
+	public float GetEffectMaxRange(int lv, int buildingType)
+	{
+		switch (buildingType)
+		{
+			case 103: return level_info[lv].search_range;
+			case 300: return level_info[lv].search_range;
+			case 500: return level_info[lv].radius;
+			default: return level_info[lv].max_atk_range;
+		}
+	}
+
+	public float GetEffectMinRange(int lv)
+	{
+		return level_info[lv].min_atk_range;
 	}
 }

@@ -240,7 +240,7 @@ namespace TALDAREN
 			// チュートリアルスキップではない場合のみチュートリアル表示.
 			if (GameInfoBrisanix.instance.isTutorialSkip == false) {
 				// テキストウィンドウ：トーク[クリックで次へ]
-				compPlayer.SetTalkerParam(1, LocalizeManager.Get("Tutorial1_Name_002"));
+				compPlayer.SetTalkerParam(1, LocalizeManager.Get("Tutorial1_Name_002"), true);
 				yield return StartCoroutine(compPlayer.PlayTalk(new List<TalkWindowPlayer.Talk> {
 					TutorialPlayer.MakeTalk(TutorialPlayer.TalkerEmotion.TUTOR_NORMAL, string.Empty, TutorialPlayer.Action.Appear),
 					TutorialPlayer.MakeTalk(TutorialPlayer.TalkerEmotion.KNIGHT_NORMAL, LocalizeManager.Get("NTutorial1_06_001"), TutorialPlayer.Action.Unique2, 2087, TutorialPlayer.TALK_WAIT_SEC),
@@ -331,7 +331,7 @@ namespace TALDAREN
 				// the arrow steps below are then skipped.
 				SingletonMonoBehaviour<CameraCtrl>.instance.LookAtInterporate(summonPortal.transform.position, SingletonMonoBehaviour<CameraCtrl>.instance.minAngle);
 			}
-			compPlayer.SetTalkerParam(1, LocalizeManager.Get("Tutorial1_Name_002"));
+			compPlayer.SetTalkerParam(1, LocalizeManager.Get("Tutorial1_Name_002"), true);
 			yield return StartCoroutine(compPlayer.PlayTalk(new List<TalkWindowPlayer.Talk> {
 				TutorialPlayer.MakeTalk(TutorialPlayer.TalkerEmotion.TUTOR_NORMAL, LocalizeManager.Get("NTutorial2_Summon_001"), TutorialPlayer.Action.Appear, waitSec: TutorialPlayer.TALK_WAIT_SEC),
 				TutorialPlayer.MakeTalk(TutorialPlayer.TalkerEmotion.TUTOR_NORMAL, LocalizeManager.Get("NTutorial2_Summon_002")),

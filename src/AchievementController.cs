@@ -1,0 +1,6 @@
+/// <summary>
+/// The quest (achievement) page opened from the room's quest button.
+/// </summary>
+public class AchievementController : PageControllerBase<AchievementController>
+{
+}
