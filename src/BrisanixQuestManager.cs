@@ -192,6 +192,18 @@ public class BrisanixQuestManager : SingletonMonoBehaviour<BrisanixQuestManager>
 		return CountUp(QuestsList.QuestType.MonsterSummoning, monsterID);
 	}
 
+	/// <summary>モンスターの最大レベル</summary>
+	public List<uint> GetCompleteID_QuestType004(int monsterID, int level)
+	{
+		return FindComplete(QuestsList.QuestType.MonsterLevel, monsterID, level);
+	}
+
+	/// <summary>魔法作成回数</summary>
+	public List<uint> GetCompleteID_QuestType005(int spellID)
+	{
+		return CountUp(QuestsList.QuestType.MagicCreation, spellID);
+	}
+
 	/// <summary>魔法のレベル</summary>
 	public List<uint> GetCompleteID_QuestType006(int spellID, int level)
 	{

@@ -27,6 +27,18 @@ public class BrisanixResourceCostProcess
 		return new BrisanixResourceCostProcess();
 	}
 
+	/// <summary>As Exec(cost, callback); with pay set, a held cost is also paid here, locally.</summary>
+	public IEnumerator Exec(Cost cost, bool pay, Action<Result> callback)
+	{
+		Result result = Result.Failed;
+		yield return Exec(cost, (Result r) => { result = r; });
+		if (result == Result.Success && pay && !LogicCost.Pay(cost))
+		{
+			result = Result.Failed;
+		}
+		callback(result);
+	}
+
 	public IEnumerator Exec(Cost cost, Action<Result> callback)
 	{
 		ShortageInfo shortage = LogicCost.GetShortageInfo(cost);

@@ -5,6 +5,7 @@ using TALDAREN;
 using TALDAREN.Logic;
 using Worker;
 using GameServer.Protocol;
+using Brisanix;
 
 /// <summary>
 /// バッグ拡張Process

@@ -141,4 +141,9 @@ public interface IGameServerConnectionService
 	void RaidLot(GameServer.Protocol.RaidLot.Request req, AsyncCallback<GameServer.Protocol.RaidLot.Response> callback);
 	void UserItemsConsume(GameServer.Protocol.UserItemsConsume.Request req, AsyncCallback<GameServer.Protocol.UserItemsConsume.Response> callback);
 	void UserEquipmentsReinforce(GameServer.Protocol.UserEquipmentsReinforce.Request req, AsyncCallback<GameServer.Protocol.UserEquipmentsReinforce.Response> callback);
+	void Command(GameServer.Protocol.Command.Request req, AsyncCallback<GameServer.Protocol.Command.Response> callback);
+	void QuestsList(GameServer.Protocol.QuestsList.Request req, AsyncCallback<GameServer.Protocol.QuestsList.Response> callback);
+	void QuestsSuccess(GameServer.Protocol.QuestsSuccess.Request req, AsyncCallback<GameServer.Protocol.QuestsSuccess.Response> callback);
+	void QuestsClearList(GameServer.Protocol.QuestsClearList.Request req, AsyncCallback<GameServer.Protocol.QuestsClearList.Response> callback);
+	void RoutineGet(bool isInit, GameServer.Protocol.RoutineSubscription.Request req, AsyncCallback<GameServer.Protocol.RoutineSubscription.Response> callback);
 }
