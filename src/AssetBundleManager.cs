@@ -21,6 +21,9 @@ public partial class AssetBundleManager: MonoBehaviour
     public AssetBundleInfo[] assetBundleList;
     
     private string assetBaseUrl;
+
+    // The folder the bundle list came from; the bundles lie beside it.
+    private string bundleFolderUrl;
     
     private Dictionary<string, AssetBundle> bundles = new Dictionary<string, AssetBundle>();
     
@@ -149,6 +152,7 @@ public partial class AssetBundleManager: MonoBehaviour
         string file = Encoding.Unicode.GetString(Convert.FromBase64String("")).Replace("release", NetworkConnector.instance.APIURL.ToString().ToLower());
         string folder = Path.Combine(Path.Combine(Encoding.Unicode.GetString(Convert.FromBase64String("")), BuildInfomation.assetBundleVersion), NetworkConnector.instance.APIURL.ToString().ToLower());
         string url = Path.Combine(Path.Combine(server, folder), AssetBundleInfo.EncodeName(file)).Replace("\\", "/");
+        bundleFolderUrl = Path.Combine(server, folder).Replace("\\", "/");
 
         file = string.Empty;
         folder = string.Empty;
@@ -193,6 +197,89 @@ public partial class AssetBundleManager: MonoBehaviour
                 assetBundleList = null;
                 SingletonMonoBehaviour<BrisanixSceneChangeManager>.instance.LoadLevel(Scene.Title);
             }));
+        }
+    }
+
+    /// <summary>
+    /// Goes through the bundle list: onBundle hears of each bundle (count from 1, "ABVer/" + name)
+    /// before it is fetched, and only a bundle whose version differs from the local one is
+    /// downloaded and saved. onProgress gets the share of bundles done; onResult true at the end.
+    /// A failed download shows the connection error dialog, which returns to the title.
+    /// </summary>
+    public IEnumerator DownloadAll(Action<int, string> onBundle, Action<float> onProgress, Action<bool> onResult)
+    {
+        if (!IsInitialized())
+        {
+            if (onResult != null)
+            {
+                onResult(true);
+            }
+            yield break;
+        }
+
+        for (int i = 0; i < assetBundleList.Length; i++)
+        {
+            AssetBundleInfo info = assetBundleList[i];
+            string key = GetKey(info.name);
+            if (onBundle != null)
+            {
+                onBundle(i + 1, prefsPrefix + info.name);
+            }
+            if (GetLocalInfo(key, -1) != info.version)
+            {
+                string wwwError = string.Empty;
+                byte[] wwwData = null;
+                string url = Path.Combine(bundleFolderUrl ?? string.Empty, AssetBundleInfo.EncodeName(info.name)).Replace("\\", "/");
+                using (WWW www = new WWW(url))
+                {
+                    while (!www.isDone && string.IsNullOrEmpty(www.error))
+                    {
+                        yield return null;
+                    }
+                    wwwError = www.error;
+                    if (string.IsNullOrEmpty(wwwError))
+                    {
+                        wwwData = www.bytes;
+                    }
+                }
+                if (!string.IsNullOrEmpty(wwwError) || wwwData == null)
+                {
+                    yield return StartCoroutine(ConnectionErrorDialog(wwwError));
+                    yield break;
+                }
+
+                if (bundles.ContainsKey(key))
+                {
+                    if (bundles[key] != null)
+                    {
+                        bundles[key].Unload(true);
+                    }
+                    bundles.Remove(key);
+                }
+                bool saved = false;
+                string path = Path.Combine(DataSaveUtil.AppExtPath, AssetBundleInfo.EncodeName(key));
+                using (MemoryStream input = new MemoryStream(wwwData))
+                using (FileStream output = new FileStream(path, FileMode.Create))
+                {
+                    yield return StartCoroutine(SaveAssetBundleCoroutine(input, output, result => saved = result, null));
+                }
+                if (!saved)
+                {
+                    yield return StartCoroutine(ConnectionErrorDialog(string.Empty));
+                    yield break;
+                }
+                SetLocalInfo(key, info.version);
+                SaveLocalInfo();
+            }
+            if (onProgress != null)
+            {
+                onProgress((float)(i + 1) / assetBundleList.Length);
+            }
+        }
+
+        if (onResult != null)
+        {
+            onResult(true);
         }
     }
 

@@ -181,7 +181,7 @@ public class BrisanixGameLoad : GameDataLoaderBase
   ) {
     yield return StartCoroutine(
       UserLoginProcess.instance.Exec( (UserLoginProcess.ProcessResult err) => {
-        if(err != UserLoginProcess.ProcessResult.Successed) {
+        if(err != UserLoginProcess.ProcessResult.Success) {
           StartCoroutine( RebootDialog() );
         } else {
           if (null != AdjustOptions.instance) {

@@ -493,7 +493,7 @@ public class BrisanixLogicPlayerData : LogicPlayerData
                     case CommonDefine.ItemType.ENERGY:
                         // Energy items grant their value through AddEnergy, which is capped at
                         // energy_max_count.
-                        AddEnergy(master.value);
+                        AddEnergy((uint)master.value);
                         break;
                 }
             }
@@ -611,7 +611,7 @@ public class BrisanixLogicPlayerData : LogicPlayerData
         {
             // nextExp is 0 at max level.
             if (!isMaxLv)
-                return nextLevelInfo.need_exp;
+                return (int)nextLevelInfo.need_exp;
             else
                 return 0;
         }

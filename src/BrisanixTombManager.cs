@@ -19,6 +19,14 @@ public class BrisanixTombManager
 		}
 	}
 
+	/// <summary>
+	/// The grave's model: the level 1 prefab of its building.
+	/// </summary>
+	public static string GetPrefabPath(int unitType)
+	{
+		return new LogicUnitInfo(Worker.WorkerMasterData.instance.buildingMaster[unitType]).GetPrefabName(1);
+	}
+
 	public void Register(UserUnitsList.Unit unit)
 	{
 		TombInfo info = new TombInfo();

@@ -166,10 +166,10 @@ public static class CharacterViewHelper
             }
             else if (manipulateState == ManipulateState.Manipulating)
             {
-                deltaVector = InputManager.instance.position - beforePos;
+                deltaVector = TALDAREN.InputManager.instance.position - beforePos;
                 // The delta is measured from the previous frame, so each frame turns the model
                 // only by that frame's movement.
-                beforePos = InputManager.instance.position;
+                beforePos = TALDAREN.InputManager.instance.position;
 
                 if (model != null)
                 {
@@ -224,7 +224,7 @@ public static class CharacterViewHelper
                 // Drag start records the position, so the first manipulating frame measures from
                 // here and not from an old touch.
                 deltaVector = Vector3.zero;
-                beforePos = InputManager.instance.position;
+                beforePos = TALDAREN.InputManager.instance.position;
                 manipulateState = ManipulateState.Manipulating;
             }
         }

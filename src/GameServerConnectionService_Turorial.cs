@@ -1028,7 +1028,7 @@ public class GameServerConnectionService_Turorial : GameServerConnectionServiceP
         // non-null passive_skill is added, in the order of lpdc.skills. Each owned skill_id must
         // exist in skillMaster, or the lookup aborts the response.
         foreach(GameServer.Protocol.PlayersStatus.Response.Skill psInstance in lpdc.skills) {
-            PassiveSkillParam psmaster = WorkerMasterData.instance.skillMaster[psInstance.skill_id].passive_skill;
+            SkillMaster.PassiveSkill psmaster = WorkerMasterData.instance.skillMaster[psInstance.skill_id].passive_skill;
             if(psmaster != null) {
                 TALDAREN.Network.CommonResponse.SubDescription.Skills skInstance = new TALDAREN.Network.CommonResponse.SubDescription.Skills();
                 skInstance.id = psInstance.skill_id;

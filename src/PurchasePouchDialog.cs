@@ -21,7 +21,7 @@ public class PurchasePouchDialog : DialogManager.DialogBase
 		UISprite icon = Utility.GetComponentDeep<UISprite>(dialogGameObject, "ResourceIconSprite");
 		if (icon != null && itemInfo != null)
 		{
-			icon.spriteName = Singleton<Logic.LogicResource>.instance.GetResourceSpriteName((int)itemInfo.costType);
+			icon.spriteName = Singleton<TALDAREN.Logic.LogicResource>.instance.GetResourceSpriteName((int)itemInfo.costType);
 		}
 	}
 }

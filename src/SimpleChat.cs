@@ -120,13 +120,13 @@ public class SimpleChat : Photon.MonoBehaviour
 		}
 		if (messageLabel != null)
 		{
-			var text = new System.Text.StringBuilder();
+			var lines = new System.Text.StringBuilder();
 			foreach (var m in messages)
 			{
 				Color32 c = m.color;
-				text.AppendFormat("[{0:X2}{1:X2}{2:X2}]{3}[-]\n", c.r, c.g, c.b, m.text);
+				lines.AppendFormat("[{0:X2}{1:X2}{2:X2}]{3}[-]\n", c.r, c.g, c.b, m.text);
 			}
-			messageLabel.text = text.ToString().TrimEnd('\n');
+			messageLabel.text = lines.ToString().TrimEnd('\n');
 		}
 	}
 }

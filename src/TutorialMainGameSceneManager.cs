@@ -247,7 +247,7 @@ public class TutorialMainGameSceneManager : SingletonMonoBehaviour<TutorialMainG
 			if (AsyncRequestError.None == err)
 			{
 				LogicDataBase.instance.ClearUnitObjectHash();
-				SingletonMonoBehaviour<FloorManager>.instance.InitializeFromServerData(response);
+				SingletonMonoBehaviour<FloorManager>.instance.InitializeFromServerData(response, false);
 				BrisanixLogicUnitFactory.instance.RestoreUnit(response);
 			}
 		}));
@@ -715,8 +715,8 @@ public class TutorialMainGameSceneManager : SingletonMonoBehaviour<TutorialMainG
 		{
 			"PlayerExpBar"
 		}, false);
-		yield return StartCoroutine(WaitPage(SingletonMonoBehaviour<TutorialMyPageController>.instance, true));
-		yield return StartCoroutine(WaitPage(SingletonMonoBehaviour<TutorialMyPageDeckController>.instance, true));
+		yield return StartCoroutine(WaitPage(SingletonMonoBehaviour<MyPageController>.instance, true));
+		yield return StartCoroutine(WaitPage(SingletonMonoBehaviour<MyPageDeckController>.instance, true));
 		yield return new WaitForSeconds(0.5f);
 		yield return StartCoroutine(tutorialPlayer.PlayTalk(new List<TalkWindowPlayer.Talk>
 		{

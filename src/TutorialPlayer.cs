@@ -345,7 +345,7 @@ public class TutorialPlayer : MonoBehaviour
 	/// <param name="talkerId"></param>
 	/// <param name="name"></param>
 	/// <param name="isLeftSide"></param>
-	public void SetTalkerParam(int talkerId, string name, bool isLeftSide)
+	public void SetTalkerParam(int talkerId, string name, bool isLeftSide = true)
 	{
 		TalkWindowPlayer.TalkerParam param = new TalkWindowPlayer.TalkerParam();
 		param.name = name;

@@ -15,7 +15,8 @@ public class BuildingMaster
 	public string prefabs;
 	public int size_x;
 	public int size_z;
-	public int building_maxnum;
+	/// <summary>本丸のレベルごとの建設上限(添字 = 本丸レベル - 1)</summary>
+	public int[] building_maxnum;
 	/// <summary>1なら移動できる</summary>
 	public int movable;
 	/// <summary>1なら戦闘で壊せる</summary>
@@ -29,6 +30,16 @@ public class BuildingMaster
 	public Cost buildingCost
 	{
 		get { return new Cost(level_info[0].creation_cost_type, level_info[0].creation_cost); }
+	}
+
+	/// <summary>本丸レベルでの建設上限、その本丸レベルの値がなければ -1</summary>
+	public int GetBuildingMaxNum(int townhallLv)
+	{
+		if (building_maxnum != null && townhallLv > 0 && townhallLv <= building_maxnum.Length)
+		{
+			return building_maxnum[townhallLv - 1];
+		}
+		return -1;
 	}
 
 	/// <summary>ローカライズ済みの名前</summary>

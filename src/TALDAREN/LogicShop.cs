@@ -221,7 +221,7 @@ namespace TALDAREN
 		/// </summary>
 		public void RegisterViewHistory(int id, int lv)
 		{
-			var set = TALDAREN.Logic.LogicDataBase.instance.GetShopItemViewHistoryList();
+			var set = TALDAREN.Logic.LogicDataBase.instance.GetShopViewHistoryTabel();
 			// Stored key is "id_lv": id 12 and lv 3 give "12_3". It must match the key
 			// IsAlreadyView builds.
 			set.Add(id + "_" + lv);
@@ -236,7 +236,7 @@ namespace TALDAREN
 		/// <returns>判定結果（true:表示済/false:未表示）</returns>
 		public bool IsAlreadyView(int id, int lv)
 		{
-			var set = TALDAREN.Logic.LogicDataBase.instance.GetShopItemViewHistoryList();
+			var set = TALDAREN.Logic.LogicDataBase.instance.GetShopViewHistoryTabel();
 			if (set.Contains(id + "_" + lv))
 				return true;
 			return false;

@@ -80,6 +80,14 @@ namespace UnityEngine
 			return Resources.Placeholder(name, type);
 		}
 
+		// Loads at once; the request is already done.
+		public AssetBundleRequest LoadAssetAsync(string name, Type type)
+		{
+			AssetBundleRequest request = new AssetBundleRequest();
+			request.asset = LoadAsset(name, type);
+			return request;
+		}
+
 		public void Unload(bool unloadAllLoadedObjects)
 		{
 			entries.Clear();

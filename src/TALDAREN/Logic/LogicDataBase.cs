@@ -112,6 +112,16 @@ namespace TALDAREN.Logic
 			return shopCategoryTable;
 		}
 		
+		public T[] GetShopItemList<T>() where T : ShopItemInfo
+		{
+			return new List<ShopItemInfo>(shopItemTable.Values).ConvertAll(item => (T)item).ToArray();
+		}
+
+		public ShopCategoryInfo[] GetShopCategoryList()
+		{
+			return new List<ShopCategoryInfo>(shopCategoryTable.Values).ToArray();
+		}
+
 		public HashSet<string> GetShopViewHistoryTabel()
 		{
 			return shopViewHistoryTable;
