@@ -18,14 +18,6 @@ public class BrisanixTombManager : SingletonMonoBehaviour<BrisanixTombManager>
 		return unitType == (int)BrisanixUnitTypes.HighTomb ? "Buildings/Bld_high_tomb_prefab" : "Buildings/Bld_tomb_prefab";
 	}
 
-	/// <summary>
-	/// The grave's model: the level 1 prefab of its building.
-	/// </summary>
-	public static string GetPrefabPath(int unitType)
-	{
-		return new LogicUnitInfo(Worker.WorkerMasterData.instance.buildingMaster[unitType]).GetPrefabName(1);
-	}
-
 	public void Register(UserUnitsList.Unit unit)
 	{
 		TombInfo info = new TombInfo();
