@@ -151,4 +151,20 @@ public class AssetsManager : AutoSingletonMonoBehaviour<AssetsManager>
 			cache.Remove(key);
 		}
 	}
+
+	/// <summary>
+	/// モンスターのオブジェクトを使い回すプール (このオブジェクトに付け、シーンをまたいで残る)
+	/// </summary>
+	public MonsterPrefabCtrl monsterContainer
+	{
+		get
+		{
+			MonsterPrefabCtrl ctrl = GetComponent<MonsterPrefabCtrl>();
+			if (ctrl == null)
+			{
+				ctrl = gameObject.AddComponent<MonsterPrefabCtrl>();
+			}
+			return ctrl;
+		}
+	}
 }

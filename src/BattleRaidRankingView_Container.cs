@@ -1,3 +1,5 @@
+using TALDAREN;
+
 public partial class BattleRaidRankingView_Container : PageContainerBehaviour
 {
 	/// <summary>

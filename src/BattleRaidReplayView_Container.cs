@@ -1,3 +1,5 @@
+using TALDAREN;
+
 public partial class BattleRaidReplayView_Container : PageContainerBehaviour
 {
 	/// <summary>

@@ -220,7 +220,7 @@ public class BrisanixReplayLog_Manager: MonoBehaviour {
 			GameInfoBrisanix.instance.replayContainerUrl = current.container_url;
 			GameInfoBrisanix.instance.replayRoomID = roomid;
 			GameInfoBrisanix.instance.roomID = roomid;
-			GameInfoBrisanix.instance.replayType = isAttack ? ReplayController.Type.ATTACK : ReplayController.Type.DEFENCE;
+			GameInfoBrisanix.instance.replayType = isAttack ? ReplayController.Type.Attack : ReplayController.Type.Defense;
 			goBattleButton.GoReplay ();
 		}
 	}

@@ -31,12 +31,9 @@ public class CollectEffect : MonoBehaviour
 		GameObject effPref = null;
 		switch (unit.unitType)
 		{
-		// King, crest king and the second monster library show mana, mines show gold, and every
-		// other unit type shows gems.
-		case (int)WorkerUnitMaster.UnitType.KING: effPref = manaCollectEffectPrefab; break;
-		case (int)WorkerUnitMaster.UnitType.CREST_KING: effPref = manaCollectEffectPrefab; break;
-		case (int)WorkerUnitMaster.UnitType.MINE: effPref = goldCollectEffectPrefab; break;
-		case (int)WorkerUnitMaster.UnitType.MONSTER_LIB2: effPref = manaCollectEffectPrefab; break;
+		// The mana processor shows mana, mines show gold, and every other unit type shows gems.
+		case (int)BrisanixUnitTypes.ManaProcessor: effPref = manaCollectEffectPrefab; break;
+		case (int)BrisanixUnitTypes.Mine: effPref = goldCollectEffectPrefab; break;
 		default: effPref = gemCollectEffectPrefab; break;
 		}
 		if(effPref != null)

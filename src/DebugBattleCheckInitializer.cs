@@ -107,8 +107,8 @@ public class DebugBattleCheckInitializer : MonoBehaviour {
 		try { 
 			// One grid per floor index, keyed by the index as a string, must exist before the
 			// floor setup methods write into floorGrid.
-			for (int i = 0; i < GameDefine.FLOOR_COUNT_MAX; i++) {
-				floorMap.floorGrid.Add(i.ToString(), new int[GameDefine.FLOOR_GRID_X, GameDefine.FLOOR_GRID_Z]);
+			for (int i = 0; i < DevelopFloorCreater.FloorMaxNum; i++) {
+				floorMap.floorGrid.Add(i.ToString(), new int[FloorConfig.FloorObjectSizeX, FloorConfig.FloorObjectSizeZ]);
 			}
 
 			var userInfo = new TALDAREN.Network.CommonResponse.MATCHING_USER_INFO();

@@ -47,7 +47,7 @@ public class DebugBattlePageRaidBossLvSelect : DebugBattlePageBase
 
 			// ボタンにリンクしてレベルをセット
 			Button btn = behaviour.AddButton("Lv = " + pair.Value.lv);
-			m_DebugButtons.Add(new DebugButtomEventListener<uint>(btn, pair.Value.lv));
+			m_DebugButtons.Add(new DebugButtomEventListener<uint>(btn, (uint)pair.Value.lv));
 		}
 
 		//ボタンのクリックイベントを登録する.

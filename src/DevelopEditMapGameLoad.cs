@@ -91,7 +91,7 @@ public class DevelopEditMapGameLoad : SingletonMonoBehaviour<DevelopEditMapGameL
                         string message = LocalizeManager.Get("ConnectionError_MESSAGE");
 
                         DialogManager.DialogBase dialog = new BrisanixConfirmDialog(title, message, LocalizeManager.Get("Button_Txt_006"), false);
-                        yield return StartCoroutine(SingletonMonoBehaviour<DialogManager>.instance.Exec(dialog, isPush: false, onClicked: (buttonName) => {
+                        yield return StartCoroutine(SingletonMonoBehaviour<DialogManager>.instance.Exec(dialog, false, (buttonName) => {
                         }));
                     }
                 } else {
@@ -101,7 +101,7 @@ public class DevelopEditMapGameLoad : SingletonMonoBehaviour<DevelopEditMapGameL
                 if (error) {
                     //ダウンロードしたデータを保存
                     byte[] body = www.bytes;
-                    DataSaveUtil.Save(path, body, byAssetPath: true);
+                    DataSaveUtil.SavePathComplete(path, body);
                 }
 
                 finished = true;

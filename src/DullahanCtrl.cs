@@ -210,7 +210,7 @@ public class DullahanCtrl : EnemyCtrl
                     var positions = EnumPosition(attackRange * 0.5f, attackRange);
                     // The first listed position not overlapping any player is used; if all
                     // overlap, no move happens.
-                    foreach (var position in positions)
+                    foreach (Vector3 position in positions)
                     {
                         // プレイヤーがいる位置は弾く
                         teleportingDestination = new Vector3(position.x, 0.1f, position.z);

@@ -216,7 +216,7 @@ public class NavigationObstacle : DynamicObstacleBase {
 		public override bool Intersect(Bounds a, Bounds b) {
 			float d = 0;
 			Vector3 p = _sphere.transform.TransformPoint(_sphere.center);
-			Vector3 t = _sphere.transform.TransformVector(_sphere.radius, _sphere.radius, _sphere.radius);
+			Vector3 t = _sphere.transform.TransformVector(new Vector3(_sphere.radius, _sphere.radius, _sphere.radius));
 			// Only the larger of the x and z scales is used, and y is ignored. The test is a
 			// squared XZ distance against the squared radius. For example, radius 0.5 at scale 2
 			// gives tt 1, so r = 1.
@@ -241,7 +241,7 @@ public class NavigationObstacle : DynamicObstacleBase {
 		public override bool Intersect(Bounds a, Bounds b) {
 			float d = 0;
 			Vector3 p = _capsule.transform.TransformPoint(_capsule.center);
-			Vector3 t = _capsule.transform.TransformVector(_capsule.radius, _capsule.radius, _capsule.radius);
+			Vector3 t = _capsule.transform.TransformVector(new Vector3(_capsule.radius, _capsule.radius, _capsule.radius));
 			float tt = Mathf.Max(t.x, t.z);
 			float r = tt * tt;
 			if (p.x < b.min.x) d += (p.x - b.min.x) * (p.x - b.min.x);

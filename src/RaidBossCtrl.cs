@@ -46,7 +46,7 @@ public class RaidBossCtrl : EnemyCtrl
 
         // With synchronized state on, the boss is parked 100 units below the floor with its
         // controller and script disabled until the sync starts, then put back where it spawned.
-        if (GameInfoBrisanix.instance.syncroState)
+        if (GameInfoBrisanix.instance.syncroState != 0)
         {
             SyncroState syncState = gameObject.GetComponent<SyncroState>();
             var defaultPos = transform.position;
@@ -136,7 +136,7 @@ public class RaidBossCtrl : EnemyCtrl
 
 		unitList = BattleSceneCtrl.instance.GetOrAddTargetableUnitList(startFloorID);
 
-        if (GameInfoBrisanix.instance.syncroState)
+        if (GameInfoBrisanix.instance.syncroState != 0)
         {
             SyncroState syncState = gameObject.AddComponent<SyncroState>();
             SyncroStateTable table = null;

@@ -510,7 +510,7 @@ public class ReplayController : PageControllerBase<ReplayController>
         var isEnableRevengeButton = (logInfo.revenge_status != 0);
         revengeButton.gameObject.SetActive(isEnableRevengeButton);
         // The argument is true only for status 1.
-        revengeButton.gameObject.ChangeDisabled(logInfo.revenge_status == 1);
+        NGUIBridge.ChangeDisabled(revengeButton.gameObject, logInfo.revenge_status == 1);
         var sprite = revengeButton.GetComponent<UISprite>();
         var revengeLabel = revengeButton.gameObject.FindComponentAll<UILabel>("RevengeLabel");
         var revengedLabel = revengeButton.gameObject.FindComponentAll<UILabel>("RevengedLabel");
@@ -605,7 +605,7 @@ public class ReplayController : PageControllerBase<ReplayController>
                 if (i == 0)
                 {
                     listItem.ChangeLabel("Player1Label", LocalizeManager.Get("Replay_002_001", user.name));
-                    listItem.SetLeagueIcon("LeagueSprite", user.league_id);
+                    BattleMenuUtility.SetLeagueIcon(listItem, "LeagueSprite", user.league_id);
                 }
 
                 ChangeFaceIcon(playerContainer, "PlayerFaceSprite", "PlayerHairSprite", user);
@@ -711,7 +711,7 @@ public class ReplayController : PageControllerBase<ReplayController>
         playerPanel.ChangeLabel("Player1NameLabel", LocalizeManager.Get("Replay_003_009", defatt1.name));
         ChangeFaceIcon(playerPanel, "Player1FaceSprite", "Player1HairSprite", defatt1);
         playerPanel.ChangeLabel("HonorPointValue2Label", LocalizeManager.Get("Replay_003_011", defatt1.lv));
-        playerPanel.SetLeagueIcon("Player1LeagueSprite", defatt1.league_id);
+        BattleMenuUtility.SetLeagueIcon(playerPanel, "Player1LeagueSprite", defatt1.league_id);
         PrintTimeLabel(playerPanel, "TimeValueLabel", logInfo.battled_at);
         PrintGetResources(playerPanel, "HonorPointValue1Label", "Item1Label", "Item2Label", "Item3Label", defatt1.gets);
         // This overwrites the honor label that PrintGetResources just set, showing the total and
@@ -754,7 +754,7 @@ public class ReplayController : PageControllerBase<ReplayController>
                 listItem.ChangeLabel("Player1NameLabel", LocalizeManager.Get("Replay_003_009", user.name));
                 ChangeFaceIcon(listItem, "PlayerFaceSprite", "PlayerHairSprite", user);
                 listItem.ChangeLabel("HonorPointValue2Label", LocalizeManager.Get("Replay_003_011", user.lv));
-                listItem.SetLeagueIcon("Player1LeagueSprite", user.league_id);
+                BattleMenuUtility.SetLeagueIcon(listItem, "Player1LeagueSprite", user.league_id);
                 PrintGetResources(listItem, "HonorPointValue1Label", "Item1ValueLabel", "Item2ValueLabel", "Item3ValueLabel", user.gets);
                 listItem.ChangeLabel("HonorPointValue1Label", LocalizeManager.Get("Replay_003_012", user.honor_point, user.gets.honor_point.ToString("+#;-#;0")));
                 listItem.ChangeActive("LeaderSprite", user.is_leader);

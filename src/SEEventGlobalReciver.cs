@@ -35,11 +35,11 @@ public class SEEventGlobalReciver : MonoBehaviour
     //SE再生メソッド
     public void SEPlay(string seName, Vector3 sourcePos, Vector3 listnerPos)
     {
-        // Unknown names are ignored, and so are clips on channels other than Base and Voice.
+        // Unknown names are ignored, and so are clips on channels other than SE and Voice.
         if (seNameDict.ContainsKey(seName))
         {
             SEEventReciver.Clip clip = seNameDict[seName];
-            if (clip.channel == SEEventReciver.Channel.Base)
+            if (clip.channel == SEEventReciver.Channel.SE)
             {
                 BattleSEPlayer.instance.SEPlay(clip.se, sourcePos, listnerPos);
             }

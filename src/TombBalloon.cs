@@ -64,7 +64,7 @@ public class TombBalloon : MonoBehaviour {
         string label = TextLabel;
         // Weapon types start at 1 while the sprite indices start at 0, so weapon type 1 maps to
         // weaponSprites[0].
-        balloon.Open(weaponType - 1, label, tombInfo.lv, unit.gridX, unit.gridZ);
+        balloon.Open(weaponType - 1, label, (int)tombInfo.lv, unit.gridX, unit.gridZ);
         isOpned = true;
 	}
 	

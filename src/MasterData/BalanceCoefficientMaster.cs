@@ -30,6 +30,13 @@ public class BalanceCoefficientMaster
 	public float attack_attribute_guild;
 	public float guade_attribute_guild;
 
+	public float pow_raid;
+	public float def_raid;
+	public float critical_raid;
+	public float evasion_raid;
+	public float attack_attribute_raid;
+	public float guade_attribute_raid;
+
 	public float pow_trap;
 	public float def_trap;
 	public float maxhp_trap;

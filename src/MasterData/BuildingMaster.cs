@@ -36,4 +36,10 @@ public class BuildingMaster
 	{
 		get { return LocalizeManager.Get(name); }
 	}
+
+	/// <summary>レベルごとのプレハブ名 (prefabs の "[level]" を2桁のレベルに置き換える)</summary>
+	public string GetPrefabName(int lv)
+	{
+		return ("Buildings/" + prefabs).Replace("[level]", string.Format("{0:D2}", lv));
+	}
 }

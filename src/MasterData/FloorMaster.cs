@@ -10,7 +10,7 @@ public class FloorMaster
 	public List<FloorPrice> floor_costs;
 	public List<MaxNum> maxnums;
 	public FloorSampleMapDesc[] sample_map;
-	public FloorSkinMaster[] skin;
+	public List<FloorSkinMaster> skin;
 
 	/// <summary>床の形(IDの文字列で引く)。Extensionで作る</summary>
 	[NonSerialized]

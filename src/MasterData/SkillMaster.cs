@@ -30,6 +30,8 @@ public class SkillMaster
 	public int job_id;
 	public int job_type;
 	public BrisanixSkillType skill_type;
+	/// <summary>スキルツリー内の並び順</summary>
+	public int skill_seq_id;
 	public string atlas_name;
 	public string sprite_name;
 	public LevelInfo[] level_info;

@@ -410,9 +410,9 @@ namespace TALDAREN
 					unitDragTimer		= 0.0f;
 					
 					// 3Dアイコン非表示.
-					unitDrag3DIcon = TALDAREN.BrisanixGameSystemManager.instance.IsShow3DIcons();
+					unitDrag3DIcon = global::BrisanixGameSystemManager.instance.IsShow3DIcons();
 					if(unitDrag3DIcon) {
-						TALDAREN.BrisanixGameSystemManager.instance.Hide3DIcons();
+						global::BrisanixGameSystemManager.instance.Hide3DIcons();
 					}
 				}
 			
@@ -424,7 +424,7 @@ namespace TALDAREN
 					
 					// ３DUI表示.
 					if(unitDrag3DIcon) {
-						TALDAREN.BrisanixGameSystemManager.instance.Show3DIcons();
+						global::BrisanixGameSystemManager.instance.Show3DIcons();
 						unitDrag3DIcon = false;
 					}
 				}
@@ -491,9 +491,9 @@ namespace TALDAREN
 			if(operationalUnit != null)
 			{
 				// A position that cannot be placed is always reset to the last fixed position;
-				// only NoError keeps the move.
+				// only Null (no error) keeps the move.
 				var placeUnitError = operationalUnit.CanPlaceUnit();
-				if(placeUnitError == PlaceUnitError.NoError)
+				if(placeUnitError == PlaceUnitError.Null)
 				{
 					operationalUnit.ApplyPosition();
 				}

@@ -134,9 +134,9 @@ namespace UnityEngine
 			Play(stateName);
 		}
 
-		public void CrossFadeInFixedTime(string stateName, float transitionDuration)
+		public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer = -1, float fixedTime = 0f)
 		{
-			Play(stateName);
+			Play(stateName, layer, float.IsNegativeInfinity(fixedTime) ? 0f : fixedTime);
 		}
 
 		// Moves the played state on by the given time (each state lasts one second).

@@ -47,6 +47,14 @@ namespace GameServer.Protocol {
 			/// レイドクエストタイプ
 			/// </summary>
 			public int quest_type;
+
+			/// <summary>
+			/// state の値 (1 = 達成済み、報酬受取可)
+			/// </summary>
+			public enum ProgressState {
+				PROGRESS = 0,
+				CLEAR = 1
+			}
 		}
 	}
 }
