@@ -154,7 +154,7 @@ public class BattleMenuLobbyController : PageControllerBase<BattleMenuLobbyContr
         var startTime = Time.time;
         yield return StartCoroutine(
             battleMenuManager.RequestRoomsList(
-                waitMatchingEx: !isOpen,
+                isReload: !isOpen,
                 callback: (response, err) =>
                 {
                     // A response that arrives after this page stopped being active is dropped.
@@ -290,7 +290,7 @@ public class BattleMenuLobbyController : PageControllerBase<BattleMenuLobbyContr
         // response leaves the cache empty, so the next press retries and the invite page is not
         // opened.
         if (this.privateUsersCache == null) {
-            BrisanixGameSystemManager.instance.StartLoadSpinner(allowTouch: true);
+            BrisanixGameSystemManager.instance.StartLoadSpinner(useMask: false);
             yield return StartCoroutine(
                 RequestPrivateUsers((response, err) => {
                         this.privateUsersCache = response;

@@ -26,9 +26,11 @@ public enum BrisanixActiveMenuType
     GuildSummon,
     Forging,
     ForgingEnhance,
-    Resummon,
-    Orientation,
+    AllResummon,
+    Orientaion,
     PixieShop,
+    Collect,
+    ForgingPicBook,
 }
 
 // Button interface

@@ -183,7 +183,7 @@ public class BrisanixActiveMenuManager : SingletonMonoBehaviour<BrisanixActiveMe
 	/// </summary>
 	private void Update() {
 		fsm.Update();
-		if ((SingletonMonoBehaviour<BrisanixShopManager>.instance.currentState == BrisanixShopManager.State.Hidden && this.currentUnit != SingletonMonoBehaviour<GameController>.instance.selected) || SingletonMonoBehaviour<GameController>.instance.isManualReselected)
+		if ((SingletonMonoBehaviour<BrisanixShopManager>.instance.currentState == BrisanixShopManager.ShopState.Hidden && this.currentUnit != SingletonMonoBehaviour<GameController>.instance.selected) || SingletonMonoBehaviour<GameController>.instance.isManualReselected)
 		{
 			this.currentUnit = SingletonMonoBehaviour<GameController>.instance.selected;
 			if (SingletonMonoBehaviour<GameController>.instance.selected == null)

@@ -80,7 +80,7 @@ public class BrisanixCostDialog : DialogBase
 {
     public string okbtnText = string.Empty;
     public string cancelbtnText = string.Empty;
-    public BrisanixCostDialog(string title, string message, Cost cost)
+    public BrisanixCostDialog(string title, string message, Cost cost = null)
         : base("Common/BrisanixProcess_ExchangeDialogContainer", new[] {
                 "OKButton",
                 "CancelButton",

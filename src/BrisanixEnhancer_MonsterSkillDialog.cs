@@ -103,7 +103,7 @@ public class BrisanixEnhancer_MonsterSkillDialog : DialogBase
 		
 		// The status view shows only the current level, so both halves of every before/after pair
 		// read the same row.
-		if(type == BrisanixMonsterInfo_Container.Type.Status)
+		if(type == BrisanixMonsterInfo_Container.Type.Info)
 		{
 			nextLv = lv;
 		}

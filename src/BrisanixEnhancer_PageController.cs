@@ -278,7 +278,7 @@ public class BrisanixEnhancer_PageController : PageControllerBase<BrisanixEnhanc
         // pressed.
         yield return base.StartCoroutine(SingletonMonoBehaviour<DialogManager>.instance.Exec(dialog, false, delegate(string btn)
         {
-            BrisanixLogicPlayerData brisanixLogicPlayerData = (BrisanixLogicPlayerData)Logic.LogicDataBase.instance.GetPlayerData();
+            BrisanixLogicPlayerData brisanixLogicPlayerData = (BrisanixLogicPlayerData)TALDAREN.Logic.LogicDataBase.instance.GetPlayerData();
             brisanixLogicPlayerData.ClearIndividualTurorial(4);
         }));
         yield break;

@@ -333,7 +333,7 @@ public class BrisanixForge_ForgingMaterialPage : PageControllerBase<BrisanixForg
 					Create () .
 					Exec (cost, delegate (BrisanixResourceCostProcess . Result result) {
 					// Resources are paid and forging starts only when the cost process reports Ok.
-					if (BrisanixResourceCostProcess . Result . Ok == result)
+					if (BrisanixResourceCostProcess . Result . OK == result)
 					{
 						Singleton <TALDAREN . Logic . LogicResource> . instance . Pay (cost);
 						SingletonMonoBehaviour <BrisanixForgeManager> . instance . Forging ();

@@ -80,6 +80,12 @@ public class BrisanixLogicUForge : LogicUnit
 		return new Cost(ResourceType.Gem, GemCostCalculator.Get(GemCostCalculator.TableType.Time, left));
 	}
 
+	/// <summary>この鍛冶屋で素材の鍛造にかかる時間(秒): CommandForging が使う時間</summary>
+	public int GetTrainingTime(int trainingTime)
+	{
+		return trainingTime;
+	}
+
 	/// <summary>出来た装備を見た</summary>
 	public void OnForgingAnimationFinished()
 	{
@@ -116,7 +122,7 @@ public class BrisanixLogicUForge : LogicUnit
 
 		currentForgingItem = new ForgingItemDesc();
 		currentForgingItem.materialID = args.materialID;
-		currentForgingItem.endTime = args.time + material.training_time;
+		currentForgingItem.endTime = args.time + GetTrainingTime(material.training_time);
 		currentForgingItem.isNew = true;
 		isFinishedAnimationWorking = false;
 

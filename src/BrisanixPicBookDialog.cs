@@ -97,12 +97,12 @@ public class BrisanixPicBookDialog : TALDAREN.DialogManager.DialogBase
         switch (desc.master.equipment_type)
         {
             /* 武器 */
-            case (int)BrisanixEquipmentGroupType.Weapon:
+            case (int)BrisanixEquipmentCategoryType.WEAPON:
                 swordEleGameObject.SetActive(true);
                 shieldEleGameObject.SetActive(false);
                 break;
             /* 飾り */
-            case (int)BrisanixEquipmentGroupType.Decoration:
+            case (int)BrisanixEquipmentCategoryType.ACCESSORY:
                 swordEleGameObject.SetActive(false);
                 shieldEleGameObject.SetActive(false);
                 break;
@@ -114,7 +114,7 @@ public class BrisanixPicBookDialog : TALDAREN.DialogManager.DialogBase
         }
 
         // Decorations show no level text.
-        var evelLabelText = desc.master.equipment_type != (int)BrisanixEquipmentGroupType.Decoration ? TALDAREN.LocalizeManager.Get("Equip_Lv_003", new System.Collections.ArrayList { lvIndex, desc.master.max_lv }) : string.Empty;
+        var evelLabelText = desc.master.equipment_type != (int)BrisanixEquipmentCategoryType.ACCESSORY ? TALDAREN.LocalizeManager.Get("Equip_Lv_003", new System.Collections.ArrayList { lvIndex, desc.master.max_lv }) : string.Empty;
         TALDAREN.NGUIBridge.ChangeLabel(dialogGameObject, "EquipItemLvLabel", evelLabelText);
     }
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// モンスターの見本を 1 体だけ出す (モンスター情報・レイドのマッチング・バトル確認の画面)
 /// </summary>
-public class EnemyGen : MonoBehaviour
+public class EnemyGen : MonoBehaviour, IRotatableModel
 {
 	[Serializable]
 	public class EnemyPosition
@@ -43,6 +43,21 @@ public class EnemyGen : MonoBehaviour
 			Destroy(visibleEnemy);
 		}
 		visibleEnemy = null;
+	}
+
+	/// <summary>出したモンスターを Y 軸で回す</summary>
+	public void RotateY(float y)
+	{
+		if (visibleEnemy != null)
+		{
+			visibleEnemy.transform.Rotate(new Vector3(0f, y, 0f));
+		}
+	}
+
+	/// <summary>モンスターは頭を軸にせず、その場で回す</summary>
+	public void HeadRotateY(float y)
+	{
+		RotateY(y);
 	}
 
 	/// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TALDAREN.Logic;
 
 /// <summary>
@@ -22,5 +23,11 @@ public static class EquipmentDataHelper
 		EquipmentInfo info;
 		LogicDataBase.instance.GetEquipmentInfoTabel().TryGetValue(equipmentID.ToString(), out info);
 		return info;
+	}
+
+	/// <summary>Every registered EquipmentInfo, in the order they were registered.</summary>
+	public static List<EquipmentInfo> GetAllEquipmentInfo()
+	{
+		return new List<EquipmentInfo>(LogicDataBase.instance.GetEquipmentInfoTabel().Values);
 	}
 }

@@ -36,6 +36,11 @@ public static class GameObjectExtensions
 		return Utility.GetComponentDeep<T>(parent, childName);
 	}
 
+	public static T GetComponentDeep<T>(this GameObject parent) where T : Component
+	{
+		return Utility.GetComponentDeep<T>(parent);
+	}
+
 	public static void ChangeLabel(this GameObject obj, string text)
 	{
 		NGUIBridge.ChangeLabel(obj, text);

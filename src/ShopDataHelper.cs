@@ -10,6 +10,15 @@ using TALDAREN.Logic;
 /// </summary>
 public static class ShopDataHelper
 {
+	/// <summary>
+	/// Forgets the items and categories made from the shop master (before they are made again).
+	/// </summary>
+	public static void Clear()
+	{
+		LogicDataBase.instance.GetShopItemTabel().Clear();
+		LogicDataBase.instance.GetShopCategoryTabel().Clear();
+	}
+
 	public static void RegisterItem(ShopItemInfo item)
 	{
 		LogicDataBase.instance.GetShopItemTabel()[item.id.ToString()] = item;
@@ -60,6 +69,11 @@ public static class ShopDataHelper
 	public static List<ShopItemInfo> FindAllItem(ShopItemEventType eventType)
 	{
 		return GetAllItem().FindAll(item => item.master.event_type == (int)eventType);
+	}
+
+	public static List<ShopItemInfo> FindAllItem(Predicate<ShopItemInfo> match)
+	{
+		return GetAllItem().FindAll(match);
 	}
 
 	public static List<ShopItemInfo> FindAllItem(CategoryType category)

@@ -8,4 +8,6 @@ public class JobMaster
 	/// <summary>BrisanixJobType</summary>
 	public int job_type;
 	public int job_lv;
+	/// <summary>このジョブを開くのに要るジョブのID</summary>
+	public int[] need_job_ids = new int[0];
 }

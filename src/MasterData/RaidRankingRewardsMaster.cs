@@ -6,6 +6,7 @@ public class RaidRankingRewardsMaster
 {
 	public int mst_raid_event_id;
 	public int rank;
+	public int present_id;
 	/// <summary>報酬(CommonDefine.PresentType)</summary>
 	public int present_type;
 	public uint each_id;

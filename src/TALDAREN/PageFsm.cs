@@ -50,7 +50,7 @@ namespace TALDAREN
         /// <summary>
         /// 註冊狀態的執行function
         /// </summary>
-        public void RegisterState(T label, StateFunction function, StateFunction initializeFunction)
+        public void RegisterState(T label, StateFunction function, StateFunction initializeFunction = null)
         {
             StateDesc<T> state = aState[Convert.ToInt32(label)];
             state.label = label;
