@@ -45,6 +45,8 @@ public class BuildingLevelInfo
 	public uint capacity;
 	public uint legendary_capacity;
 	public uint production_rate;
+	/// <summary>生産・回収する資源 (ResourceType)</summary>
+	public int resource_type;
 	public uint forge_rate;
 	public uint summon_equipment_cost;
 	public uint reuse_cost_type;

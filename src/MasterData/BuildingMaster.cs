@@ -15,7 +15,8 @@ public class BuildingMaster
 	public string prefabs;
 	public int size_x;
 	public int size_z;
-	public int building_maxnum;
+	/// <summary>建設上限数 (オブリメ石のレベルごと、レベル1が先頭)</summary>
+	public int[] building_maxnum;
 	/// <summary>1なら移動できる</summary>
 	public int movable;
 	/// <summary>1なら戦闘で壊せる</summary>
@@ -29,6 +30,12 @@ public class BuildingMaster
 	public Cost buildingCost
 	{
 		get { return new Cost(level_info[0].creation_cost_type, level_info[0].creation_cost); }
+	}
+
+	/// <summary>オブリメ石のレベルでの建設上限数 (LogicUnitInfo.GetBuildingMaxNum)</summary>
+	public int GetBuildingMaxNum(int townhallLv)
+	{
+		return new TALDAREN.Logic.LogicUnitInfo(this).GetBuildingMaxNum(townhallLv);
 	}
 
 	/// <summary>ローカライズ済みの名前</summary>

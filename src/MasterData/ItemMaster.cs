@@ -8,6 +8,6 @@ public class ItemMaster
 	public string name;
 	public CommonDefine.ItemType item_type;
 	/// <summary>使った時の効果量</summary>
-	public int value;
+	public uint value;
 	public int max_amount;
 }

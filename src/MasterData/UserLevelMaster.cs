@@ -6,7 +6,7 @@ public class UserLevelMaster
 {
 	public int lv;
 	/// <summary>次のレベルまでに必要な経験値</summary>
-	public long need_exp;
+	public int need_exp;
 	public int max_hp;
 	public int max_mp;
 	public int atk;

@@ -71,7 +71,7 @@ namespace TALDAREN
 		/// <returns></returns>
 		public int GetAllUnshownItemNum(GetUnshownItemNumExtendCheck extendChecker = null)
 		{
-			ShopItemInfo[] items = TALDAREN.Logic.LogicDataBase.instance.GetShopItemList<ShopItemInfo>();
+			ShopItemInfo[] items = ShopDataHelper.GetAllItem().ToArray();
 			if (items == null ||
 				items.Length == 0)
 			{
@@ -84,7 +84,7 @@ namespace TALDAREN
 			{
 				//カテゴリに存在しない or アイテムがアンロックされていない or すでに購入済みならばShowItemCell生成を行わない
 				bool isCategory = false;
-				ShopCategoryInfo[] categorys = GetAllCategoryInfo();
+				global::ShopCategoryInfo[] categorys = GetAllCategoryInfo();
 				foreach (var category in categorys)
 				{
 					if (category.id == item.category)
@@ -128,7 +128,7 @@ namespace TALDAREN
 		/// <returns></returns>
 		public int GetCategoryUnshownItemNum(int categoryID, GetUnshownItemNumExtendCheck extendChecker = null)
 		{
-			ShopItemInfo[] items = TALDAREN.Logic.LogicDataBase.instance.GetShopItemList<ShopItemInfo>();
+			ShopItemInfo[] items = ShopDataHelper.GetAllItem().ToArray();
 
 			// Filters on categoryID only; the category is not checked against the category list
 			// here.
@@ -163,7 +163,7 @@ namespace TALDAREN
 		/// <returns>商品情報</returns>
 		public ShopItemInfo GetItemInfo(int itemID)
 		{
-			ShopItemInfo[] itemList = TALDAREN.Logic.LogicDataBase.instance.GetShopItemList<ShopItemInfo>();
+			ShopItemInfo[] itemList = ShopDataHelper.GetAllItem().ToArray();
 			
 			// Returns null when no item has that ID.
 			return Array.Find(itemList, (item) =>
@@ -179,7 +179,7 @@ namespace TALDAREN
 		/// <returns>商品情報の一覧</returns>
 		public List<ShopItemInfo> GetItemListByCategoryType(int categoryID)
 		{
-			ShopItemInfo[] itemList = TALDAREN.Logic.LogicDataBase.instance.GetShopItemList<ShopItemInfo>();
+			ShopItemInfo[] itemList = ShopDataHelper.GetAllItem().ToArray();
 			
 			ShopItemInfo[] retList = Array.FindAll(itemList, (item) =>
 			{
@@ -193,11 +193,9 @@ namespace TALDAREN
 		/// カテゴリ情報の取得をします。
 		/// </summary>
 		/// <returns>カテゴリ情報一覧</returns>
-		public ShopCategoryInfo[] GetAllCategoryInfo()
+		public global::ShopCategoryInfo[] GetAllCategoryInfo()
 		{
-			// The stored list must actually be a ShopCategoryInfo[]; any other type throws
-			// InvalidCastException.
-			return (ShopCategoryInfo[])TALDAREN.Logic.LogicDataBase.instance.GetShopCategoryList();
+			return new List<global::ShopCategoryInfo>(TALDAREN.Logic.LogicDataBase.instance.GetShopCategoryTabel().Values).ToArray();
 		}
 		
 		/// <summary>
@@ -205,9 +203,9 @@ namespace TALDAREN
 		/// </summary>
 		/// <param name="categoryID">カテゴリID</param>
 		/// <returns>カテゴリ情報</returns>
-		public ShopCategoryInfo GetCategoryInfo(int categoryID)
+		public global::ShopCategoryInfo GetCategoryInfo(int categoryID)
 		{
-			ShopCategoryInfo[] itemList = GetAllCategoryInfo();
+			global::ShopCategoryInfo[] itemList = GetAllCategoryInfo();
 			
 			return Array.Find(itemList, (category) =>
 			{
@@ -221,7 +219,7 @@ namespace TALDAREN
 		/// </summary>
 		public void RegisterViewHistory(int id, int lv)
 		{
-			var set = TALDAREN.Logic.LogicDataBase.instance.GetShopItemViewHistoryList();
+			var set = TALDAREN.Logic.LogicDataBase.instance.GetShopViewHistoryTabel();
 			// Stored key is "id_lv": id 12 and lv 3 give "12_3". It must match the key
 			// IsAlreadyView builds.
 			set.Add(id + "_" + lv);
@@ -236,7 +234,7 @@ namespace TALDAREN
 		/// <returns>判定結果（true:表示済/false:未表示）</returns>
 		public bool IsAlreadyView(int id, int lv)
 		{
-			var set = TALDAREN.Logic.LogicDataBase.instance.GetShopItemViewHistoryList();
+			var set = TALDAREN.Logic.LogicDataBase.instance.GetShopViewHistoryTabel();
 			if (set.Contains(id + "_" + lv))
 				return true;
 			return false;

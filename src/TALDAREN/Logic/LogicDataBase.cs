@@ -32,8 +32,8 @@ namespace TALDAREN.Logic
 		
 		private Dictionary<string, BrisanixLogicMonsterInfo> monsterInfoTable = new Dictionary<string, BrisanixLogicMonsterInfo>();
 		
-		private Dictionary<string, ShopItemInfo> shopItemTable = new Dictionary<string, ShopItemInfo>();
-		private Dictionary<string, ShopCategoryInfo> shopCategoryTable = new Dictionary<string, ShopCategoryInfo>();
+		private Dictionary<string, global::ShopItemInfo> shopItemTable = new Dictionary<string, global::ShopItemInfo>();
+		private Dictionary<string, global::ShopCategoryInfo> shopCategoryTable = new Dictionary<string, global::ShopCategoryInfo>();
 		private HashSet<string> shopViewHistoryTable = new HashSet<string>();
 		
 		private Dictionary<string, TimeLimitedShopItemDesc> pixieShopItemTable = new Dictionary<string, TimeLimitedShopItemDesc>();
@@ -102,12 +102,12 @@ namespace TALDAREN.Logic
 			return floorSkinInfoTable;
 		}
 		#region SHOP
-		public Dictionary<string, ShopItemInfo> GetShopItemTabel()
+		public Dictionary<string, global::ShopItemInfo> GetShopItemTabel()
 		{
 			return shopItemTable;
 		}
 		
-		public Dictionary<string, ShopCategoryInfo> GetShopCategoryTabel()
+		public Dictionary<string, global::ShopCategoryInfo> GetShopCategoryTabel()
 		{
 			return shopCategoryTable;
 		}
