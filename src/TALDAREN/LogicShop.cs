@@ -25,7 +25,7 @@ namespace TALDAREN
 			}
 		}
 		
-		public ShopItemInfo[] lineupList = null;
+		public global::ShopItemInfo[] lineupList = null;
 
 		public int startState = 0;
 		public int nextStateAfterStart = 0;
@@ -71,7 +71,7 @@ namespace TALDAREN
 		/// <returns></returns>
 		public int GetAllUnshownItemNum(GetUnshownItemNumExtendCheck extendChecker = null)
 		{
-			ShopItemInfo[] items = ShopDataHelper.GetAllItem().ToArray();
+			global::ShopItemInfo[] items = ShopDataHelper.GetAllItem().ToArray();
 			if (items == null ||
 				items.Length == 0)
 			{
@@ -80,7 +80,7 @@ namespace TALDAREN
 
 			// An item counts when its category exists, it is unlocked, extendChecker does not
 			// reject it, and its key is not in the view history. A null or empty list gives 0.
-			ShopItemInfo[] resultItems = Array.FindAll(items, item =>
+			global::ShopItemInfo[] resultItems = Array.FindAll(items, item =>
 			{
 				//カテゴリに存在しない or アイテムがアンロックされていない or すでに購入済みならばShowItemCell生成を行わない
 				bool isCategory = false;
@@ -128,11 +128,11 @@ namespace TALDAREN
 		/// <returns></returns>
 		public int GetCategoryUnshownItemNum(int categoryID, GetUnshownItemNumExtendCheck extendChecker = null)
 		{
-			ShopItemInfo[] items = ShopDataHelper.GetAllItem().ToArray();
+			global::ShopItemInfo[] items = ShopDataHelper.GetAllItem().ToArray();
 
 			// Filters on categoryID only; the category is not checked against the category list
 			// here.
-			ShopItemInfo[] resultItems = Array.FindAll(items, item =>
+			global::ShopItemInfo[] resultItems = Array.FindAll(items, item =>
 			{
 				if (item.category != categoryID)
 				{
@@ -161,9 +161,9 @@ namespace TALDAREN
 		/// </summary>
 		/// <param name="itemID">商品ID</param>
 		/// <returns>商品情報</returns>
-		public ShopItemInfo GetItemInfo(int itemID)
+		public global::ShopItemInfo GetItemInfo(int itemID)
 		{
-			ShopItemInfo[] itemList = ShopDataHelper.GetAllItem().ToArray();
+			global::ShopItemInfo[] itemList = ShopDataHelper.GetAllItem().ToArray();
 			
 			// Returns null when no item has that ID.
 			return Array.Find(itemList, (item) =>
@@ -177,16 +177,16 @@ namespace TALDAREN
 		/// </summary>
 		/// <param name="categoryID">商品カテゴリ</param>
 		/// <returns>商品情報の一覧</returns>
-		public List<ShopItemInfo> GetItemListByCategoryType(int categoryID)
+		public List<global::ShopItemInfo> GetItemListByCategoryType(int categoryID)
 		{
-			ShopItemInfo[] itemList = ShopDataHelper.GetAllItem().ToArray();
+			global::ShopItemInfo[] itemList = ShopDataHelper.GetAllItem().ToArray();
 			
-			ShopItemInfo[] retList = Array.FindAll(itemList, (item) =>
+			global::ShopItemInfo[] retList = Array.FindAll(itemList, (item) =>
 			{
 				return (item.category == categoryID);
 			});
 			
-			return new List<ShopItemInfo>(retList);
+			return new List<global::ShopItemInfo>(retList);
 		}
 
 		/// <summary>
@@ -244,7 +244,7 @@ namespace TALDAREN
 		/// 商品ラインナップの登録をします。
 		/// </summary>
 		/// <param name="items">登録するショップリスト</param>
-		public void SetLineup(ShopItemInfo[] items)
+		public void SetLineup(global::ShopItemInfo[] items)
 		{
 			lineupList = items;
 		}
@@ -266,7 +266,7 @@ namespace TALDAREN
 		/// <param name="item">ショップ商品</param>
 		/// <returns>アンロック判定</returns>
 		/// <remarks>マスターデータに基づいて条件を判定しているだけ。機能解放条件はマスターデータによる。</remarks>
-		public bool isUnlock(ShopItemInfo item)
+		public bool isUnlock(global::ShopItemInfo item)
 		{
 			// Unlocked once the highest level of unit type 300001's neighbour 100001 reaches
 			// townhallLv. For example, a level of 4 unlocks items whose townhallLv is 4 or lower.
@@ -278,6 +278,6 @@ namespace TALDAREN
 		/// <summary>
 		/// Returning true removes the item from the unseen counts.
 		/// </summary>
-		public delegate bool GetUnshownItemNumExtendCheck(ShopItemInfo item);
+		public delegate bool GetUnshownItemNumExtendCheck(global::ShopItemInfo item);
 	}
 }
