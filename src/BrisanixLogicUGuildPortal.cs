@@ -25,6 +25,12 @@ public class BrisanixLogicUGuildPortal : LogicUnit
 		get { return this.summonPlayerStatus != null; }
 	}
 
+	/// <summary>ギルドボスとしてメンバーを呼ぶ</summary>
+	public void SetGuildBoss(TARGET_PLAYER_STATUS status)
+	{
+		this.summonPlayerStatus = status;
+	}
+
 	/// <summary>ギルドを抜けた時などにギルドボスを帰す</summary>
 	public void RemoveGuildBoss()
 	{

@@ -10,4 +10,10 @@ public class BrisanixLogicUPixiesBench : LogicUnit
 	{
 		this.unitID = unitID;
 	}
+
+	/// <summary>ショップでピクシーを1人増やす値段 (次のレベルへの費用)</summary>
+	public long GetShopValue()
+	{
+		return upgradeCost.value;
+	}
 }

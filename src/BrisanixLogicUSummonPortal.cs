@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TALDAREN.Logic;
 
 /// <summary>
@@ -6,4 +7,11 @@ using TALDAREN.Logic;
 /// </summary>
 public class BrisanixLogicUSummonPortal : LogicUMonsterCamp
 {
+	/// <summary>伝説のモンスターが精錬中かストックにいるか</summary>
+	public bool ExistsLegendaryMonster()
+	{
+		List<LogicUnit.MonsterDesc> monsters = new List<LogicUnit.MonsterDesc>(GetRefiningMonsters());
+		monsters.AddRange(GetStockedMonsters());
+		return monsters.Exists(m => MonsterDataHelper.GetMonsterInfo(m.monster_id).legend);
+	}
 }

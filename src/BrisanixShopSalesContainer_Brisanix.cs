@@ -659,7 +659,7 @@ public class BrisanixShop_ItemButtonBase : MonoBehaviour {
         if(!isDisable)
         {
             if(item.costType != ResourceType.Gem &&
-               item.costType != ResourceType.none &&
+               item.costType != ResourceType.None &&
                !Singleton<LogicResource>.instance.HasResource(item.costType, cost) )
             {
                 compCostValueLabel.color = Color.red;

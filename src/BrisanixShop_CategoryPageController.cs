@@ -18,7 +18,7 @@ public class BrisanixShop_CategoryPageController : PageControllerBase<BrisanixSh
 
 	private void Start()
 	{
-        basePageContainer = BrisanixShop_BasePageController.instance.pageContainer;
+        basePageController = BrisanixShop_BasePageController.instance;
     }
 
 	public override void Open()
@@ -43,7 +43,7 @@ public class BrisanixShop_CategoryPageController : PageControllerBase<BrisanixSh
                 {
                     // Sorted ascending by disp_order before buttons are created, so each button's
                     // index matches its category.
-                    return ((BrisanixShopCategoryInfo) a).disp_order - ((BrisanixShopCategoryInfo) b).disp_order;
+                    return a.disp_order - b.disp_order;
                 });
 
             for (int i = 0; i < categories.Length; i++)
@@ -71,7 +71,8 @@ public class BrisanixShop_CategoryPageController : PageControllerBase<BrisanixSh
         }
 
         // Repositions after buttons are created or refreshed.
-        NGUIBridge.Reposition(compCategoryScrollView, compCategoryGrid);
+        compCategoryGrid.Reposition();
+        compCategoryScrollView.ResetPosition();
     }
 
     public override void Undo()

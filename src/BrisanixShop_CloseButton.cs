@@ -10,6 +10,6 @@ public class BrisanixShop_CloseButton : MonoBehaviour
 	private void OnClick()
 	{
 		// NGUI calls this on click to close the shop.
-		BrisanixShopManager.instance.OnClose();
+		BrisanixShopManager.instance.Close();
 	}
 }

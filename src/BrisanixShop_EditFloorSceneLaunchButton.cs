@@ -22,14 +22,14 @@ public class BrisanixShop_EditFloorSceneLaunchButton : MonoBehaviour
     {
         // The button shows only in edit mode, with nothing selected, outside select state, and
         // with all floors connected.
-        if (FloorManager.instance.currentMode == FloorEditMode.Edit)
+        if (EditFloorProcess.instance.currentMode == EditFloorMode.Edit)
         {
             if (FloorController.instance.selected != null ||
                 FloorController.instance.currentState == TALDAREN.FloorController.MainState.Select)
             {
                 ChangeVisible(false);
             }
-            else if (FloorManager.instance.IsConnectAllFloor())
+            else if (FloorChecker.IsAllFloorConnected())
             {
                 ChangeVisible(true);
             }
@@ -46,7 +46,7 @@ public class BrisanixShop_EditFloorSceneLaunchButton : MonoBehaviour
 
 	public void OnClick()
 	{
-        FloorManager.instance.OnEditFloorShopButtonClicked();
+        BrisanixShopManager.instance.OnEditFloorShopButtonClicked();
 	}
 
     private void ChangeVisible(bool isVisible)

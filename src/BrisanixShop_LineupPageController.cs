@@ -20,9 +20,9 @@ public class BrisanixShop_LineupPageController : PageControllerBase<BrisanixShop
 
 	private void Start()
 	{
-        basePageContainer = BrisanixShop_BasePageController.instance.pageContainer;
+        basePageController = BrisanixShop_BasePageController.instance;
 		// Going back from the lineup leads to the category page.
-		beforePage = BrisanixShop_CategoryPageController.instance.pageContainer;
+		beforePageController = BrisanixShop_CategoryPageController.instance;
 	}
 
 	public override void Open()

@@ -85,7 +85,7 @@ public class BrisanixShop_PixieShopItemButton : BrisanixShop_ItemButtonBase
 
         // 購入するための値段とアイコン
 
-        compCostTypeSprite.spriteName = Singleton<Logic.LogicResource>.instance.GetResourceSpriteName((int)item.costType);
+        compCostTypeSprite.spriteName = Singleton<TALDAREN.Logic.LogicResource>.instance.GetResourceSpriteName((int)item.costType);
 
         long cost_value = item.cost[0].value;
         // A zero cost shows "-" instead of a number.
@@ -93,7 +93,7 @@ public class BrisanixShop_PixieShopItemButton : BrisanixShop_ItemButtonBase
 
         // 所持リソースが、妖精ショップアイテムの値段に足りない場合は赤くする
         if (item.costType != ResourceType.Gem && cost_value > 0 &&
-            !Singleton<Logic.LogicResource>.instance.HasResource(item.costType, cost_value))
+            !Singleton<TALDAREN.Logic.LogicResource>.instance.HasResource(item.costType, cost_value))
         {
             compCostValueLabel.color = Color.red;
         }

@@ -25,7 +25,7 @@ public class BrisanixShop_PurchaseDialog : DialogManager.DialogBase
         // Only payGem is shown, and the icon is always the gem sprite, whatever the exchange
         // actually costs.
         compResourceCostLabel.text = exchangeInfo.payGem.ToString();
-        compResourceIconSprite.spriteName = Singleton<Logic.LogicResource>.instance.GetResourceSpriteName((int)ResourceType.Gem);
+        compResourceIconSprite.spriteName = Singleton<TALDAREN.Logic.LogicResource>.instance.GetResourceSpriteName((int)ResourceType.Gem);
 
         // TitleLabel
         param = title;

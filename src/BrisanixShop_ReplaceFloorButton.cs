@@ -11,7 +11,7 @@ public class BrisanixShop_ReplaceFloorButton : MonoBehaviour
 
 	void Update()
 	{
-		var isCorrectMode = SingletonMonoBehaviour<FloorManager>.instance.currentMode == FloorEditMode.Edit;
+		var isCorrectMode = SingletonMonoBehaviour<EditFloorProcess>.instance.currentMode == EditFloorMode.Edit;
 		if (isCorrectMode)
 		{
 			// Toggle only when visibility changes, not every frame.
@@ -34,8 +34,8 @@ public class BrisanixShop_ReplaceFloorButton : MonoBehaviour
 		// Without a selected floor, the click does nothing.
 		if (SingletonMonoBehaviour<FloorController>.instance.selected != null)
 		{
-			var floorID = SingletonMonoBehaviour<FloorManager>.instance.GetSelectedFloorID();
-			SingletonMonoBehaviour<BrisanixShopManager>.instance.OnReplaceFloorButtonClicked(floorID);
+			var floorID = SingletonMonoBehaviour<FloorController>.instance.selected.desc.id;
+			SingletonMonoBehaviour<BrisanixShopManager>.instance.ShowReplaceFloorLineup(floorID);
 		}
 	}
 }

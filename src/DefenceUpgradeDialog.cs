@@ -526,7 +526,7 @@ public class DefenceUpgradeDialog : TALDAREN.DialogManager.DialogBase {
             List<SpellMaster> spells = new List<SpellMaster>();
             
             foreach(KeyValuePair<int, SpellMaster> pair in Worker.WorkerMasterData.instance.spellMaster) {
-                if(nextLv != pair.Value.building_lv) {
+                if(nextLv != pair.Value.level_info[0].building_lv) {
                     continue;
                 }
                 spells.Add(pair.Value);

@@ -1641,8 +1641,8 @@ public class FriendController : PageControllerBase<FriendController>
             var status = user.status;
 
             var list = Utility.FindChild(listItem, "FriendListItem");
-            list.SetLeagueIcon("FriendLeagueSprite", status.league_id);
-            list.ChangeFaceIcon("ItemFaceSprite", "ItemHairSprite", (FIGURE)status.figure);
+            BattleMenuUtility.SetLeagueIcon(list, "FriendLeagueSprite", status.league_id);
+            BattleMenuUtility.ChangeFaceIcon(list, "ItemFaceSprite", "ItemHairSprite", (FIGURE)status.figure);
             // The NEW mark appears only for entries whose created_at is strictly later than
             // checkedAt; search rows carry created_at 0 and so never show it.
             list.ChangeActive("[NewMarkLabel]", user.created_at > checkedAt);
@@ -1659,7 +1659,7 @@ public class FriendController : PageControllerBase<FriendController>
             {
                 list.ChangeActive("FriendGuildSprite", true);
                 list.ChangeActive("FriendGuildNameLabel", true);
-                list.SetGuildIcon("FriendGuildSprite", status.guild.symbol_id);
+                BattleMenuUtility.SetGuildIcon(list, "FriendGuildSprite", status.guild.symbol_id);
                 list.ChangeLabel("FriendGuildNameLabel", LocalizeManager.Get("Friend_List_008", status.guild.name));
             }
             else

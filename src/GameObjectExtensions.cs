@@ -76,6 +76,16 @@ public static class GameObjectExtensions
 		NGUIBridge.ChangeDisabled(parent, childName, display);
 	}
 
+	public static void ChangeColor<T>(this GameObject parent, string childName, Color color) where T : UIWidget
+	{
+		NGUIBridge.ChangeColor<T>(parent, childName, color);
+	}
+
+	public static void ChangeButtonDisabled(this GameObject parent, string buttonName, bool display)
+	{
+		NGUIBridge.ChangeButtonDisabled(parent, buttonName, display);
+	}
+
 	public static void ChangeButtonDisabled(this UIButton btn, bool display)
 	{
 		NGUIBridge.ChangeButtonDisabled(btn, display);

@@ -919,7 +919,7 @@ public class GuildController : PageControllerBase<GuildController>
     {
         if(GameInfoBrisanix.instance.GetRestriction(GameInfoBrisanix.RestrictionType.Write))
         {
-            var dialog = new BrisanixBlackUserWarningDialog();
+            var dialog = new BrisanixBlackUserWarningDialog((uint)GameInfoBrisanix.RestrictionType.Write);
             StartCoroutine(DialogManager.instance.Exec(dialog, true, buttonName => {
                 //OKボタン
             }));
@@ -1220,7 +1220,7 @@ public class GuildController : PageControllerBase<GuildController>
 
         if(GameInfoBrisanix.instance.GetRestriction(GameInfoBrisanix.RestrictionType.Write))
         {
-            var dialog = new BrisanixBlackUserWarningDialog();
+            var dialog = new BrisanixBlackUserWarningDialog((uint)GameInfoBrisanix.RestrictionType.Write);
             StartCoroutine(DialogManager.instance.Exec(dialog, true, buttonName => {
                 //OKボタン
             }));
@@ -1403,7 +1403,7 @@ public class GuildController : PageControllerBase<GuildController>
 
     public static BrisanixLogicUGuildPortal FindGuildPortal()
     {
-        var guildPortal = LogicDataBase.instance.GetAllUnit().Find(u => u.unitType == (int)UnitType.GuildPortal);
+        var guildPortal = LogicDataBase.instance.GetAllUnit().Find(u => u.unitType == (int)UnitTypes.GuildPortal);
         return guildPortal as BrisanixLogicUGuildPortal;
     }
 

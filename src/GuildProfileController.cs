@@ -125,8 +125,8 @@ public class GuildProfileController : PageControllerBase<GuildProfileController>
 		{
 			string title = LocalizeManager.Get("Guild_Error_Dialog_099_001");	// エラー
 			string message = LocalizeManager.Get("Guild_Error_Dialog_099_002");	// ここまでにしておこう…。
-			BrisanixConfirmDialogS dialog = new BrisanixConfirmDialogS(title, message, null);
-			DialogManager.instance.StartCoroutine(DialogManager.instance.Exec((DialogManager.DialogBase)dialog, false, (string buttonName) => { }));
+			BrisanixConfirmDialogS errorDialog = new BrisanixConfirmDialogS(title, message, null);
+			DialogManager.instance.StartCoroutine(DialogManager.instance.Exec((DialogManager.DialogBase)errorDialog, false, (string buttonName) => { }));
 			needToRefreshList = true;
 			Back();
 			yield break;

@@ -311,12 +311,12 @@ public partial class MyPageDeckController : PageControllerBase<MyPageDeckControl
 
             if (characterStatus != null)
             {
-                target.ChangeLabel("HpValueLabel", LocalizeManager.Get("AboutUser_003_008", new ArrayList { characterStatus._np_MaxHP.raw() }));
-                target.ChangeLabel("ApValueLabel", LocalizeManager.Get("AboutUser_003_010", new ArrayList { characterStatus._np_maxMp.raw() }));
-                target.ChangeLabel("AtkValueLabel", LocalizeManager.Get("AboutUser_003_012", characterStatus._np_Power.raw()));
-                target.ChangeLabel("DefValueLabel", LocalizeManager.Get("AboutUser_003_016", characterStatus._np_defence.raw()));
-                target.ChangeLabel("CrtValueLabel", LocalizeManager.Get("AboutUser_003_014", Utility.ConvertParcentTextWithoutMark(characterStatus._np_criticalRate.raw())));
-                target.ChangeLabel("DexValueLabel", LocalizeManager.Get("AboutUser_003_018", Utility.ConvertParcentTextWithoutMark(characterStatus._np_evasionRate.raw())));
+                target.ChangeLabel("HpValueLabel", LocalizeManager.Get("AboutUser_003_008", new ArrayList { characterStatus._np_MaxHP }));
+                target.ChangeLabel("ApValueLabel", LocalizeManager.Get("AboutUser_003_010", new ArrayList { characterStatus._np_maxMp }));
+                target.ChangeLabel("AtkValueLabel", LocalizeManager.Get("AboutUser_003_012", characterStatus._np_Power));
+                target.ChangeLabel("DefValueLabel", LocalizeManager.Get("AboutUser_003_016", characterStatus._np_defence));
+                target.ChangeLabel("CrtValueLabel", LocalizeManager.Get("AboutUser_003_014", Utility.ConvertParcentTextWithoutMark(characterStatus._np_criticalRate)));
+                target.ChangeLabel("DexValueLabel", LocalizeManager.Get("AboutUser_003_018", Utility.ConvertParcentTextWithoutMark(characterStatus._np_evasionRate)));
 
                 // DPS is recomputed just before it is shown, so the label reflects the equipment
                 // currently applied to the preview.

@@ -559,7 +559,7 @@ public class OptionMenuController : PageControllerBase<OptionMenuController>
 			case "InfoButtonSpriteToS":
 				BrisanixScrollDialogNext dialog = new BrisanixScrollDialogNext(
 					TALDAREN.LocalizeManager.Get("PrivacyPolicy_001_007"),
-					(int)MasterDataTable.DATA_ID.help,
+					39,	// the last page of the agreement, as in TitleManager_OV.AgreePageMax
 					"PrivacyPolicy_001_0",
 					8,
 					false);
@@ -790,7 +790,7 @@ public class OptionMenuController : PageControllerBase<OptionMenuController>
 		{
 			foreach( LogicUnit unit in LogicDataBase.instance.GetAllUnit() )
 			{
-				if( unit.buildingType == (int)BuildingTypes.ENHANCER_LAB )
+				if( unit.buildingType == (int)BuildingTypes.Labo )
 				{
 					LogicULabo unitLabo = unit as LogicULabo;
 					if( unitLabo != null && unitLabo.currentReseachDesc != null )

@@ -67,9 +67,9 @@ public class RankingRewardController : PageControllerBase<RankingRewardControlle
 								} else if (reward.mana != 0) {
 									imageName = "icon_mana";
 									rewardValue = reward.mana;
-								} else if (reward.free_gem != 0) {
+								} else if (reward.gem != 0) {
 									imageName = "icon_GEM";
-									rewardValue = reward.free_gem;
+									rewardValue = reward.gem;
 								} 
 							}
 							instance.ChangeSprite ("RewardItem" + (i + 1) + "Sprite", imageName);

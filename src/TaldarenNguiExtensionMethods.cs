@@ -47,12 +47,13 @@ public static class TaldarenNguiExtensionMethods
 	}
 
 	/// <summary>
-	/// Scrolls to the given 0..1 position along the scroll view's movement (0 = start) and updates its scroll bars.
+	/// Scrolls to the given 0..1 position along the scroll view's movement (0 = start) and updates its scroll bars
+	/// unless updateScrollbars is false.
 	/// </summary>
-	public static void ResetScrollBar(this UIScrollView scrollView, float value = 0f)
+	public static void ResetScrollBar(this UIScrollView scrollView, float value = 0f, bool updateScrollbars = true)
 	{
 		Vector2 pv = NGUIMath.GetPivotOffset(scrollView.contentPivot);
-		scrollView.SetDragAmount(scrollView.canMoveHorizontally ? value : pv.x, scrollView.canMoveVertically ? value : 1f - pv.y, true);
+		scrollView.SetDragAmount(scrollView.canMoveHorizontally ? value : pv.x, scrollView.canMoveVertically ? value : 1f - pv.y, updateScrollbars);
 	}
 
 	/// <summary>

@@ -35,6 +35,11 @@ public class TutorialController : PageControllerBase<TutorialController>
 	/// </summary>
 	private int enableInputHandle = 0;
 
+	/// <summary>
+	/// Set by the container when parts of the pages are changed at run time.
+	/// </summary>
+	public bool isDynamicControl;
+
 	void Update()
 	{
 		// Time since the last page change; OnPageChange sets it back to 0.

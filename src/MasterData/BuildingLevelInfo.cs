@@ -54,11 +54,12 @@ public class BuildingLevelInfo
 	public uint remove_cost_type;
 	public uint remove_cost;
 	public uint remove_time;
-	public int hp;
+	public uint hp;
 	public uint durability;
 	public uint damage_per_sec;
 	public float damage;
 	public float radius;
+	public uint thunder_num;
 	public float search_range;
 	public float max_atk_range;
 	public float min_atk_range;

@@ -31,9 +31,28 @@ public class BuildingMaster
 		get { return new Cost(level_info[0].creation_cost_type, level_info[0].creation_cost); }
 	}
 
+	/// <summary>建設時間(秒) (レベル1の作成時間)</summary>
+	public int buildingTime
+	{
+		get { return level_info[0].creation_time; }
+	}
+
 	/// <summary>ローカライズ済みの名前</summary>
 	public string localizeName
 	{
 		get { return LocalizeManager.Get(name); }
+	}
+
+	/// <summary>そのレベルの情報 (行がなければnull)</summary>
+	public BuildingLevelInfo GetLevelInfo(uint lv)
+	{
+		foreach (BuildingLevelInfo info in level_info)
+		{
+			if (info.lv == lv)
+			{
+				return info;
+			}
+		}
+		return null;
 	}
 }

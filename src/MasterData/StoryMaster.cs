@@ -6,4 +6,5 @@ public class StoryMaster
 {
 	public uint id;
 	public string title;
+	public int chapter_num;
 }

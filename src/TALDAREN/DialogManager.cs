@@ -712,7 +712,7 @@ namespace TALDAREN
 			{
 			}
 
-			public DialogBase( string prefabName, string[] aButtonName )
+			public DialogBase( string prefabName, params string[] aButtonName )
 			{
 				GameObject prefab = Resources.Load( "Prefabs/Dialog/" + prefabName ) as GameObject;
 

@@ -97,6 +97,7 @@ namespace TALDAREN
     /// </summary>
     public enum ResourceType
     {
+        None = 0,
         Gem = 1,
         Gold = 2,
         Mana = 3,

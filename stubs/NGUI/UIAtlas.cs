@@ -7,6 +7,8 @@ public class UIAtlas : MonoBehaviour
 	[SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
 	[SerializeField] UIAtlas mReplacement;
 
+	public Material spriteMaterial;
+
 	public UIAtlas replacement
 	{
 		get { return mReplacement; }

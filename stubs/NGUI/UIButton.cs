@@ -13,6 +13,8 @@ public class UIButton : UIButtonColor
 	public bool useGrayMode = false;
 	public bool isAllWidgetTarget = false;
 	public string[] ignoreWidgetNames;
+	// The game's click sound switch (kept; the stand-in plays no sound).
+	public bool enableBrisanixSound = true;
 
 	[SerializeField] string mNormalSprite;
 	[SerializeField] string mHoverSprite;

@@ -110,6 +110,15 @@ public abstract class UIRect : MonoBehaviour
 		}
 	}
 
+	/// Anchors set to follow every frame are brought up to date (also when called by hand).
+	public void Update()
+	{
+		if (updateAnchors == AnchorUpdate.OnUpdate)
+		{
+			UpdateAnchors();
+		}
+	}
+
 	public void ResetAnchors()
 	{
 	}

@@ -39,6 +39,7 @@ namespace TALDAREN.Logic
         TownHall = 100,
         Clan = 101,
         Carpenters = 102,
+        ADVANCEMISSION_PLACE = 104,
         ResourceGenerators = 200,
         ResourceStorages = 201,
         MonsterCamps = 300,
