@@ -44,6 +44,12 @@ public class BuildingMaster
 		return -1;
 	}
 
+	/// <summary>建設時間(秒) (レベル1の作成時間)</summary>
+	public int buildingTime
+	{
+		get { return level_info[0].creation_time; }
+	}
+
 	/// <summary>ローカライズ済みの名前</summary>
 	public string localizeName
 	{
@@ -77,5 +83,18 @@ public class BuildingMaster
 	public float GetEffectMinRange(int lv)
 	{
 		return level_info[lv].min_atk_range;
+	}
+
+	/// <summary>そのレベルの情報 (行がなければnull)</summary>
+	public BuildingLevelInfo GetLevelInfo(uint lv)
+	{
+		foreach (BuildingLevelInfo info in level_info)
+		{
+			if (info.lv == lv)
+			{
+				return info;
+			}
+		}
+		return null;
 	}
 }
