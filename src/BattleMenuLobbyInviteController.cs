@@ -107,13 +107,13 @@ public class BattleMenuLobbyInviteController : PageControllerBase<BattleMenuLobb
 			var item = NGUITools.AddChild(this.compGrid.gameObject, this.listItemPrefab);
 			var status = user.status;
 
-			item.SetLeagueIcon("ItemRank1Sprite", status.league_id);
-			item.ChangeFaceIcon("ItemImage1PlayerFaceSprite", "ItemImage1PlayerHairSprite", status.figure);
+			BattleMenuUtility.SetLeagueIcon(item, "ItemRank1Sprite", status.league_id);
+			BattleMenuUtility.ChangeFaceIcon(item, "ItemImage1PlayerFaceSprite", "ItemImage1PlayerHairSprite", status.figure);
 			item.ChangeLabel("ItemLvValue1Label", LocalizeManager.Get("Ranking_004_002", status.lv));
 			item.ChangeLabel("ItemName1Label", LocalizeManager.Get("Ranking_004_003", status.name));
 			if (status.guild != null)
 			{
-				item.SetGuildIcon("Player1GuildSprite", status.guild.symbol_id);
+				BattleMenuUtility.SetGuildIcon(item, "Player1GuildSprite", status.guild.symbol_id);
 				item.ChangeLabel("Player1GuildNameLabel", LocalizeManager.Get("Friend_List_008", status.guild.name));
 			}
 			else

@@ -156,45 +156,11 @@ public class EquipmentDescMaster
 		public float rate;
 	}
 
-	/// <summary>アクセサリーの基本パラメータの表示 (id は AccessoryParameter、0 なら空き)</summary>
-	public class AccessoryBaseParameterInfo
-	{
-		public uint id;
-		public string localizeName;
-		public string parameterText;
-	}
-
 	/// <summary>その状態異常の率 (マスターになければ率 0)</summary>
 	public ConditionInfo GetConditionInfo(uint id)
 	{
 		ConditionInfo info = conditions == null ? null : Array.Find(conditions, c => c.id == id);
 		return info ?? new ConditionInfo { id = id };
-	}
-
-	/// <summary>base_parameters の順の表示</summary>
-	public AccessoryBaseParameterInfo[] GetAccessoryBaseParameterInfo()
-	{
-		return Array.ConvertAll(base_parameters ?? new uint[0], GetAccessoryBaseParameterInfo);
-	}
-
-	public AccessoryBaseParameterInfo GetAccessoryBaseParameterInfo(uint id)
-	{
-		var bp = BrisanixBonusParameterManager.instance;
-		string text;
-		switch ((AccessoryParameter)id)
-		{
-			case AccessoryParameter.None: text = string.Empty; break;
-			case AccessoryParameter.Atk: text = bp.GetValueText(atk, BrisanixBonusParameterManager.ValueFormat.Default, BrisanixBonusParameterManager.ValueType.Decimal); break;
-			case AccessoryParameter.Atk_Attr_Value: text = bp.GetValueText(atk_attr_value, BrisanixBonusParameterManager.ValueFormat.Default, BrisanixBonusParameterManager.ValueType.Decimal); break;
-			case AccessoryParameter.Def: text = bp.GetValueText(def, BrisanixBonusParameterManager.ValueFormat.Default, BrisanixBonusParameterManager.ValueType.Decimal); break;
-			case AccessoryParameter.Def_Attr_Value: text = bp.GetValueText(def_attr_value, BrisanixBonusParameterManager.ValueFormat.Default, BrisanixBonusParameterManager.ValueType.Decimal); break;
-			case AccessoryParameter.Hp: text = bp.GetValueText(hp, BrisanixBonusParameterManager.ValueFormat.Default, BrisanixBonusParameterManager.ValueType.Decimal); break;
-			case AccessoryParameter.Mp: text = bp.GetValueText(mp, BrisanixBonusParameterManager.ValueFormat.Default, BrisanixBonusParameterManager.ValueType.Decimal); break;
-			case AccessoryParameter.Critical_Rate: text = bp.GetValueText(critical_rate, BrisanixBonusParameterManager.ValueFormat.Percent, BrisanixBonusParameterManager.ValueType.Ratio); break;
-			case AccessoryParameter.Evasion_Rate: text = bp.GetValueText(evasion_rate, BrisanixBonusParameterManager.ValueFormat.Percent, BrisanixBonusParameterManager.ValueType.Ratio); break;
-			default: text = bp.GetValueText(GetConditionInfo(id).rate, BrisanixBonusParameterManager.ValueFormat.Percent, BrisanixBonusParameterManager.ValueType.Ratio); break;
-		}
-		return new AccessoryBaseParameterInfo { id = id, localizeName = LocalizeManager.Get("Accessory_Parameter_Name_" + id), parameterText = text };
 	}
 
 	/// <summary>その職業が装備できるか</summary>
