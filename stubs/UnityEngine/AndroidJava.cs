@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's AndroidJavaObject, AndroidJavaClass and AndroidJavaRunnable: there is no Java here, so nothing comes back.
+// Stands in for the Unity engine's AndroidJavaObject, AndroidJavaClass and AndroidJavaRunnable: there is no Java here, so nothing comes back but the static objects (such as the current activity) that are always there.
 using System;
 
 namespace UnityEngine
@@ -31,6 +31,10 @@ namespace UnityEngine
 
 		public T GetStatic<T>(string fieldName)
 		{
+			if (typeof(T) == typeof(AndroidJavaObject))
+			{
+				return (T)(object)new AndroidJavaObject(fieldName);
+			}
 			return default(T);
 		}
 
