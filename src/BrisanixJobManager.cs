@@ -28,6 +28,8 @@ public class BrisanixJobManager : TALDAREN.Singleton<BrisanixJobManager>
 		classLv = new int[maxJobType + 1];
 		newUnlockJobs.Clear();
 		isInitialized = false;
+		// The title's loader sets up jobs before skills, and the job state reads the skill catalogue.
+		BrisanixSkillManager.instance.Initialize();
 		UpdateJobState();
 		isInitialized = true;
 	}

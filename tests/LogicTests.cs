@@ -1,7 +1,6 @@
 using System;
+using System.Collections;
 using System.IO;
-using GameServer.Protocol;
-using Newtonsoft.Json;
 using TALDAREN;
 using TALDAREN.Logic;
 using UnityEngine;
@@ -14,7 +13,6 @@ namespace Game.Tests
 	{
 		const int Mine = 200001;
 		const int GoldVault = 201001;
-		const int BrisanixStone = 100001;
 
 		public LogicTests()
 		{
@@ -30,33 +28,31 @@ namespace Game.Tests
 			GameServerStandIn.Stop();
 		}
 
-		// The master data file as the game keeps it after download, loaded by the title's holder.
-		internal static WorkerMasterData LoadMasterData()
+		// The player's base as the title's holders and loader set it up: the master data, the unit list
+		// and the player status from the server.
+		internal static BrisanixLogicPlayerData LoadBase(long gold)
 		{
-			File.Copy(Path.Combine(Application.dataPath, CommonDefine.MasterDataFileName),
-				Path.Combine(DataSaveUtil.AppExtPath, CommonDefine.MasterDataFileName), true);
-			WorkerMasterData masterData = new GameObject("WorkerMasterData").AddComponent<WorkerMasterData>();
-			masterData.Initialize(false, string.Empty, string.Empty);
-			return masterData;
-		}
-
-		// The player's base as the title's loader sets it up from the server's unit list.
-		static BrisanixLogicPlayerData LoadBase(long gold)
-		{
-			LoadMasterData();
+			new GameObject("GameInfoBrisanix").AddComponent<GameInfoBrisanix>();
+			new GameObject("WorkerMasterData").AddComponent<WorkerMasterData>();
+			BrisanixGameLoad loader = new GameObject("BrisanixGameLoad").AddComponent<BrisanixGameLoad>();
 			LogicDataBase.instance.SetPlayerData(new BrisanixLogicPlayerData());
-			UserUnitsList.Response units = JsonConvert.DeserializeObject<UserUnitsList.Response>(
-				File.ReadAllText(Path.Combine(Application.dataPath, "server/user_units/list.json")));
-			LogicDataBase.instance.ClearUnitObjectHash();
-			LogicGrid.instance.ClearAll();
-			SingletonMonoBehaviour<FloorManager>.instance.InitializeFromServerData(units, false);
-			BrisanixLogicUnitFactory.instance.RestoreUnit(units);
+			// The server connection starts on the manager's first frame.
+			Assert.NotNull(BrisanixServiceManager.instance);
+			Engine.Step();
+			bool done = false;
+			loader.StartCoroutine(Load(loader, () => done = true));
+			Assert.True(Engine.StepUntil(() => { System.Threading.Thread.Sleep(5); return done; }, 600));
 			BrisanixLogicPlayerData player = (BrisanixLogicPlayerData)LogicDataBase.instance.GetPlayerData();
 			player.SetResource(ResourceType.Gold, gold);
-			player.SetResource(ResourceType.Mana, 1000);
-			BrisanixServiceManager manager = BrisanixServiceManager.instance;
-			Engine.Step();
 			return player;
+		}
+
+		static IEnumerator Load(BrisanixGameLoad loader, Action done)
+		{
+			loader.InitializeClear();
+			yield return loader.StartCoroutine(loader.LoadMasterData());
+			yield return loader.StartCoroutine(loader.LoadAtSceneLoaded());
+			done();
 		}
 
 		static CommandResult Build(int buildingID, int unitID, int x, int z)
@@ -76,7 +72,12 @@ namespace Game.Tests
 		[Fact]
 		public void MasterDataLoadsFromTheShippedGzipFile()
 		{
-			WorkerMasterData masterData = LoadMasterData();
+			// Where the game keeps the file after download.
+			File.Copy(Path.Combine(Application.dataPath, CommonDefine.MasterDataFileName),
+				Path.Combine(DataSaveUtil.AppExtPath, CommonDefine.MasterDataFileName), true);
+			WorkerMasterData masterData = new GameObject("WorkerMasterData").AddComponent<WorkerMasterData>();
+
+			masterData.Initialize(false, string.Empty, string.Empty);
 
 			Assert.True(masterData.isInitialized);
 			Assert.Same(masterData, WorkerMasterData.instance);
