@@ -125,11 +125,11 @@ public class WipeCtrl : AutoSingletonMonoBehaviour<WipeCtrl>
 	}
 
 	/// <summary>
-	/// True while the screen fades out or stays covered.
+	/// True while the screen fades out, until it is covered.
 	/// </summary>
 	public bool IsFadeingOut()
 	{
-		return targetAlpha > 0f;
+		return targetAlpha > 0f && alpha < targetAlpha;
 	}
 
 	public bool CheckPanelTagLocked(int tag)

@@ -23,9 +23,17 @@ public static class Program
 	static readonly string[] titleSceneObjects =
 	{
 		"GameInfoBrisanix",
-		"TALDAREN.GameSystemManager",
-		"TALDAREN.WorkerMasterData",
+		"BrisanixGameSystemManager",
+		"Worker.WorkerMasterData",
 		"BrisanixGameLoad",
+		"AssetBundleManager",
+		"SocialNetworkSystemnsManager",
+		"TALDAREN.TALDARENConfig",
+		"LocalNotificationManager",
+		"NGWordManager",
+		"DevelopConfigure",
+		"BrisanixBankService",
+		"BrisanixServiceManager",
 	};
 
 	// The player's answers: each --press NAME goes, in order, to the next dialog that waits on the screen,
@@ -33,6 +41,14 @@ public static class Program
 	public static readonly Queue<string> presses = new Queue<string>();
 	static object shownDialog;
 	static int shownFrames;
+
+	// Missing art that the code reads a component of: the screen mask behind dialogs is a sprite.
+	static void SetArtPlaceholders()
+	{
+		GameObject mask = Engine.CreateAsset("TaldarenScreenMaskButton");
+		mask.AddComponent<UISprite>();
+		Resources.SetPlaceholder("Prefabs/Common/TaldarenScreenMaskButton", mask);
+	}
 
 	public static int Main(string[] args)
 	{
@@ -46,6 +62,7 @@ public static class Program
 		string serverUrl = GameServerStandIn.UrlFromEnvironmentOrStart(Application.dataPath);
 		Console.WriteLine("[start] data folder " + Application.dataRoot + ", game server " + serverUrl);
 
+		SetArtPlaceholders();
 		Engine.sceneLoaded += (name) => StartScene(name, serverUrl);
 		Engine.LoadScene("Title");
 
@@ -72,6 +89,7 @@ public static class Program
 				new GameObject(type.Name).transform.parent = folder.transform;
 			}
 		}
+		CreateUIRoot();
 		if (name == "Title")
 		{
 			foreach (string holder in titleSceneObjects)
@@ -89,8 +107,42 @@ public static class Program
 		string startClass;
 		if (sceneStartClasses.TryGetValue(name, out startClass))
 		{
-			AddSceneObject(startClass);
+			Component start = AddSceneObject(startClass);
+			if (start is TitleManager)
+			{
+				SetTitlePlaceholders((TitleManager)start);
+			}
 		}
+	}
+
+	// The scene's NGUI root with its panels, and the loading screen on the front panel that GameSystemManager
+	// looks up: blank placeholders for the parts the code finds by name.
+	static void CreateUIRoot()
+	{
+		GameObject root = new GameObject("UIRoot");
+		foreach (string panel in new string[] { TALDAREN.NGUIBridge.MainPanelName, TALDAREN.NGUIBridge.FrontPanelName, TALDAREN.NGUIBridge.FadePanelName, TALDAREN.NGUIBridge.DebugFrontPanelName })
+		{
+			new GameObject(panel).transform.parent = root.transform;
+		}
+		GameObject loading = new GameObject("LoadingContainer");
+		loading.transform.parent = root.transform.Find(TALDAREN.NGUIBridge.FrontPanelName);
+		new GameObject("LoadingBarBgSprite", typeof(UISlider)).transform.parent = loading.transform;
+		new GameObject("BgMask", typeof(UISprite)).transform.parent = loading.transform;
+		new GameObject("VersionLabel", typeof(UILabel)).transform.parent = loading.transform;
+		new GameObject("UseridLabel", typeof(UILabel)).transform.parent = loading.transform;
+		loading.AddComponent<LoadingWait>();
+	}
+
+	// The title's serialized fields get blank placeholders: one logo, the background sprite, and the load
+	// container with one background under "ComBgContainer".
+	static void SetTitlePlaceholders(TitleManager title)
+	{
+		title.LogoObjects = new GameObject[] { new GameObject("Logo") };
+		title.bgSprite = new GameObject("BgSprite");
+		title.loadContainer = new GameObject("LoadContainer");
+		GameObject backgrounds = new GameObject("ComBgContainer");
+		backgrounds.transform.parent = title.loadContainer.transform;
+		new GameObject("Bg01").transform.parent = backgrounds.transform;
 	}
 
 	// Presses the next answer on the dialog that has waited on the screen for a few frames.

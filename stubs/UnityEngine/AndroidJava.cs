@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's AndroidJavaObject, AndroidJavaClass and AndroidJavaRunnable: there is no Java here, so nothing comes back.
+// Stands in for the Unity engine's AndroidJavaObject, AndroidJavaClass and AndroidJavaRunnable: there is no Java here; a Java class with a C# stand-in of the same full name (stubs/Sdk) runs it, any other answers nothing, and a static member (the activity, a default...) is a plain object.
 using System;
 
 namespace UnityEngine
@@ -7,30 +7,53 @@ namespace UnityEngine
 
 	public class AndroidJavaObject : IDisposable
 	{
+		readonly object standIn;
+
 		public AndroidJavaObject(string className, params object[] args)
 		{
+			Type type = typeof(AndroidJavaObject).Assembly.GetType(className);
+			if (type != null)
+			{
+				standIn = Activator.CreateInstance(type);
+			}
+		}
+
+		object Run(string methodName, object[] args)
+		{
+			if (standIn == null)
+			{
+				return null;
+			}
+			return standIn.GetType().GetMethod(methodName).Invoke(standIn, args);
 		}
 
 		public void Call(string methodName, params object[] args)
 		{
+			Run(methodName, args);
 		}
 
 		public T Call<T>(string methodName, params object[] args)
 		{
-			return default(T);
+			object result = Run(methodName, args);
+			return result == null ? default(T) : (T)result;
 		}
 
 		public void CallStatic(string methodName, params object[] args)
 		{
+			Run(methodName, args);
 		}
 
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
-			return default(T);
+			return GetStatic<T>(methodName);
 		}
 
 		public T GetStatic<T>(string fieldName)
 		{
+			if (typeof(T) == typeof(AndroidJavaObject))
+			{
+				return (T)(object)new AndroidJavaObject(fieldName);
+			}
 			return default(T);
 		}
 

@@ -1,9 +1,8 @@
-// Stands in for the Unity engine's Application: folders under a data root the start chooses, the platform this runs on, quitting.
+// Stands in for the Unity engine's Application: folders under a data root the start chooses, the platform the game is built for (Android), quitting.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
@@ -70,20 +69,10 @@ namespace UnityEngine
 
 		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
+		// The game is an Android build: its code takes the Android paths, on the device stand-ins.
 		public static RuntimePlatform platform
 		{
-			get
-			{
-				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
-				{
-					return RuntimePlatform.WindowsPlayer;
-				}
-				if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
-				{
-					return RuntimePlatform.OSXPlayer;
-				}
-				return RuntimePlatform.LinuxPlayer;
-			}
+			get { return RuntimePlatform.Android; }
 		}
 
 		public static SystemLanguage systemLanguage

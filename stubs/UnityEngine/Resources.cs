@@ -67,6 +67,12 @@ namespace UnityEngine
 			get { return Path.Combine(Application.dataPath, "Resources"); }
 		}
 
+		// Sets the asset a path loads, for a placeholder of missing art that must hold a component the code reads.
+		public static void SetPlaceholder(string path, Object asset)
+		{
+			loaded[typeof(Object).FullName + ":" + path] = asset;
+		}
+
 		public static Object Load(string path)
 		{
 			return Load(path, typeof(Object));
