@@ -28,8 +28,6 @@ public class BrisanixJobManager : TALDAREN.Singleton<BrisanixJobManager>
 		classLv = new int[maxJobType + 1];
 		newUnlockJobs.Clear();
 		isInitialized = false;
-		UpdateJobState();
-		isInitialized = true;
 	}
 
 	public JobMaster GetJobInfo(int jobID)
@@ -94,7 +92,8 @@ public class BrisanixJobManager : TALDAREN.Singleton<BrisanixJobManager>
 			{
 				continue;
 			}
-			// Levels opened after the first computation are reported once as new jobs.
+			// Levels opened after the first computation (once the player's skills are set) are reported once as
+			// new jobs.
 			if (isInitialized)
 			{
 				for (int openLv = classLv[jobType] + 1; openLv <= lv; openLv++)
@@ -104,6 +103,7 @@ public class BrisanixJobManager : TALDAREN.Singleton<BrisanixJobManager>
 			}
 			classLv[jobType] = lv;
 		}
+		isInitialized = true;
 	}
 
 	public int[] GetNewUnlockJobs()

@@ -34,6 +34,8 @@ public static class Program
 		"DevelopConfigure",
 		"BrisanixBankService",
 		"BrisanixServiceManager",
+		"BrisanixSoundManager",
+		"TaldarenOverride",
 	};
 
 	// The player's answers: each --press NAME goes, in order, to the next dialog that waits on the screen,
