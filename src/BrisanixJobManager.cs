@@ -28,10 +28,6 @@ public class BrisanixJobManager : TALDAREN.Singleton<BrisanixJobManager>
 		classLv = new int[maxJobType + 1];
 		newUnlockJobs.Clear();
 		isInitialized = false;
-		// The title's loader sets up jobs before skills, and the job state reads the skill catalogue.
-		BrisanixSkillManager.instance.Initialize();
-		UpdateJobState();
-		isInitialized = true;
 	}
 
 	public JobMaster GetJobInfo(int jobID)
@@ -96,7 +92,8 @@ public class BrisanixJobManager : TALDAREN.Singleton<BrisanixJobManager>
 			{
 				continue;
 			}
-			// Levels opened after the first computation are reported once as new jobs.
+			// Levels opened after the first computation (once the player's skills are set) are reported once as
+			// new jobs.
 			if (isInitialized)
 			{
 				for (int openLv = classLv[jobType] + 1; openLv <= lv; openLv++)
@@ -106,6 +103,7 @@ public class BrisanixJobManager : TALDAREN.Singleton<BrisanixJobManager>
 			}
 			classLv[jobType] = lv;
 		}
+		isInitialized = true;
 	}
 
 	public int[] GetNewUnlockJobs()
