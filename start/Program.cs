@@ -45,7 +45,7 @@ public static class Program
 	static int shownFrames;
 
 	// Missing art that the code reads a component of: the screen mask behind dialogs is a sprite.
-	static void SetArtPlaceholders()
+	public static void SetArtPlaceholders()
 	{
 		GameObject mask = Engine.CreateAsset("TaldarenScreenMaskButton");
 		mask.AddComponent<UISprite>();
