@@ -7,7 +7,7 @@ using System;
 public static class TypeExtentions
 {
 	/// <summary>
-	/// 送信前: 列挙型と符号なし・小さい整数は int に、ベクトルと回転は float 配列にする
+	/// 送信前: 列挙型と符号なし・小さい整数は int にする (ベクトルと回転は Photon がそのまま送り、自分宛ての RPC もそのまま受ける)
 	/// </summary>
 	public static object ConvertBeforRPC(this object value)
 	{
@@ -22,16 +22,6 @@ public static class TypeExtentions
 		if (value is uint || value is ushort || value is sbyte || value is char)
 		{
 			return Convert.ToInt32(value);
-		}
-		if (value is Vector3)
-		{
-			Vector3 v = (Vector3)value;
-			return new float[] { v.x, v.y, v.z };
-		}
-		if (value is Quaternion)
-		{
-			Quaternion q = (Quaternion)value;
-			return new float[] { q.x, q.y, q.z, q.w };
 		}
 		return value;
 	}
