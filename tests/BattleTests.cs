@@ -73,5 +73,38 @@ namespace Game.Tests
 			Assert.Equal(new Vector3(1f, 0f, 2f), actor.transform.position);
 			Assert.Equal(0f, actor.transform.eulerAngles.y, 2);
 		}
+
+		static CharacterStatus MakeFighter(string name, CommonDefine.EquipAttribute attribute, int attributeValue)
+		{
+			GameObject go = new GameObject(name);
+			go.AddComponent<PhotonView>().viewID = PhotonNetwork.AllocateViewID();
+			CharacterStatus status = go.AddComponent<CharacterStatus>();
+			status.isType = CommonDefine.UnitType.Player;
+			status._Power = 100;
+			status._defence = 10;
+			status._MaxHP = 5000;
+			status._HP = 4000;
+			status.weaponAttribute = attribute;
+			status.bodyAttribute = attribute;
+			status.weaponAttributeValue = attributeValue;
+			status.armorAttributeValue = attributeValue;
+			return status;
+		}
+
+		[Fact]
+		public void DamageFollowsTheElementCycleLessTheTargetsDefence()
+		{
+			new GameObject("glow").AddComponent<GlowSymbolTrapManager>();
+			CharacterStatus fire = MakeFighter("fire", CommonDefine.EquipAttribute.Fire, 2);
+			AttackInfo attack = new AttackInfo();
+
+			int neutral = DamageUtil.CalcDamage(attack, fire, MakeFighter("plain", CommonDefine.EquipAttribute.NORMAL, 0)).damage;
+			int strong = DamageUtil.CalcDamage(attack, fire, MakeFighter("forest", CommonDefine.EquipAttribute.Forest, 3)).damage;
+			int weak = DamageUtil.CalcDamage(attack, fire, MakeFighter("water", CommonDefine.EquipAttribute.Water, 3)).damage;
+
+			Assert.InRange(neutral, 90, 92);
+			Assert.InRange(strong, 290, 292);
+			Assert.InRange(weak, 60, 62);
+		}
 	}
 }
