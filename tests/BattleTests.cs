@@ -7,18 +7,17 @@ namespace Game.Tests
 	public class BattleTests : IDisposable
 	{
 		readonly PhotonView launcherView;
-		readonly GameObject arrowPrefab;
 
 		public BattleTests()
 		{
 			Engine.Reset();
 			GameObject info = new GameObject("GameInfo");
 			info.AddComponent<GameInfoBrisanix>().roomID = "room1";
-			PhotonNetwork.ConnectToMaster("127.0.0.1", 5055, "app", GameInfoBrisanix.PhotonVersion);
+			PhotonNetwork.ConnectToBestCloudServer(GameInfoBrisanix.PhotonVersion);
 			PhotonNetwork.CreateRoom("room1");
 			new GameObject("RPCManager").AddComponent<RPCManager>().photonView.viewID = 1;
 
-			arrowPrefab = Engine.CreateAsset("arrow");
+			GameObject arrowPrefab = Engine.CreateAsset("arrow");
 			arrowPrefab.AddComponent<Projectile>().speed = 3f;
 			GameObject archer = new GameObject("archer");
 			archer.transform.position = new Vector3(1f, 0f, 2f);
