@@ -1,0 +1,77 @@
+using System.IO;
+using InGameStore.Protocol;
+using Newtonsoft.Json;
+using TALDAREN;
+using TALDAREN.Logic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class CoreJobsTests
+	{
+		public CoreJobsTests()
+		{
+			Engine.Reset();
+			Application.SetDataRoot(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-corejobs"));
+		}
+
+		[Fact]
+		public void DialogManagerExecHandsBackThePressedButton()
+		{
+			Program.StartScene("Test", null);
+			new GameObject(NGUIBridge.WipeFadePanelName).transform.parent = WipeCtrl.instance.transform;
+			NGUIBridge.CacheMainPanel();
+			BrisanixYesNoDialogS dialog = new BrisanixYesNoDialogS("title", "message");
+			string pressed = null;
+			GameObject runner = new GameObject("runner");
+			runner.AddComponent<CoroutineRunner>().StartCoroutine(DialogManager.instance.Exec(dialog, false, button => pressed = button));
+			Assert.True(Engine.StepUntil(() => DialogManager.instance.isActive, 60));
+			Engine.Step(0.1f);
+			Assert.Null(pressed);
+
+			dialog.OnClick("CancelButton");
+			Assert.True(Engine.StepUntil(() => pressed != null, 10));
+
+			Assert.Equal("CancelButton", pressed);
+			Assert.False(DialogManager.instance.isActive);
+		}
+
+		[Fact]
+		public void LocalizeManagerFillsInArgumentsAndGivesBackAMissingKey()
+		{
+			LocalizeManager.language = "English";
+
+			Assert.Equal("Downloading data (3/7)...", LocalizeManager.Get("Loading_Conf_002", 3, 7));
+			Assert.Equal("No_Such_Key_001", LocalizeManager.Get("No_Such_Key_001", 3));
+		}
+
+		[Fact]
+		public void StoreRefusesThePurchaseAndLeavesTheGemsAlone()
+		{
+			Program.StartScene("Test", null);
+			new GameObject("WorkerMasterData").AddComponent<Worker.WorkerMasterData>().Setup(
+				JsonConvert.DeserializeObject<MasterDataResponse>(File.ReadAllText(Path.Combine(Application.dataPath, "masterdata.json"))));
+			BrisanixShopManager.instance.Initialize();
+			BrisanixLogicPlayerData player = new BrisanixLogicPlayerData();
+			player.AddGem(GemType.Buy, 30);
+			LogicDataBase.instance.SetPlayerData(player);
+			RequestProductData.Response.Product product = new RequestProductData.Response.Product();
+			product.productIdentifier = "gem_500";
+			product.currencyCode = "USD";
+			InGameStoreServiceAndroid.SetPaidForTest(false, product);
+			Assert.NotNull(BrisanixServiceManager.instance);
+			Engine.Step(0.02f);
+			InGameStoreProcess.Result opened = null;
+			InGameStoreProcess.Result bought = null;
+
+			InGameStoreProcess.instance.OnShopOpened(result => opened = result);
+			Assert.Equal(InGameStoreProcess.ErrorCode.Error_RefusePayment, opened.code);
+			InGameStoreProcess.instance.Buy(3, "gem_500", result => bought = result);
+			InGameStoreServiceAndroid.SetPaidForTest(false);
+
+			Assert.NotEqual(InGameStoreProcess.ErrorCode.Success, bought.code);
+			Assert.Equal(30, player.GetGem());
+		}
+	}
+}
