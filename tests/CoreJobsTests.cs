@@ -19,6 +19,7 @@ namespace Game.Tests
 		[Fact]
 		public void DialogManagerExecHandsBackThePressedButton()
 		{
+			Program.SetArtPlaceholders();
 			Program.StartScene("Test", null);
 			new GameObject(NGUIBridge.WipeFadePanelName).transform.parent = WipeCtrl.instance.transform;
 			NGUIBridge.CacheMainPanel();

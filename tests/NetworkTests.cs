@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using Newtonsoft.Json;
+using TALDAREN;
 using GameServer.Protocol;
 using TALDAREN.Network;
 using UnityEngine;
@@ -77,6 +80,25 @@ namespace Game.Tests
 
 			Assert.True(WaitFor(() => Engine.quitRequested));
 			Assert.False(answered);
+		}
+
+		[Fact]
+		public void LoginProcessCreatesTheUserAndKeepsItsLoginIdAndToken()
+		{
+			UserSetting.userID = string.Empty;
+			UserSetting.authenticityToken = string.Empty;
+			new GameObject("GameInfoBrisanix").AddComponent<GameInfoBrisanix>();
+			new GameObject("WorkerMasterData").AddComponent<Worker.WorkerMasterData>().Setup(
+				JsonConvert.DeserializeObject<MasterDataResponse>(File.ReadAllText(Path.Combine(Application.dataPath, "masterdata.json"))));
+			Assert.NotNull(BrisanixServiceManager.instance);
+			Engine.Step(0.02f);
+			new GameObject("runner").AddComponent<CoroutineRunner>().StartCoroutine(
+				UserLoginProcess.instance.Exec(null, "player", 0, 0, 0, 0, 0, BrisanixJobType.Figter, 0, null));
+
+			Assert.True(WaitFor(() => UserSetting.isLogin()));
+			Assert.Equal("standin-user-1", UserSetting.userID);
+			Assert.Equal("standin-token-1", UserSetting.authenticityToken);
+			Assert.Equal(1u, UserSetting.loginID);
 		}
 	}
 }
