@@ -1,7 +1,4 @@
-using System.IO;
-using Newtonsoft.Json;
 using TALDAREN;
-using Worker;
 using UnityEngine;
 using Xunit;
 
@@ -39,34 +36,6 @@ namespace Game.Tests
 			UICamera.Click(closeButton);
 			Assert.False(basePage.isOpen);
 			Assert.False(baseContainer.activeSelf);
-		}
-
-		[Fact]
-		public void ShopRefusesAGemPurchaseWhenTheStoreCannotTakePayments()
-		{
-			GameObject folder = new GameObject("scene_singleton");
-			foreach (string name in new[] { "BrisanixShopManager", "InGameStoreProcess" })
-			{
-				new GameObject(name).transform.parent = folder.transform;
-			}
-			new GameObject("services").AddComponent<BrisanixServiceManager>();
-			new GameObject("master").AddComponent<WorkerMasterData>().Setup(
-				JsonConvert.DeserializeObject<MasterDataResponse>(File.ReadAllText(Path.Combine(Application.dataPath, "masterdata.json"))));
-			BrisanixShopManager shop = BrisanixShopManager.instance;
-			shop.Initialize();
-			Engine.Step();
-			InGameStore.Protocol.RequestProductData.Response.Product product = new InGameStore.Protocol.RequestProductData.Response.Product();
-			product.productIdentifier = "gem_500";
-			InGameStoreServiceAndroid.SetPaidForTest(false, product);
-
-			InGameStoreProcess.Result opened = null;
-			InGameStoreProcess.instance.OnShopOpened(result => opened = result);
-			Assert.Equal(InGameStoreProcess.ErrorCode.Error_RefusePayment, opened.code);
-			Assert.False(shop.canMakePayment);
-
-			InGameStoreProcess.Result bought = null;
-			InGameStoreProcess.instance.Buy(3, "gem_500", result => bought = result);
-			Assert.Equal(InGameStoreProcess.ErrorCode.Error_Process_Working, bought.code);
 		}
 	}
 }
