@@ -9,8 +9,8 @@ public class CommonDefine
 	public const string MasterDataFileName = "masterdata.json.gz";
 
 	/// <summary>床1枚あたりのグリッド数</summary>
-	public const int FLOOR_GRID_WIDTH = 12;
-	public const int FLOOR_GRID_HEIGHT = 12;
+	public const int FLOOR_GRID_WIDTH = 19;
+	public const int FLOOR_GRID_HEIGHT = 19;
 
 	public enum UnitType
 	{
