@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -38,6 +40,27 @@ namespace Game.Tests
 			{
 				File.Delete(Path.Combine(DevelopFileSave.SavePath, fileName));
 			}
+		}
+
+		[Fact]
+		public void OptionPageBackgroundButtonReachesTheOperator()
+		{
+			Engine.Reset();
+			GameObject folder = new GameObject("scene_singleton");
+			new GameObject("DebugBattleCheckOperator").transform.parent = folder.transform;
+			DebugBattleCheckOperator battleCheck = DebugBattleCheckOperator.instance;
+			GameObject background = new GameObject("Background3D");
+			typeof(DebugBattleCheckOperator).GetField("m_3DBackgroundObjects", BindingFlags.NonPublic | BindingFlags.Instance)
+				.SetValue(battleCheck, new GameObject[] { background });
+
+			new DebugBattlePageOption();
+			Button button = Array.Find(UnityEngine.Object.FindObjectsOfType<Button>(), b => b.name == "Background");
+			button.Press();
+
+			Assert.False(background.activeSelf);
+			Assert.False(battleCheck.IsActive3DBackfround());
+			button.Press();
+			Assert.True(background.activeSelf);
 		}
 	}
 }
