@@ -41,6 +41,7 @@ public static class Program
 	// The player's answers: each --press NAME goes, in order, to the next dialog that waits on the screen,
 	// as the button of that name (the dialogs' art is not here, so there is nothing to click on).
 	public static readonly Queue<string> presses = new Queue<string>();
+	static readonly FieldInfo activeDialogField = typeof(TALDAREN.DialogManager).GetField("activeDialog", BindingFlags.NonPublic | BindingFlags.Instance);
 	static object shownDialog;
 	static int shownFrames;
 
@@ -100,12 +101,7 @@ public static class Program
 			}
 		}
 		// The client is pointed at this machine's server in every scene (the connector is the scene's).
-		Type connectorType = typeof(Program).Assembly.GetType("TALDAREN.Network.NetworkConnector");
-		if (connectorType != null)
-		{
-			object connector = connectorType.BaseType.GetProperty("instance").GetValue(null);
-			connectorType.GetField("overrideUrl").SetValue(connector, serverUrl);
-		}
+		TALDAREN.Network.NetworkConnector.instance.overrideUrl = serverUrl;
 		string startClass;
 		if (sceneStartClasses.TryGetValue(name, out startClass))
 		{
@@ -150,9 +146,8 @@ public static class Program
 	// Presses the next answer on the dialog that has waited on the screen for a few frames.
 	public static void AnswerDialog()
 	{
-		Type managerType = typeof(Program).Assembly.GetType("TALDAREN.DialogManager");
-		object manager = managerType == null ? null : UnityEngine.Object.FindObjectOfType(managerType);
-		object dialog = manager == null ? null : managerType.GetField("activeDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+		TALDAREN.DialogManager manager = UnityEngine.Object.FindObjectOfType<TALDAREN.DialogManager>();
+		object dialog = manager == null ? null : activeDialogField.GetValue(manager);
 		if (dialog != shownDialog)
 		{
 			shownDialog = dialog;
@@ -163,7 +158,7 @@ public static class Program
 		if (dialog == null || presses.Count == 0 || ++shownFrames < 10) return;
 		string button = presses.Dequeue();
 		Console.WriteLine("[start] pressed " + button);
-		dialog.GetType().GetMethod("OnClick", new Type[] { typeof(string) }).Invoke(dialog, new object[] { button });
+		((TALDAREN.DialogManager.DialogBase)dialog).OnClick(button);
 	}
 
 	static bool IsSceneSingleton(Type type)
