@@ -436,7 +436,7 @@ public class EditFloorProcess : TALDAREN.SingletonMonoBehaviour<EditFloorProcess
 				{
 					var master = Worker.WorkerMasterData.instance.buildingMaster[logicUnit.unitType];
 					// A level of 0 is shown with the level 1 prefab.
-					unitPath = new TALDAREN.Logic.LogicUnitInfo(master).GetPrefabName((logicUnit.lv == 0)? 1 : logicUnit.lv);				
+					unitPath = master.GetPrefabName((logicUnit.lv == 0)? 1 : logicUnit.lv);				
 				}
 				else
 				{
