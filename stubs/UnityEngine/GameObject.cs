@@ -63,8 +63,6 @@ namespace UnityEngine
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 
-		public bool GetActive() { return activeInHierarchy; }
-
 		public bool activeInHierarchy
 		{
 			get
