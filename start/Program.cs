@@ -117,7 +117,8 @@ public static class Program
 	// looks up: blank placeholders for the parts the code finds by name.
 	static void CreateUIRoot()
 	{
-		GameObject root = new GameObject("UIRoot");
+		GameObject root = new GameObject("UIRoot", typeof(UIRoot));
+		root.tag = "UIRoot";
 		foreach (string panel in new string[] { TALDAREN.NGUIBridge.MainPanelName, TALDAREN.NGUIBridge.FrontPanelName, TALDAREN.NGUIBridge.FadePanelName, TALDAREN.NGUIBridge.DebugFrontPanelName })
 		{
 			new GameObject(panel).transform.parent = root.transform;
