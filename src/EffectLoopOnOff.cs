@@ -8,13 +8,7 @@ public class EffectLoopOnOff : MonoBehaviour
 	// 一回だけ再生するときの長さ(秒)
 	public float onePlayTime = 1.0f;
 
-	private bool isOn = true;
 	private float onePlayRemain;
-
-	public bool IsOn
-	{
-		get { return isOn; }
-	}
 
 	/// <summary>
 	/// ループ再生を始める
@@ -58,7 +52,6 @@ public class EffectLoopOnOff : MonoBehaviour
 
 	private void SetEmit(bool on)
 	{
-		isOn = on;
 		foreach (Transform child in transform)
 		{
 			child.gameObject.SetActive(on);

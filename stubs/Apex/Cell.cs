@@ -27,11 +27,6 @@ namespace Apex.WorldGeometry
 
 		public bool isPermanentlyBlocked { get; set; }
 
-		public bool hasDynamicObstacle
-		{
-			get { return _dynamicObstacles.Count > 0; }
-		}
-
 		public void AddDynamicObstacle(IDynamicObstacle obstacle)
 		{
 			_dynamicObstacles.Add(obstacle);

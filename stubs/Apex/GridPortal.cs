@@ -47,11 +47,6 @@ namespace Apex.WorldGeometry
 			return exclusiveTo == AttributeMask.None || (exclusiveTo & attributes) != 0;
 		}
 
-		public bool IsConnectedTo(GridPortal other)
-		{
-			return _connected.Contains(other);
-		}
-
 		public void ConnectPortal(GridPortal other)
 		{
 			_connected.Add(other);

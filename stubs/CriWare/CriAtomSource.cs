@@ -19,7 +19,6 @@ public class CriAtomSource : MonoBehaviour
 	private static uint nextPlaybackId = 1;
 
 	public string cueSheet;
-	public string cueName;
 	public float volume = 1f;
 	public bool loop;
 	public bool use3dPositioning = true;

@@ -91,14 +91,6 @@ public static class GameServerStandIn
 		}
 	}
 
-	public static void ClearErrors()
-	{
-		lock (errors)
-		{
-			errors.Clear();
-		}
-	}
-
 	static void Serve(HttpListener running)
 	{
 		while (running.IsListening)

@@ -33,10 +33,4 @@ namespace AnimationOrTween
 		IgnoreDisabledState,
 	}
 
-	public enum DisableCondition
-	{
-		DisableAfterReverse = -1,
-		DoNotDisable = 0,
-		DisableAfterForward = 1,
-	}
 }

@@ -113,14 +113,6 @@ public class UIButtonColor : MonoBehaviour
 		}
 	}
 
-	protected virtual void OnDragOut()
-	{
-		if (isEnabled)
-		{
-			SetState(State.Normal, false);
-		}
-	}
-
 	public virtual void SetState(State state, bool instant)
 	{
 		if (!mInitDone)

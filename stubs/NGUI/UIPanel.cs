@@ -3,21 +3,11 @@ using UnityEngine;
 
 public class UIPanel : UIRect
 {
-	public enum Clipping
-	{
-		None,
-		TextureMask,
-		SoftClip,
-		ConstrainButDontClip,
-	}
-
 	[SerializeField] float mAlpha = 1f;
 	[SerializeField] int mDepth = 0;
 	[SerializeField] Vector2 mClipOffset = Vector2.zero;
 	// center x, center y, width, height of the view (a 1280x720 screen when the panel does not clip).
 	[SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 1280f, 720f);
-
-	public Clipping clipping = Clipping.None;
 
 	public override float alpha
 	{

@@ -14,7 +14,6 @@ public class UIPlayTween : MonoBehaviour
 	public bool resetOnPlay = false;
 	public bool resetIfDisabled = false;
 	public EnableCondition ifDisabledOnPlay = EnableCondition.DoNothing;
-	public DisableCondition disableWhenFinished = DisableCondition.DoNotDisable;
 	public bool includeChildren = false;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 

@@ -164,11 +164,6 @@ public abstract class UITweener : MonoBehaviour
 		EventDelegate.Add(onFinished, del);
 	}
 
-	public void RemoveOnFinished(EventDelegate del)
-	{
-		EventDelegate.Remove(onFinished, del);
-	}
-
 	protected virtual void OnDisable()
 	{
 		mStarted = false;

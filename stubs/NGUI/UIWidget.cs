@@ -31,7 +31,6 @@ public class UIWidget : UIRect
 
 	public bool autoResizeBoxCollider = false;
 	public AspectRatioSource keepAspectRatio = AspectRatioSource.Free;
-	public float aspectRatio = 1f;
 
 	public Color color
 	{

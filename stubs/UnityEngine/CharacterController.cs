@@ -26,12 +26,6 @@ namespace UnityEngine
 			return CollisionFlags.Below;
 		}
 
-		public bool SimpleMove(Vector3 speed)
-		{
-			speed.y = 0f;
-			Move(speed * Time.deltaTime);
-			return isGrounded;
-		}
 	}
 
 	public class ControllerColliderHit

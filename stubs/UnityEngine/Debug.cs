@@ -14,9 +14,6 @@ namespace UnityEngine
 
 	public class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
-		public static bool developerConsoleVisible { get; set; }
-
 		static void Write(LogType type, string message)
 		{
 			string prefix;
@@ -53,7 +50,6 @@ namespace UnityEngine
 		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Text(message)); }
 		public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
 		public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, Text(message)); }
-		public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, string.Format(format, args)); }
 
 		// Nothing is drawn: there is no renderer.
 		public static void DrawLine(Vector3 start, Vector3 end) { }
@@ -65,6 +61,5 @@ namespace UnityEngine
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 		public static void Break() { }
-		public static void ClearDeveloperConsole() { }
 	}
 }

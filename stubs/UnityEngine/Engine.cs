@@ -65,18 +65,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static int RootSiblingIndex(Transform t)
-		{
-			int i = 0;
-			foreach (GameObject go in SceneGameObjects())
-			{
-				if (go.m_Transform.m_Parent != null) continue;
-				if (go.m_Transform == t) return i;
-				i++;
-			}
-			return 0;
-		}
-
 		// A GameObject outside the scene (a loaded prefab): no messages, not found by Find; Instantiate makes scene copies.
 		// With a parent, it becomes a child of that (asset) object.
 		public static GameObject CreateAsset(string name, Transform parent = null)

@@ -7,8 +7,6 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) return null;
@@ -57,6 +55,5 @@ namespace UnityEngine
 		public bool IsInvoking() { return Invoker.IsInvoking(this, null); }
 		public bool IsInvoking(string methodName) { return Invoker.IsInvoking(this, methodName); }
 
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -40,18 +40,6 @@ namespace UnityEngine
 		public void Normalize() { this = Normalize(this); }
 		public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
 		public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
-		public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
-		public void SetEulerAngles(Vector3 euler) { this = Euler(euler); }
-
-		public void ToAngleAxis(out float angle, out Vector3 axis)
-		{
-			Quaternion q = Normalize(this);
-			if (q.w < 0f) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-			angle = 2f * (float)Math.Acos(Mathf.Clamp(q.w, -1f, 1f)) * Mathf.Rad2Deg;
-			float s = (float)Math.Sqrt(1f - q.w * q.w);
-			if (s < 1E-04f) axis = Vector3.right;
-			else axis = new Vector3(q.x / s, q.y / s, q.z / s);
-		}
 
 		public static Quaternion Normalize(Quaternion q)
 		{

@@ -24,13 +24,9 @@ namespace UnityEngine
 		public static float deltaTime { get { return s_deltaTime; } }
 		public static float unscaledTime { get { return s_unscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
-		public static float smoothDeltaTime { get { return s_frameDeltaTime; } }
 		public static float fixedTime { get { return s_fixedTime; } }
 		public static float timeSinceLevelLoad { get { return s_time - s_levelLoadTime; } }
 		public static int frameCount { get { return s_frameCount; } }
-		public static bool inFixedTimeStep { get { return s_inFixedTimeStep; } }
-		public static float maximumDeltaTime = 0.3333333f;
-		public static int captureFramerate;
 
 		// Wall-clock time since start plus every stepped frame, so it moves both inside a frame and between frames.
 		public static float realtimeSinceStartup

@@ -101,13 +101,6 @@ namespace UnityEngine
 				return m_Parent != null ? m_Parent.localToWorldMatrix * local : local;
 			}
 		}
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
-		}
 
 		// Points and directions.
 		static Vector3 SafeDivide(Vector3 v, Vector3 s)
@@ -175,13 +168,6 @@ namespace UnityEngine
 		{
 			if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 
 		public void LookAt(Transform target) { if (target != null) LookAt(target.position, Vector3.up); }
@@ -283,12 +269,6 @@ namespace UnityEngine
 				c.SetParent(null, true);
 		}
 
-		public int GetSiblingIndex()
-		{
-			if (m_Parent != null) return m_Parent.m_Children.IndexOf(this);
-			return Engine.RootSiblingIndex(this);
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if (m_Parent == null) return;
@@ -296,9 +276,6 @@ namespace UnityEngine
 			list.Remove(this);
 			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
 		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { if (m_Parent != null) SetSiblingIndex(m_Parent.m_Children.Count - 1); }
 
 		public IEnumerator GetEnumerator()
 		{

@@ -192,14 +192,6 @@ namespace TALDAREN.Logic
 			}
 		}
 
-		protected string prefabName
-		{
-			get
-			{
-				return master.prefabs;
-			}
-		}
-
 		/// <summary>
 		/// 不動産であるかどうか
 		/// </summary>
@@ -564,16 +556,6 @@ namespace TALDAREN.Logic
 				return true;
 
 			return false;
-		}
-
-		public virtual string GetPrefabName(int lv)
-		{
-			string prefabName = "Buildings/" + this.prefabName;
-			// The "[level]" token is replaced with the level padded to two digits, so level 3
-			// becomes "03".
-			prefabName = prefabName.Replace("[level]", string.Format("{0:D2}", lv));
-
-			return prefabName;
 		}
 	}
 }
