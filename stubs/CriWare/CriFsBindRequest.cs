@@ -7,11 +7,6 @@ public class CriFsBindRequest
 	public uint bindId;
 	public string error;
 
-	public bool isDone
-	{
-		get { return true; }
-	}
-
 	public IEnumerator WaitForDone(MonoBehaviour mb)
 	{
 		yield break;

@@ -23,15 +23,6 @@ public class EventDelegate
 		Set(call);
 	}
 
-	public EventDelegate(MonoBehaviour target, string methodName)
-	{
-		Set(target, methodName);
-	}
-
-	public MonoBehaviour target { get { return mTarget; } }
-
-	public string methodName { get { return mMethodName; } }
-
 	public bool isValid
 	{
 		get
@@ -44,31 +35,11 @@ public class EventDelegate
 		}
 	}
 
-	public bool isEnabled
-	{
-		get
-		{
-			if (mCachedCallback != null)
-			{
-				MonoBehaviour mb = mCachedCallback.Target as MonoBehaviour;
-				return mb == null || (object)mb == null || mb.enabled;
-			}
-			return mTarget != null && mTarget.enabled;
-		}
-	}
-
 	void Set(Callback call)
 	{
 		mCachedCallback = call;
 		mTarget = call != null ? call.Target as MonoBehaviour : null;
 		mMethodName = call != null ? call.Method.Name : null;
-	}
-
-	public void Set(MonoBehaviour target, string methodName)
-	{
-		mCachedCallback = null;
-		mTarget = target;
-		mMethodName = methodName;
 	}
 
 	public bool Execute()
@@ -217,24 +188,6 @@ public class EventDelegate
 		return del;
 	}
 
-	public static void Add(List<EventDelegate> list, EventDelegate ev)
-	{
-		Add(list, ev, ev != null && ev.oneShot);
-	}
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)
-	{
-		if (list == null || ev == null)
-		{
-			return;
-		}
-		if (!list.Contains(ev))
-		{
-			ev.oneShot = oneShot;
-			list.Add(ev);
-		}
-	}
-
 	public static bool Remove(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null)
@@ -252,8 +205,4 @@ public class EventDelegate
 		return false;
 	}
 
-	public static bool Remove(List<EventDelegate> list, EventDelegate ev)
-	{
-		return list != null && list.Remove(ev);
-	}
 }

@@ -3,22 +3,6 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	// Adds an empty child object with the parent's layer.
-	public static GameObject AddChild(this GameObject parent)
-	{
-		GameObject go = new GameObject();
-		if (parent != null)
-		{
-			Transform t = go.transform;
-			t.parent = parent.transform;
-			t.localPosition = Vector3.zero;
-			t.localRotation = Quaternion.identity;
-			t.localScale = Vector3.one;
-			go.layer = parent.layer;
-		}
-		return go;
-	}
-
 	// Instantiates the prefab under the parent, keeping the prefab's local placement.
 	public static GameObject AddChild(this GameObject parent, GameObject prefab)
 	{
@@ -43,11 +27,6 @@ public static class NGUITools
 	public static bool GetActive(Behaviour mb)
 	{
 		return mb != null && mb.enabled && mb.gameObject.activeInHierarchy;
-	}
-
-	public static bool GetActive(GameObject go)
-	{
-		return go != null && go.activeInHierarchy;
 	}
 
 	public static void SetActive(GameObject go, bool state)

@@ -3,7 +3,5 @@ using UnityEngine;
 
 public class RealTime : MonoBehaviour
 {
-	public static float time { get { return Time.realtimeSinceStartup; } }
-
 	public static float deltaTime { get { return Time.unscaledDeltaTime; } }
 }

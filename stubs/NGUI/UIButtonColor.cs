@@ -22,12 +22,6 @@ public class UIButtonColor : MonoBehaviour
 	protected State mState = State.Normal;
 	protected UIWidget mWidget;
 
-	public State state
-	{
-		get { return mState; }
-		set { SetState(value, false); }
-	}
-
 	public Color defaultColor
 	{
 		get
@@ -86,14 +80,6 @@ public class UIButtonColor : MonoBehaviour
 		if (mInitDone && tweenTarget != null)
 		{
 			SetState(State.Normal, true);
-		}
-	}
-
-	protected virtual void OnHover(bool isOver)
-	{
-		if (isEnabled)
-		{
-			SetState(isOver ? State.Hover : State.Normal, false);
 		}
 	}
 

@@ -103,25 +103,6 @@ public class UICamera : MonoBehaviour
 		}
 	}
 
-	// Presses (true) or releases (false) the object as a touch would; null goes to fallThrough.
-	public static bool Press(GameObject go, bool pressed)
-	{
-		GameObject target = go != null ? go : fallThrough;
-		if (target == null || !target.activeInHierarchy)
-		{
-			return false;
-		}
-		BeginTouch(target);
-		if (pressed)
-		{
-			currentTouch.pressed = target;
-			selectedObject = target;
-		}
-		Notify(target, "OnPress", pressed);
-		EndTouch();
-		return true;
-	}
-
 	// Presses, releases and clicks the object as a tap would; refused while the double-tap guard holds.
 	public static bool Click(GameObject go)
 	{

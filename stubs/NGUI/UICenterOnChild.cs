@@ -9,11 +9,6 @@ public class UICenterOnChild : MonoBehaviour
 
 	GameObject mCenteredObject;
 
-	public GameObject centeredObject
-	{
-		get { return mCenteredObject; }
-	}
-
 	public void CenterOn(Transform target)
 	{
 		UIScrollView scrollView = NGUITools.FindInParents<UIScrollView>(gameObject);

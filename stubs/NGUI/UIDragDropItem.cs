@@ -38,22 +38,6 @@ public class UIDragDropItem : MonoBehaviour
 		}
 	}
 
-	void OnDragStart()
-	{
-		if (enabled && !mDragging)
-		{
-			StartDragging();
-		}
-	}
-
-	void OnDrag(Vector2 delta)
-	{
-		if (mDragging && enabled)
-		{
-			OnDragDropMove(delta);
-		}
-	}
-
 	void OnDragEnd()
 	{
 		if (mDragging)

@@ -13,11 +13,4 @@ public class UIDragScrollView : MonoBehaviour
 		}
 	}
 
-	void OnDrag(Vector2 delta)
-	{
-		if (scrollView != null && enabled)
-		{
-			scrollView.Drag(delta);
-		}
-	}
 }

@@ -126,17 +126,6 @@ public class UIInput : MonoBehaviour
 		isSelected = true;
 	}
 
-	// Ends the edit as the return key does: runs onSubmit with UIInput.current set.
-	public void Submit()
-	{
-		if (current == null)
-		{
-			current = this;
-			EventDelegate.Execute(onSubmit);
-			current = null;
-		}
-	}
-
 	protected void ExecuteOnChange()
 	{
 		if (current == null)

@@ -39,16 +39,6 @@ public class UIPanel : UIRect
 		set { mClipRange = value; }
 	}
 
-	public float width
-	{
-		get { return GetViewSize().x; }
-	}
-
-	public float height
-	{
-		get { return GetViewSize().y; }
-	}
-
 	public Vector2 GetViewSize()
 	{
 		return new Vector2(mClipRange.z, mClipRange.w);

@@ -172,11 +172,6 @@ public class UIScrollView : MonoBehaviour
 		return 0f;
 	}
 
-	public void UpdateScrollbars()
-	{
-		UpdateScrollbars(true);
-	}
-
 	public virtual void UpdateScrollbars(bool recalculateBounds)
 	{
 		Bounds b = bounds;
@@ -201,22 +196,4 @@ public class UIScrollView : MonoBehaviour
 		}
 	}
 
-	public void Drag(Vector2 delta)
-	{
-		Vector3 move = Vector3.zero;
-		if (canMoveHorizontally)
-		{
-			move.x = delta.x;
-		}
-		if (canMoveVertically)
-		{
-			move.y = delta.y;
-		}
-		MoveRelative(move);
-		if (restrictWithinPanel)
-		{
-			RestrictWithinBounds(true);
-		}
-		UpdateScrollbars(false);
-	}
 }

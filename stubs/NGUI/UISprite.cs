@@ -18,11 +18,6 @@ public class UISprite : UIBasicSprite
 		set { mSpriteName = value; }
 	}
 
-	public bool isValid
-	{
-		get { return GetAtlasSprite() != null; }
-	}
-
 	public UISpriteData GetAtlasSprite()
 	{
 		return mAtlas != null ? mAtlas.GetSprite(mSpriteName) : null;

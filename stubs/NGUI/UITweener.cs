@@ -149,17 +149,7 @@ public abstract class UITweener : MonoBehaviour
 		EventDelegate.Set(onFinished, del);
 	}
 
-	public void SetOnFinished(EventDelegate del)
-	{
-		EventDelegate.Set(onFinished, del);
-	}
-
 	public void AddOnFinished(EventDelegate.Callback del)
-	{
-		EventDelegate.Add(onFinished, del);
-	}
-
-	public void AddOnFinished(EventDelegate del)
 	{
 		EventDelegate.Add(onFinished, del);
 	}

@@ -81,12 +81,6 @@ public class UIWidget : UIRect
 		}
 	}
 
-	public Pivot pivot
-	{
-		get { return mPivot; }
-		set { mPivot = value; }
-	}
-
 	public Vector2 pivotOffset
 	{
 		get { return NGUIMath.GetPivotOffset(mPivot); }

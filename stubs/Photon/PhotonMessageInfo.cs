@@ -3,11 +3,6 @@ public struct PhotonMessageInfo
 {
 	private readonly int serverTimestamp;
 
-	public PhotonMessageInfo(int serverTimestamp)
-	{
-		this.serverTimestamp = serverTimestamp;
-	}
-
 	/// <summary>Server time of sending, in seconds.</summary>
 	public double timestamp
 	{

@@ -7,12 +7,6 @@ public class PhotonStream
 	private readonly List<object> data;
 	private int readIndex;
 
-	public PhotonStream(bool write, object[] incomingData)
-	{
-		this.write = write;
-		this.data = incomingData == null ? new List<object>() : new List<object>(incomingData);
-	}
-
 	public bool isWriting
 	{
 		get { return this.write; }

@@ -67,8 +67,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-
 		// The game is an Android build: its code takes the Android paths, on the device stand-ins.
 		public static RuntimePlatform platform
 		{

@@ -38,6 +38,5 @@ namespace UnityEngine
 		public float moveLength;
 
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 }

@@ -45,10 +45,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static void DragWindow(Rect position)
-		{
-		}
-
 		public static void FocusWindow(int windowID)
 		{
 		}

@@ -19,14 +19,6 @@ namespace UnityEngine
 		{
 		}
 
-		public GUIStyle(GUIStyle other)
-		{
-			normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
-			fontSize = other.fontSize;
-			alignment = other.alignment;
-			richText = other.richText;
-			fixedHeight = other.fixedHeight;
-		}
 	}
 
 	public class GUISkin : Object

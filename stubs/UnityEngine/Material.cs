@@ -28,16 +28,6 @@ namespace UnityEngine
 			this.shader = shader;
 		}
 
-		public Material(Material source)
-		{
-			shader = source.shader;
-			colors = new Dictionary<string, Color>(source.colors);
-			textureOffsets = new Dictionary<string, Vector2>(source.textureOffsets);
-			floats = new Dictionary<string, float>(source.floats);
-			textures = new Dictionary<string, Texture>(source.textures);
-			mainTextureScale = source.mainTextureScale;
-		}
-
 		public Color color
 		{
 			get { return GetColor("_Color"); }

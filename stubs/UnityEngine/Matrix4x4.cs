@@ -11,14 +11,6 @@ namespace UnityEngine
 		public float m02, m12, m22, m32;
 		public float m03, m13, m23, m33;
 
-		public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-		{
-			m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-			m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-			m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-			m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-		}
-
 		public float this[int row, int column]
 		{
 			get { return this[row + column * 4]; }
@@ -51,7 +43,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity
 		{
 			get
@@ -90,43 +81,6 @@ namespace UnityEngine
 			return Translate(pos) * Rotate(q) * Scale(s);
 		}
 
-		public static Matrix4x4 Inverse(Matrix4x4 m)
-		{
-			float s0 = m.m00 * m.m11 - m.m10 * m.m01;
-			float s1 = m.m00 * m.m12 - m.m10 * m.m02;
-			float s2 = m.m00 * m.m13 - m.m10 * m.m03;
-			float s3 = m.m01 * m.m12 - m.m11 * m.m02;
-			float s4 = m.m01 * m.m13 - m.m11 * m.m03;
-			float s5 = m.m02 * m.m13 - m.m12 * m.m03;
-			float c5 = m.m22 * m.m33 - m.m32 * m.m23;
-			float c4 = m.m21 * m.m33 - m.m31 * m.m23;
-			float c3 = m.m21 * m.m32 - m.m31 * m.m22;
-			float c2 = m.m20 * m.m33 - m.m30 * m.m23;
-			float c1 = m.m20 * m.m32 - m.m30 * m.m22;
-			float c0 = m.m20 * m.m31 - m.m30 * m.m21;
-			float det = s0 * c5 - s1 * c4 + s2 * c3 + s3 * c2 - s4 * c1 + s5 * c0;
-			if (Math.Abs(det) < 1E-30f) return zero;
-			float inv = 1f / det;
-			Matrix4x4 r = new Matrix4x4();
-			r.m00 = (m.m11 * c5 - m.m12 * c4 + m.m13 * c3) * inv;
-			r.m01 = (-m.m01 * c5 + m.m02 * c4 - m.m03 * c3) * inv;
-			r.m02 = (m.m31 * s5 - m.m32 * s4 + m.m33 * s3) * inv;
-			r.m03 = (-m.m21 * s5 + m.m22 * s4 - m.m23 * s3) * inv;
-			r.m10 = (-m.m10 * c5 + m.m12 * c2 - m.m13 * c1) * inv;
-			r.m11 = (m.m00 * c5 - m.m02 * c2 + m.m03 * c1) * inv;
-			r.m12 = (-m.m30 * s5 + m.m32 * s2 - m.m33 * s1) * inv;
-			r.m13 = (m.m20 * s5 - m.m22 * s2 + m.m23 * s1) * inv;
-			r.m20 = (m.m10 * c4 - m.m11 * c2 + m.m13 * c0) * inv;
-			r.m21 = (-m.m00 * c4 + m.m01 * c2 - m.m03 * c0) * inv;
-			r.m22 = (m.m30 * s4 - m.m31 * s2 + m.m33 * s0) * inv;
-			r.m23 = (-m.m20 * s4 + m.m21 * s2 - m.m23 * s0) * inv;
-			r.m30 = (-m.m10 * c3 + m.m11 * c1 - m.m12 * c0) * inv;
-			r.m31 = (m.m00 * c3 - m.m01 * c1 + m.m02 * c0) * inv;
-			r.m32 = (-m.m30 * s3 + m.m31 * s1 - m.m32 * s0) * inv;
-			r.m33 = (m.m20 * s3 - m.m21 * s1 + m.m22 * s0) * inv;
-			return r;
-		}
-
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
 		{
 			Matrix4x4 r = new Matrix4x4();
@@ -140,14 +94,6 @@ namespace UnityEngine
 				}
 			}
 			return r;
-		}
-		public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-		{
-			return new Vector4(
-				m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-				m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-				m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-				m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
 		}
 		public static bool operator ==(Matrix4x4 a, Matrix4x4 b)
 		{

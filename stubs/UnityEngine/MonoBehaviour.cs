@@ -40,9 +40,6 @@ namespace UnityEngine
 			return Coroutines.Start(this, routine, methodName);
 		}
 
-		[Obsolete("StartCoroutine_Auto has been deprecated. Use StartCoroutine instead")]
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-
 		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
 		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
 		public void StopCoroutine(string methodName) { Coroutines.Stop(this, methodName); }
@@ -50,9 +47,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) { Invoker.Add(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Invoker.Add(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Invoker.Cancel(this, null); }
 		public void CancelInvoke(string methodName) { Invoker.Cancel(this, methodName); }
-		public bool IsInvoking() { return Invoker.IsInvoking(this, null); }
 		public bool IsInvoking(string methodName) { return Invoker.IsInvoking(this, methodName); }
 
 	}

@@ -31,8 +31,6 @@ namespace UnityEngine
 
 		public int GetInstanceID() { return m_InstanceID; }
 
-		internal bool IsAlive { get { return !m_Destroyed; } }
-
 		// The engine's null rule: a destroyed object compares equal to null.
 		static bool CompareBaseObjects(Object x, Object y)
 		{
@@ -61,27 +59,12 @@ namespace UnityEngine
 		{
 			return Cloner.Clone(original, null, false, false, Vector3.zero, Quaternion.identity);
 		}
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Cloner.Clone(original, parent, false, false, Vector3.zero, Quaternion.identity);
-		}
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Cloner.Clone(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
-		}
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return Cloner.Clone(original, null, true, true, position, rotation);
 		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Cloner.Clone(original, parent, true, true, position, rotation);
-		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
 		internal Object ShallowCopy()
 		{
@@ -106,9 +89,6 @@ namespace UnityEngine
 			if (obj == null) return;
 			Engine.DestroyNow(obj);
 		}
-
-		public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{

@@ -45,19 +45,5 @@ namespace UnityEngine
 			}
 		}
 
-		public static Quaternion rotation
-		{
-			get
-			{
-				float u1 = value, u2 = value, u3 = value;
-				float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
-				return new Quaternion(a * Mathf.Sin(2f * Mathf.PI * u2), a * Mathf.Cos(2f * Mathf.PI * u2), b * Mathf.Sin(2f * Mathf.PI * u3), b * Mathf.Cos(2f * Mathf.PI * u3));
-			}
-		}
-
-		public static Color ColorHSV()
-		{
-			return Color.HSVToRGB(value, value, value);
-		}
 	}
 }

@@ -7,11 +7,6 @@ namespace UnityEngine
 	{
 		readonly byte[] data;
 
-		public TextAsset(string text)
-		{
-			data = Encoding.UTF8.GetBytes(text ?? "");
-		}
-
 		internal TextAsset(byte[] bytes)
 		{
 			data = bytes;

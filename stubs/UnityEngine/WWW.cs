@@ -54,8 +54,6 @@ namespace UnityEngine
 
 		public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
 
-		public string text { get { return Encoding.UTF8.GetString(bytes); } }
-
 		async Task Fetch(string address, WWWForm form)
 		{
 			try

@@ -59,21 +59,4 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !m_Predicate(); } }
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-
-		public override bool keepWaiting { get { return m_Predicate(); } }
-	}
-
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float m_WaitUntil;
-
-		public WaitForSecondsRealtime(float time) { m_WaitUntil = Time.realtimeSinceStartup + time; }
-
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_WaitUntil; } }
-	}
 }

@@ -7,9 +7,5 @@ namespace Facebook.Unity
 
 		public string UserId { get; private set; }
 
-		public AccessToken(string userId)
-		{
-			UserId = userId;
-		}
 	}
 }

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 		{
 		}
 
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 
 	public class Text : Graphic
@@ -29,8 +28,5 @@ namespace UnityEngine.UI
 		public Sprite sprite;
 		public float fillAmount = 1f;
 
-		public void SetNativeSize()
-		{
-		}
 	}
 }

@@ -15,12 +15,6 @@ namespace UnityEngine.UI
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		public string text = "";
 
-		// How a run types into the field: the text is set and the edit ends.
-		public void Submit(string value)
-		{
-			text = value;
-			onEndEdit.Invoke(value);
-		}
 	}
 
 	public class Dropdown : Selectable
