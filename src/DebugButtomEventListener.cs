@@ -12,9 +12,6 @@ public class DebugButtomEventListener<T> : IDisposable
 
 	public List<Action<T>> callbacks = new List<Action<T>>();
 
-	public Button button { get { return m_Button; } }
-	public T value { get { return m_Value; } }
-
 	public DebugButtomEventListener(Button button, T value)
 	{
 		m_Button = button;

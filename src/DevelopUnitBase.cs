@@ -27,8 +27,6 @@ public class DevelopUnitBase : MonoBehaviour
 
 	public BuildingMaster master { get { return Worker.WorkerMasterData.instance.buildingMaster[unitType]; } }
 	public int buildingType { get { return master.building_type_id; } }
-	public int gridX { get { return viewPosition.grid.x; } }
-	public int gridZ { get { return viewPosition.grid.z; } }
 
 	protected void SetupPosition(int x, int z, int direction)
 	{

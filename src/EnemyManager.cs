@@ -23,9 +23,4 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 	{
 		raidList.Remove(raidBoss);
 	}
-
-	public List<GameObject> GetRaidList()
-	{
-		return raidList;
-	}
 }

@@ -32,5 +32,4 @@ namespace AnimationOrTween
 		EnableThenPlay,
 		IgnoreDisabledState,
 	}
-
 }

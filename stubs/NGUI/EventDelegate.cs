@@ -204,5 +204,4 @@ public class EventDelegate
 		}
 		return false;
 	}
-
 }

@@ -12,5 +12,4 @@ public class UIDragScrollView : MonoBehaviour
 			scrollView = NGUITools.FindInParents<UIScrollView>(gameObject);
 		}
 	}
-
 }

@@ -62,7 +62,6 @@ public class UIPanel : UIRect
 		}
 	}
 
-
 	protected override void OnAnchor()
 	{
 	}

@@ -18,7 +18,6 @@ public abstract class UIRect : MonoBehaviour
 		{
 			this.relative = relative;
 		}
-
 	}
 
 	public enum AnchorUpdate

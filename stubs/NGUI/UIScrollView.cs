@@ -195,5 +195,4 @@ public class UIScrollView : MonoBehaviour
 			sb.barSize = contentSize > viewSize && contentSize > 0f ? viewSize / contentSize : 1f;
 		}
 	}
-
 }

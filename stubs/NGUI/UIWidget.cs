@@ -112,7 +112,6 @@ public class UIWidget : UIRect
 		}
 	}
 
-
 	public override void SetRect(float x, float y, float width, float height)
 	{
 		Vector2 offset = pivotOffset;

@@ -53,5 +53,4 @@ namespace UnityEngine
 	public abstract class PropertyAttribute : Attribute
 	{
 	}
-
 }

@@ -25,7 +25,6 @@ namespace UnityEngine
 			isGrounded = true;
 			return CollisionFlags.Below;
 		}
-
 	}
 
 	public class ControllerColliderHit

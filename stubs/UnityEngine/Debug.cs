@@ -36,6 +36,5 @@ namespace UnityEngine
 		public static void LogError(object message) { Write(LogType.Error, Text(message)); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception.ToString()); }
 		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception.ToString()); }
-
 	}
 }

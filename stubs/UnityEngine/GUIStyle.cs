@@ -18,7 +18,6 @@ namespace UnityEngine
 		public GUIStyle()
 		{
 		}
-
 	}
 
 	public class GUISkin : Object

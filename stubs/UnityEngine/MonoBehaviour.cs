@@ -49,6 +49,5 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Invoker.Add(this, methodName, time, repeatRate); }
 		public void CancelInvoke(string methodName) { Invoker.Cancel(this, methodName); }
 		public bool IsInvoking(string methodName) { return Invoker.IsInvoking(this, methodName); }
-
 	}
 }

@@ -44,6 +44,5 @@ namespace UnityEngine
 				return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
 			}
 		}
-
 	}
 }

@@ -18,5 +18,4 @@ namespace UnityEngine
 
 		public override string ToString() { return string.Format("Origin: {0}, Dir: {1}", m_Origin, m_Direction); }
 	}
-
 }

@@ -9,6 +9,5 @@ namespace UnityEngine
 		{
 			return (ScriptableObject)Activator.CreateInstance(type, true);
 		}
-
 	}
 }

@@ -58,5 +58,4 @@ namespace UnityEngine
 
 		public override bool keepWaiting { get { return !m_Predicate(); } }
 	}
-
 }

@@ -86,7 +86,6 @@ namespace TALDAREN.Logic
 			}
 		}
 
-
 		/// <summary>
 		/// マスターに登録されている生の名前
 		/// </summary>

@@ -6,6 +6,5 @@ namespace Facebook.Unity
 		public static AccessToken CurrentAccessToken { get; internal set; }
 
 		public string UserId { get; private set; }
-
 	}
 }

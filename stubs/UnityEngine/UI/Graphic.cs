@@ -10,7 +10,6 @@ namespace UnityEngine.UI
 		public void SetVerticesDirty()
 		{
 		}
-
 	}
 
 	public class Text : Graphic
@@ -27,6 +26,5 @@ namespace UnityEngine.UI
 	{
 		public Sprite sprite;
 		public float fillAmount = 1f;
-
 	}
 }

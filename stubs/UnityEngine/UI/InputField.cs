@@ -14,7 +14,6 @@ namespace UnityEngine.UI
 
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		public string text = "";
-
 	}
 
 	public class Dropdown : Selectable
