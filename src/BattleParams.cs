@@ -13,8 +13,6 @@ public class BattleParams : TALDAREN.Singleton<BattleParams>
 	public float gaugeRemainHpRate = 0.05f;
 	// 回復表示を更新するフレーム数
 	public int recoverMPValueFrame = 10;
-	// マップのカメラ移動にかかる時間
-	public float defaultMapChangeTime = 30f;
 	public float DeadAudienceSpeed = 4.0f;
 	public float DeadAudienceGradualMoveCentimeter = 0.5f;
 
