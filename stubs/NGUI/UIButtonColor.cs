@@ -1,4 +1,4 @@
-// Stands in for NGUI's UIButtonColor: colours the target widget by state (normal, hover, pressed, disabled) as press, hover and drag messages arrive.
+// Stands in for NGUI's UIButtonColor: colours the target widget by state (normal, hover, pressed, disabled) as press and drag-over messages arrive.
 using UnityEngine;
 
 public class UIButtonColor : MonoBehaviour

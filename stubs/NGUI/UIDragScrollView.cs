@@ -1,4 +1,4 @@
-// Stands in for NGUI's UIDragScrollView: passes drags on its object to the scroll view above it.
+// Stands in for NGUI's UIDragScrollView: the link from a draggable object to the scroll view above it.
 using UnityEngine;
 
 public class UIDragScrollView : MonoBehaviour

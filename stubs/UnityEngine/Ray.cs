@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's Ray and Ray2D.
+// Stands in for the Unity engine's Ray.
 using System;
 
 namespace UnityEngine
