@@ -9,7 +9,7 @@ namespace Game.Tests
 	public class StartTests
 	{
 		[Fact]
-		public void TitleTakesANewPlayerToCharacterCreationAgainstTheServerStandIn()
+		public void TitleTakesANewPlayerThroughCharacterCreationToTheTutorialAgainstTheServerStandIn()
 		{
 			Engine.Reset();
 			Application.SetDataRoot(Path.Combine(Path.GetTempPath(), "game-tests-start-" + Guid.NewGuid().ToString("N")));
@@ -22,6 +22,7 @@ namespace Game.Tests
 				Program.presses.Clear();
 				Program.presses.Enqueue("OkButtonSprite");
 				Program.presses.Enqueue("OKButton");
+				Program.presses.Enqueue("Button1Sprite");
 				Engine.LoadScene("Title");
 
 				bool reached = Engine.StepUntil(() =>
@@ -34,6 +35,14 @@ namespace Game.Tests
 				Assert.True(reached);
 				Assert.NotNull(UnityEngine.Object.FindObjectOfType<CharacterCreationManager>());
 				Assert.NotNull(Worker.WorkerMasterData.instance.buildingMaster);
+
+				// "New game" on the first check dialog: the tutorial scene starts its first chapter.
+				Assert.True(Engine.StepUntil(() =>
+				{
+					Program.AnswerDialog();
+					return Engine.activeSceneName == "TutorialMainGame";
+				}, 1000));
+				Assert.Equal(GameInfoBrisanix.TutorialState.NChapter1, GameInfoBrisanix.instance.currentTutorialState);
 				Assert.Empty(Program.presses);
 			}
 			finally
