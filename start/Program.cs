@@ -18,24 +18,29 @@ public static class Program
 		{ "BattleGame_Hakoniwa", "BattleSceneCtrl" },
 	};
 
-	// The objects the title scene holds for its code to find: the game-wide holders that take their
-	// instance in Awake, and the loader the title looks up.
-	static readonly string[] titleSceneObjects =
+	// The objects each scene holds for its code to find: the title's game-wide holders that take their
+	// instance in Awake, and each scene's game data loader that its code looks up.
+	static readonly Dictionary<string, string[]> sceneObjects = new Dictionary<string, string[]>()
 	{
-		"GameInfoBrisanix",
-		"BrisanixGameSystemManager",
-		"Worker.WorkerMasterData",
-		"BrisanixGameLoad",
-		"AssetBundleManager",
-		"SocialNetworkSystemnsManager",
-		"TALDAREN.TALDARENConfig",
-		"LocalNotificationManager",
-		"NGWordManager",
-		"DevelopConfigure",
-		"BrisanixBankService",
-		"BrisanixServiceManager",
-		"BrisanixSoundManager",
-		"TaldarenOverride",
+		{ "Title", new string[]
+			{
+				"GameInfoBrisanix",
+				"BrisanixGameSystemManager",
+				"Worker.WorkerMasterData",
+				"BrisanixGameLoad",
+				"AssetBundleManager",
+				"SocialNetworkSystemnsManager",
+				"TALDAREN.TALDARENConfig",
+				"LocalNotificationManager",
+				"NGWordManager",
+				"DevelopConfigure",
+				"BrisanixBankService",
+				"BrisanixServiceManager",
+				"BrisanixSoundManager",
+				"TaldarenOverride",
+			}
+		},
+		{ "TutorialMainGame", new string[] { "BrisanixGameLoad" } },
 	};
 
 	// The player's answers: each --press NAME goes, in order, to the next dialog that waits on the screen,
@@ -93,9 +98,10 @@ public static class Program
 			}
 		}
 		CreateUIRoot();
-		if (name == "Title")
+		string[] holders;
+		if (sceneObjects.TryGetValue(name, out holders))
 		{
-			foreach (string holder in titleSceneObjects)
+			foreach (string holder in holders)
 			{
 				AddSceneObject(holder);
 			}
