@@ -18,8 +18,21 @@ public static class Program
 		{ "BattleGame_Hakoniwa", "BattleSceneCtrl" },
 	};
 
+	// What the room scenes' code finds by instance or FindObjectOfType and nothing else creates: the game data
+	// loader, the camera, the chat tween, the idle restart, the battle menu and the room's RPC manager.
+	static readonly string[] roomObjects = new string[]
+	{
+		"BrisanixGameLoad",
+		"BrisanixCameraCtrl",
+		"CommonMath",
+		"GlobalChatUITweenController",
+		"AutoRestartController",
+		"BattleMenuManager",
+		"RPCManager",
+	};
+
 	// The objects each scene holds for its code to find: the title's game-wide holders that take their
-	// instance in Awake, and each scene's game data loader that its code looks up.
+	// instance in Awake and its option loader, and the other scenes' objects that their code looks up.
 	static readonly Dictionary<string, string[]> sceneObjects = new Dictionary<string, string[]>()
 	{
 		{ "Title", new string[]
@@ -38,9 +51,12 @@ public static class Program
 				"BrisanixServiceManager",
 				"BrisanixSoundManager",
 				"TaldarenOverride",
+				"OptionLoader",
 			}
 		},
 		{ "TutorialMainGame", new string[] { "BrisanixGameLoad" } },
+		{ "MainGame", roomObjects },
+		{ "ViewRoom", roomObjects },
 	};
 
 	// The player's answers: each --press NAME goes, in order, to the next dialog that waits on the screen,
@@ -50,12 +66,19 @@ public static class Program
 	static object shownDialog;
 	static int shownFrames;
 
-	// Missing art that the code reads a component of: the screen mask behind dialogs is a sprite.
+	// Missing art that the code reads a component or child of: the screen mask behind dialogs is a sprite.
 	public static void SetArtPlaceholders()
 	{
 		GameObject mask = Engine.CreateAsset("TaldarenScreenMaskButton");
 		mask.AddComponent<UISprite>();
 		Resources.SetPlaceholder("Prefabs/Common/TaldarenScreenMaskButton", mask);
+		// The confirm dialog's container (the retry and reboot dialogs' too) with the children its constructor looks up.
+		GameObject confirm = Engine.CreateAsset("BrisanixConfirmDialogContainer");
+		foreach (string child in new string[] { "CommonContainer", "NormalContainer", "OKButton", "CloseButton" })
+		{
+			Engine.CreateAsset(child, confirm.transform);
+		}
+		Resources.SetPlaceholder("Prefabs/Dialog/BrisanixConfirmDialogContainer", confirm);
 	}
 
 	public static int Main(string[] args)
@@ -79,6 +102,8 @@ public static class Program
 			Engine.Step();
 			AnswerDialog();
 		}
+		// The engine writes PlayerPrefs when the app quits.
+		Application.Quit();
 		Console.WriteLine("[start] ended at frame " + Engine.frameCount + " in scene " + Engine.activeSceneName);
 		GameServerStandIn.Stop();
 		return 0;
@@ -103,7 +128,13 @@ public static class Program
 		{
 			foreach (string holder in holders)
 			{
-				AddSceneObject(holder);
+				Component placed = AddSceneObject(holder);
+				// The camera controller is on the scene's main camera, which the camera code moves.
+				if (placed is TALDAREN.CameraCtrl)
+				{
+					placed.gameObject.AddComponent<Camera>();
+					placed.gameObject.tag = "MainCamera";
+				}
 			}
 		}
 		// The client is pointed at this machine's server in every scene (the connector is the scene's).
