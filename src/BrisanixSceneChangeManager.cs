@@ -104,11 +104,14 @@ public class BrisanixSceneChangeManager : SingletonMonoBehaviour<BrisanixSceneCh
 		}
 
 		AsyncOperation op = SceneManager.LoadSceneAsync(sceneName);
+		// The change is over once the scene is in, before its first frame, whose code may change scene at once.
+		op.completed += (loaded) =>
+		{
+			currentScene = scene;
+			currentState = State.InScene;
+
+			WipeCtrl.instance.FadeIn(defaultFadeSpeed);
+		};
 		yield return op;
-
-		currentScene = scene;
-		currentState = State.InScene;
-
-		WipeCtrl.instance.FadeIn(defaultFadeSpeed);
 	}
 }
