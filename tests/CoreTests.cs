@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Threading;
+using GameServer.Protocol;
 using TALDAREN;
+using TALDAREN.Network;
 using UnityEngine;
 using Xunit;
 
@@ -29,6 +33,58 @@ namespace Game.Tests
 			Assert.Equal(Scene.EditRoom, manager.currentScene);
 			Assert.True(sceneObject == null);
 			Assert.False(manager == null);
+		}
+
+		[Fact]
+		public void ASceneChangeAskedForInTheNewScenesFirstFrameIsCarriedOut()
+		{
+			string url = GameServerStandIn.Start(Application.dataPath);
+			Action<string> startScene = (name) => Program.StartScene(name, url);
+			Engine.sceneLoaded += startScene;
+			try
+			{
+				Program.StartScene("Test", url);
+				new GameObject("GameInfoBrisanix").AddComponent<GameInfoBrisanix>().currentTutorialState = GameInfoBrisanix.TutorialState.NChapter1;
+
+				// Character creation sends a player in the middle of the tutorial on in its first frame.
+				BrisanixSceneChangeManager.instance.LoadLevel(Scene.CharacterCreate);
+
+				Assert.True(Engine.StepUntil(() => Engine.activeSceneName == "TutorialMainGame", 600));
+			}
+			finally
+			{
+				Engine.sceneLoaded -= startScene;
+				GameServerStandIn.Stop();
+			}
+		}
+
+		[Fact]
+		public void AConnectionFailureOpensTheRetryDialogAndOKSendsTheRequestAgain()
+		{
+			// The client points at a server that is down.
+			string downUrl = GameServerStandIn.Start(Application.dataPath);
+			GameServerStandIn.Stop();
+			Program.SetArtPlaceholders();
+			Program.StartScene("Test", downUrl);
+			// As each scene's start class does.
+			NGUIBridge.CacheMainPanel();
+			AsyncRequestError? result = null;
+			GameServerConnectionService.instance.AppVersion(new AppVersion.Request(), (response, err) => result = err);
+			try
+			{
+				Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return DialogManager.instance.isSystemDialogVisible; }, 600));
+				Assert.Null(result);
+
+				NetworkConnector.instance.overrideUrl = GameServerStandIn.Start(Application.dataPath);
+				Program.presses.Clear();
+				Program.presses.Enqueue("OKButton");
+				Assert.True(Engine.StepUntil(() => { Program.AnswerDialog(); Thread.Sleep(5); return result.HasValue; }, 600));
+				Assert.Equal(AsyncRequestError.Success, result.Value);
+			}
+			finally
+			{
+				GameServerStandIn.Stop();
+			}
 		}
 
 		class SaveData
