@@ -405,13 +405,10 @@ public class BrisanixLogicPlayerData : LogicPlayerData
     }
     public bool UseSkillPoint(int usePoint)
     {
-        // The points are added to used_skill_point before the check, so a false result still
-        // leaves them counted as used. The check compares usePoint alone with maxSp, not the new
-        // total. HasSkillPoint compares the total.
-        used_skill_point += usePoint;
-        if (usePoint > maxSp){
+        if (used_skill_point + usePoint > maxSp){
             return false;
         }
+        used_skill_point += usePoint;
         return true;
     }
     public void ResetSkillPoint()

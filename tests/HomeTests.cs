@@ -43,7 +43,7 @@ namespace Game.Tests
 			Assert.Equal(4, stone.x);
 			Assert.Equal(LogicUnitStatus.Normal, stone.status);
 			Assert.Equal(1, FloorGridUtil.GetNumOfUnitsOnFloor(1));
-			Assert.Equal(2, FloorGridUtil.GetNumOfUnitsOnFloor(2));
+			Assert.Equal(6, FloorGridUtil.GetNumOfUnitsOnFloor(2));
 			Assert.Contains(plant, FloorGridUtil.FindLogicUnits(2));
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using GameServer.Protocol;
 using TALDAREN;
 using TALDAREN.Logic;
 using UnityEngine;
@@ -121,6 +122,75 @@ namespace Game.Tests
 			Assert.Equal(CommandResult.Success, LogicCommandDispatcher.instance.Process(new LogicCommand(11, new CommandUpgradeArgs(Clock.instance.GetTime()))));
 			Assert.Equal(750, player.GetResource(ResourceType.Gold));
 			Assert.Equal(LogicUnitStatus.Upgrading, mine.status);
+		}
+
+		[Fact]
+		public void SelectingABuildingInTheShopOpensItsPlacementWithTheItem()
+		{
+			LoadBase(1000);
+			BrisanixShopManager.instance.Initialize();
+			new GameObject("BrisanixGameSystemManager").AddComponent<BrisanixGameSystemManager>();
+			CameraCtrl.instance.gameObject.AddComponent<Camera>();
+
+			BrisanixShopManager.instance.OnSelectItem(2);
+			Engine.Step();
+
+			Assert.True(NewBuildingController.instance.isOpend);
+			Assert.Equal(Mine, NewBuildingController.instance.itemInfo.buildingID);
+		}
+
+		[Fact]
+		public void ARefusedSkillLevelUpLeavesTheUsedPointsAlone()
+		{
+			BrisanixLogicPlayerData player = LoadBase(1000);
+			player.AddSkillPoint(1);
+			SkillMaster skill = WorkerMasterData.instance.skillMaster[1];
+			Run(BrisanixEditSkill_EditSkillPage2Controller.RequestUnlockSkill(new SkillMaster[] { skill }));
+			Assert.Equal(1, player.used_skill_point);
+
+			Run(BrisanixEditSkill_EditSkillPage2Controller.RequestLevelupSkill(skill, null));
+
+			Assert.Equal(1, player.used_skill_point);
+			Assert.Equal(1, BrisanixSkillManager.instance.GetSkillLv(1));
+		}
+
+		[Fact]
+		public void AForgeForgesWithTheMaterialsAndGoldItNeedsAndRefusesWithoutThem()
+		{
+			BrisanixLogicPlayerData player = LoadBase(1000);
+			BrisanixForgeManager.instance.Initialize(new[] { new PlayersStatus.Response.Materials { material_id = 1, num = 2 } });
+			BrisanixLogicUForge forge = (BrisanixLogicUForge)LogicDataBase.instance.GetUnitObject(6);
+
+			Assert.Equal(CommandResult.Failed, Forge());
+			BrisanixForgeManager.instance.AddMaterial(1, 1);
+			player.SetResource(ResourceType.Gold, 100);
+			Assert.Equal(CommandResult.Failed, Forge());
+			Assert.Equal(BrisanixLogicUForge.State.Waiting, forge.state);
+
+			player.SetResource(ResourceType.Gold, 1000);
+			Assert.Equal(CommandResult.Success, Forge());
+			Assert.Equal(800, player.GetResource(ResourceType.Gold));
+			Assert.Equal(0, BrisanixForgeManager.instance.materials[1].num);
+			Assert.Equal(BrisanixLogicUForge.State.Forging, forge.state);
+			Assert.True(Engine.StepUntil(() => { System.Threading.Thread.Sleep(5); return forge.currentForgingItem.equipmentID == 1001; }, 600));
+		}
+
+		static CommandResult Forge()
+		{
+			return LogicCommandDispatcher.instance.Process(new LogicCommand(6, new Brisanix.Logic.CommandForgingArgs(6, 1)));
+		}
+
+		static void Run(IEnumerator job)
+		{
+			bool done = false;
+			new GameObject("runner").AddComponent<CoroutineRunner>().StartCoroutine(Wrap(job, () => done = true));
+			Assert.True(Engine.StepUntil(() => { System.Threading.Thread.Sleep(5); return done; }, 600));
+		}
+
+		static IEnumerator Wrap(IEnumerator job, Action done)
+		{
+			yield return job;
+			done();
 		}
 	}
 }
