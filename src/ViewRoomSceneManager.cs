@@ -11,6 +11,36 @@ using GameServer.Protocol;
 public class ViewRoomSceneManager : MonoBehaviour
 {
 	/// <summary>
+	/// ViewRoom シーン: GameInfoBrisanix.viewRoomTargetUserId のユーザーの状態と施設を取得し、ルームを作る
+	/// </summary>
+	IEnumerator Start()
+	{
+		NGUIBridge.CacheMainPanel();
+		string userID = GameInfoBrisanix.instance.viewRoomTargetUserId;
+		BrisanixLogicPlayerData player = null;
+		yield return StartCoroutine(RequestPlayersStatus(userID, (_player, err) => player = _player));
+		yield return StartCoroutine(RequestUserUnitList(userID, (response, err) =>
+		{
+			if (err == AsyncRequestError.None)
+			{
+				LogicDataBase.instance.ClearUnitObjectHash();
+				SingletonMonoBehaviour<FloorManager>.instance.InitializeFromServerData(response, false);
+				BrisanixLogicUnitFactory.instance.RestoreUnit(response);
+			}
+		}));
+		SingletonMonoBehaviour<FloorManager>.instance.Load(-1);
+		UnitManager.instance.DeleteAllUnit();
+		foreach (LogicUnit unit in LogicDataBase.instance.GetAllUnit())
+		{
+			CreateUnit(unit);
+		}
+		if (player != null)
+		{
+			SingletonMonoBehaviour<EditRoom_SceneUIController>.instance.RefresEditRoomInitialized(userID, player);
+		}
+	}
+
+	/// <summary>
 	/// ユーザーの状態を取得する。失敗した時の player は null
 	/// </summary>
 	public static IEnumerator RequestPlayersStatus(string userID, Action<BrisanixLogicPlayerData, AsyncRequestError> callback)

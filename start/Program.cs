@@ -13,7 +13,7 @@ public static class Program
 		{ "CharacterCreate",     "CharacterCreationManager" },
 		{ "TutorialMainGame",    "TutorialMainGameSceneManager" },
 		{ "MainGame",            "TALDAREN.EditRoomSceneManager" },
-		{ "ViewRoom",            "TALDAREN.EditRoomSceneManager" },
+		{ "ViewRoom",            "ViewRoomSceneManager" },
 		{ "EditFloor",           "EditFloorSceneController" },
 		{ "BattleGame_Hakoniwa", "BattleSceneCtrl" },
 	};
@@ -41,6 +41,7 @@ public static class Program
 			}
 		},
 		{ "TutorialMainGame", new string[] { "BrisanixGameLoad" } },
+		{ "MainGame", new string[] { "BrisanixGameLoad" } },
 	};
 
 	// The player's answers: each --press NAME goes, in order, to the next dialog that waits on the screen,

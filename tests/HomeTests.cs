@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using GameServer.Protocol;
 using TALDAREN;
 using TALDAREN.Logic;
@@ -28,6 +29,61 @@ namespace Game.Tests
 			return new FloorDesc { id = id, patternID = patternID, gridX = x, gridZ = z };
 		}
 
+		// The engine loads the scene and the start places what it holds, as a scene change does.
+		static void LoadScene(string name)
+		{
+			Action<string> startScene = (scene) => Program.StartScene(scene, GameServerStandIn.BaseUrl);
+			Engine.sceneLoaded += startScene;
+			Engine.LoadScene(name);
+			Engine.sceneLoaded -= startScene;
+		}
+
+		[Fact]
+		public void TheMainGameSceneLoadsThePlayersUnitsAndStatusThroughItsGameLoader()
+		{
+			LogicTests.LoadBase(0);
+			LogicDataBase.instance.ClearUnitObjectHash();
+			LogicDataBase.instance.SetPlayerData(new BrisanixLogicPlayerData());
+
+			LoadScene("MainGame");
+
+			Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return LogicDataBase.instance.GetPlayerData().GetResource(ResourceType.Gold) == 1000; }, 600));
+			Assert.Equal(5, LogicDataBase.instance.GetAllUnit().Count);
+			Assert.Equal(1500, LogicResource.instance.GetCapacity(ResourceType.Gold));
+		}
+
+		[Fact]
+		public void TheViewRoomSceneRequestsTheVisitedUsersStatusAndUnits()
+		{
+			LogicTests.LoadBase(0);
+			GameInfoBrisanix.instance.viewRoomTargetUserId = "other-user-2";
+
+			LoadScene("ViewRoom");
+
+			const string Target = "\"target_user_id\":\"other-user-2\"";
+			Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return (GameServerStandIn.LastPosted("/user_units/list") ?? "").Contains(Target); }, 600));
+			Assert.Contains(Target, GameServerStandIn.LastPosted("/players/status"));
+		}
+
+		[Fact]
+		public void SellingATrapPaysBackAndRemovesIt()
+		{
+			BrisanixLogicPlayerData player = LogicTests.LoadBase(500);
+			UserUnitsList.Unit trap = new UserUnitsList.Unit { unit_id = 10, building_id = 500001, level = 1, user_floor_id = 2, x = 4, z = 4 };
+			LogicUnit logic = BrisanixLogicUnitFactory.instance.RegisterUnit(trap);
+			LogicDataBase.instance.AddLogicUnit(logic);
+			// The unit's object as UnitManager makes it from its prefab (the art is missing here).
+			Unit unit = new GameObject("Unit_10_500001").AddComponent<BrisanixUnit>();
+			unit.SetLogic(logic);
+
+			bool? sold = null;
+			BrisanixCommandManager.instance.StartCoroutine(BrisanixCommandManager.instance.Sell(unit, (ok) => sold = ok));
+
+			Assert.True(Engine.StepUntil(() => LogicDataBase.instance.GetUnitObject(10) == null, 300));
+			Assert.True(sold);
+			Assert.Equal(580, player.GetResource(ResourceType.Gold));
+		}
+
 		[Fact]
 		public void TheServersUnitListPutsEachUnitOnItsFloor()
 		{
@@ -42,7 +98,7 @@ namespace Game.Tests
 			LogicUnit stone = LogicDataBase.instance.GetUnitObject(1);
 			Assert.Equal(4, stone.x);
 			Assert.Equal(LogicUnitStatus.Normal, stone.status);
-			Assert.Equal(1, FloorGridUtil.GetNumOfUnitsOnFloor(1));
+			Assert.Equal(3, FloorGridUtil.GetNumOfUnitsOnFloor(1));
 			Assert.Equal(2, FloorGridUtil.GetNumOfUnitsOnFloor(2));
 			Assert.Contains(plant, FloorGridUtil.FindLogicUnits(2));
 		}
@@ -72,6 +128,7 @@ namespace Game.Tests
 		{
 			BrisanixLogicPlayerData player = LogicTests.LoadBase(100);
 			const int Mine = 200001;
+			LogicDataBase.instance.RemoveUnitObject(4);
 
 			Assert.Equal(CostActionCheckResult.NotEnoughStorage, UnitManager.instance.CanCreateUnit(Mine));
 

@@ -6,12 +6,16 @@ namespace TALDAREN
 	public partial class EditRoomSceneManager
 	{
 		/// <summary>
-		/// Builds the room from what the logic database holds: the player's state, then the floors
-		/// and units, then the room UI. The forge and portal tutorials (individual tutorials 6 and 7)
-		/// run while not yet cleared, and the level cap notice comes last.
+		/// Loads the user unit list and the player status through the scene's game loader (unless
+		/// isSkipGameLoader says to skip it), then builds the room from the logic database: the
+		/// player's state, then the floors and units, then the room UI. The forge and portal tutorials
+		/// (individual tutorials 6 and 7) run while not yet cleared, and the level cap notice comes last.
 		/// </summary>
 		IEnumerator InitializeEditRoomScene()
 		{
+			if (!isSkipGameLoader) {
+				yield return StartCoroutine(GameInfoBrisanix.instance.gameLoadInstance.LoadAtSceneLoaded());
+			}
 			SetPlayerData();
 			SetRoom();
 			ShowRoomEditUI(true);

@@ -15,7 +15,8 @@ using System.Threading;
 /// dataDir/server/&lt;path&gt;.json if there is one, else {}. In a body file, {base_url} becomes this server's
 /// address and {sha256:file} the SHA-256 of dataDir/file. The nonce header of the request is echoed and the
 /// packet signed as NetworkConnector checks it: md5(nonce + packet + key), key being responseKey (base64) decoded;
-/// gzip when the client accepts it. A GET serves the file dataDir/&lt;path&gt;. It keeps no game rules.
+/// gzip when the client accepts it. A GET serves the file dataDir/&lt;path&gt;. It keeps the request last posted on each
+/// path (LastPosted) and no game rules.
 /// </summary>
 public static class GameServerStandIn
 {
@@ -30,6 +31,7 @@ public static class GameServerStandIn
 	static string dataDir;
 	static string baseUrl;
 	static readonly Dictionary<string, KeyValuePair<int, string>> errors = new Dictionary<string, KeyValuePair<int, string>>();
+	static readonly Dictionary<string, string> posted = new Dictionary<string, string>();
 
 	public static string BaseUrl { get { return baseUrl; } }
 
@@ -79,6 +81,17 @@ public static class GameServerStandIn
 		lock (errors)
 		{
 			errors.Clear();
+			posted.Clear();
+		}
+	}
+
+	/// <summary>The request packet last posted on path, or null when none was.</summary>
+	public static string LastPosted(string path)
+	{
+		lock (errors)
+		{
+			string packet;
+			return posted.TryGetValue(path, out packet) ? packet : null;
 		}
 	}
 
@@ -140,7 +153,11 @@ public static class GameServerStandIn
 		string path = context.Request.Url.AbsolutePath;
 		using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
 		{
-			reader.ReadToEnd();
+			string request = reader.ReadToEnd();
+			lock (errors)
+			{
+				posted[path] = request;
+			}
 		}
 
 		string body = Body(path);

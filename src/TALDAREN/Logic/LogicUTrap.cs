@@ -77,6 +77,17 @@ public class LogicUTrap : LogicUnit
 		return CommandResult.Failed;
 	}
 
+	/// <summary> コマンド処理：売却 (the payback goes to the stock, the broken trap leaves the room) </summary>
+	public override CommandResult CommandSell( CommandSellArgs args )
+	{
+		if( !PreCommandProcessing( args.time ) ) {
+			return CommandResult.Failed;
+		}
+		Singleton<LogicResource>.instance.Add( sellPayback );
+		status = LogicUnitStatus.Broken;
+		return CommandResult.Success;
+	}
+
 	//---------------------------------------------------------------
 
 	/// <summary> 罠のレベルアップイベント </summary>
