@@ -13,7 +13,7 @@ public static class Program
 		{ "CharacterCreate",     "CharacterCreationManager" },
 		{ "TutorialMainGame",    "TutorialMainGameSceneManager" },
 		{ "MainGame",            "TALDAREN.EditRoomSceneManager" },
-		{ "ViewRoom",            "TALDAREN.EditRoomSceneManager" },
+		{ "ViewRoom",            "ViewRoomSceneManager" },
 		{ "EditFloor",           "EditFloorSceneController" },
 		{ "BattleGame_Hakoniwa", "BattleSceneCtrl" },
 	};
