@@ -412,8 +412,7 @@ public class GameServerConnectionService : GameServerConnectionServiceProcessBas
 
     public void MessagesChangePresentLatestTime(MessagesChangePresentLatestTime.Request req, AsyncCallback<MessagesChangePresentLatestTime.Response> callback)
     {
-        // This method sends to the same route as MessagesChangeMessageLatestTime below.
-        OpenSendPacket(req, "/messages/change_message_latest_time", callback);
+        OpenSendPacket(req, "/messages/change_present_latest_time", callback);
     }
 
     public void MessagesChangeNewsLatestTime(MessagesChangeNewsLatestTime.Request req, AsyncCallback<MessagesChangeNewsLatestTime.Response> callback)

@@ -599,7 +599,7 @@ public class GameServerConnectionService_Turorial : GameServerConnectionServiceP
     //! @param[in]	req		リクエストパラメータ
     //! @param[in]	callback	処理結果取得用コールバック関数
     public void MessagesChangePresentLatestTime(GameServer.Protocol.MessagesChangePresentLatestTime.Request req, AsyncCallback<GameServer.Protocol.MessagesChangePresentLatestTime.Response> callback)
-        { this._OpenSendPacket(req, "/messages/change_message_latest_time", callback); }
+        { this._OpenSendPacket(req, "/messages/change_present_latest_time", callback); }
 
     //! お知らせ受取時間更新処理
     //! @param[in]	req		リクエストパラメータ
