@@ -5,8 +5,12 @@ using GameServer.Protocol;
 /// </summary>
 public class BrisanixMessageContainerPresentDetail : BrisanixMessageContainerSectionLeaderDetail
 {
+	/// <summary>The present shown, which the page's get button takes</summary>
+	public MessagesList.PresentHeader header { get; private set; }
+
 	public void Setup(MessagesList.PresentHeader header)
 	{
+		this.header = header;
 		if (headerBox != null)
 		{
 			headerBox.Setup(header.subject_text, header.created_at);

@@ -63,6 +63,7 @@ public interface IGameServerConnectionService
 	void ReplaysList(GameServer.Protocol.ReplaysList.Request req, AsyncCallback<GameServer.Protocol.ReplaysList.Response> callback);
 	void MessagesList(GameServer.Protocol.MessagesList.Request req, AsyncCallback<GameServer.Protocol.MessagesList.Response> callback);
 	void MessagesRead(GameServer.Protocol.MessagesRead.Request req, AsyncCallback<GameServer.Protocol.MessagesRead.Response> callback);
+	void MessagesPresentGet(GameServer.Protocol.MessagesPresentGet.Request req, AsyncCallback<GameServer.Protocol.MessagesPresentGet.Response> callback);
 	void UserFloorsCreate(GameServer.Protocol.UserFloorsCreate.Request req, AsyncCallback<GameServer.Protocol.UserFloorsCreate.Response> callback);
 	void UserFloorsChange(GameServer.Protocol.UserFloorsChange.Request req, AsyncCallback<GameServer.Protocol.UserFloorsChange.Response> callback);
 	void UserFloorsEdit(GameServer.Protocol.UserFloorsEdit.Request req, AsyncCallback<GameServer.Protocol.UserFloorsEdit.Response> callback);
