@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json;
 using TALDAREN;
 using GameServer.Protocol;
@@ -99,6 +102,88 @@ namespace Game.Tests
 			Assert.Equal("standin-user-1", UserSetting.userID);
 			Assert.Equal("standin-token-1", UserSetting.authenticityToken);
 			Assert.Equal(1u, UserSetting.loginID);
+		}
+
+		static T Answer<T>(Action<AsyncCallback<T>> call)
+		{
+			T answer = default(T);
+			AsyncRequestError? result = null;
+			call((response, err) =>
+			{
+				answer = response;
+				result = err;
+			});
+			Assert.True(WaitFor(() => result.HasValue));
+			Assert.Equal(AsyncRequestError.Success, result.Value);
+			return answer;
+		}
+
+		static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			GameObject child = new GameObject(name);
+			child.transform.parent = parent.transform;
+			return child.AddComponent<T>();
+		}
+
+		[Fact]
+		public void OpeningTheMessageBoxListsTheServersMessagesAndPresents()
+		{
+			LogicTests.LoadBase(1000);
+			new GameObject("BrisanixGameSystemManager").AddComponent<BrisanixGameSystemManager>();
+			GameObject page = new GameObject("MessageBoxPage");
+			BrisanixMessageContainerPresentHeader presents = Child<BrisanixMessageContainerPresentHeader>(page, "PresentContainer");
+			presents.noItemSprite = Child<UISprite>(presents.gameObject, "NoItemSprite");
+			presents.scrollArea = Child<UIScrollView>(presents.gameObject, "ScrollView");
+			presents.gridObject = Child<UIGrid>(presents.scrollArea.gameObject, "Grid").gameObject;
+			presents.scrollItem = Child<UIDragScrollView>(presents.gameObject, "PresentItem");
+			UILabel subject = Child<UILabel>(presents.scrollItem.gameObject, "SubjectLabel");
+			presents.scrollItem.gameObject.AddComponent<BrisanixMessageContainerItem>().subjectLabel = subject;
+			presents.headerObject = presents.scrollArea.gameObject;
+			presents.detailObject = Child<BrisanixMessageContainerPresentDetail>(presents.gameObject, "PresentDetail").gameObject;
+			presents.pageInfoContainer = Child<BrisanixMessageContainerPageItemContainer>(presents.gameObject, "PageInfo");
+			presents.pageInfoContainer.pageLabel = Child<UILabel>(presents.pageInfoContainer.gameObject, "PageLabel");
+			page.AddComponent<BrisanixMessageBox_Container>();
+
+			BrisanixMessageBoxPageController.instance.Open();
+
+			Assert.True(WaitFor(() => presents.loaded));
+			BrisanixMessageContainerItem[] rows = presents.gridObject.GetComponentsInChildren<BrisanixMessageContainerItem>();
+			Assert.Equal(new[] { "1", "2" }, rows.Select(row => row.id));
+			Assert.Equal(new[] { "Welcome gift", "A first weapon" }, rows.Select(row => row.subjectLabel.text));
+			Assert.Equal("1/1", presents.pageInfoContainer.pageLabel.text);
+		}
+
+		[Fact]
+		public void GuildSearchHandsBackTheFoundGuildsAndACreateKeepsTheNewGuildsId()
+		{
+			GameServerConnectionService server = GameServerConnectionService.instance;
+			GuildsSearch.Response found = Answer<GuildsSearch.Response>(done => server.GuildsSearch(new GuildsSearch.Request { name = "Guild" }, done));
+			Assert.Equal(new[] { "standin-guild-2", "standin-guild-3" }, found.list.Select(guild => guild.id));
+
+			GuildsCreate.Response created = Answer<GuildsCreate.Response>(done => server.GuildsCreate(new GuildsCreate.Request { name = "First Guild", symbol_id = 1, join_type = 1, join_lv = 1 }, done));
+			GuildsStatus.Response mine = Answer<GuildsStatus.Response>(done => server.GuildsStatus(new GuildsStatus.Request(), done));
+
+			Assert.Equal(0u, created.error_status);
+			Assert.Equal(created.guild_id, mine.guild.id);
+			Assert.Equal("standin-user-1", mine.guild.member_list[0].status.user_id);
+			Assert.Equal(GuildMemberType.Leader, (GuildMemberType)mine.guild.member_list[0].member_type);
+			Assert.All(mine.guild.member_list, member => Assert.Equal(mine.guild.id, member.status.guild.id));
+		}
+
+		[Fact]
+		public void TheLeagueRankingRequestFillsTheRankingThePageReads()
+		{
+			LogicTests.LoadBase(1000);
+			RankingController page = RankingController.instance;
+			BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			FieldInfo cache = typeof(RankingController).GetField("leagueRankingCache", flags);
+			page.StartCoroutine((IEnumerator)typeof(RankingController).GetMethod("RequestLeagueRanking", flags).Invoke(page, null));
+
+			Assert.True(WaitFor(() => cache.GetValue(page) != null));
+			var ranking = (UserLeaguesRanking.Response)cache.GetValue(page);
+			Assert.True(ranking.group_users.Length >= 2);
+			Assert.Equal("standin-user-1", ranking.group_users.Single(user => user.rank == ranking.own_rank).status.user_id);
+			Assert.All(ranking.group_users, user => Assert.Equal(1u, user.status.league_id));
 		}
 	}
 }
