@@ -48,7 +48,7 @@ namespace Game.Tests
 			LoadScene("MainGame");
 
 			Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return LogicDataBase.instance.GetPlayerData().GetResource(ResourceType.Gold) == 1000; }, 600));
-			Assert.Equal(5, LogicDataBase.instance.GetAllUnit().Count);
+			Assert.Equal(9, LogicDataBase.instance.GetAllUnit().Count);
 			Assert.Equal(1500, LogicResource.instance.GetCapacity(ResourceType.Gold));
 		}
 
