@@ -271,10 +271,12 @@ public class DevelopFloorCreater
 	}
 	public static void DestroyUnit(DevelopUnit unit, bool isChange = false)
 	{
-		FloorDesc floorInfo = DevelopEditMapController.instance.FindFloor(unit.fixedPosition.floorID);
-
 		//リバート抜けてたでごじゃる！こわい！
-		DevelopEditMapController.instance.logicGrid.Revert(floorInfo.patternID, unit.fixedPosition.grid.x, unit.fixedPosition.grid.z, unit.fixedPosition.sizeX, unit.fixedPosition.sizeZ);
+		if (unit.appliedPosition)
+		{
+			FloorDesc floorInfo = DevelopEditMapController.instance.FindFloor(unit.fixedPosition.floorID);
+			DevelopEditMapController.instance.logicGrid.Revert(floorInfo.patternID, unit.fixedPosition.grid.x, unit.fixedPosition.grid.z, unit.fixedPosition.sizeX, unit.fixedPosition.sizeZ);
+		}
 
 		if (unit.unitType == WatchTowerUnitType)
 		{

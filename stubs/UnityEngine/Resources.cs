@@ -10,7 +10,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
 		// A blank object of the asked type: a prefab (an out-of-scene GameObject, with the component when a component
-		// type is asked), a blank texture or sprite, a new ScriptableObject...
+		// type is asked), a blank texture, material or sprite, a new ScriptableObject...
 		internal static Object Placeholder(string name, Type type)
 		{
 			string shortName = Path.GetFileName(name);
@@ -34,6 +34,10 @@ namespace UnityEngine
 			else if (type == typeof(TextAsset))
 			{
 				return null;
+			}
+			else if (type == typeof(Material))
+			{
+				result = new Material(new Shader());
 			}
 			else
 			{
