@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
+using TALDAREN;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -39,6 +41,66 @@ namespace Game.Tests
 			finally
 			{
 				File.Delete(Path.Combine(DevelopFileSave.SavePath, fileName));
+			}
+		}
+
+		[Fact]
+		public void NameCheckRefusesANameHoldingAnNGWordAndPassesAnother()
+		{
+			Engine.Reset();
+			new GameObject("NGWordManager").AddComponent<NGWordManager>();
+
+			Assert.True(NGWordManager.instance.CheckWord("A-d m_i N!"));
+			Assert.False(NGWordManager.instance.CheckWord("Knight Ada"));
+		}
+
+		[Fact]
+		public void MapEditorBuildsTheDefaultMapAndExportsItOnceVerified()
+		{
+			Engine.Reset();
+			Application.SetDataRoot(Path.Combine(Path.GetTempPath(), "game-tests-develop-" + Guid.NewGuid().ToString("N")));
+			Program.StartScene("DevelopEditMap", GameServerStandIn.Start(Application.dataPath));
+			// What the editor's scene holds: the floor and unit folders, the unit box prefab, the floor prefab's lock
+			// child, and the master data holder that the title leaves.
+			new GameObject("Floor").transform.parent = new GameObject("World").transform;
+			new GameObject("Unit");
+			DevelopEditMapPrefabStorage.instance.developUnitBoxPrefab = Engine.CreateAsset("DevelopUnitBox");
+			DevelopEditMapPrefabStorage.instance.developUnitBoxPrefab.AddComponent<DevelopUnit>();
+			new GameObject("hit").transform.parent = Resources.Load<GameObject>("Floor").transform;
+			new GameObject("WorkerMasterData").AddComponent<Worker.WorkerMasterData>();
+			Assert.NotNull(BrisanixServiceManager.instance);
+			DevelopEditMapController editor = DevelopEditMapController.instance;
+			try
+			{
+				Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return editor.editFlooMap.Count == 3; }, 600));
+				Assert.Equal(new[] { 1, 4, 2 }, editor.editFlooMap.ConvertAll(f => f.patternID).ToArray());
+
+				GridVector2 origin = FloorGridUtil.FloorGrid2LogicGrid(editor.editFlooMap[2].gridX, editor.editFlooMap[2].gridZ);
+				DevelopUnit portal = DevelopFloorCreater.CreateUnit(-1, 900001, 1, origin.x + 2, origin.z + 2, 0);
+				portal.ApplyPosition();
+				DevelopUnit refused = DevelopFloorCreater.CreateUnit(-1, 901001, 1, origin.x + 2, origin.z + 2, 0);
+				refused.ApplyPosition();
+				Assert.False(refused.appliedPosition);
+				DevelopFloorCreater.DestroyUnit(refused);
+				DevelopUnit summoner = DevelopFloorCreater.CreateUnit(-1, 901001, 1, origin.x + 6, origin.z + 6, 0);
+				summoner.ApplyPosition();
+				Assert.False(Singleton<DevelopEditMapList>.instance.Verify());
+				summoner.SetupMonster(1, 1, 2, true);
+
+				Singleton<DevelopEditMapList>.instance.Write(0, "Test map");
+				DevelopEditMapExporter.Export();
+
+				DevelopEditMapExportData exported = DevelopEditMapFile.Import<DevelopEditMapExportData>(DevelopEditMapFile.RaidMapExportFileName);
+				DevelopRaitMapInfo map = exported.maps[exported.maps.Count - 1];
+				Assert.Equal(3, map.floor_list.Count);
+				Assert.Equal(2, map.unit_list.Count);
+				Assert.Equal(2, map.unit_list.Find(u => u.building_id == 901001).monsters[0].num);
+			}
+			finally
+			{
+				File.Delete(Path.Combine(DevelopFileSave.SavePath, DevelopEditMapFile.RaidMapSaveFileName));
+				File.Delete(Path.Combine(DevelopFileSave.SavePath, DevelopEditMapFile.RaidMapExportFileName));
+				GameServerStandIn.Stop();
 			}
 		}
 

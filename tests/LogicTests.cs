@@ -82,7 +82,7 @@ namespace Game.Tests
 			Assert.True(masterData.isInitialized);
 			Assert.Same(masterData, WorkerMasterData.instance);
 			Assert.Equal(300, (int)masterData.buildingMaster[Mine].level_info[1].creation_cost);
-			Assert.Equal(3, masterData.floorMaster.list.Count);
+			Assert.Equal(4, masterData.floorMaster.list.Count);
 		}
 
 		[Fact]

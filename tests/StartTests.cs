@@ -43,6 +43,11 @@ namespace Game.Tests
 					return Engine.activeSceneName == "TutorialMainGame";
 				}, 1000));
 				Assert.Equal(GameInfoBrisanix.TutorialState.NChapter1, GameInfoBrisanix.instance.currentTutorialState);
+				// Beneath the layout, the tutorial's player status is decoded from the master data and set, its deck made up as the tutorial does.
+				BrisanixLogicPlayerData player = null;
+				Assert.True(Engine.StepUntil(() => (player = TALDAREN.Logic.LogicDataBase.instance.GetPlayerData() as BrisanixLogicPlayerData) != null && player.brisanixDecks != null, 600));
+				Assert.Equal(1001, player.brisanixEquipments.GetMasterID(player.brisanixDecks[0].user_weapon_id));
+				Assert.Equal(1, player.brisanixDecks[0].active_skill_ids[0]);
 				Assert.Empty(Program.presses);
 			}
 			finally
