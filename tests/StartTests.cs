@@ -35,6 +35,7 @@ namespace Game.Tests
 				Assert.True(reached);
 				Assert.NotNull(UnityEngine.Object.FindObjectOfType<CharacterCreationManager>());
 				Assert.NotNull(Worker.WorkerMasterData.instance.buildingMaster);
+				TALDAREN.Logic.LogicPlayerData titlePlayer = TALDAREN.Logic.LogicDataBase.instance.GetPlayerData();
 
 				// "New game" on the first check dialog: the tutorial scene starts its first chapter.
 				Assert.True(Engine.StepUntil(() =>
@@ -43,6 +44,11 @@ namespace Game.Tests
 					return Engine.activeSceneName == "TutorialMainGame";
 				}, 1000));
 				Assert.Equal(GameInfoBrisanix.TutorialState.NChapter1, GameInfoBrisanix.instance.currentTutorialState);
+				// Beneath the layout, the tutorial's player status is decoded from the master data and set, its deck made up as the tutorial does.
+				BrisanixLogicPlayerData player = null;
+				Assert.True(Engine.StepUntil(() => (player = TALDAREN.Logic.LogicDataBase.instance.GetPlayerData() as BrisanixLogicPlayerData) != titlePlayer, 600));
+				Assert.Equal(1001, player.brisanixEquipments.GetMasterID(player.brisanixDecks[0].user_weapon_id));
+				Assert.Equal(1, player.brisanixDecks[0].active_skill_ids[0]);
 				Assert.Empty(Program.presses);
 			}
 			finally
