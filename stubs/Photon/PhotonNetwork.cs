@@ -162,10 +162,10 @@ public static class PhotonNetwork
 		set { localPlayer.name = value; }
 	}
 
-	/// <summary>The players of the room: only this client's own.</summary>
+	/// <summary>The players of the room: this client's own, and the room worker in a room joined by name.</summary>
 	public static PhotonPlayer[] playerList
 	{
-		get { return currentRoom != null ? new PhotonPlayer[] { localPlayer } : new PhotonPlayer[0]; }
+		get { return currentRoom == null ? new PhotonPlayer[0] : RoomWorker.inRoom ? new PhotonPlayer[] { localPlayer, RoomWorker.player } : new PhotonPlayer[] { localPlayer }; }
 	}
 
 	public static Room room
@@ -173,7 +173,7 @@ public static class PhotonNetwork
 		get { return currentRoom; }
 	}
 
-	/// <summary>Every room here is made locally for this client alone, so it is the master client of it.</summary>
+	/// <summary>Every room here is made locally and this client is its master client (RoomWorker answers what only the worker holds).</summary>
 	public static bool isMasterClient
 	{
 		get { return offline || currentRoom != null; }
@@ -209,6 +209,7 @@ public static class PhotonNetwork
 	public static void SetPlayerCustomProperties(Hashtable customProperties)
 	{
 		localPlayer.SetCustomProperties(customProperties);
+		RoomWorker.PlayerPropertiesSet();
 	}
 
 	#endregion
@@ -290,7 +291,7 @@ public static class PhotonNetwork
 				break;
 			}
 		}
-		if (!called)
+		if (!called && !RoomWorker.Answer(view, methodName, parameters))
 		{
 			Debug.LogError("PhotonView with ID " + view.viewID + " has no [PunRPC] method \"" + methodName + "\" taking " + parameters.Length + " such arguments.");
 		}
@@ -374,6 +375,10 @@ public static class PhotonNetwork
 		{
 			SendCallback("OnCreatedRoom");
 		}
+		else
+		{
+			RoomWorker.Enter(currentRoom);
+		}
 		SendCallback("OnJoinedRoom");
 		return true;
 	}
@@ -381,6 +386,7 @@ public static class PhotonNetwork
 	private static void LeaveRoomLocally()
 	{
 		currentRoom = null;
+		RoomWorker.inRoom = false;
 		localPlayer.ID = -1;
 		bufferedRpcs.Clear();
 		SendCallback("OnLeftRoom");
