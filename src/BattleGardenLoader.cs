@@ -1,23 +1,22 @@
-using System.Collections.Generic;
 using TALDAREN.Network.CommonResponse;
 using TALDAREN.Network.CommonResponse.SubDescription;
 
 /// <summary>
-/// 攻め込んだ相手の拠点の施設一覧を持つ
+/// 攻め込んだ相手の拠点の施設を並べる
 /// </summary>
 public class BattleGardenLoader : TALDAREN.Singleton<BattleGardenLoader>
 {
-	private List<UnitInfo> storageUnitList = new List<UnitInfo>();
-
 	/// <summary>
-	/// マッチした相手の施設を覚える
+	/// マッチした相手の施設を、それぞれのグリッド位置に生成する
 	/// </summary>
 	public void SetStorageUnitList(MATCHING_USER_INFO matching)
 	{
-		storageUnitList.Clear();
 		if (matching != null && matching.unit_list != null)
 		{
-			storageUnitList.AddRange(matching.unit_list);
+			foreach (UnitInfo unit in matching.unit_list)
+			{
+				UnitFactoryOblim.instance.CreateOnNetwork(unit);
+			}
 		}
 	}
 }
