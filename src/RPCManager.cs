@@ -882,7 +882,7 @@ public class RPCManager : Photon.MonoBehaviour {
     if (!fastCallMode) {
       if (parameters != null && parameters.Length > 0) {
         foreach (var param in parameters) {
-          types.Add(param.GetType());
+          types.Add(param == null ? null : param.GetType());
         }
       }
     }
@@ -1082,7 +1082,7 @@ public class RPCManager : Photon.MonoBehaviour {
       return false;
     }
     for (int i = 0; i < param.Length; i++) {
-      if (param[i] != args[i].ParameterType) {
+      if (param[i] != args[i].ParameterType && (param[i] != null || args[i].ParameterType.IsValueType)) {
         return false;
       }
     }

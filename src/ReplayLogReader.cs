@@ -794,6 +794,9 @@ public partial class ReplayLogReader : Photon.MonoBehaviour
 
 			var parameters = item.parameters;
 			for (int i = 0; i < parameters.Length; i++) {
+				if (parameters [i] == null) {
+					continue;
+				}
 				// Nested arrays arrive as JArray and must become real arrays before type
 				// conversion.
 				if (parameters [i].GetType () == typeof(JArray)) {
@@ -836,6 +839,9 @@ public partial class ReplayLogReader : Photon.MonoBehaviour
 					LogFormat log = JsonConvert.DeserializeObject<LogFormat> (json);
 					var ps = log.parameters;
 					for (int i = 0; i < ps.Length; i++) {
+						if (ps [i] == null) {
+							continue;
+						}
 						if (ps [i].GetType () == typeof(JArray)) {
 							// JArrayは配列でないため変換する
 							ps [i] = JArraytoArray (ps [i]);
