@@ -1,4 +1,8 @@
 using System;
+using System.Collections;
+using System.IO;
+using System.Threading;
+using TALDAREN.Network.CommonResponse;
 using UnityEngine;
 using Xunit;
 
@@ -33,6 +37,65 @@ namespace Game.Tests
 		{
 			PhotonNetwork.Disconnect();
 			Engine.Step();
+			GameServerStandIn.Stop();
+		}
+
+		// The battle menu as the main scene holds it, for a player whose base the game server sent.
+		static BattleMenuManager EnterMenu()
+		{
+			Application.SetDataRoot(Path.Combine(Path.GetTempPath(), "game-tests-battle"));
+			Program.StartScene("BattleTest", GameServerStandIn.Start(Application.dataPath));
+			LogicTests.LoadBase(1000);
+			new GameObject("BrisanixGameSystemManager").AddComponent<BrisanixGameSystemManager>();
+			new GameObject("AutoRestartController").AddComponent<AutoRestartController>();
+			new GameObject("TALDARENConfig").AddComponent<TALDAREN.TALDARENConfig>();
+			GameObject menu = new GameObject("BattleMenuManager");
+			menu.AddComponent<PhotonView>().viewID = 2;
+			BattleMenuManager manager = menu.AddComponent<BattleMenuManager>();
+			manager.targetVersion = GameInfoBrisanix.PhotonVersion;
+			Engine.Step();
+			return manager;
+		}
+
+		static void Run(MonoBehaviour owner, IEnumerator routine)
+		{
+			bool done = false;
+			owner.StartCoroutine(RunThen(routine, () => done = true));
+			Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return done; }, 600));
+		}
+
+		static IEnumerator RunThen(IEnumerator routine, Action done)
+		{
+			yield return routine;
+			done();
+		}
+
+		[Fact]
+		public void AChallengeBattlePlacesTheDefendersUnitsFromTheMatchedList()
+		{
+			BattleMenuManager menu = EnterMenu();
+			Run(menu, menu.RequestGetChallengeStageUserInfo(1, null));
+			MATCHING_USER_INFO matching = GameInfoBrisanix.instance.matchingInfo;
+			// What the battle scene holds for the placing: its floor map with the matched floors' corners, and the units' folder.
+			GameObject scene = new GameObject("BattleSceneCtrl");
+			BattleFloorMap floorMap = new GameObject("FloorMap").AddComponent<BattleFloorMap>();
+			floorMap.transform.parent = scene.transform;
+			new GameObject("PlayerSettings", typeof(BattlePlayerSettings)).transform.parent = scene.transform;
+			scene.AddComponent<BattleSceneCtrl>();
+			foreach (TALDAREN.Network.CommonResponse.SubDescription.Floor floor in matching.floor_list)
+			{
+				floorMap.battleFloorInfo[floor.user_floor_id] = new BattleFloorInfo { floorID = floor.user_floor_id, pos = new Vector3(floor.x * 24f, 0f, floor.z * 24f) };
+			}
+			RPCManager.instance.unitFolderTag = "Unit Folder";
+			GameObject units = new GameObject("Units");
+			units.tag = "Unit Folder";
+
+			BattleGardenLoader.instance.SetStorageUnitList(matching);
+			Engine.Step();
+			Engine.Step();
+
+			Assert.Equal(2, units.transform.childCount);
+			Assert.Equal(new Vector3(37f, 0f, 13f), GameObject.Find("Unit_2_SlowMine_Battle").transform.position);
 		}
 
 		[Fact]
@@ -71,6 +134,38 @@ namespace Game.Tests
 			RPCManager.RPC(launcherView, "SyncPositionClientSide", PhotonTargets.All, new Vector3(1f, 0f, 2f), Quaternion.identity);
 			Assert.Equal(new Vector3(1f, 0f, 2f), actor.transform.position);
 			Assert.Equal(0f, actor.transform.eulerAngles.y, 2);
+		}
+
+		[Fact]
+		public void MatchingThroughTheRoomWorkerReachesTheSceneChange()
+		{
+			BattleMenuManager menu = EnterMenu();
+			bool created = false;
+			Run(menu, menu.CreateCoopPlayRoom(null, ok => created = ok));
+			Assert.True(created);
+			Assert.True(BattleMenuManager.IsConnectToWorker());
+			Assert.True(BattleMenuManager.IsLeader());
+
+			Run(menu, menu.RequestMatchingForMasterSide());
+			Run(menu, menu.RequestGetMatchingUserInfo(null));
+			GameInfoBrisanix.instance.numberOfPlayerInStart = 0;
+			Run(menu, menu.WaitForOtherPlayers(1, 0));
+
+			Assert.Equal(1, GameInfoBrisanix.instance.numberOfPlayerInStart);
+		}
+
+		[Fact]
+		public void TheDefenceTutorialsReplayLogIsReadToItsResultWithNoServerData()
+		{
+			Application.SetDataRoot(Path.Combine(Path.GetTempPath(), "game-tests-battle"));
+			ReplayLogReader reader = RPCManager.instance.gameObject.AddComponent<ReplayLogReader>();
+
+			Run(reader, reader.LoadfromResources("Tutorial/tutorial_defence"));
+
+			Assert.True(reader.isReady);
+			Assert.True(reader.IsReplayableLog());
+			// From the count's start to the result, whose server data is null, on the last line.
+			Assert.Equal(14, reader.inGameTime);
 		}
 
 		static CharacterStatus MakeFighter(string name, CommonDefine.EquipAttribute attribute, int attributeValue)
