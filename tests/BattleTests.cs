@@ -155,6 +155,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ARaidIsAcceptedThroughTheRoomWorkerWhoseBossComesOnceAtThePortalThatAsks()
+		{
+			BattleMenuManager menu = EnterMenu();
+			bool joined = false;
+			Run(menu, menu.JoinRaidBoss("standin-raid-boss-1", (ok, status) => joined = ok));
+			Assert.True(joined);
+			// As the raid menu's JoinRaidAndGoRoom marks it once joined.
+			GameInfoBrisanix.instance.isRaid = true;
+			Run(menu, menu.RaidRequestGetMatchingUserInfo(null));
+			GameInfoBrisanix.instance.numberOfPlayerInStart = 0;
+			Run(menu, menu.WaitForOtherPlayers(1, 0));
+			Assert.Equal(1, GameInfoBrisanix.instance.numberOfPlayerInStart);
+
+			// The boss prefab's layout isn't here: a placeholder with the view that takes the data.
+			Resources.Load<GameObject>("Prefabs/RaidBoss_1").AddComponent<PhotonView>();
+			GameObject portal = new GameObject("Unit_2_RaidSummoningPortal");
+			portal.transform.position = new Vector3(28f, 0f, 4f);
+			PhotonView portalView = portal.AddComponent<PhotonView>();
+			portalView.viewID = PhotonNetwork.AllocateViewID();
+			// Each player who enters before the boss comes asks again, as RaidBossPortalCtrl.OnTriggerEnter does.
+			RPCManager.RPC(portalView, "RaidBossGenerateOwnerSide", PhotonTargets.MasterClient, 1, 2);
+			RPCManager.RPC(portalView, "RaidBossGenerateOwnerSide", PhotonTargets.MasterClient, 1, 2);
+
+			PhotonView boss = Assert.Single(UnityEngine.Object.FindObjectsOfType<PhotonView>(), v => v.name == "RaidBoss_1(Clone)");
+			Assert.Equal(portal.transform.position, boss.transform.position);
+			Assert.Equal(new object[] { 1, 2, 1, 5000, 5000, 1, 4200, 5000, 0, 0 }, boss.instantiationData);
+		}
+
+		[Fact]
 		public void TheDefenceTutorialsReplayLogIsReadToItsResultWithNoServerData()
 		{
 			Application.SetDataRoot(Path.Combine(Path.GetTempPath(), "game-tests-battle"));

@@ -8,19 +8,21 @@ using UnityEngine;
 /// the master client that no class of the client holds, with the reply the client waits for: a matching draw with
 /// OnMatchingChangedClient, the accepted matching with ChangeSceneClient(the players in the room), a sync request with
 /// SyncResponseClientSide of the same data; once the player has set "ready" (its battle is loaded) it sends
-/// InstantiateCompleteClientSide(server time, material_drop_0) to the view that holds it. The decided boss, a player's
-/// own death and a raid boss request are taken with no reply.
+/// InstantiateCompleteClientSide(server time, material_drop_0) to the view that holds it; a raid boss portal's first request
+/// makes the room's raid boss there. The decided boss and a player's own death are taken with no reply.
 /// </summary>
 internal static class RoomWorker
 {
 	internal static readonly PhotonPlayer player = new PhotonPlayer(2, string.Empty);
 	internal static bool inRoom;
 	static bool instantiated;
+	static readonly System.Collections.Generic.HashSet<int> raidPortals = new System.Collections.Generic.HashSet<int>();
 
 	internal static void Enter(Room room)
 	{
 		inRoom = true;
 		instantiated = false;
+		raidPortals.Clear();
 		room.customProperties["owner"] = PhotonNetwork.player.customProperties["id"];
 	}
 
@@ -41,8 +43,29 @@ internal static class RoomWorker
 			case "SyncRequestMasterSide":
 				PhotonNetwork.ExecuteRpc(view, "SyncResponseClientSide", parameters);
 				return true;
+			case "RaidBossGenerateOwnerSide":
+				if (raidPortals.Add(Convert.ToInt32(parameters[1])))
+				{
+					GenerateRaidBoss(view.transform, parameters[1]);
+				}
+				return true;
 		}
-		return methodName == "MatchigSelectedMasterSide" || methodName == "KillSelf" || methodName == "RaidBossGenerateOwnerSide";
+		return methodName == "MatchigSelectedMasterSide" || methodName == "KillSelf";
+	}
+
+	/// <summary>
+	/// Makes the room's raid boss at the portal, as the client's generators make theirs (RPCManager.Instantiate with the data
+	/// RaidBossCtrl reads): the raid master row of the room's boss gives the prefab (of its skin), the level and this body's
+	/// HP; the boss's HP left and in full are the room's; the raid count is of the bosses made before in the room, out of
+	/// its portals.
+	/// </summary>
+	static void GenerateRaidBoss(Transform portal, object unitID)
+	{
+		GameServer.Protocol.RAID_BOSS_INFO boss = GameInfoBrisanix.instance.raidMatchingInfo.raid_boss;
+		RaidMaster raid = Worker.WorkerMasterData.instance.raidMaster[boss.mst_raid_boss_id];
+		int id = (int)boss.mst_raid_boss_id;
+		RPCManager.Instantiate(Worker.WorkerMasterData.instance.raidSkinMaster[raid.skin_id].prefab_name, portal.position, portal.rotation,
+			id, unitID, id, raid.hp, raid.hp, id, (int)boss.hp, (int)boss.max_hp, raidPortals.Count - 1, UnityEngine.Object.FindObjectsOfType<RaidBossPortalCtrl>().Length);
 	}
 
 	internal static void PlayerPropertiesSet()
