@@ -1307,11 +1307,15 @@ public class BattleMenuManager : Photon.MonoBehaviour
 
 		GameInfoBrisanix.instance.battleMode = GameInfoBrisanix.BattleMode.MULTIPLAY;
 		GameInfoBrisanix.instance.menuBattleMode = GameInfoBrisanix.BattleMode.MULTIPLAY;
-		// コープ選択で決めたMatchingにクライアントもあわせる
-		GameInfoBrisanix.instance.develMatchingUserID = GameInfoBrisanix.instance.matchingInfo.dbg_matching_user_id;
-		// コープ選択で決めたMatchingではチートを解除	
-		GameInfoBrisanix.instance.develMatchingCheatMode = false;
-		GameInfoBrisanix.instance.matchingInfo.dbg_matching_user_id = null;
+		// A raid has no matching info, only raidMatchingInfo (as GameInfoBrisanix's accessors read it).
+		if (!GameInfoBrisanix.instance.isRaid)
+		{
+			// コープ選択で決めたMatchingにクライアントもあわせる
+			GameInfoBrisanix.instance.develMatchingUserID = GameInfoBrisanix.instance.matchingInfo.dbg_matching_user_id;
+			// コープ選択で決めたMatchingではチートを解除	
+			GameInfoBrisanix.instance.develMatchingCheatMode = false;
+			GameInfoBrisanix.instance.matchingInfo.dbg_matching_user_id = null;
+		}
 		this.StartCoroutine(this.LoadBattleScene());
 	}
 

@@ -155,7 +155,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ARaidIsAcceptedThroughTheRoomWorkerWhoseBossComesOnceAtThePortalThatAsks()
+		public void ARaidGoesThroughTheRoomWorkerToTheBattleAndItsBossComesOnceAtThePortalThatAsks()
 		{
 			BattleMenuManager menu = EnterMenu();
 			bool joined = false;
@@ -181,6 +181,10 @@ namespace Game.Tests
 			PhotonView boss = Assert.Single(UnityEngine.Object.FindObjectsOfType<PhotonView>(), v => v.name == "RaidBoss_1(Clone)");
 			Assert.Equal(portal.transform.position, boss.transform.position);
 			Assert.Equal(new object[] { 1, 2, 1, 5000, 5000, 1, 4200, 5000, 0, 0 }, boss.instantiationData);
+
+			// The leader's start goes on to the battle scene.
+			menu.CoopBattleStart();
+			Assert.True(Engine.StepUntil(() => Engine.activeSceneName == "BattleGame_Hakoniwa", 100));
 		}
 
 		[Fact]
