@@ -200,8 +200,6 @@ public class UserLoginProcess : SingletonMonoBehaviour<UserLoginProcess>
 
 			if (loginError == AsyncRequestError.None)
 			{
-				// The session is live: the keep-alive pings start.
-				KeepAliveManager.instance.Run();
 				UserSetting.SaveLogin();
 
 				// Destroy takes effect at the end of the frame, so the SmartBeat block below still

@@ -59,6 +59,17 @@ public static class Program
 		{ "ViewRoom", roomObjects },
 	};
 
+	// The title's holders that later scenes read by instance outlive the title, as the game-wide holders that keep
+	// themselves do (GameInfoBrisanix, BrisanixServiceManager...); each scene places its own BrisanixGameLoad.
+	static readonly HashSet<string> keptHolders = new HashSet<string>()
+	{
+		"Worker.WorkerMasterData",
+		"AssetBundleManager",
+		"NGWordManager",
+		"BrisanixBankService",
+		"BrisanixSoundManager",
+	};
+
 	// The player's answers: each --press NAME goes, in order, to the next dialog that waits on the screen,
 	// as the button of that name (the dialogs' art is not here, so there is nothing to click on).
 	public static readonly Queue<string> presses = new Queue<string>();
@@ -74,10 +85,12 @@ public static class Program
 		Resources.SetPlaceholder("Prefabs/Common/TaldarenScreenMaskButton", mask);
 		// The confirm dialog's container (the retry and reboot dialogs' too) with the children its constructor looks up.
 		GameObject confirm = Engine.CreateAsset("BrisanixConfirmDialogContainer");
-		foreach (string child in new string[] { "CommonContainer", "NormalContainer", "OKButton", "CloseButton" })
+		foreach (string child in new string[] { "CommonContainer", "NormalContainer", "CostContainer", "OKButton", "CloseButton" })
 		{
 			Engine.CreateAsset(child, confirm.transform);
 		}
+		// The cost form shows the resource's sprite.
+		Engine.CreateAsset("ResourceSprite", confirm.transform.Find("CostContainer")).AddComponent<UISprite>();
 		Resources.SetPlaceholder("Prefabs/Dialog/BrisanixConfirmDialogContainer", confirm);
 	}
 
@@ -129,6 +142,10 @@ public static class Program
 			foreach (string holder in holders)
 			{
 				Component placed = AddSceneObject(holder);
+				if (keptHolders.Contains(holder) && placed != null)
+				{
+					UnityEngine.Object.DontDestroyOnLoad(placed.gameObject);
+				}
 				// The camera controller is on the scene's main camera, which the camera code moves.
 				if (placed is TALDAREN.CameraCtrl)
 				{
@@ -225,6 +242,14 @@ public static class Program
 		{
 			return (Component)found;
 		}
-		return new GameObject(type.Name).AddComponent(type);
+		GameObject placedObject = new GameObject(type.Name);
+		// A Photon behaviour carries a PhotonView with a scene view id of its own, as a scene's objects do.
+		if (typeof(Photon.MonoBehaviour).IsAssignableFrom(type))
+		{
+			int viewID = 1;
+			while (PhotonView.Find(viewID) != null) viewID++;
+			placedObject.AddComponent<PhotonView>().viewID = viewID;
+		}
+		return placedObject.AddComponent(type);
 	}
 }

@@ -44,14 +44,14 @@ namespace Game.Tests
 		static BattleMenuManager EnterMenu()
 		{
 			Application.SetDataRoot(Path.Combine(Path.GetTempPath(), "game-tests-battle"));
-			Program.StartScene("BattleTest", GameServerStandIn.Start(Application.dataPath));
+			string url = GameServerStandIn.Start(Application.dataPath);
+			Program.StartScene("BattleTest", url);
 			LogicTests.LoadBase(1000);
 			new GameObject("BrisanixGameSystemManager").AddComponent<BrisanixGameSystemManager>();
-			new GameObject("AutoRestartController").AddComponent<AutoRestartController>();
 			new GameObject("TALDARENConfig").AddComponent<TALDAREN.TALDARENConfig>();
-			GameObject menu = new GameObject("BattleMenuManager");
-			menu.AddComponent<PhotonView>().viewID = 2;
-			BattleMenuManager manager = menu.AddComponent<BattleMenuManager>();
+			// The menu that the start places in the main scene, with the view it gives it.
+			Program.StartScene("MainGame", url);
+			BattleMenuManager manager = UnityEngine.Object.FindObjectOfType<BattleMenuManager>();
 			manager.targetVersion = GameInfoBrisanix.PhotonVersion;
 			Engine.Step();
 			return manager;

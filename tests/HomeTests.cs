@@ -50,6 +50,9 @@ namespace Game.Tests
 			Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return LogicDataBase.instance.GetPlayerData().GetResource(ResourceType.Gold) == 1000; }, 600));
 			Assert.Equal(9, LogicDataBase.instance.GetAllUnit().Count);
 			Assert.Equal(1500, LogicResource.instance.GetCapacity(ResourceType.Gold));
+			// The loaded room keeps its session alive: a ping a minute.
+			Engine.Step(61f);
+			Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return GameServerStandIn.LastPosted("/users/keepalive") != null; }, 600));
 		}
 
 		[Fact]
@@ -82,6 +85,22 @@ namespace Game.Tests
 			Assert.True(Engine.StepUntil(() => LogicDataBase.instance.GetUnitObject(10) == null, 300));
 			Assert.True(sold);
 			Assert.Equal(580, player.GetResource(ResourceType.Gold));
+		}
+
+		[Fact]
+		public void AGoldShortageOffersItsGemExchangeInTheCostDialogAndClosingItCancels()
+		{
+			BrisanixLogicPlayerData player = LogicTests.LoadBase(100);
+			Program.SetArtPlaceholders();
+			NGUIBridge.CacheMainPanel();
+			BrisanixResourceCostProcess.Result? result = null;
+			BrisanixCommandManager.instance.StartCoroutine(BrisanixResourceCostProcess.Create().Exec(new Cost(ResourceType.Gold, 500), (r) => result = r));
+
+			Program.presses.Clear();
+			Program.presses.Enqueue("CloseButton");
+			Assert.True(Engine.StepUntil(() => { Program.AnswerDialog(); return result.HasValue; }, 300));
+			Assert.Equal(BrisanixResourceCostProcess.Result.Cancel, result.Value);
+			Assert.Equal(100, player.GetResource(ResourceType.Gold));
 		}
 
 		[Fact]

@@ -34,7 +34,8 @@ namespace Game.Tests
 
 				Assert.True(reached);
 				Assert.NotNull(UnityEngine.Object.FindObjectOfType<CharacterCreationManager>());
-				Assert.NotNull(Worker.WorkerMasterData.instance.buildingMaster);
+				// The master data the title loaded outlives the title: a quest check finds its quest through it.
+				Assert.Equal(new uint[] { 3 }, BrisanixQuestManager.instance.GetCompleteID_QuestType028());
 				TALDAREN.Logic.LogicPlayerData titlePlayer = TALDAREN.Logic.LogicDataBase.instance.GetPlayerData();
 
 				// "New game" on the first check dialog: the tutorial scene starts its first chapter.

@@ -16,6 +16,8 @@ namespace TALDAREN
 			if (!isSkipGameLoader) {
 				yield return StartCoroutine(GameInfoBrisanix.instance.gameLoadInstance.LoadAtSceneLoaded());
 			}
+			// The room is loaded: the keep-alive pings start (each scene load turns them off).
+			KeepAliveManager.instance.Run();
 			SetPlayerData();
 			SetRoom();
 			ShowRoomEditUI(true);
