@@ -152,6 +152,10 @@ namespace Game.Tests
 			Run(menu, menu.WaitForOtherPlayers(1, 0));
 
 			Assert.Equal(1, GameInfoBrisanix.instance.numberOfPlayerInStart);
+
+			// Leaving asks the master client through the menu's view and waits for its echo.
+			Run(menu, menu.DisconnectPhoton());
+			Assert.False(PhotonNetwork.connected);
 		}
 
 		[Fact]
