@@ -48,7 +48,7 @@ namespace Game.Tests
 			LoadScene("MainGame");
 
 			Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return LogicDataBase.instance.GetPlayerData().GetResource(ResourceType.Gold) == 1000; }, 600));
-			Assert.Equal(9, LogicDataBase.instance.GetAllUnit().Count);
+			Assert.Equal(10, LogicDataBase.instance.GetAllUnit().Count);
 			Assert.Equal(1500, LogicResource.instance.GetCapacity(ResourceType.Gold));
 		}
 
@@ -69,17 +69,17 @@ namespace Game.Tests
 		public void SellingATrapPaysBackAndRemovesIt()
 		{
 			BrisanixLogicPlayerData player = LogicTests.LoadBase(500);
-			UserUnitsList.Unit trap = new UserUnitsList.Unit { unit_id = 10, building_id = 500001, level = 1, user_floor_id = 2, x = 4, z = 4 };
+			UserUnitsList.Unit trap = new UserUnitsList.Unit { unit_id = 11, building_id = 500001, level = 1, user_floor_id = 2, x = 4, z = 4 };
 			LogicUnit logic = BrisanixLogicUnitFactory.instance.RegisterUnit(trap);
 			LogicDataBase.instance.AddLogicUnit(logic);
 			// The unit's object as UnitManager makes it from its prefab (the art is missing here).
-			Unit unit = new GameObject("Unit_10_500001").AddComponent<BrisanixUnit>();
+			Unit unit = new GameObject("Unit_11_500001").AddComponent<BrisanixUnit>();
 			unit.SetLogic(logic);
 
 			bool? sold = null;
 			BrisanixCommandManager.instance.StartCoroutine(BrisanixCommandManager.instance.Sell(unit, (ok) => sold = ok));
 
-			Assert.True(Engine.StepUntil(() => LogicDataBase.instance.GetUnitObject(10) == null, 300));
+			Assert.True(Engine.StepUntil(() => LogicDataBase.instance.GetUnitObject(11) == null, 300));
 			Assert.True(sold);
 			Assert.Equal(580, player.GetResource(ResourceType.Gold));
 		}
@@ -99,7 +99,7 @@ namespace Game.Tests
 			Assert.Equal(4, stone.x);
 			Assert.Equal(LogicUnitStatus.Normal, stone.status);
 			Assert.Equal(3, FloorGridUtil.GetNumOfUnitsOnFloor(1));
-			Assert.Equal(6, FloorGridUtil.GetNumOfUnitsOnFloor(2));
+			Assert.Equal(7, FloorGridUtil.GetNumOfUnitsOnFloor(2));
 			Assert.Contains(plant, FloorGridUtil.FindLogicUnits(2));
 		}
 
@@ -132,7 +132,7 @@ namespace Game.Tests
 
 			Assert.Equal(CostActionCheckResult.NotEnoughStorage, UnitManager.instance.CanCreateUnit(Mine));
 
-			UserUnitsList.Unit vault = new UserUnitsList.Unit { unit_id = 10, building_id = 201001, level = 1, user_floor_id = 2, x = 2, z = 2 };
+			UserUnitsList.Unit vault = new UserUnitsList.Unit { unit_id = 11, building_id = 201001, level = 1, user_floor_id = 2, x = 2, z = 2 };
 			LogicDataBase.instance.AddLogicUnit(BrisanixLogicUnitFactory.instance.RegisterUnit(vault));
 			Assert.Equal(CostActionCheckResult.NotEnoughResource, UnitManager.instance.CanCreateUnit(Mine));
 

@@ -91,16 +91,16 @@ namespace Game.Tests
 		{
 			BrisanixLogicPlayerData player = LoadBase(200);
 
-			Assert.Equal(CommandResult.Success, Build(Mine, 10, 30, 30));
+			Assert.Equal(CommandResult.Success, Build(Mine, 11, 30, 30));
 
-			LogicUnit mine = LogicDataBase.instance.GetUnitObject(10);
+			LogicUnit mine = LogicDataBase.instance.GetUnitObject(11);
 			Assert.Equal(50, player.GetResource(ResourceType.Gold));
 			Assert.Equal(LogicUnitStatus.UnderConstruction, mine.status);
-			Assert.Equal(10, LogicGrid.instance.map[31, 31]);
+			Assert.Equal(11, LogicGrid.instance.map[31, 31]);
 
-			Assert.Equal(CommandResult.Failed, Build(Mine, 11, 40, 40));
+			Assert.Equal(CommandResult.Failed, Build(Mine, 12, 40, 40));
 			Assert.Equal(50, player.GetResource(ResourceType.Gold));
-			Assert.Null(LogicDataBase.instance.GetUnitObject(11));
+			Assert.Null(LogicDataBase.instance.GetUnitObject(12));
 			Assert.Equal(0, LogicGrid.instance.map[40, 40]);
 		}
 
@@ -108,18 +108,18 @@ namespace Game.Tests
 		public void AMineCollectsWhatItMadeThenUpgradesForItsCost()
 		{
 			BrisanixLogicPlayerData player = LoadBase(1000);
-			Assert.Equal(CommandResult.Success, Build(GoldVault, 10, 30, 30));
-			Assert.Equal(CommandResult.Success, Build(Mine, 11, 40, 40));
+			Assert.Equal(CommandResult.Success, Build(GoldVault, 11, 30, 30));
+			Assert.Equal(CommandResult.Success, Build(Mine, 12, 40, 40));
 			PassTime(20);
-			LogicUnit mine = LogicDataBase.instance.GetUnitObject(11);
+			LogicUnit mine = LogicDataBase.instance.GetUnitObject(12);
 			Assert.Equal(1, mine.level);
 			Assert.Equal(850, player.GetResource(ResourceType.Gold));
 
 			PassTime(3600);
-			Assert.Equal(CommandResult.Success, LogicCommandDispatcher.instance.Process(new LogicCommand(11, new CommandCollectArgs())));
+			Assert.Equal(CommandResult.Success, LogicCommandDispatcher.instance.Process(new LogicCommand(12, new CommandCollectArgs())));
 			Assert.Equal(1050, player.GetResource(ResourceType.Gold));
 
-			Assert.Equal(CommandResult.Success, LogicCommandDispatcher.instance.Process(new LogicCommand(11, new CommandUpgradeArgs(Clock.instance.GetTime()))));
+			Assert.Equal(CommandResult.Success, LogicCommandDispatcher.instance.Process(new LogicCommand(12, new CommandUpgradeArgs(Clock.instance.GetTime()))));
 			Assert.Equal(750, player.GetResource(ResourceType.Gold));
 			Assert.Equal(LogicUnitStatus.Upgrading, mine.status);
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -168,6 +169,88 @@ namespace Game.Tests
 			Assert.Equal("standin-user-1", mine.guild.member_list[0].status.user_id);
 			Assert.Equal(GuildMemberType.Leader, (GuildMemberType)mine.guild.member_list[0].member_type);
 			Assert.All(mine.guild.member_list, member => Assert.Equal(mine.guild.id, member.status.guild.id));
+		}
+
+		// The guild page's layout as far as the page looks into it: headers, panels, inputs, the make buttons and the member list.
+		static GameObject GuildPage()
+		{
+			GameObject page = new GameObject("GuildPage");
+			foreach (string panel in new[] { "MYGuildHeaderContainer", "GuildInfoHeaderContainer", "GuildSearchContainer", "GuildSummonsContainer", "GuildInfoChangeContainer", "GuildAppListContainer", "MyGuildAppListContainer" })
+			{
+				new GameObject(panel).transform.parent = page.transform;
+			}
+			Child<UIButton>(Child<Transform>(page, "GuildHeaderContainer").gameObject, "GuildMakeButton");
+			GameObject make = Child<Transform>(page, "GuildMakeContainer").gameObject;
+			Child<UIButton>(make, "Guild_MakeButton");
+			Child<UIInput>(make, "GuildNameInputObject");
+			Child<UIInput>(make, "GuildProfTextObject");
+			Child<UIInput>(page, "GuildSearchHeaderContainer");
+			Child<UIInput>(page, "GuildInfoChangeObject");
+			Child<UIInput>(page, "GuildMassageContainer");
+			UIScrollView members = Child<UIScrollView>(Child<Transform>(page, "MyGuildMainContainer").gameObject, "+100_Scroll View_GuildMember");
+			Child<UIGrid>(members.gameObject, "Grid");
+			GameObject member = Engine.CreateAsset("GuildMemberButton2");
+			member.AddComponent<BoxCollider>();
+			Resources.SetPlaceholder("Prefabs/UI/Guild/GuildMemberButton2", member);
+			page.AddComponent<Guild_Container>();
+			return page;
+		}
+
+		[Fact]
+		public void AGuildAppliedToIsKeptAmongTheAppliedAndAGuildIsCreatedUnderANameTheChecksPass()
+		{
+			BrisanixLogicPlayerData player = LogicTests.LoadBase(1000);
+			Program.SetArtPlaceholders();
+			NGUIBridge.CacheMainPanel();
+			new GameObject("BrisanixGameSystemManager").AddComponent<BrisanixGameSystemManager>();
+			new GameObject("NGWordManager").AddComponent<NGWordManager>();
+			new GameObject("BrisanixSoundManager").AddComponent<BrisanixSoundManager>();
+			GameObject page = GuildPage();
+			GuildController guild = GuildController.instance;
+			BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			FieldInfo applied = typeof(GuildController).GetField("applyListCache", flags);
+			FieldInfo current = typeof(GuildController).GetField("currentGuild", flags);
+			string thrown = null;
+			Action<string, string, LogType> log = (message, stack, type) => { if (type == LogType.Exception) thrown = thrown ?? message; };
+			Engine.logMessageReceived += log;
+			try
+			{
+				// Another guild's page, then OK on its apply: the guild is kept among those applied to and the message shows.
+				guild.OpenInfo("standin-guild-3");
+				Assert.True(WaitFor(() => current.GetValue(guild) != null));
+				COMMON_GUILD_INFO shown = (COMMON_GUILD_INFO)current.GetValue(guild);
+				Program.presses.Clear();
+				Program.presses.Enqueue("OKButton");
+				guild.StartCoroutine((IEnumerator)typeof(GuildController).GetMethod("WaitApply", flags).Invoke(guild, new object[] { shown }));
+				Assert.True(WaitFor(() => { Program.AnswerDialog(); return GameServerStandIn.LastPosted("/guilds/apply") != null; }));
+				Assert.True(WaitFor(() => DialogManager.instance.isActive));
+				Assert.True(WaitFor(() => !DialogManager.instance.isActive));
+				Assert.Contains(shown.id, GameServerStandIn.LastPosted("/guilds/apply"));
+				Assert.Equal(new[] { shown.id }, ((List<COMMON_GUILD_SUMMARY>)applied.GetValue(guild)).Select(summary => summary.id));
+
+				// A name the checks refuse posts nothing; one they pass is posted, and the mana it costs is paid.
+				guild.ClickButton(Utility.FindComponentAll<UIButton>(page, "GuildMakeButton"));
+				UIInput name = Utility.FindComponentAll<UIInput>(page, "GuildNameInputObject");
+				UIButton make = Utility.FindComponentAll<UIButton>(page, "Guild_MakeButton");
+				name.value = "admin";
+				EventDelegate.Execute(name.onSubmit);
+				UICamera.Click(make.gameObject);
+				Program.presses.Enqueue("OKButton");
+				Assert.True(WaitFor(() => { Program.AnswerDialog(); return Program.presses.Count == 0 && !DialogManager.instance.isActive; }));
+				Assert.Null(GameServerStandIn.LastPosted("/guilds/create"));
+
+				name.value = "knights";
+				EventDelegate.Execute(name.onSubmit);
+				UICamera.Click(make.gameObject);
+				Assert.True(WaitFor(() => !string.IsNullOrEmpty(player.guildId)));
+				Assert.Contains("\"name\":\"knights\"", GameServerStandIn.LastPosted("/guilds/create"));
+				Assert.Equal(0, player.GetResource(ResourceType.Mana));
+				Assert.Null(thrown);
+			}
+			finally
+			{
+				Engine.logMessageReceived -= log;
+			}
 		}
 
 		[Fact]
