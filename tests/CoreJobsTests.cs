@@ -48,9 +48,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StoreRefusesThePurchaseAndLeavesTheGemsAlone()
+		public void StoreRefusesThePurchaseUntilPaymentsOpenThenCreditsTheGemsAndFinishesIt()
 		{
-			Program.StartScene("Test", null);
+			Program.StartScene("Test", GameServerStandIn.Start(Application.dataPath));
 			new GameObject("WorkerMasterData").AddComponent<Worker.WorkerMasterData>().Setup(
 				JsonConvert.DeserializeObject<MasterDataResponse>(File.ReadAllText(Path.Combine(Application.dataPath, "masterdata.json"))));
 			BrisanixShopManager.instance.Initialize();
@@ -63,16 +63,33 @@ namespace Game.Tests
 			InGameStoreServiceAndroid.SetPaidForTest(false, product);
 			Assert.NotNull(BrisanixServiceManager.instance);
 			Engine.Step(0.02f);
-			InGameStoreProcess.Result opened = null;
-			InGameStoreProcess.Result bought = null;
+			InGameStoreProcess.ErrorCode? opened = null;
+			InGameStoreProcess.ErrorCode? bought = null;
+			try
+			{
+				InGameStoreProcess.instance.OnShopOpened(result => opened = result.code);
+				Assert.Equal(InGameStoreProcess.ErrorCode.Error_RefusePayment, opened);
+				InGameStoreProcess.instance.Buy(3, "gem_500", result => bought = result.code);
+				Assert.NotEqual(InGameStoreProcess.ErrorCode.Success, bought);
+				Assert.Equal(30, player.GetGem());
 
-			InGameStoreProcess.instance.OnShopOpened(result => opened = result);
-			Assert.Equal(InGameStoreProcess.ErrorCode.Error_RefusePayment, opened.code);
-			InGameStoreProcess.instance.Buy(3, "gem_500", result => bought = result);
-			InGameStoreServiceAndroid.SetPaidForTest(false);
-
-			Assert.NotEqual(InGameStoreProcess.ErrorCode.Success, bought.code);
-			Assert.Equal(30, player.GetGem());
+				// Payments opened by the test's own call: the purchase goes through the server's before, begin and end to the store's finish.
+				InGameStoreServiceAndroid.SetPaidForTest(true, product);
+				opened = bought = null;
+				InGameStoreProcess.instance.OnShopOpened(result => opened = result.code);
+				Assert.True(Engine.StepUntil(() => opened.HasValue, 600));
+				Assert.Equal(InGameStoreProcess.ErrorCode.Success, opened);
+				InGameStoreProcess.instance.Buy(3, "gem_500", result => bought = result.code);
+				Assert.True(Engine.StepUntil(() => { System.Threading.Thread.Sleep(5); return bought.HasValue; }, 600));
+				Assert.Equal(InGameStoreProcess.ErrorCode.Success, bought);
+				Assert.Contains("standin-verify-1", GameServerStandIn.LastPosted("/stores/end"));
+				Assert.Equal(530, player.GetGem());
+			}
+			finally
+			{
+				InGameStoreServiceAndroid.SetPaidForTest(false);
+				GameServerStandIn.Stop();
+			}
 		}
 	}
 }
