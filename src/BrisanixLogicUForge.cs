@@ -125,9 +125,6 @@ public class BrisanixLogicUForge : LogicUnit
 		if (!SingletonMonoBehaviour<BrisanixForgeManager>.instance.materials.TryGetValue(args.materialID, out material) || !material.isForgable)
 			return CommandResult.Failed;
 
-		if (!LogicCost.Pay(new Cost(material.training_cost_type, material.training_cost)))
-			return CommandResult.Failed;
-
 		material.Use();
 
 		currentForgingItem = new ForgingItemDesc();

@@ -61,6 +61,7 @@ public static class Program
 
 	// The title's holders that later scenes read by instance outlive the title, as the game-wide holders that keep
 	// themselves do (GameInfoBrisanix, BrisanixServiceManager...); each scene places its own BrisanixGameLoad.
+	// The battle menu outlives the battle scene's load, which its own coroutine waits out to run the messages again.
 	static readonly HashSet<string> keptHolders = new HashSet<string>()
 	{
 		"Worker.WorkerMasterData",
@@ -68,6 +69,7 @@ public static class Program
 		"NGWordManager",
 		"BrisanixBankService",
 		"BrisanixSoundManager",
+		"BattleMenuManager",
 	};
 
 	// The player's answers: each --press NAME goes, in order, to the next dialog that waits on the screen,
@@ -151,6 +153,11 @@ public static class Program
 				{
 					placed.gameObject.AddComponent<Camera>();
 					placed.gameObject.tag = "MainCamera";
+				}
+				// The scene sets the menu's Photon version to the game's.
+				if (placed is BattleMenuManager)
+				{
+					((BattleMenuManager)placed).targetVersion = GameInfoBrisanix.PhotonVersion;
 				}
 			}
 		}

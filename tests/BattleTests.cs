@@ -52,7 +52,6 @@ namespace Game.Tests
 			// The menu that the start places in the main scene, with the view it gives it.
 			Program.StartScene("MainGame", url);
 			BattleMenuManager manager = UnityEngine.Object.FindObjectOfType<BattleMenuManager>();
-			manager.targetVersion = GameInfoBrisanix.PhotonVersion;
 			Engine.Step();
 			return manager;
 		}
@@ -152,6 +151,11 @@ namespace Game.Tests
 			Run(menu, menu.WaitForOtherPlayers(1, 0));
 
 			Assert.Equal(1, GameInfoBrisanix.instance.numberOfPlayerInStart);
+
+			// The start loads the battle scene with the messages held, and the kept menu runs them again once it is in.
+			menu.CoopBattleStart();
+			Assert.True(Engine.StepUntil(() => Engine.activeSceneName == "BattleGame_Hakoniwa", 100));
+			Assert.True(Engine.StepUntil(() => PhotonNetwork.isMessageQueueRunning, 10));
 
 			// Leaving asks the master client through the menu's view and waits for its echo.
 			Run(menu, menu.DisconnectPhoton());

@@ -155,23 +155,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AForgeForgesWithTheMaterialsAndGoldItNeedsAndRefusesWithoutThem()
+		public void AForgeForgesWithTheMaterialsItNeedsAndTakesItsGoldOnceThroughTheMaterialDialog()
 		{
-			BrisanixLogicPlayerData player = LoadBase(1000);
+			BrisanixLogicPlayerData player = LoadBase(1150);
 			BrisanixForgeManager.instance.Initialize(new[] { new PlayersStatus.Response.Materials { material_id = 1, num = 2 } });
 			BrisanixLogicUForge forge = (BrisanixLogicUForge)LogicDataBase.instance.GetUnitObject(6);
 
 			Assert.Equal(CommandResult.Failed, Forge());
-			BrisanixForgeManager.instance.AddMaterial(1, 1);
-			player.SetResource(ResourceType.Gold, 100);
-			Assert.Equal(CommandResult.Failed, Forge());
 			Assert.Equal(BrisanixLogicUForge.State.Waiting, forge.state);
 
-			player.SetResource(ResourceType.Gold, 1000);
-			Assert.Equal(CommandResult.Success, Forge());
-			Assert.Equal(800, player.GetResource(ResourceType.Gold));
+			// The material dialog's start button pays the forging cost and starts the forging.
+			BrisanixForgeManager.instance.AddMaterial(1, 1);
+			Program.SetArtPlaceholders();
+			NGUIBridge.CacheMainPanel();
+			new GameObject("BrisanixGameSystemManager").AddComponent<BrisanixGameSystemManager>();
+			BrisanixForgeManager.instance.currentUnit = forge;
+			BrisanixForgeManager.instance.OnForgingMaterialSelected(BrisanixForgeManager.instance.materials[1]);
+			Program.presses.Clear();
+			Program.presses.Enqueue("ForgingMaterialStartButton");
+			Assert.True(Engine.StepUntil(() => { Program.AnswerDialog(); return forge.state == BrisanixLogicUForge.State.Forging; }, 300));
+			Assert.Equal(950, player.GetResource(ResourceType.Gold));
 			Assert.Equal(0, BrisanixForgeManager.instance.materials[1].num);
-			Assert.Equal(BrisanixLogicUForge.State.Forging, forge.state);
 			Assert.True(Engine.StepUntil(() => { System.Threading.Thread.Sleep(5); return forge.currentForgingItem.equipmentID == 1001; }, 600));
 		}
 

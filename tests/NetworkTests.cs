@@ -239,11 +239,11 @@ namespace Game.Tests
 				Assert.True(WaitFor(() => { Program.AnswerDialog(); return Program.presses.Count == 0 && !DialogManager.instance.isActive; }));
 				Assert.Null(GameServerStandIn.LastPosted("/guilds/create"));
 
-				name.value = "knights";
+				name.value = "Knights7";
 				EventDelegate.Execute(name.onSubmit);
 				UICamera.Click(make.gameObject);
 				Assert.True(WaitFor(() => !string.IsNullOrEmpty(player.guildId)));
-				Assert.Contains("\"name\":\"knights\"", GameServerStandIn.LastPosted("/guilds/create"));
+				Assert.Contains("\"name\":\"Knights7\"", GameServerStandIn.LastPosted("/guilds/create"));
 				Assert.Equal(0, player.GetResource(ResourceType.Mana));
 				Assert.Null(thrown);
 			}
