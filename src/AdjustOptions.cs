@@ -16,7 +16,13 @@ public class AdjustOptions : SingletonMonoBehaviour<AdjustOptions>
     /// call below.
     /// </summary>
     private readonly Preset
+#if UNITY_EDITOR
+      PRESET = new PresetOtherPlatform();
+#elif UNITY_IOS
+      PRESET = new PresetIOSRelease();
+#else
       PRESET = new PresetAndroidRelease();
+#endif
     #endregion
 
     #region Enum Data Declarations
