@@ -204,6 +204,7 @@ public class Arm : Photon.MonoBehaviour {
 		status.comboStage = 0;
 		isComboInputTerm = false;
 		comboSubmit = false;
+		callOnComboEnabled = true;
 	}
 
 
