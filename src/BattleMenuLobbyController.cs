@@ -164,11 +164,11 @@ public class BattleMenuLobbyController : PageControllerBase<BattleMenuLobbyContr
 
                         var allRooms = new List<RoomsList.RoomCommon>();
                         // リストアイテム作成前にデリゲート登録しなければならないので、rooms作成時にも招待ルームかチェックする
-                        allRooms.AddRange(response.invited_room_list);
-                        allRooms.AddRange(response.room_list);
-                        allRooms.AddRange(response.in_battle_room_list);
+                        if (response.invited_room_list != null) { allRooms.AddRange(response.invited_room_list); }
+                        if (response.room_list != null) { allRooms.AddRange(response.room_list); }
+                        if (response.in_battle_room_list != null) { allRooms.AddRange(response.in_battle_room_list); }
 
-                        var invitedRooms = new List<RoomsList.RoomCommon>(response.invited_room_list);
+                        var invitedRooms = response.invited_room_list != null ? new List<RoomsList.RoomCommon>(response.invited_room_list) : new List<RoomsList.RoomCommon>();
 
                         currentRoomList = allRooms;
 
@@ -198,6 +198,7 @@ public class BattleMenuLobbyController : PageControllerBase<BattleMenuLobbyContr
                                 if (!isInvitedRoom &&
                                     GameInfoBrisanix.instance.hasOpenedRoomInWarning == false &&
                                     player.level <= WorkerMasterData.instance.constants.room_warning_player_lv &&
+                                    leader != null &&
                                     leader.honor_point >= player.honor_point + WorkerMasterData.instance.constants.room_warning_honor_point_diff) {
                                     var warningDialog = new BrisanixYesNoDialogS(
                                         LocalizeManager.Get("BattleMenu_Dialog_015_001"),
