@@ -1059,6 +1059,7 @@ public class BattleMenuManager : Photon.MonoBehaviour
 			if (BattleMenuManager.IsConnectToWorker() == false)
 			{
 				lastError = ErrorCode.NOT_EXIST_WORKER;
+				yield break;
 			}
 			yield return null;
 		}
@@ -1189,6 +1190,7 @@ public class BattleMenuManager : Photon.MonoBehaviour
 			if (BattleMenuManager.IsConnectToWorker() == false)
 			{
 				lastError = ErrorCode.NOT_EXIST_WORKER;
+				break;
 			}
 			// 部屋主が落ちた時対策
 			if (isLeader == false && IsLeader())
