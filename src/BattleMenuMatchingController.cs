@@ -574,7 +574,6 @@ public class BattleMenuMatchingController : PageControllerBase<BattleMenuMatchin
     public override void OnBackPage()
     {
         this.battleMenuManager = BattleMenuManager.SetActiveBattleMenu(this);
-        this.timeCounter.Reset();
         base.OnBackPage();
     }
 
@@ -1055,8 +1054,8 @@ public class BattleMenuMatchingController : PageControllerBase<BattleMenuMatchin
                     var weaponImageName = "MatchingTeam" + slot + "EquipButton";
                     var weaponMasterId = (int)props["weapon_master_id"];
                     BattleMenuUtility.SetEquipButtonSprite(what, weaponImageName, weaponMasterId, null);
-                    // Only your own equip button is disabled, since cycling your own deck goes
-                    // through the click handler.
+                    // Every equip button except your own is disabled, since cycling your own deck
+                    // goes through the click handler.
                     what.ChangeDisabled(weaponImageName, UserSetting.userID == memberUserId);
                     var weaponMaster = Worker.WorkerMasterData.instance.GetEquipmentInfo(weaponMasterId);
                     if (weaponMaster != null)
