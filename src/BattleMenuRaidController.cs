@@ -931,10 +931,15 @@ public class BattleMenuRaidController : PageControllerBase<BattleMenuRaidControl
             BrisanixGameSystemManager.instance.StartLoadSpinner();
             yield return StartCoroutine(RequestRaidsMembers(boss.raid_boss_id, (RaidsMembers.Response response, AsyncRequestError err) =>
             {
-                raidBossMembersCache.Add(boss.raid_boss_id, response);
+                if (err == AsyncRequestError.None && response != null)
+                {
+                    raidBossMembersCache[boss.raid_boss_id] = response;
+                }
             }));
             BrisanixGameSystemManager.instance.StopLoadSpinner();
         }
+
+        if (!raidBossMembersCache.ContainsKey(boss.raid_boss_id)) { yield break; }
 
         BattleRaidListViewController.instance.OpenList(raidBossMembersCache[boss.raid_boss_id]);
     }
@@ -965,6 +970,11 @@ public class BattleMenuRaidController : PageControllerBase<BattleMenuRaidControl
             while (retry)
             {
                 yield return StartCoroutine(RequestRewardsList(requestPage, (RaidRewardsList.Response response, AsyncRequestError err) => {
+                    if (err != AsyncRequestError.None || response == null)
+                    {
+                        retry = false;
+                        return;
+                    }
                     // If the requested page is past the last page (for example page 3 after page
                     // 3's last reward was claimed and max_page dropped to 2), step back one page
                     // and ask again; page 1 is always accepted so the loop ends there.
@@ -1068,7 +1078,7 @@ public class BattleMenuRaidController : PageControllerBase<BattleMenuRaidControl
             yield return StartCoroutine(view.ReceiveRewardEvent(reward));
 
             yield return StartCoroutine(RequestRewardsGet(reward.id, (response, err) => {
-                if (response.get)
+                if (err == AsyncRequestError.None && response != null && response.get)
                 {
                     AddPresent(reward, response.equipment);
                 }
@@ -1107,6 +1117,11 @@ public class BattleMenuRaidController : PageControllerBase<BattleMenuRaidControl
         isMaxError = false;
         BrisanixGameSystemManager.instance.StartLoadSpinner();
         yield return StartCoroutine(RequestRewardsGets(rewardsCache.list, (response, err) => {
+            if (err != AsyncRequestError.None || response == null)
+            {
+                isGetError = true;
+                return;
+            }
             foreach (RaidRewardsGet.Response rewardResult in response.rewards)
             {
                 if (!rewardResult.get)
