@@ -60,8 +60,9 @@ public static class BattleMenuUtility
 				// The spinner is stopped before the call, so the action can start a new one
 				// without it being stopped straight after.
 				StopLoadingIcon();
-				_function();
+				Action invoked = _function;
 				_function = null;
+				invoked();
 			}
 		}
 	}
@@ -286,9 +287,13 @@ public static class BattleMenuUtility
 			if(string.IsNullOrEmpty(path)) {
 				return;
 			}
-			// This goes straight to GetComponent on the loaded prefab, unlike the equipment and
-			// skill loaders, which first check the prefab for null.
-			UIAtlas atlas= AssetsManager.instance.LoadResourceFromCache<GameObject>(path).GetComponent<UIAtlas>();
+			// The loaded prefab is checked for null before GetComponent, as in the equipment and
+			// skill loaders.
+			GameObject prefab = AssetsManager.instance.LoadResourceFromCache<GameObject>(path);
+			if(prefab == null) {
+				return;
+			}
+			UIAtlas atlas= prefab.GetComponent<UIAtlas>();
 			if(atlas != null)
 			{
 				sprite.atlas = atlas;
@@ -307,7 +312,12 @@ public static class BattleMenuUtility
 	{
 		if (sprite != null)
 		{
-			UIAtlas atlas = AssetsManager.instance.LoadResourceFromCache<GameObject>("Atlas/" + skinMaster.icon_atlas_name).GetComponent<UIAtlas>();
+			GameObject prefab = AssetsManager.instance.LoadResourceFromCache<GameObject>("Atlas/" + skinMaster.icon_atlas_name);
+			if (prefab == null)
+			{
+				return;
+			}
+			UIAtlas atlas = prefab.GetComponent<UIAtlas>();
 			if (atlas != null)
 			{
 				sprite.atlas = atlas;
@@ -326,7 +336,12 @@ public static class BattleMenuUtility
 	{
 		if (sprite != null)
 		{
-			UIAtlas atlas = AssetsManager.instance.LoadResourceFromCache<GameObject>("Atlas/" + skinMaster.icon_atlas_name).GetComponent<UIAtlas>();
+			GameObject prefab = AssetsManager.instance.LoadResourceFromCache<GameObject>("Atlas/" + skinMaster.icon_atlas_name);
+			if (prefab == null)
+			{
+				return;
+			}
+			UIAtlas atlas = prefab.GetComponent<UIAtlas>();
 			if (atlas != null)
 			{
 				sprite.atlas = atlas;
@@ -812,11 +827,11 @@ public static class BattleMenuUtility
 			// Levels are treated as 1-based: level 1 reads entry 0, and any level at or past the
 			// table length is clamped to the last entry. Example: with 5 entries, lv 7 reads index
 			// 4 and lv 3 reads index 2. A level of 0 or below gives a negative index, which the
-			// check after this line does not exclude.
+			// check after this line excludes.
 			int levelInfoIndex = (monster.lv >= master.level_info.Length) ? master.level_info.Length-1 : monster.lv-1;
 			// The entry's grade point is multiplied by the stock count, so 4 monsters at 30 GP add
 			// 120.
-			if(master.level_info.Length > levelInfoIndex){
+			if(levelInfoIndex >= 0 && master.level_info.Length > levelInfoIndex){
 				monsterGP  += master.level_info[levelInfoIndex].grade_point * (uint)monster.num;
 			}
 		}		
