@@ -27,7 +27,10 @@ public class BattleQualityOptions : MonoBehaviour
 	
 	private void OnDisable()
 	{
-		instance = null;
+		if (instance == this)
+		{
+			instance = null;
+		}
 	}
 
 	// ミニマップのオンオフ
