@@ -193,6 +193,7 @@ public class BattleRemainTimeCounter : MonoBehaviour
     public void Resume()
     {
         if (!suspend) return;
+        updateTime = DateTime.Now;
         suspendTime += (updateTime - suspendStartTime);
         suspend = false;
         gameObject.SetActive (true);
