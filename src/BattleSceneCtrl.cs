@@ -1665,6 +1665,11 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
             });
         stateSetting = new SyncroStateSetting(settingData);
 
+        // Without table_change entries no state table set can be chosen.
+        if (settingData.state_table_change == null) {
+            return;
+        }
+
         // The AI table set is chosen by the raid boss level against each entry's inclusive [minLv,
         // maxLv] range. A level 12 boss matches an entry of 10..15.
         SyncroStateSettingData.StateTableChange tables =
@@ -2703,7 +2708,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
 
                     //残っていない場合			
                     if (playerAlive == null || playerAlive.Count == 0) {
-                        RPCManager.RPC(photonView, "ResultPanelClienSide", PhotonTargets.Others);
+                        RPCManager.RPC(photonView, "ResultPanelClientSide", PhotonTargets.Others, false, BattleRankWatcher.instance.rank, BattleRankWatcher.instance.complete / 100f, "", null);
                         ResultPanelSinglePlay(false);
                         yield break;
                     }
