@@ -336,8 +336,8 @@ public class BossCtrl : EnemyCtrl
 		float speedUpPercent = status.GetBonusParameter(CommonDefine.BonusParam.ConditionSpeedUpPercent);
 		float reflectionPercent = status.GetBonusParameter(CommonDefine.BonusParam.ReflectionPercent);
 		float resurrectionPercent = status.GetBonusParameter(CommonDefine.BonusParam.RessurectionPercent);
-		// The bonus values are fractions, so 0.25 means a 25% chance. Reflection alone is compared
-		// without the ×100 scaling.
+		// The bonus values are fractions, so 0.25 means a 25% chance. Each is compared with the
+		// ×100 scaling.
 		if (dontKnockbackPercent * 100f > Random.Range(0f, 100f))
 		{
 			RPCManager.RPC(photonView, "SetConditionClientSide", PhotonTargets.All, photonView.viewID, 17, BattleParams.instance.bonusParamDontNockBackTime, 0f);
@@ -350,7 +350,7 @@ public class BossCtrl : EnemyCtrl
 		{
 			RPCManager.RPC(photonView, "SetConditionClientSide", PhotonTargets.All, photonView.viewID, 12, BattleParams.instance.bonusParamSpeedUpTime, BattleParams.instance.bonusParamSpeedUpRate);
 		}
-		if (reflectionPercent > Random.Range(0f, 100f))
+		if (reflectionPercent * 100f > Random.Range(0f, 100f))
 		{
 			status.reflectionRate = BattleParams.instance.bonusParamReflectionDamageRate;
 			RPCManager.RPC(photonView, "SetConditionClientSide", PhotonTargets.All, photonView.viewID, 19, 100f, 0f);
