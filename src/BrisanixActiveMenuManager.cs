@@ -386,7 +386,11 @@ public class BrisanixActiveMenuManager : SingletonMonoBehaviour<BrisanixActiveMe
 				buttons[l].parent = this.compMenuWidget.transform;
 				buttons[l].localPosition = new Vector3((float)x, buttons[l].localPosition.y, buttons[l].localPosition.z);
 				buttons[l].gameObject.SetActive(true);
-				this.currentActiveMenus.Add(this.Create(buttons[l].gameObject, unitMenus[l], l));
+				BrisanixActiveMenuButtonBase created = this.Create(buttons[l].gameObject, unitMenus[l], l);
+				if (created != null)
+				{
+					this.currentActiveMenus.Add(created);
+				}
 			}
 			BuildingMaster buildingMaster = WorkerMasterData.instance.buildingMaster[this.currentUnit.unitType];
 			this.compUnitNameLabel.gameObject.SetActive(true);
