@@ -48,7 +48,7 @@ public class BrisanixAnnounceController : MonoBehaviour
 
     /// <summary>
     /// The chain runs the version announcement first, then the event announcement. processing is
-    /// cleared only by the close handlers, so every path must reach one of them or this waits
+    /// cleared only by the event close handler, so every path must reach it or this waits
     /// forever.
     /// </summary>
     public IEnumerator OpenAnnounceCoroutine()
@@ -249,12 +249,13 @@ public class BrisanixAnnounceController : MonoBehaviour
         {
             // 破棄して記録
             Destroy(announcePrefab);
+            announcePrefab = null;
             saveUtil.SetString(versionAnnounceKey, BuildInfomation.bundleVersion);
             saveUtil.Save();
         }
         // マスクを無効
         maskPrefab.SetActive(false);
-        processing = false;
+        OpenEventAnnounce();
     }
 
     void OnCloseEventAnnounce()
@@ -263,8 +264,8 @@ public class BrisanixAnnounceController : MonoBehaviour
         {
             // 破棄して記録
             Destroy(announcePrefab);
-            // The time is stored in UTC but compared later with a start time that may be local.
-            saveUtil.SetString(eventAnnounceKey, DateTime.UtcNow.ToString());
+            // The time is stored in local time, matching the local start time it is compared with.
+            saveUtil.SetString(eventAnnounceKey, DateTime.Now.ToString());
             saveUtil.Save();
         }
         // マスクを無効
