@@ -196,14 +196,14 @@ public class BattleRaidRewardDialog : DialogBase
 
         uint currentRank = 0;
 
-        // Stops at Count - 1 so list[i + 1] is always in range, so the final entry gets no row.
-        for (var i = 0; i < list.Count - 1; i++)
+        // Every entry gets a row; the final entry has no list[i + 1] to compare with.
+        for (var i = 0; i < list.Count; i++)
         {
             GameObject obj = NGUITools.AddChild(grid.gameObject, itemButton);
 
             var currentEquipList = (int)list[i].rank;
-            var LineOffList = (int)list[i + 1].rank;
-            var NextDrawManyList = 0; //次に違うランク数字が出てくるランク数値
+            var LineOffList = i + 1 < list.Count ? (int)list[i + 1].rank : -1;
+            var NextDrawManyList = currentEquipList + 1; //次に違うランク数字が出てくるランク数値
 
             //次に出てくる違うランク数値を取得する
             for (int j = i + 1; j < list.Count; j++)
