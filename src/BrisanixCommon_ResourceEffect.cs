@@ -12,10 +12,10 @@ public class BrisanixCommon_ResourceEffect : MonoBehaviour
 	public ResourceType type;
 
 	/// <summary>
-	/// One slot per resource type, shared by all instances, holding the stock last seen; a
+	/// One slot per resource type, kept by each instance, holding the stock last seen; a
 	/// resource's enum value is used as the index.
 	/// </summary>
-	private static long[] stocks = new long[System.Enum.GetNames(typeof(ResourceType)).Length];
+	private long[] stocks = new long[System.Enum.GetNames(typeof(ResourceType)).Length];
 	private List<UITweener> tweeners = new List<UITweener>();
 
 
@@ -27,7 +27,7 @@ public class BrisanixCommon_ResourceEffect : MonoBehaviour
 		{
 			this.GetTweeners(this.transform.GetChild(i).gameObject);
 		}
-		BrisanixCommon_ResourceEffect.stocks[(int)type] = LogicResource.instance.GetStock(type);
+		this.stocks[(int)type] = LogicResource.instance.GetStock(type);
 		this.RewindEffect();
 	}
 
@@ -35,14 +35,14 @@ public class BrisanixCommon_ResourceEffect : MonoBehaviour
 	{
 		// Re-reading the stock on enable keeps growth that happened while disabled from firing the
 		// effect.
-		BrisanixCommon_ResourceEffect.stocks[(int)type] = LogicResource.instance.GetStock(type);
+		this.stocks[(int)type] = LogicResource.instance.GetStock(type);
 	}
 
 	void Update()
 	{
 		long currentStock = LogicResource.instance.GetStock(type);
 		// Only an increase plays the effect; a drop just updates the stored value.
-		if (BrisanixCommon_ResourceEffect.stocks[(int)type] < currentStock)
+		if (this.stocks[(int)type] < currentStock)
 		{
 			this.PlayEffect();
 			// The sound only plays once the edit room scene manager exists and is initialized.
@@ -51,7 +51,7 @@ public class BrisanixCommon_ResourceEffect : MonoBehaviour
 				BrisanixSoundManager.se.Play(Brisanix.SE.ID_248);
 			}
 		}
-		BrisanixCommon_ResourceEffect.stocks[(int)type] = currentStock;
+		this.stocks[(int)type] = currentStock;
 	}
 
 	void GetTweeners(GameObject obj)
