@@ -418,11 +418,17 @@ public class BrisanixEditSkill_EditSkillPage2Controller : PageControllerBase<Bri
         }
 
         // The server is contacted only when the edited slots differ from those captured at open.
-        // The local cache is stored after the request, whether or not the request succeeded.
+        // The local cache is stored only when the request succeeds; otherwise the page stays open.
         if (!initialSlot.IsEqualSlots(tmpSlot))
         {
             BrisanixGameSystemManager.instance.StartLoadSpinner(true);
-            yield return StartCoroutine(BrisanixEditSkill_EditSkillPage2Controller.RequestUpdateEquipSkill(targetDeckSlotID, tmpSlot.GetSlotsCopy(), null));
+            var isSaved = false;
+            yield return StartCoroutine(BrisanixEditSkill_EditSkillPage2Controller.RequestUpdateEquipSkill(targetDeckSlotID, tmpSlot.GetSlotsCopy(), (response, err) => isSaved = err == AsyncRequestError.OK));
+            if (!isSaved)
+            {
+                BrisanixGameSystemManager.instance.StopLoadSpinner();
+                yield break;
+            }
             var playerData = (BrisanixLogicPlayerData)LogicDataBase.instance.GetPlayerData();
             TALDAREN.Singleton<MyPageSkillSetCache>.instance.Store(targetDeckSlotID, (BrisanixJobType)playerData.GetJobType(targetDeckSlotID), tmpSlot.GetSlotsCopy());
             BrisanixGameSystemManager.instance.StopLoadSpinner();
@@ -711,7 +717,7 @@ public class BrisanixEditSkill_EditSkillPage2Controller : PageControllerBase<Bri
         {
             var lvContainer = lvContainers[level - 1];
             if (lvContainer == null) continue;
-            if (!lvContainer.activeSelf) continue;
+            if (maxJobLevel < level) continue;
 
             var className = LocalizeManager.Get("Job_Name_" + GetJobID(dispJobType, level));
             NGUIBridge.ChangeLabel(lvContainer, "ClassNameLabel", LocalizeManager.Get("AboutUser_007_008", new System.Collections.ArrayList { className }));
@@ -744,7 +750,7 @@ public class BrisanixEditSkill_EditSkillPage2Controller : PageControllerBase<Bri
         {
             var lvContainer = lvContainers[level - 1];
             if (lvContainer == null) continue;
-            if (!lvContainer.activeSelf) continue;
+            if (maxJobLevel < level) continue;
             foreach (Transform child in lvContainer.transform)
             {
                 if (child.name == "LockLv" + level + "Sprite")
@@ -779,7 +785,7 @@ public class BrisanixEditSkill_EditSkillPage2Controller : PageControllerBase<Bri
                 skills.AddRange(classSkillDic[new ClassSkillDicKey() { jobType = (BrisanixJobType)dispJobType, jobLv = level, skillType = skillType }]);
             }
             // A level with no skills for this class is hidden. This is checked each refresh, so
-            // the activeSelf test above can skip it next time.
+            // it shows again for a class that has skills there.
             lvContainer.SetActive(skills.Count > 0);
 
             for (int i = 0; i < grid.transform.childCount; i++)
