@@ -119,9 +119,12 @@ public class BrisanixEnhancerManager : SingletonMonoBehaviour<BrisanixEnhancerMa
 			BrisanixCommandManager.instance.UserEnhancersFinish(currentUnit,
 				(isSuccess, researchType, researchID) =>
 				{
-					// Sound and quest are triggered even when isSuccess is false.
-					BrisanixSoundManager.se.Play(Brisanix.SE.ID_202);
-					CallEnhanceFinishedQuest((UserEnhancersResearch.ResearchType)researchType, researchID);
+					// Sound and quest are triggered only when isSuccess is true.
+					if (isSuccess)
+					{
+						BrisanixSoundManager.se.Play(Brisanix.SE.ID_202);
+						CallEnhanceFinishedQuest((UserEnhancersResearch.ResearchType)researchType, researchID);
+					}
 					callback(isSuccess);
 				}
 			)
