@@ -80,9 +80,8 @@ public partial class BrisanixForge_EnhancePage : PageControllerBase<BrisanixForg
                         var xPriority = (x.master.attr == 0) ? 99 : x.master.attr;
                         var yPriority = (y.master.attr == 0) ? 99 : y.master.attr;
                         result = yPriority - xPriority;
-                        // When both items are favourites, the attribute result is replaced by the
-                        // material type comparison.
-                        if (x.is_favorite && y.is_favorite) result = y.master.material_type - x.master.material_type;
+                        // When the attributes are equal, the material type comparison decides.
+                        if (result == 0) result = y.master.material_type - x.master.material_type;
                         break;
                     }
                     case SortType.Time: {
