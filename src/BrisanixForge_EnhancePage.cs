@@ -545,7 +545,10 @@ public partial class BrisanixForge_EnhancePage : PageControllerBase<BrisanixForg
 
             BrisanixServiceManager.service.gsConnection.UserEquipmentsRegisterFavorites(request,
                 (response, err) => {
-                    if (err != AsyncRequestError.STATUS_NO_ERROR) return;
+                    if (err != AsyncRequestError.STATUS_NO_ERROR) {
+                        BrisanixGameSystemManager.instance.StopLoadSpinner();
+                        return;
+                    }
                     action(true);
                 }
             );
@@ -555,7 +558,10 @@ public partial class BrisanixForge_EnhancePage : PageControllerBase<BrisanixForg
 
             BrisanixServiceManager.service.gsConnection.UserEquipmentsUnregisterFavorites(request,
                 (response, err) => {
-                    if (err != AsyncRequestError.STATUS_NO_ERROR) return;
+                    if (err != AsyncRequestError.STATUS_NO_ERROR) {
+                        BrisanixGameSystemManager.instance.StopLoadSpinner();
+                        return;
+                    }
                     action(false);
                 });
         }
@@ -697,19 +703,23 @@ public partial class BrisanixForge_EnhancePage : PageControllerBase<BrisanixForg
 
             BrisanixServiceManager.service.gsConnection.UserEquipmentsReinforce(request,
                 (response, err) => {
-                    // On a network error the callback returns early, so the click lock and the
-                    // spinner set earlier are not released on that path.
-                    if (err != AsyncRequestError.STATUS_NO_ERROR) return;
+                    // On a network error the callback releases the click lock and the spinner set
+                    // earlier, then returns early.
+                    if (err != AsyncRequestError.STATUS_NO_ERROR) {
+                        LockClickButton(false);
+                        BrisanixGameSystemManager.instance.StopLoadSpinner();
+                        return;
+                    }
 
                     reinforceResponse = response;
 
                     var playerData = LogicDataBase.instance.GetPlayerData();
-                    // The state only moves to the animation if the local store accepted the new
-                    // item data.
+                    // The spinner is stopped here if the local store accepted the new item data;
+                    // otherwise the animation state stops it.
                     if (playerData.brisanixEquipments.SetReinforceItem(response.equipment)) {
                         BrisanixGameSystemManager.instance.StopLoadSpinner();
-                        fsm.nextState = State.PixieAnimation;
                     }
+                    fsm.nextState = State.PixieAnimation;
 
                     // Consumed items are removed from the player data, their buttons are
                     // destroyed, and the target's button is set up again with the new item data.
