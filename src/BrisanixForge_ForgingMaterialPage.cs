@@ -229,6 +229,8 @@ public class BrisanixForge_ForgingMaterialPage : PageControllerBase<BrisanixForg
 		{
 			foreach (var button in acquiredListButtons)
 			{
+				if (button . desc == null)
+					continue;
 				var info = EquipmentDataHelper . GetEquipmentInfo (button . desc . equipmentID);
 				button . Setup (info);
 				button . isAllWidgetTarget = true;
@@ -582,7 +584,7 @@ public class BrisanixForge_ForgingMaterialPage : PageControllerBase<BrisanixForg
 
 			// The sort label is read through the singleton page instance, so this view depends on
 			// that instance existing when the controller refreshes.
-			compPicBookSortButtonLabel . text = SingletonMonoBehaviour <BrisanixForge_ForgingMaterialPage> . instance . sortTypeToText [ctr . currentSortType];
+			compPicBookSortButtonLabel . text = LocalizeManager . Get (SingletonMonoBehaviour <BrisanixForge_ForgingMaterialPage> . instance . sortTypeToText [ctr . currentSortType]);
 
 			int i = 0;
 			// Buttons are filled by position; slots past the end of the page data are cleared so
@@ -780,8 +782,8 @@ public class BrisanixForge_ForgingMaterialPage : PageControllerBase<BrisanixForg
 					compare = y.master.id - x.master.id;
 				}
 
-				// The cases above give a descending result (y minus x); ascending order flips the
-				// sign, so the default DescendingOrder negates it.
+				// The cases above give y minus x; the default DescendingOrder negates it, as the
+				// enhance page's comparer does.
 				compare = sortOrder == CommonDefine.SortOrder.AscendingOrder ? compare : -compare;      // 昇降順
 				return compare;
 			}
