@@ -68,6 +68,7 @@ public class BrisanixGameLoad : GameDataLoaderBase
   public IEnumerator AssetBundleDownload( System.Action<int,string> onDownload, System.Action<int,string> onLoad, System.Action<float> onProgress )
   {
     bool abResult = false;
+    bool abFinished = false;
 
     yield return StartCoroutine(AssetBundleManager.instance.DownloadAll(
       (count, bundleName)=>{
@@ -90,10 +91,15 @@ public class BrisanixGameLoad : GameDataLoaderBase
       },
       result=>{
         abResult = result;
+        abFinished = true;
       }
     ));
 
-    while( !abResult ) yield return null;
+    while( !abFinished ) yield return null;
+    if( !abResult ) {
+      yield return StartCoroutine( RebootDialog() );
+      yield break;
+    }
     
     // 翻訳データを再読み込み
     LocalizeManager.ReloadLanguage();
@@ -212,10 +218,11 @@ public class BrisanixGameLoad : GameDataLoaderBase
     bool finished = false;
     bool change = false;
     bool isDone = false;
+    bool failed = false;
 
     GameServer.Protocol.MasterVersion.Request req = new GameServer.Protocol.MasterVersion.Request();
-    // The callback sets isDone only on success, so a failed request leaves the loop below waiting
-    // indefinitely.
+    // The callback sets isDone on success and on failure; a failed request shows the reboot dialog
+    // below.
     BrisanixServiceManager.service.gsConnection.MasterVersion(req, (res, err) => {
       if(err == AsyncRequestError.None) {
         hash = res.hash;
@@ -223,10 +230,17 @@ public class BrisanixGameLoad : GameDataLoaderBase
         url = res.url;
         key = res.key_base64;
         vec = res.iv_base64;
+      } else {
+        failed = true;
+        isDone = true;
       }
     });
     while(isDone == false) {
       yield return null;
+    }
+    if(failed) {
+      yield return StartCoroutine( RebootDialog() );
+      yield break;
     }
 
     //マスターデータ有無
@@ -300,13 +314,18 @@ public class BrisanixGameLoad : GameDataLoaderBase
   public IEnumerator GetUserUnitList()
   {
     bool finished = false;
+    bool failed = false;
 
     var response = new GameServer.Protocol.UserUnitsList.Request();
     BrisanixServiceManager.service.gsConnection.UserUnitsList(
       response,
       (res,err) => {
-        // The unit hash is cleared before the floors and units are rebuilt from the response. err
-        // is not checked here.
+        if(err != AsyncRequestError.None) {
+          failed = true;
+          finished = true;
+          return;
+        }
+        // The unit hash is cleared before the floors and units are rebuilt from the response.
         LogicDataBase.instance.ClearUnitObjectHash();
 
         TALDAREN.SingletonMonoBehaviour<FloorManager>.instance.InitializeFromServerData(res, battleMode);
@@ -323,16 +342,25 @@ public class BrisanixGameLoad : GameDataLoaderBase
     while(!finished) {
       yield return null;
     }
+    if(failed) {
+      yield return StartCoroutine( RebootDialog() );
+    }
   }
 
   public IEnumerator GetPlayerStatus()
   {
     bool finished = false;
+    bool failed = false;
 
     var response = new GameServer.Protocol.PlayersStatus.Request();
     BrisanixServiceManager.service.gsConnection.PlayersStatus(
       response,
       (res,err) => {
+        if(err != AsyncRequestError.None) {
+          failed = true;
+          finished = true;
+          return;
+        }
         // The player data is cast directly, so it must be an BrisanixLogicPlayerData.
         BrisanixLogicPlayerData player = (BrisanixLogicPlayerData)LogicDataBase.instance.GetPlayerData();
         player.SetPlayerData(res);
@@ -343,6 +371,9 @@ public class BrisanixGameLoad : GameDataLoaderBase
 
     while(!finished) {
       yield return null;
+    }
+    if(failed) {
+      yield return StartCoroutine( RebootDialog() );
     }
   }
 
