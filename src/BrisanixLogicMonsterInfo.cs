@@ -332,6 +332,10 @@ public class BrisanixLogicMonsterInfo
     public int GetRefinableLv(int unitType)
     {
         RefinableBuildingLv[] refinable_building_lvs = Worker.WorkerMasterData.instance.monsterMaster[monsterID].refinable_building_lvs;
+        if (refinable_building_lvs == null)
+        {
+            return 0;
+        }
         RefinableBuildingLv refinableBuildingLv = Array.Find(refinable_building_lvs, (RefinableBuildingLv info) => info.id == unitType);
         if (refinableBuildingLv == null)
         {
