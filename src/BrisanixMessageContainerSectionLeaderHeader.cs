@@ -124,8 +124,7 @@ public abstract class BrisanixMessageContainerSectionLeaderHeader : MonoBehaviou
         var request = new GameServer.Protocol.MessagesList.Request();
         request.page = page;
         AsyncCallback<MessagesList.Response> shared_cbm = delegate(MessagesList.Response response, AsyncRequestError err) {
-            // The response is stored even on error; a null response would make GetHeader and the
-            // badge update throw below.
+            // The response is stored even on error; a null response ends the load early below.
             current = response;
             isDone = true;
             return;
@@ -134,6 +133,13 @@ public abstract class BrisanixMessageContainerSectionLeaderHeader : MonoBehaviou
         // Polls every frame; if the callback never runs, the spinner stays and loaded stays false.
         while (isDone == false) {
             yield return null;
+        }
+
+        if (current == null) {
+            noItemSprite.gameObject.SetActive(true);
+            BrisanixGameSystemManager.instance.StopLoadSpinner();
+            this.loaded = true;
+            yield break;
         }
 
         UpdatePageInfo();
