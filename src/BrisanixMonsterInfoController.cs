@@ -707,7 +707,7 @@ public class BrisanixMonsterInfoController : PageControllerBase<BrisanixMonsterI
 					} else {
 						text = TALDAREN.LocalizeManager.Get ("Defenses_Summon_002_017", new ArrayList { skillLv [i] });
 					}
-					TALDAREN.NGUIBridge.ChangeLabelInChildren (creationContainer, "Skill" + keyStr + "LvValueLabel", string.Empty);
+					TALDAREN.NGUIBridge.ChangeLabelInChildren (creationContainer, "Skill" + keyStr + "LvValueLabel", text);
 				} else {
 					TALDAREN.NGUIBridge.ChangeActive (creationContainer, "Skill" + keyStr + "NameLabel", false);
 					TALDAREN.NGUIBridge.ChangeActive (creationContainer, "Skill" + keyStr + "LvValueLabel", false);
