@@ -107,10 +107,16 @@ public class BrisanixReplayLog_Manager: MonoBehaviour {
 	IEnumerator UpdateList(){
 		bool isDone = false;
 		bool needUpdateNotify = false;
+		bool isFailed = false;
 		BrisanixGameSystemManager.instance.StartLoadSpinner ();
 		GameServer.Protocol.ReplaysList.Request requet = new GameServer.Protocol.ReplaysList.Request ();
 		// The callback may run after several frames; the loop below waits on isDone.
 		BrisanixServiceManager.service.gsConnection.ReplaysList (requet, (response, err) => {
+			if(response == null){
+				isFailed = true;
+				isDone = true;
+				return;
+			}
 			if(current == null){
 				needUpdateNotify = true;
 			}
@@ -119,6 +125,11 @@ public class BrisanixReplayLog_Manager: MonoBehaviour {
 		});
 		while(isDone == false){
 			yield return null;
+		}
+		if(isFailed){
+			labelNoItem.gameObject.SetActive(true);
+			BrisanixGameSystemManager.instance.StopLoadSpinner ();
+			yield break;
 		}
 
 		switch(logListMode){
