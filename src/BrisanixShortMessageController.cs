@@ -28,10 +28,13 @@ public class BrisanixShortMessageController : SingletonMonoBehaviour<BrisanixSho
 
 	/// <summary>
 	/// Only one message is held; a newer Register replaces the pending one, and it takes over from
-	/// the current one without closing that message's dialog.
+	/// the current one after closing that message's dialog.
 	/// </summary>
 	void Update() {
 		if (newMessageInfo != null) {
+			if (currentMessageInfo != null && currentMessageInfo.elapsedTime != 0.0f) {
+				currentMessageInfo.Close();
+			}
 			currentMessageInfo = newMessageInfo;
 			newMessageInfo = null;
 		}
