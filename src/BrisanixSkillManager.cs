@@ -68,14 +68,18 @@ public class BrisanixSkillManager : TALDAREN.Singleton<BrisanixSkillManager>
         return skillMaster.level_info[lv].skill_point;
     }
     /// <summary>
-    /// Unlike GetUseSkillPoint this does not check the max level first, so at max level
-    /// level_info[lv] is past the end of the array.
+    /// Like GetUseSkillPoint this checks the max level first; at max level it returns false,
+    /// since there is no next level to spend points on.
     /// </summary>
     public bool hasSkillPoint(int skillID)
     {
         SkillMaster skillMaster = this.GetSkillInfo(skillID);
         BrisanixSkillState skillState = this.GetSkillState(skillID);
         int lv = skillState == null ? 0 : skillState.lv;
+        if (lv >= skillMaster.level_info.Length)
+        {
+            return false;
+        }
         var player = (BrisanixLogicPlayerData)LogicDataBase.instance.GetPlayerData();
         return player.HasSkillPoint(skillMaster.level_info[lv].skill_point);
     }
