@@ -628,11 +628,16 @@ public partial class BrisanixSoundManager {
 		{
 			int? ret = null;
 			for ( int i = aSoundSource.Length -1; i >= 0; i -- ) {
-				// Finds the slot that last played this cue, even if it has stopped. isPlaying is
-				// checked separately.
+				// Prefers a slot still playing this cue; otherwise finds one that last played it,
+				// even if it has stopped.
 				if ( aSoundSource[i].cueID == cueID ) {
-					ret = i;
-					break;
+					if ( ret == null ) {
+						ret = i;
+					}
+					if ( aSoundSource[i].isPlaying ) {
+						ret = i;
+						break;
+					}
 				}
 			}
 			return ret;
