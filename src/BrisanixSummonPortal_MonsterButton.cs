@@ -101,10 +101,10 @@ public class BrisanixSummonPortal_MonsterButton : MonoBehaviour {
 
 		switch(type) {
 		case Type.Refining:
-			// Refining reads desc directly, so this type must be refreshed with a non-null desc;
-			// the parameterless Refresh would fail here.
-			monsterInfo = MonsterDataHelper.GetMonsterInfo(desc.monster_id);
-			monsterID = desc.monster_id;
+			// Refining takes the creature from desc when one is given, else keeps the monsterID
+			// given at creation.
+			if(desc != null) monsterID = desc.monster_id;
+			monsterInfo = MonsterDataHelper.GetMonsterInfo(monsterID);
 			break;
 		case Type.Create:
 			compInfoButton.gameObject.SetActive(true);
@@ -118,6 +118,8 @@ public class BrisanixSummonPortal_MonsterButton : MonoBehaviour {
 			if(desc != null) {
 				monsterInfo = MonsterDataHelper.GetMonsterInfo(desc.monster_id);
 				monsterID = desc.monster_id;
+			} else {
+				monsterInfo = MonsterDataHelper.GetMonsterInfo(monsterID);
 			}
 			break;
 		}
@@ -161,7 +163,7 @@ public class BrisanixSummonPortal_MonsterButton : MonoBehaviour {
 			case BrisanixSummonPortalManager.CreateCheckResult.NotEnoughSummonPortalLevel:
 				compTopButton.isEnabled = false;
 				int nextLv = SingletonMonoBehaviour<BrisanixSummonPortalManager>.instance.GetRefinablePortalLv(SingletonMonoBehaviour<BrisanixSummonPortalManager>.instance.currentUnit.unitType, monsterID);
-				if(nextLv >0) {
+				if(nextLv >0 && compDisableMessageLabel != null) {
  					// Shows the portal level that unlocks this creature; with no such level the
  					// previous message text stays.
  					compDisableMessageLabel.text = LocalizeManager.Get("Defenses_Summon_001_011", nextLv);
