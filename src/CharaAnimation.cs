@@ -346,6 +346,9 @@ public class CharaAnimation : Photon.MonoBehaviour {
     if (clipChanger == null) {
       clipChanger = GetComponent<ClipChanger>();
     }
+    if (animator == null) {
+      animator = GetComponent<Animator>();
+    }
     
     isDown = false;
     animator.ResetTrigger("Down");
