@@ -38,6 +38,7 @@ public class CharacterEditCameraCtrl : MonoBehaviour {
             // from that length.
             if ( t.phase == TouchPhase.Began ) {
                 defaultPinchLength = Vector2.Distance( t0.position, t.position );
+                beforePinchDistance = 0f;
             }
             else if ( t0.phase == TouchPhase.Moved && t.phase == TouchPhase.Moved ) {
                 float touchLength = Vector2.Distance( t0.position, t.position );
@@ -45,7 +46,7 @@ public class CharacterEditCameraCtrl : MonoBehaviour {
                 // 400px wider at 0.001 gives 0.2.
                 touchLength = (touchLength - defaultPinchLength) / 2 * touchDevicePinchRate;
                 touchLength = Mathf.Clamp( touchLength, -1f, 1f );
-                this.LerpCamera( touchLength );
+                this.LerpCamera( touchLength - beforePinchDistance );
                 beforePinchDistance = touchLength;
             }
         }
