@@ -8,9 +8,10 @@ public class CharacterEdit_Container : PageContainerBehaviour {
             instanse = this;
         } else {
             Destroy(this.gameObject);
+            return;
         }       
-        // Destroy only takes effect after this frame's updates, so these registrations also run
-        // for a duplicate.
+        // Destroy only takes effect after this frame's updates, so a duplicate returns above
+        // before reaching these registrations.
         TALDAREN.SingletonMonoBehaviour<CharacterEditController>.instance.SetCharacterEditPrefab(this.gameObject);
         TALDAREN.SingletonMonoBehaviour<CharacterEditController>.instance.pageContainer = this.gameObject;
     }
