@@ -95,6 +95,7 @@ public class CharacterMove : MonoBehaviour {
 
       // The constant downward push keeps the controller pressed to the ground.
       characterController.Move(velocity + (Vector3.down) + additionalMove);
+      additionalMove = Vector3.zero;
 
       knockBackTask.time += Time.deltaTime;
 
