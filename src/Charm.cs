@@ -596,10 +596,10 @@ public class Charm : MonoBehaviour {
 		attr = Mathf.RoundToInt(Mathf.Lerp((float)wpn.attr_value, (float)wpn.max_attr_value, rate));
 		critical = Mathf.Lerp(wpn.critical_rate, wpn.max_critical_rate, rate);
 		GUILayout.Label(string.Format("{0} Lv{1}", wpn.localizeName, playerStatus.wpnInfo.lv));
-		GUILayout.Label(string.Format("- ATK:{0}(+{1})", wpn.atk + atk, atk));
-		GUILayout.Label(string.Format("- ATR:{0}(+{1})", wpn.attr_value + attr, attr));
+		GUILayout.Label(string.Format("- ATK:{0}(+{1})", atk, atk - wpn.atk));
+		GUILayout.Label(string.Format("- ATR:{0}(+{1})", attr, attr - wpn.attr_value));
 		// P2 multiplies by 100, so 0.05 shows as 5.00%.
-		GUILayout.Label(string.Format("- CRT:{0:P2}(+{1:P2})", wpn.critical_rate + critical, critical));
+		GUILayout.Label(string.Format("- CRT:{0:P2}(+{1:P2})", critical, critical - wpn.critical_rate));
 
 		ArmorMaster bda = data.armorMaster[playerStatus.bdaInfo.id];
 		rate = (float)(playerStatus.bdaInfo.lv - 1) / (float)(bda.max_lv - 1);
@@ -607,11 +607,11 @@ public class Charm : MonoBehaviour {
 		attr = Mathf.RoundToInt(Mathf.Lerp((float)bda.attr_value, (float)bda.max_attr_value, rate));
 		critical = Mathf.Lerp(bda.evasion_rate, bda.max_evasion_rate, rate);
 		GUILayout.Label(string.Format("{0} Lv{1}", bda.localizeName, playerStatus.bdaInfo.lv));
-		GUILayout.Label(string.Format("- DEF:{0}(+{1})", bda.def + atk, atk));
-		GUILayout.Label(string.Format("- ATR:{0}(+{1})", bda.attr_value + attr, attr));
+		GUILayout.Label(string.Format("- DEF:{0}(+{1})", atk, atk - bda.def));
+		GUILayout.Label(string.Format("- ATR:{0}(+{1})", attr, attr - bda.attr_value));
 		// Evasion is shown only for armour with a positive base evasion rate.
 		if (bda.evasion_rate > 0) {
-			GUILayout.Label(string.Format("- EVA:{0:P2}(+{1:P2})", bda.evasion_rate + critical, critical));
+			GUILayout.Label(string.Format("- EVA:{0:P2}(+{1:P2})", critical, critical - bda.evasion_rate));
 		}
 
 		ArmorMaster hlm = data.armorMaster[playerStatus.hlmInfo.id];
@@ -620,10 +620,10 @@ public class Charm : MonoBehaviour {
 		attr = Mathf.RoundToInt(Mathf.Lerp((float)hlm.attr_value, (float)hlm.max_attr_value, rate));
 		critical = Mathf.Lerp(hlm.evasion_rate, hlm.max_evasion_rate, rate);
 		GUILayout.Label(string.Format("{0} Lv{1}", hlm.localizeName, playerStatus.hlmInfo.lv));
-		GUILayout.Label(string.Format("- DEF:{0}(+{1})", hlm.def + atk, atk));
-		GUILayout.Label(string.Format("- ATR:{0}(+{1})", hlm.attr_value + attr, attr));
+		GUILayout.Label(string.Format("- DEF:{0}(+{1})", atk, atk - hlm.def));
+		GUILayout.Label(string.Format("- ATR:{0}(+{1})", attr, attr - hlm.attr_value));
 		if (hlm.evasion_rate > 0) {
-			GUILayout.Label(string.Format("- EVA:{0:P2}(+{1:P2})", hlm.evasion_rate + critical, critical));
+			GUILayout.Label(string.Format("- EVA:{0:P2}(+{1:P2})", critical, critical - hlm.evasion_rate));
 		}
 
 		ArmorMaster glv = data.armorMaster[playerStatus.glvInfo.id];
@@ -632,10 +632,10 @@ public class Charm : MonoBehaviour {
 		attr = Mathf.RoundToInt(Mathf.Lerp((float)glv.attr_value, (float)glv.max_attr_value, rate));
 		critical = Mathf.Lerp(glv.evasion_rate, glv.max_evasion_rate, rate);
 		GUILayout.Label(string.Format("{0} Lv{1}", glv.localizeName, playerStatus.glvInfo.lv));
-		GUILayout.Label(string.Format("- DEF:{0}(+{1})", glv.def + atk, atk));
-		GUILayout.Label(string.Format("- ATR:{0}(+{1})", glv.attr_value + attr, attr));
+		GUILayout.Label(string.Format("- DEF:{0}(+{1})", atk, atk - glv.def));
+		GUILayout.Label(string.Format("- ATR:{0}(+{1})", attr, attr - glv.attr_value));
 		if (glv.evasion_rate > 0) {
-			GUILayout.Label(string.Format("- EVA:{0:P2}(+{1:P2})", glv.evasion_rate + critical, critical));
+			GUILayout.Label(string.Format("- EVA:{0:P2}(+{1:P2})", critical, critical - glv.evasion_rate));
 		}
 
 		ArmorMaster bts = data.armorMaster[playerStatus.btsInfo.id];
@@ -644,10 +644,10 @@ public class Charm : MonoBehaviour {
 		attr = Mathf.RoundToInt(Mathf.Lerp((float)bts.attr_value, (float)bts.max_attr_value, rate));
 		critical = Mathf.Lerp(bts.evasion_rate, bts.max_evasion_rate, rate);
 		GUILayout.Label(string.Format("{0} Lv{1}", bts.localizeName, playerStatus.btsInfo.lv));
-		GUILayout.Label(string.Format("- DEF:{0}(+{1})", bts.def + atk, atk));
-		GUILayout.Label(string.Format("- ATR:{0}(+{1})", bts.attr_value + attr, attr));
+		GUILayout.Label(string.Format("- DEF:{0}(+{1})", atk, atk - bts.def));
+		GUILayout.Label(string.Format("- ATR:{0}(+{1})", attr, attr - bts.attr_value));
 		if (bts.evasion_rate > 0) {
-			GUILayout.Label(string.Format("- EVA:{0:P2}(+{1:P2})", bts.evasion_rate + critical, critical));
+			GUILayout.Label(string.Format("- EVA:{0:P2}(+{1:P2})", critical, critical - bts.evasion_rate));
 		}
 
 		if (GUILayout.Button (labelTextClose, GUILayout.MinHeight(minButtonSize) )) {
