@@ -143,9 +143,9 @@ public class DamageUtil
         // 属性
         if(!attackerStatus.isReflectionAttack)
         {
-            // racialDamageRate3 is passed as the defender's element rate, so defence buffs,
-            // debuffs, swoon and dying also scale the defender's element value.
-            baseDamage = AttributeDamage(baseDamage, comboDamage, defence, attackerStatus, attackTargetStatus, attackerAttributeRate, racialDamageRate3);
+            // defenseAttributeRate is passed as the defender's element rate, so the defender's
+            // tile element rate scales the defender's element value.
+            baseDamage = AttributeDamage(baseDamage, comboDamage, defence, attackerStatus, attackTargetStatus, attackerAttributeRate, defenseAttributeRate);
         }
         else
         {
@@ -284,7 +284,7 @@ public class DamageUtil
         }
 
         // 瀕死ガードの処理. HPの割合が条件を満たしていればHP1で耐える
-        if (attackTargetStatus._HP > 1 && baseDamage >= attackTargetStatus._HP)
+        if (attackTargetStatus._HP > 1 && lastDamage >= attackTargetStatus._HP)
         {
             float value = 0f;
             // The passive value is read as a minimum HP fraction: with value 0.5, a target at
@@ -628,10 +628,10 @@ public class DamageUtil
         // only on a roll of 0.
         if(judge<=criticalRate)
         {
-            debugCritical = "<color=red>【発生】</color>" + debugCritical;
+            debugCritical = "<color=red>【発生】</color>";
             return true;
         }
-        debugCritical = "【未発生】" + debugCritical;
+        debugCritical = "【未発生】";
         return false;
     }
 
