@@ -19,14 +19,14 @@ public class DamageValueUI : MonoBehaviour
         this.outline = GetComponentInChildren<Outline>();
         this.gradationColor = GetComponentInChildren<uGUIGradationColor>();
         this.textComponent = GetComponentInChildren<Text>();
+
+        // Captured in Awake, before any scaleFlag multiply, so Reset can undo the enlargement.
+        this.backupScale = this.textComponent.transform.localScale;
     }
 
 	// Use this for initialization
 	void Start ()
     {
-        // Captured in Start, before any scaleFlag multiply, so Reset can undo the enlargement.
-        this.backupScale = this.textComponent.transform.localScale;
-
         this.defaultOutLineColor = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 
         ResetDelegateUI delegateUI = this.GetComponent<ResetDelegateUI>();
@@ -77,6 +77,7 @@ public class DamageValueUI : MonoBehaviour
         if (this.gradationColor != null)
         {
             this.gradationColor.color.ChangeColor(fontcolor, fontcolor);
+            this.gradationColor.Refresh();
         }
 
         if (this.textComponent != null)
