@@ -159,6 +159,8 @@ public class DataSaveUtil {
 
 	public void DeleteSaveData(){
 		PlayerPrefs.DeleteAll ();
+		DeletePathComplete(GetValidPath(AssetBundleInfo.EncodeName(saveDataKey)));
+		DeletePathComplete(GetValidPath(AssetBundleInfo.EncodeName(backUpSaveDataKey)));
 	}
 
 	//--------------------------------------------------------------------
@@ -545,9 +547,9 @@ public class DataSaveUtil {
 		string strSavePath = System.IO.Path.Combine(AppPath, AssetBundleInfo.EncodeName (saveDataKey) );
 		string strBackUpSavePath = System.IO.Path.Combine(AppPath, AssetBundleInfo.EncodeName (backUpSaveDataKey) );
 		
-		if (System.IO.File.Exists (strSavePath) && !System.IO.File.Exists (strBackUpSavePath) )
+		if (System.IO.File.Exists (strSavePath) )
 		{
-			System.IO.File.Copy (strSavePath, strBackUpSavePath);
+			System.IO.File.Copy (strSavePath, strBackUpSavePath, true);
 		} 
 	}
 
@@ -565,6 +567,9 @@ public class DataSaveUtil {
 		string strSavePath = System.IO.Path.Combine(AppPath, AssetBundleInfo.EncodeName (saveDataKey) );
 		string strBackUpSavePath = System.IO.Path.Combine(AppPath, AssetBundleInfo.EncodeName (backUpSaveDataKey) );
 
+		if (!System.IO.File.Exists(strBackUpSavePath)) {
+			return Result.Broken;
+		}
 		System.IO.File.Copy(strBackUpSavePath, strSavePath, true);
 
 		string strEncrypted = string.Empty;
