@@ -158,6 +158,7 @@ public class DebriManagerForBattleScene : MonoBehaviour
 
 				var effect = Instantiate(dropEffectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 				effect.transform.parent = materialGO.transform;
+				effect.transform.localPosition = Vector3.zero;
 				effect.transform.localRotation = Quaternion.identity;
 				effect.AddComponent<MaterialDropEventReceiver>();
 			}
