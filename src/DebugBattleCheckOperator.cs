@@ -769,10 +769,9 @@ public class DebugBattleCheckOperator : SingletonMonoBehaviour<DebugBattleCheckO
         // when there is no unit folder.
         LogicDataBase.instance.RemoveUnitObject(OBJECT_UNIT_ID);
         if (null == m_UnitFolder) { return; }
-        // Destroying at once shrinks childCount as it goes while i keeps rising, so the loop
-        // removes about every other child and leaves the rest; with two children only the first is
-        // removed.
-        for (int i = 0; i < m_UnitFolder.transform.childCount; i++)
+        // Destroying at once shrinks childCount as it goes, so the loop runs from the last child
+        // down to the first and removes every child.
+        for (int i = m_UnitFolder.transform.childCount - 1; i >= 0; i--)
         {
             DestroyImmediate(m_UnitFolder.transform.GetChild(i).gameObject);
         }
