@@ -284,7 +284,7 @@ public class DebugBattlePageMotionConfirm : DebugBattlePageBase
     if ( null == this.m_Animator ) { return; }
 
     AnimatorStateInfo info     = this.m_Animator.GetCurrentAnimatorStateInfo( 0 );
-    float             now      = info.length * info.normalizedTime;
+    float             now      = info.length * ( info.loop ? info.normalizedTime % 1.0f : info.normalizedTime );
     float             maxFrame = info.length * DebugBattlePageMotionConfirm.ANIM_FRAME_PER_SECOND;
     // The current time is snapped to the nearest whole frame before stepping, so repeated presses
     // land on exact frames; e.g. 0.51 s at 30 fps is frame 15.
@@ -307,7 +307,7 @@ public class DebugBattlePageMotionConfirm : DebugBattlePageBase
     if ( null == this.m_Animator ) { return; }
 
     AnimatorStateInfo info     = this.m_Animator.GetCurrentAnimatorStateInfo( 0 );
-    float             now      = info.length * info.normalizedTime;
+    float             now      = info.length * ( info.loop ? info.normalizedTime % 1.0f : info.normalizedTime );
     float             maxFrame = info.length * DebugBattlePageMotionConfirm.ANIM_FRAME_PER_SECOND;
     float             currentFrame = Mathf.Round( now * DebugBattlePageMotionConfirm.ANIM_FRAME_PER_SECOND );
     // Clamped to the final frame, so stepping past the end holds the last pose.
@@ -443,7 +443,7 @@ public class DebugBattlePageMotionConfirm : DebugBattlePageBase
     float maxTime = info.length;
     float maxFrame = maxTime * DebugBattlePageMotionConfirm.ANIM_FRAME_PER_SECOND;
 
-    float nowTime         = info.length * info.normalizedTime;
+    float nowTime         = info.length * ( info.loop ? info.normalizedTime % 1.0f : info.normalizedTime );
     float currentFrame    = nowTime * DebugBattlePageMotionConfirm.ANIM_FRAME_PER_SECOND;
 
     // Guards against a zero-length state, which would divide by zero.

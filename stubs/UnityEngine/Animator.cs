@@ -43,6 +43,8 @@ namespace UnityEngine
 		public int fullPathHash { get { return hash; } }
 		public float normalizedTime { get { return time; } }
 		public float length { get { return 1f; } }
+		// No clip is loaded, so no state loops.
+		public bool loop { get { return false; } }
 
 		// No state machine is loaded, so no state carries a tag.
 		public bool IsTag(string tag)
