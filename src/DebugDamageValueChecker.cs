@@ -34,11 +34,11 @@ public class DebugDamageValueChecker : MonoBehaviour
 	//全体設定
 	private int fontSize = 17;
 	/// <summary>
-	/// Field initializers read Screen size once when the component is constructed, so later
+	/// Window size is read from Screen once in Awake, so later
 	/// resolution changes are not reflected.
 	/// </summary>
-	private float windowWidth = Screen.width / 1.8f;
-	private float windowHeight = Screen.height;
+	private float windowWidth;
+	private float windowHeight;
 	
 	private int windowId = 1;
 	
@@ -81,6 +81,9 @@ public class DebugDamageValueChecker : MonoBehaviour
 			// sole target of instance.
 			Destroy(this);
 		}
+
+		windowWidth = Screen.width / 1.8f;
+		windowHeight = Screen.height;
 
 		// Anchored to the bottom-left; with full screen height the y offset is 0.
 		statsRect = new Rect( 0, Screen.height - windowHeight, windowWidth, windowHeight );
