@@ -972,7 +972,7 @@ public class DefenceUpgradeDialog : TALDAREN.DialogManager.DialogBase {
                 return null;
             }
             DefenceUpgradeDialogContainerHelper helper = base.Set(dialog, preview, unit);
-            if(null == dialog || preview == null || unit == null) {
+            if(helper == null) {
                 return null;
             }
 
