@@ -492,6 +492,8 @@ public class DevelopEditMapUIPanelController : SingletonMonoBehaviour<DevelopEdi
 			crrentSetLvs[i] = building.level_info[i].lv;
 		}
 		dropdowns["UnitLvDropdown"].options = list_UnitLv;
+		dropdowns["UnitLvDropdown"].value = 0;
+		dropdownUnitLvIndex = 0;
 	}
 	
 	IEnumerator OnCreateUnit()
