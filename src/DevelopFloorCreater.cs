@@ -249,9 +249,9 @@ public class DevelopFloorCreater
 		// With isChange, only the model is destroyed; the box and its list entry are kept so the
 		// same unit object can be reinitialised.
 		DestroyUnit(unit, true);
-		// The portal is removed here only when the unit leaves the watch tower type; note that
-		// DestroyUnit already does this for any watch tower.
-		if (unit.unitType == WatchTowerUnitType && newUnitType != WatchTowerUnitType)
+		// The portal is removed here, as DestroyUnit leaves it alone when isChange is set; a unit
+		// that stays a watch tower gets a new portal order in ChangeInitialize.
+		if (unit.unitType == WatchTowerUnitType)
 		{
 			//レイドポータルを削除して始末
 			DevelopEditMapController.instance.OnRaidPortalDestroyed(unit.raidPortalOrder);
@@ -278,7 +278,7 @@ public class DevelopFloorCreater
 			DevelopEditMapController.instance.logicGrid.Revert(floorInfo.patternID, unit.fixedPosition.grid.x, unit.fixedPosition.grid.z, unit.fixedPosition.sizeX, unit.fixedPosition.sizeZ);
 		}
 
-		if (unit.unitType == WatchTowerUnitType)
+		if (unit.unitType == WatchTowerUnitType && !isChange)
 		{
 			//レイドポータルを削除して始末
 			DevelopEditMapController.instance.OnRaidPortalDestroyed(unit.raidPortalOrder);
