@@ -243,9 +243,9 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 				}
 				break;
 		}
-		// An old value of 0 is still replaced locally, but no labels are repainted and no request
-		// is sent. Example: hair_type 0, tap hair 3, and hair_type becomes 3 with no request.
-		if (oldFigureNo > 0 && oldFigureNo != newFigureNo) {
+		// An old value of 0 has no button, so only the new label is repainted before the request
+		// is sent. Example: hair_type 0, tap hair 3, and hair_type becomes 3 and is sent.
+		if (oldFigureNo != newFigureNo) {
 			NGUIBridge.ChangeLabelColorInChildren(buttonDesc.buttonObject, "Label", Color.red);
 			GameObject oldButtonObject = FindFigure(buttonDesc.figureType.Value, oldFigureNo);
 			if (oldButtonObject != null) {
