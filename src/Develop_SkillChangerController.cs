@@ -100,7 +100,7 @@ public class Develop_SkillChangerController : PageControllerBase<Develop_SkillCh
     {
         UserDecksEquip.Request request = new UserDecksEquip.Request();
         
-        // デッキ１の情報を更新
+        // 現在のデッキの情報を更新
         var player = LogicDataBase.instance.GetPlayerData();
         // The deck slot ID is 1-based. Out-of-range values return before any request is built.
         var deckSlotIdx = player.deck_slot_id - 1;
@@ -113,7 +113,7 @@ public class Develop_SkillChangerController : PageControllerBase<Develop_SkillCh
         // This changes the local deck array at once, before the server replies and whatever the
         // result.
         deck.active_skill_ids[slotIdx] = skillID;
-        request.deck_slot_id = 1;
+        request.deck_slot_id = player.deck_slot_id;
         request.user_weapon_id = deck.user_weapon_id;
         request.hlm_user_armor_id = deck.hlm_user_armor_id;
         request.bda_user_armor_id = deck.bda_user_armor_id;
