@@ -214,12 +214,12 @@ public class EditFloorProcess : TALDAREN.SingletonMonoBehaviour<EditFloorProcess
 	// --------------------------
 	void ExecuteTaskCallback()
 	{
-		// When no task exists, Close is requested, but the Update call that follows still runs on
-		// the null task.
+		// When no task exists, Close is requested and the rest of this callback is skipped.
 		if (currentTask == null)
 		{
 			fsm.nextState = State.Close;
 			currentMode = EditFloorMode.None;
+			return;
 		}	
 	
 		currentTask.Update();
