@@ -200,10 +200,11 @@ public class EffectCacheContainer : MonoBehaviour
 		// キーからエフェクトGameObjectを探して消す
 		foreach (KeyValuePair<GameObject, List<EffectCacheElement>> pair in cache)
 		{
-			// Destroys the objects but leaves the dictionary and folders in place.
+			// Destroys the objects; the dictionary is emptied below and the folders stay in place.
 			if (cache.ContainsKey(pair.Key))
 				DeleteElements(pair.Value);
 		}
+		cache.Clear();
 	}
 
 	[Serializable]
