@@ -71,8 +71,7 @@ namespace EnemyAI
         private static bool SettedKnockBackSkill(ActorCtrl target)
         {
             var activeSkills = target.status.activeSkills;
-            // Only the first active skill that reaches the check decides the result, since the
-            // method returns inside the first iteration where SkillBase is found.
+            // True as soon as any active skill carries the knock-back condition.
             foreach (var skill in activeSkills)
             {
                 var skillBase = target.GetComponent<SkillBase>();
@@ -81,7 +80,10 @@ namespace EnemyAI
                     var skillParam = skillBase.GetSkillParam(skill.id, skill.lv);
                     // Each condition is one bit of conditionsBit, shifted by its enum value; a
                     // value of 32 or more would wrap the shift.
-                    return (skillParam.conditionsBit & (UInt32)(1 << (int)CommonDefine.Condition.KnockBack)) != 0;
+                    if ((skillParam.conditionsBit & (UInt32)(1 << (int)CommonDefine.Condition.KnockBack)) != 0)
+                    {
+                        return true;
+                    }
                 }
             }
             return false;
@@ -155,15 +157,15 @@ namespace EnemyAI
         }
         public static bool SettedImmuneSkillAny(object param, TargetCandidate targetCandidate, ActorCtrl attackTarget)
         {
-            return DoCommandConditionAny(param, targetCandidate, target => SettedBadStatusSkill(target));
+            return DoCommandConditionAny(param, targetCandidate, target => SettedImmuneSkill(target));
         }
         public static bool SettedImmuneSkillAll(object param, TargetCandidate targetCandidate, ActorCtrl attackTarget)
         {
-            return DoCommandConditionAll(param, targetCandidate, target => SettedBadStatusSkill(target));
+            return DoCommandConditionAll(param, targetCandidate, target => SettedImmuneSkill(target));
         }
         public static bool SettedImmuneSkillAT(object param, TargetCandidate targetCandidate, ActorCtrl attackTarget)
         {
-            return SettedBadStatusSkill(attackTarget);
+            return SettedImmuneSkill(attackTarget);
         }
         #endregion
 
