@@ -523,8 +523,9 @@ namespace EnemyAI
 		{
 			// param must be a boxed int; any other type makes this cast throw before filtering.
 			int number = (int)param;
-			// DoTargetFilter returns at most one target, so with number 2 or more the count check
-			// below always clears the result.
+			// DoTargetFilter returns at most one target, so the count check below uses the number
+			// of candidates found inside the limit.
+			int insideCount = 0;
 			List<ActorCtrl> result = DoTargetFilter(
 				param,
 				targetCandidate,
@@ -532,10 +533,15 @@ namespace EnemyAI
 				{
 					float length = Vector3.Distance(target.transform.position, owner.transform.position);
 					// The distance limit is fixed at 5 units and includes the boundary.
-					return length <= 5.0f;
+					bool inside = length <= 5.0f;
+					if (inside)
+					{
+						insideCount++;
+					}
+					return inside;
 				}
 			);
-			if (result.Count < number)
+			if (insideCount < number)
 			{
 				result.Clear();
 			}
