@@ -1378,6 +1378,7 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 	{
 		int[] viewIds = new int[ SyncSkillTargetLength ] { viewId1, viewId2, viewId3, viewId4, viewId5, viewId6 };
 		int targetLength = syncSkillTargetViewIds.Length;
+		Array.Clear( syncSkillTargetViewIds, 0, targetLength );
 		List< EnemyCtrl > enemyList = sceneCtrl.summoningManager.GetEnemys( startFloorID );
 
 		foreach( EnemyCtrl enemy in enemyList)
@@ -1899,10 +1900,7 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 				{
 					attackerViewID = ids[ 0 ];
 				}
-				if(attackerViewID != 0)
-				{
-					RPCManager.RPC( photonView, "UpdatePoisonWorker", PhotonTargets.MasterClient, attackerViewID );
-				}
+				RPCManager.RPC( photonView, "UpdatePoisonWorker", PhotonTargets.MasterClient, attackerViewID );
 			}
 		}
 		else
@@ -2309,16 +2307,17 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 
 		SkillBase.SkillParam skillParam = arm.skill.GetSkillParam( currentSkillId, currentSkillLv );
 		float gainRecoverHp = skillParam != null ? skillParam.supportGainRecoverHp : 0.0f;
+		SkillTarget skillTarget = skillParam != null ? skillParam.target : GetSkillTarget( currentSkillId, currentSkillLv );
 		int[] targetViewIds = new int[ SyncSkillTargetLength ] { 0, 0, 0, 0, 0, 0 };
 		int length = 0;
 
 		//自分だけのとき
-		if(skillParam.target == SkillTarget.OwnerOnly)
+		if(skillTarget == SkillTarget.OwnerOnly)
 		{
 			targetViewIds[ length++ ] = photonView.viewID;
 		}
 		//敵の時
-		else if(skillParam.target == SkillTarget.Enemy)
+		else if(skillTarget == SkillTarget.Enemy)
 		{
 			targetViewIds[ length++ ] = 0;
 		}
