@@ -383,7 +383,7 @@ public class EnemyUnitCtrl : ActorCtrl {
                     mat = false;
                 }
 
-                RPCManager.RPC( photonView, "DestroyRequestClientSide", PhotonTargets.Others, data, mat );
+                RPCManager.RPC( photonView, "DestroyRequestClientSide", PhotonTargets.Others, viewID, data, mat );
                 this.DestroyRequestClientSide( viewID, data, mat );
 
                 Invoke( "SelfDestroy", 0.2f );
