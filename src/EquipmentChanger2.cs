@@ -412,7 +412,10 @@ public class EquipmentChanger2 : MonoBehaviour
 			if( this.isCancelSetup ){ return; }
 
 			GameObject prefab = null;
-			if( obj == null )
+			if( this.head1.name == string.Empty )
+			{
+				prefab = null;
+			} else if( obj == null )
 			{
 				prefab = AssetsManager.instance.LoadResourceFromCache<GameObject>(this.head1.path + "/" + this.head1.fallbackname );
 			} else
@@ -420,11 +423,11 @@ public class EquipmentChanger2 : MonoBehaviour
 				prefab = obj;
 			}
 
-			if( prefab != null )
+			if( prefab != null || this.head1.name == string.Empty )
 			{
 
-				GameObject go = Instantiate(prefab, this.transform.position, this.transform.rotation) as GameObject;
-				var eq = go.GetComponent<EquipmentProperty>();
+				GameObject go = prefab != null ? Instantiate(prefab, this.transform.position, this.transform.rotation) as GameObject : null;
+				var eq = go != null ? go.GetComponent<EquipmentProperty>() : null;
 				// A missing EquipmentProperty counts as not hiding the face, so head2 is loaded;
 				// in SetupAsyncUI a missing component skips head2.
 				if( eq == null || eq.eraceHead == false )
@@ -445,17 +448,20 @@ public class EquipmentChanger2 : MonoBehaviour
 							prefab2 = obj2;
 						}
 
-						GameObject go2 = Instantiate(prefab2, this.transform.position, this.transform.rotation) as GameObject;
-					
-						var objects2 = Attach(go2);
-						this.head2.SetObjects(objects2);
-						foreach( var o2 in objects2 )
+						if( prefab2 != null )
 						{
-							// Parts stay hidden until every slot has loaded, so the character
-							// never shows half dressed.
-							o2.SetActive(false);
+							GameObject go2 = Instantiate(prefab2, this.transform.position, this.transform.rotation) as GameObject;
+					
+							var objects2 = Attach(go2);
+							this.head2.SetObjects(objects2);
+							foreach( var o2 in objects2 )
+							{
+								// Parts stay hidden until every slot has loaded, so the character
+								// never shows half dressed.
+								o2.SetActive(false);
+							}
+							Destroy(go2);
 						}
-						Destroy(go2);
 
 						idx++;
 					}));
@@ -465,10 +471,13 @@ public class EquipmentChanger2 : MonoBehaviour
 					idx++;
 				}
 
-				var objects = Attach(go);
-				this.head1.SetObjects(objects);
+				if( go != null )
+				{
+					var objects = Attach(go);
+					this.head1.SetObjects(objects);
 
-				Destroy(go);
+					Destroy(go);
+				}
 
 				idx++;
 			} else
@@ -588,7 +597,7 @@ public class EquipmentChanger2 : MonoBehaviour
 			this.weapon,
 		};
 
-		foreach (var equip in setupList)
+		foreach (var equip in new[] { this.arm, this.body, this.leg, this.weapon, this.head1, this.head2 })
 		{
 			if( equip.GetObjects() != null )
 			{
@@ -604,6 +613,7 @@ public class EquipmentChanger2 : MonoBehaviour
 		//頭以外の装備
 		foreach (var equip in setupList)
 		{
+			if( equip.name == string.Empty ){ continue; }
 
 			GameObject prefab = null;
 			GameObject go = null;
