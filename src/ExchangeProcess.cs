@@ -97,7 +97,7 @@ public class ExchangeProcess : MonoBehaviour
         {
             fsm.nextState = State.Wait;
 
-            Cost gemCost = new Cost(ResourceType.Gem, cost.value);
+            Cost gemCost = new Cost(ResourceType.Gem, needGem);
             StartCoroutine(BrisanixResourceCostProcess.Create().Exec(gemCost, (BrisanixResourceCostProcess.Result result) =>
             {
                 processResult = Result.Failed;
