@@ -154,8 +154,7 @@ public class ExtendBagProcess : SingletonMonoBehaviour<ExtendBagProcess>
             (UsersBagExtend.Response response, AsyncRequestError err) =>
             {
                 GameSystemManager.instance.StopLoadSpinner();
-                // On error the state stays Wait, so Exec never completes and the callback is never
-                // called.
+                // On error the process ends with Failed so Exec completes and the callback is called.
                 if (err == AsyncRequestError.eNone)
                 {
                     // The bag size comes from the server response instead of being added locally.
@@ -165,6 +164,8 @@ public class ExtendBagProcess : SingletonMonoBehaviour<ExtendBagProcess>
                 else
                 {
                     // 失敗
+                    processResult = Result.Failed;
+                    fsm.nextState = State.End;
                 }
             }
         );
