@@ -312,9 +312,10 @@ public class FloorManager : SingletonMonoBehaviour<FloorManager> {
     public void SaveFloor(System.Action callback) {
         BrisanixGameSystemManager.instance.StartLoadSpinner(true);
 
-        // When saving is refused the spinner started above stays running and the callback is never
+        // When saving is refused the spinner started above is stopped and the callback is not
         // called.
         if (!FloorChecker.CanSave()) {
+            BrisanixGameSystemManager.instance.StopLoadSpinner();
             return;
         }
 
