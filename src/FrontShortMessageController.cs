@@ -28,6 +28,11 @@ public class FrontShortMessageController : MonoBehaviour {
         label = GetComponent<UILabel>();
     }
 
+    void OnDisable()
+    {
+        isShowMessage = false;
+    }
+
     // Use this for initialization
     void Start () {
         
