@@ -44,9 +44,9 @@ namespace GameServer.Protocol
 		    /// </summary>
 		    public uint	create_at;
 		    /// <summary>
-		    /// Typed as a list of ReplaysList, not ReplaysMembers.
+		    /// Typed as a list of ReplaysMembers.
 		    /// </summary>
-		    public List<ReplaysList>	members;
+		    public List<ReplaysMembers>	members;
 		}
 
 		public class ReplaysMembers
