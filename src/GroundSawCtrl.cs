@@ -61,9 +61,10 @@ public class GroundSawCtrl : EnemyUnitCtrl
 		} else if(setObjectPath != null) {
 			sawObject = setObjectPath.gameObject;
 			Transform child = sawObject.transform.FindChild("rot");
+			if(child == null) child = setObjectPath;
 			child.parent = sawParentObject.transform;
 			child.transform.localPosition = Vector3.zero;
-			setObjectPath.parent = sawParentObject.transform.parent;
+			if(child != setObjectPath) setObjectPath.parent = sawParentObject.transform.parent;
 		}
 		sawTransform = sawParentObject.transform;
 		sawParentTransform = sawParentObject.transform.parent;
