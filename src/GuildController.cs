@@ -539,7 +539,7 @@ public class GuildController : PageControllerBase<GuildController>
                 {
                     // The guild is added to the cached applications only once, so repeated applies
                     // do not make duplicates.
-                    if(applyListCache.Exists(g => g.id == guild.id) != true)
+                    if(applyListCache != null && applyListCache.Exists(g => g.id == guild.id) != true)
                         applyListCache.Add(GuildInfoToSummary(guild));
                     OpenMessageDialog(LocalizeManager.Get("Guild_Dialog_012_002", guild.name)); //「{0}」への加盟申請を行いました。
                     view.OpenGuildInfo(guild, false, true);
@@ -1165,7 +1165,9 @@ public class GuildController : PageControllerBase<GuildController>
         BrisanixGameSystemManager.instance.StartLoadSpinner();
         yield return StartCoroutine(RequestGuildsLeave(playerData.guildId, (response, err) => {
             BrisanixGameSystemManager.instance.StopLoadSpinner();
-            // Only error_status is checked, not err.
+            // The reply is read only when the request itself succeeded.
+            if(err != AsyncRequestError.NoneError)
+                return;
             if(response.error_status == 0)
             {
                 OpenMessageDialog(LocalizeManager.Get("Guild_Dialog_012_013", myGuildCache.guild.name)); //「{0}」を脱退しました。
@@ -1275,8 +1277,13 @@ public class GuildController : PageControllerBase<GuildController>
             BrisanixGameSystemManager.instance.StartLoadSpinner();
             yield return StartCoroutine(RequestGuildSummonsList((response, err) => {
                 BrisanixGameSystemManager.instance.StopLoadSpinner();
-                // Only error_status is checked here, not err, so the reply is read even when the
-                // request itself failed.
+                // The reply is read only when the request itself succeeded. Otherwise the list is
+                // set back to null so the next open refetches.
+                if(err != AsyncRequestError.NoneError)
+                {
+                    summonMemberListCache = null;
+                    return;
+                }
                 if(response.error_status == 0)
                 {
                     summonMemberListCache.AddRange(response.list);
