@@ -144,6 +144,7 @@ public class GuildProfileController : PageControllerBase<GuildProfileController>
 
 		// 実行
 		uint error_status = 0;
+		bool requestOk = false;
 		BrisanixGameSystemManager.instance.StartLoadSpinner(true);
 		yield return this.StartCoroutine(RequestGuildSummonsSummon(currentMemberInfo.status.user_id, currentMemberDetail,
 				(GuildSummonsSummon.Response response, AsyncRequestError err) =>
@@ -153,8 +154,10 @@ public class GuildProfileController : PageControllerBase<GuildProfileController>
 					{
 						needToRefreshList = true;
 						error_status = response.error_status;
+						requestOk = true;
 					}
 				}));
+		if (!requestOk) yield break;
 		if (error_status != 0)
 		{
 			GuildController.OpenErrorDialog(error_status, currentMemberInfo.status.name, 0);
