@@ -113,15 +113,17 @@ public class InGameStoreProcess : ConnectionProcessBase<InGameStoreProcess>
   System.Action<Result> callback;
 	public void OnShopOpened(System.Action<Result> callback)
 	{
-	this.callback = callback;
-	// A second open while a flow runs ends with Error_Process_Working. Because callback was
-	// already replaced, the new caller gets result, which is the same object the running flow
-	// still uses.
+	// A second open while a flow runs ends with Error_Process_Working. The new caller gets its
+	// own result, and the running flow keeps its callback and state.
 	if(result.state == ProcessState.Process)
 	{
-	CloseProcess(ErrorCode.Error_Process_Working);
+	if(callback!=null)
+	{
+	callback(new Result{ state = ProcessState.Finished, code = ErrorCode.Error_Process_Working });
+	}
 	return;
 	}
+	this.callback = callback;
 	this.result.state = ProcessState.Process;
 	this.result.code = ErrorCode.None;
 	// Pending transactions are settled before payment capability is checked, so earlier purchases
@@ -141,6 +143,15 @@ public class InGameStoreProcess : ConnectionProcessBase<InGameStoreProcess>
 
 	public void Buy(int shopItemID, string productID, System.Action<Result> callback)
 	{
+	// A call while a flow runs gets its own result, and the running flow keeps its callback and item.
+	if(result.state == ProcessState.Process)
+	{
+	if(callback!=null)
+	{
+	callback(new Result{ state = ProcessState.Finished, code = ErrorCode.Error_Process_Working });
+	}
+	return;
+	}
 	this.callback = callback;
 	this.shopItemID = shopItemID;
 	// Requires an earlier successful OnShopOpened to have set canMakePayment.
