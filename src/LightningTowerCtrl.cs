@@ -258,8 +258,11 @@ public class LightningTowerCtrl : EnemyUnitCtrl
 	{
 		if (BattleSceneCtrl.instance.myPlayer != null)
 		{
-			// myPlayerCtrl is set only in InjectingInit, so it is used only after a local player
-			// existed there.
+			// myPlayerCtrl is cached once a local player exists, here or in InjectingInit.
+			if (myPlayerCtrl == null)
+			{
+				myPlayerCtrl = BattleSceneCtrl.instance.myPlayerCtrl;
+			}
 			float num = Vector3.Distance(myPlayerCtrl.transform.position, base.transform.position);
 			// hit limits the strike to one per Injecting phase, however long the player stays in
 			// range.
