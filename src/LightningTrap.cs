@@ -161,11 +161,11 @@ public class LightningTrap : TrapBase
 								playerObject.SendMessage("OnHit", atkInfo, SendMessageOptions.DontRequireReceiver);
 							}
 						};
-						if (v200System)
+						if (playerObject != null && v200System)
 						{
 							action(Vector3.Distance(playerObject.transform.position, targetPosition[lightningNum]));
 						}
-						else
+						else if (playerObject != null)
 						{
 							foreach (Vector3 target in targetPosition)
 							{
