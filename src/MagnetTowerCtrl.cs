@@ -225,6 +225,14 @@ public class MagnetTowerCtrl : EnemyUnitCtrl
 		if (stateTime >= pullTime)
 		{
 			stateTime = 0f;
+			if (myPlayer != null)
+			{
+				PlayerCtrl component = myPlayer.GetComponent<PlayerCtrl>();
+				if (component.status.isPullingMagnetUnitID == unitID)
+				{
+					component.status.isPullingMagnetUnitID = 0;
+				}
+			}
 			ChangeState("Waiting");
 		}
 	}
