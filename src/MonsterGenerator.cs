@@ -66,9 +66,11 @@ public class MonsterGenerator : Photon.MonoBehaviour
 	IEnumerator GenerateCoroutine()
 	{
 		foreach (Monster monster in this.monsters) {
-			GenerateMonster (monster);
-			// Spawning one monster per frame spreads network instantiation over several frames.
-			yield return null;
+			for (int i = 0; i < monster.num; i++) {
+				GenerateMonster (monster);
+				// Spawning one monster per frame spreads network instantiation over several frames.
+				yield return null;
+			}
 		}
 	}
 
