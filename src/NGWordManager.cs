@@ -69,20 +69,20 @@ public class NGWordManager : MonoBehaviour
                 if( string.IsNullOrEmpty( ngWord ) == true )
                     continue;
                 
-                // Each check is a whole-string match, not a search for a word inside the text;
+                // Each check searches for the word inside the text;
                 // case, kana type, width and diacritics are ignored.
-                if( compareInfo.Compare( txt, ngWord, option ) == 0 )
+                if( compareInfo.IndexOf( txt, ngWord, option ) >= 0 )
                 {
                     return true;
                 }
 
-                if (compareInfo.Compare(txtCutSymbol, ngWord, option) == 0)
+                if (compareInfo.IndexOf(txtCutSymbol, ngWord, option) >= 0)
                 {
                     return true;
                 }
 
 
-                if (compareInfo.Compare(txtCutSpace, ngWord, option) == 0)
+                if (compareInfo.IndexOf(txtCutSpace, ngWord, option) >= 0)
                 {
                     return true;
                 }
