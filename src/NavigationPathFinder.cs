@@ -102,8 +102,9 @@ public class NavigationPathFinder : IInjectPathFinderOptions, INeedPath {
         }
 
         _currentPath = pathResult.path;
-        // The first point of the route is removed; this assumes the result holds a path.
-        _currentPath.Pop();
+        // The first point of the route is removed when the result holds a path.
+        if (_currentPath != null)
+            _currentPath.Pop();
     }
     
     public void InjectPathFinderOptions(IPathRequest request) {
