@@ -14,7 +14,7 @@ public class NetMoveRPC : Photon.MonoBehaviour
     private const int ComboBitFieldStart = 2;
     private const int SkillBitFieldStart = 4;
     private const int AppealBitFieldStart = 8;
-    private const int DamageStageBitFieldStart = 12;
+    private const int DamageStageBitFieldStart = 13;
     public bool sync = false;
     public Vector3 prevPosition = new Vector3();
     public Quaternion prevQuaternion = new Quaternion();
@@ -396,8 +396,7 @@ public class NetMoveRPC : Photon.MonoBehaviour
         statusbits = (status.attacking ? (int)StatusFlags.Attacking : 0);
         statusbits |= (status.died ? (int)StatusFlags.Died : 0);
         // Bit layout: 0 attacking, 1 died, 2-3 combo (0-3), 4-7 skill (0-15), 8-12 appeal (0-31),
-        // 12-16 damage stage (0-31). Appeal and damage stage share bit 12, so their values bleed
-        // into each other.
+        // 13-17 damage stage (0-31).
         statusbits |= (status.comboStage) << ComboBitFieldStart;
         statusbits |= (status.skillTrigger) << SkillBitFieldStart;
         statusbits |= (status.appealNumber) << AppealBitFieldStart;
