@@ -149,13 +149,15 @@ public class NewBuildingController : PageControllerBase<NewBuildingController>
 				}
 				else
 				{
-					// On a failed build the screen stays open with the semaphore still set, so OK
-					// and Cancel do nothing until it is reopened.
+					// On a failed build the screen stays open and the semaphore is cleared, so OK
+					// and Cancel can be pressed again.
 					StartCoroutine(BrisanixCommandManager.instance.Build(compTemporaryUnit, delegate(bool isSuccess) {
 							if (isSuccess) {
 								BuildersManager.instance.SyncToUnit();
 								BrisanixSoundManager.se.Play(Brisanix.SE.ID_185);
 								Close();
+							} else {
+								semaphore = false;
 							}
 						}));
 					// Sync builders before closing so the builder count reflects the new
