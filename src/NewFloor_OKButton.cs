@@ -15,6 +15,8 @@ public class NewFloor_OKButton : MonoBehaviour {
 
 	private void Start() {
 		SetObjectReference();
+		isAble = true;
+		ChangeDisable();
 	}
 
 	/// <summary>
