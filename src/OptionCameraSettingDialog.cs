@@ -8,8 +8,8 @@ public class OptionCameraSettingDialog : DialogManager.DialogBase
     private GameObject offContainer;
 
     /// <summary>
-    /// Checkboxes start from isOn. result changes only when the on-toggle changes, so GetResult
-    /// returns false if the user touches nothing, even when isOn was true.
+    /// Checkboxes start from isOn. result starts from isOn and follows the on-toggle, so GetResult
+    /// returns isOn if the user touches nothing.
     /// </summary>
     public OptionCameraSettingDialog(bool isOn)
         : base("OptionCameraSettingDialogContainer_LR", new string[] { "CloseButton" })
@@ -23,6 +23,7 @@ public class OptionCameraSettingDialog : DialogManager.DialogBase
         UIToggle onCheck = Utility.FindComponentAll<UIToggle>(this.onContainer, "L_ButtonCheckbox");
         UIToggle offCheck = Utility.FindComponentAll<UIToggle>(this.offContainer, "R_ButtonCheckbox");
 
+        result = isOn;
         onCheck.value = isOn;
         offCheck.value = !isOn;
 
