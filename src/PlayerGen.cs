@@ -488,11 +488,12 @@ public class PlayerGen : MonoBehaviour, IRotatableModel
             // cancelled. It is destroyed once the setup coroutines are done, so they never work on
             // a destroyed object.
             this.eqChanger.isCancelSetup = true;
+            EquipmentChanger2 ec = this.eqChanger;
             StartCoroutine(this.DelayedRemovePlayer(
                 this.player,
                 /* ECの実行が終わってるか */()=>
                 {
-                    return this.eqChanger.enabled && this.eqChanger.coroutineCount > 0;
+                    return ec.enabled && ec.coroutineCount > 0;
                 })
             );
         }
