@@ -340,14 +340,20 @@ public class RPCManager : Photon.MonoBehaviour {
   protected IEnumerator InstantiateInternalAsync(Action<GameObject> callback, InstantiateDesc desc, int viewID, object[] optdata) {
     // リソースフォルダからモンスターを探す
     GameObject obj = null;
+    if (callback == null) {
+      callback = delegate (GameObject created) { };
+    }
 
     PhotonView pv = PhotonView.Find(viewID);
     if (pv != null) {
+      callback(pv.gameObject);
       yield break;
     }
 
     //キャッシュ済で抜けられたら抜ける
-    if (SearchCache(desc.prefabName, desc, viewID, optdata) != null) {
+    obj = SearchCache(desc.prefabName, desc, viewID, optdata);
+    if (obj != null) {
+      callback(obj);
       yield break;
     }
 
@@ -362,10 +368,11 @@ public class RPCManager : Photon.MonoBehaviour {
       }));
     }
     if (obj == null) {
+      callback(null);
       yield break;
     }
 
-    InstantiateFirstSetting(obj, desc, viewID, optdata);
+    callback(InstantiateFirstSetting(obj, desc, viewID, optdata));
   }
 
   /// <summary>
@@ -641,7 +648,12 @@ public class RPCManager : Photon.MonoBehaviour {
       // RPCキューに格納
       object[] rpcStock = new object[]
       {host.viewID, PhotonNetwork.player.ID, methodName, targets.ToString(), parameters};
-      otherStock.Add(rpcStock);
+      if (targets == PhotonTargets.AllBuffered || targets == PhotonTargets.OthersBuffered) {
+        PhotonNetwork.RPC(photonView, "OnRPC", PhotonTargets.OthersBuffered, false, host.viewID, PhotonNetwork.player.ID, methodName, targets.ToString(), parameters);
+      }
+      else {
+        otherStock.Add(rpcStock);
+      }
 
       // 自分自身も対象なら即時実行
       if (targets == PhotonTargets.All || targets == PhotonTargets.AllBuffered || (targets == PhotonTargets.MasterClient && PhotonNetwork.isMasterClient)) {
@@ -905,7 +917,7 @@ public class RPCManager : Photon.MonoBehaviour {
               //パラメータの数がマッチしてる
               if (IsValidMethod(types.ToArray(), methodInfo.GetParameters())) {
                 var ret = methodInfo.Invoke(m, parameters);
-                if (ret != null && ret.GetType() == typeof(IEnumerator)) {
+                if (ret != null && ret is IEnumerator) {
                   StartCoroutine((IEnumerator)ret);
                 }
 
@@ -930,7 +942,7 @@ public class RPCManager : Photon.MonoBehaviour {
               //if訳するとIF構文のオーバーヘッドが大きいので例外補足で強引にやる
               try {
                 var ret = methodInfo.Invoke(m, parameters);
-                if (ret != null && ret.GetType() == typeof(IEnumerator)) {
+                if (ret != null && ret is IEnumerator) {
                   StartCoroutine((IEnumerator)ret);
                 }
                 isCalled = true;
