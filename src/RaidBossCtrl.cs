@@ -235,8 +235,10 @@ public class RaidBossCtrl : EnemyCtrl
 
 		// 選択対象をレイドターゲットから次の敵を選択
 		GameObject player = sceneCtrl.myPlayer;
-		PlayerCtrl playerCtrl = player.GetComponent<PlayerCtrl>();
-		playerCtrl.ForceTargetChange();
+		if (player != null) {
+			PlayerCtrl playerCtrl = player.GetComponent<PlayerCtrl>();
+			playerCtrl.ForceTargetChange();
+		}
 		// RaidBossリストから削除
 		SingletonMonoBehaviour<EnemyManager>.instance.RemoveRaidList(this.gameObject);
 
