@@ -133,6 +133,9 @@ public class ReplaceFloorTask : EditFloorTaskBase {
 	}
 
 	private void ErrorCallback() {
+		if (fsm.isStateChanged) {
+			fsm.nextState = State.Close;
+		}
 	}
 
 	private void EndCallback() {
@@ -304,7 +307,7 @@ public class ReplaceFloorTask : EditFloorTaskBase {
 			fsm.nextState = State.Close;
 		}
 		else {
-			// The Error state has no handler, so the task stops here and never reaches End.
+			// The Error state closes the task, which then reaches End.
 			fsm.nextState = State.Error;
 		}
 	}
