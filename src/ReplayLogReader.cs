@@ -179,8 +179,7 @@ public partial class ReplayLogReader : Photon.MonoBehaviour
 	{
 		yield return null;
 
-		// x8 has no case, so resuming from that state keeps the current playSpeed, which is 0
-		// after a pause.
+		// Restores the playSpeed of the current speed state, which is 0 after a pause.
 		switch (speedState) {
 		case ReplaySpeedState.x1:
 			playSpeed = 1f;
@@ -190,6 +189,9 @@ public partial class ReplayLogReader : Photon.MonoBehaviour
 			break;
 		case ReplaySpeedState.x4:
 			playSpeed = 4f;
+			break;
+		case ReplaySpeedState.x8:
+			playSpeed = 8f;
 			break;
 		}
 
@@ -488,7 +490,9 @@ public partial class ReplayLogReader : Photon.MonoBehaviour
 					Exec (log, i);
 
 					// 生成完了を持った次のログからスタートするので、時間をもとに合わせる
-					marginTime = logList [i + 1].time / 1000.0f;
+					if (i + 1 < logList.Count) {
+						marginTime = logList [i + 1].time / 1000.0f;
+					}
 					logList.Remove (log);
 					break;
 				}
