@@ -266,6 +266,9 @@ public class ReplayUIContainer : BattleUIInterface {
     }
     // MP바를 갱신함
     protected void UpdateMpBar( float val ) {
+        if( this.mpGage == null ) {
+            return;
+        }
         if( !this.mpBar.isActiveAndEnabled ) {
             this.mpBar.gameObject.SetActive( true );
         }
