@@ -49,7 +49,7 @@ public class SkeletonBomberCtrl : EnemyCtrl
 	// ボマーの当たり判定発生時間
 	IEnumerator BomberColisionDisable()
 	{
-		// Ends the hit window started with 10201 by closing 10200 after BomberColisionDisableTime,
+		// Ends the hit window started with 10201 by closing 10201 after BomberColisionDisableTime,
 		// then resets the timer.
 		while (true)
 		{
@@ -58,7 +58,7 @@ public class SkeletonBomberCtrl : EnemyCtrl
 			// 爆発時間を超えたら当たり判定発生カット
 			if (bomberColisionDisableTimeCount >= BattleParams.instance.BomberColisionDisableTime)
 			{           
-				this.SendMessage("EndAttackHit", 10200);
+				this.SendMessage("EndAttackHit", 10201);
 				this.bomberColisionDisableTimeCount = 0.0f;
 				break;
 			}
