@@ -942,13 +942,11 @@ public class SkillBase : Photon.MonoBehaviour
 			}
 
 		} else {
-			// The attack gets references to this param's conditions and conditionEffect arrays,
-			// not copies. A later write to a None slot, such as the Swoon passive below, goes into
-			// the shared skill data. That data persists across uses and, when shared, across
-			// fighters.
-			attackInfo.conditions = param.conditions;
+			// The attack gets copies of this param's conditions and conditionEffect arrays, so a
+			// later write to a None slot, such as the Swoon passive below, stays on this attack.
+			attackInfo.conditions = (CommonDefine.Condition[])param.conditions.Clone();
 			attackInfo.time = param.time;
-			attackInfo.conditionEffect = param.conditionEffect;
+			attackInfo.conditionEffect = (float[])param.conditionEffect.Clone();
 			attackInfo.localConditionEffect = param.localConditionEffect;
 		}
 		
