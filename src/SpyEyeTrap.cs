@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class SpyEyeTrap : TrapBase
 {
+	private int seHandle2 = -1;
+
 	protected override void TrapExecute(int viewID)
 	{
 		PlayerCtrl pCtrl = BattleSceneCtrl.instance.myPlayer.GetComponent<PlayerCtrl>();
@@ -24,8 +26,12 @@ public class SpyEyeTrap : TrapBase
 			BattleSEPlayer.instance.StopSe(seHandle);
 		}
 		this.seHandle = BattleSEPlayer.instance.SETryPlayLoop(1178, this.transform.position);
-		// This second loop's handle is not kept, so the stop calls here do not end it.
-		BattleSEPlayer.instance.SETryPlayLoop(1179, this.transform.position);
+		// The second loop's handle is kept so it can be stopped with the first.
+		if (seHandle2 > -1)
+		{
+			BattleSEPlayer.instance.StopSe(seHandle2);
+		}
+		this.seHandle2 = BattleSEPlayer.instance.SETryPlayLoop(1179, this.transform.position);
 	}
 
 	protected override void TrapBeforeDeactivate()
@@ -34,6 +40,10 @@ public class SpyEyeTrap : TrapBase
 		{
 			BattleSEPlayer.instance.StopSe(this.seHandle);
 		}
+		if (this.seHandle2 > -1)
+		{
+			BattleSEPlayer.instance.StopSe(this.seHandle2);
+		}
 	}
 	protected override void OnDestroy()
 	{
@@ -41,6 +51,10 @@ public class SpyEyeTrap : TrapBase
 		if (seHandle > -1)
 		{
 			BattleSEPlayer.instance.StopSe(seHandle);
+		}
+		if (seHandle2 > -1)
+		{
+			BattleSEPlayer.instance.StopSe(seHandle2);
 		}
 	}
 }
