@@ -194,9 +194,14 @@ public class StoryCommandLauncher
 		public bool Find(Func<TClass, bool> callback)
 		{
 			if (null == callback) { return false; }
-			// Find does not apply queued changes. It sees the list as it was after the last
-			// ForEach, so a task added this frame is not found yet.
+			// Find does not apply queued changes. It looks at the list as it was after the last
+			// ForEach and at the items queued for adding since then.
 			foreach (var contents in this.m_List) {
+				if (callback(contents)) {
+					return true;
+				}
+			}
+			foreach (var contents in this.m_AddList) {
 				if (callback(contents)) {
 					return true;
 				}
@@ -1710,10 +1715,10 @@ public class StoryCommandLauncher
 				return;
 			}
 
-			var lt = param.cmd.GetParam<int>(0, int.TryParse);
-			var br = param.cmd.GetParam<int>(1, int.TryParse);
-			var up = param.cmd.GetParam<int>(2, int.TryParse);
-			var dn = param.cmd.GetParam<int>(3, int.TryParse);
+			var lt = param.cmd.GetParam<int>(1, int.TryParse);
+			var br = param.cmd.GetParam<int>(2, int.TryParse);
+			var up = param.cmd.GetParam<int>(3, int.TryParse);
+			var dn = param.cmd.GetParam<int>(4, int.TryParse);
 
 			widget.leftAnchor.target =
 				widget.rightAnchor.target =
@@ -1763,10 +1768,10 @@ public class StoryCommandLauncher
 				return;
 			}
 
-			var lt = param.cmd.GetParam<int>(0, int.TryParse);
-			var br = param.cmd.GetParam<int>(1, int.TryParse);
-			var up = param.cmd.GetParam<int>(2, int.TryParse);
-			var dn = param.cmd.GetParam<int>(3, int.TryParse);
+			var lt = param.cmd.GetParam<int>(1, int.TryParse);
+			var br = param.cmd.GetParam<int>(2, int.TryParse);
+			var up = param.cmd.GetParam<int>(3, int.TryParse);
+			var dn = param.cmd.GetParam<int>(4, int.TryParse);
 
 			widget.leftAnchor.target =
 				widget.rightAnchor.target =
@@ -4893,8 +4898,8 @@ public class StoryCommandLauncher
 				return;
 			}
 
-			// Waits while any Graph-type task remains in the async list. Items added this frame
-			// are not visible until the next ForEach.
+			// Waits while any Graph-type task remains in the async list, including items queued
+			// this frame.
 			if (m_AsyncTasks.Find(task => (task.cmdType == CommandType.Graph)))
 			{ return; }
 			m_AsyncTasks.Remove(this);
