@@ -180,7 +180,7 @@ public class SummoningPortalManager : MonoBehaviour
 			portalFloorList.Add(floorID);
 			// Registers the floor for the per-frame player reset. Adding a second portal on the
 			// same floor sets that floor's count back to zero.
-			playerCountByFloorID.Add(floorID, 0);
+			playerCountByFloorID[floorID] = 0;
 		}
 		else
 		{
@@ -394,8 +394,8 @@ public class SummoningPortalManager : MonoBehaviour
 			floorNumber = playerCountByFloorID[floorID];
 		}
 
-		// Indexed directly; any floor key in groupe is assumed to also exist in enemyGroupe.
-		var eg = enemyGroupe[floorID];
+		// A floor with no monster entry yet counts as having no monsters.
+		var eg = GetEnemys(floorID);
 
 		var enemyGroupeNumber = 0;
 		for (int c = 0; c < eg.Count; c++)
@@ -429,8 +429,8 @@ public class SummoningPortalManager : MonoBehaviour
 	// 伝説のモンスターが湧いているかどうか
 	bool IsLegendSpawned(int floorID)
 	{
-		// Throws on a floor with no monster entry. Bosses are skipped even if marked legend.
-		foreach (var ec in enemyGroupe[floorID])
+		// A floor with no monster entry has no legend. Bosses are skipped even if marked legend.
+		foreach (var ec in GetEnemys(floorID))
 		{
 			if (!ec.isBoss)
 			{
