@@ -872,6 +872,7 @@ public class SyncroStateAction
 					time = time + tT + mT;
 				}
 				l = e;
+				d = y;
 			}
 
 			// The action never runs longer than navigateTime. A path that needs more time is cut
@@ -909,9 +910,12 @@ public class SyncroStateAction
 			if(t >= time) {
 				ss.SetSpeed(0.0f);
 			}
-			// On leave, the pose is set to where it should be at commandTime, so every client ends
-			// on the same position and rotation whatever its frame timing.
-			SetTime(ss, ss.context.commandTime);
+			// On leave, once the path is known, the pose is set to where it should be at
+			// commandTime, so every client ends on the same position and rotation whatever its
+			// frame timing.
+			if (path != null) {
+				SetTime(ss, ss.context.commandTime);
+			}
 		}
 
 		public override void Execute(SyncroState ss) {
