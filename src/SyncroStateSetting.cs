@@ -143,7 +143,10 @@ public class SyncroStateSetting
     {
         int n = -1;
 
-        motionCodeDictionary.TryGetValue(id, out n);
+        if (motionCodeDictionary.TryGetValue(id, out n) == false)
+        {
+            n = -1;
+        }
 
         return n;
     }
