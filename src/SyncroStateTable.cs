@@ -243,9 +243,9 @@ public class SyncroStateTable
         return br.Add(target[0], CreateBranch(branch), (_branch,_state)=>
             {
                 _branch.target = _state;
-                // float.Parse uses the current culture, so a comma decimal separator can break
-                // parsing in some locales.
-                _branch.select = (target.Length > 1)? float.Parse(target[1]) : 0.0f;
+                // float.Parse uses the invariant culture, so the decimal separator is always a dot
+                // regardless of the device locale.
+                _branch.select = (target.Length > 1)? float.Parse(target[1], System.Globalization.CultureInfo.InvariantCulture) : 0.0f;
             });
     }
 
