@@ -213,13 +213,14 @@ callback(true);
 		/// </summary>
 		public bool AssignBuilder(LogicUnit target)
 		{
-// This is never set to true, so the method returns false even when a builder was assigned.
+// Set to true only when a free builder was assigned.
 bool result = false;
 
 BuildersDesc freeBuilder = GetFreeBuilder();
 if (null != freeBuilder)
 {
 freeBuilder.buildTarget = target;
+result = true;
 EditRoom_SceneUIController.instance.RefreshPixiesNum();
 // Fence and worker figure are queued as tasks and appear on a later frame, not inside this call.
 builderObjects.InstanceBuilder(target);
