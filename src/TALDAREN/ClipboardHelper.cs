@@ -16,20 +16,23 @@ namespace TALDAREN
         {
             // This runs once, the first time the class is used. The activity handle is cached for
             // every later clipboard call.
-            unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            if ( Application.platform == RuntimePlatform.Android )
+            {
+                unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+                currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            }
         }
 
         // Android（Version確認）
         public static int GetAndroidVersion()
         {
-            // Example: "Android OS 4.4.2 / API-19" is cut at the first '.' to "Android OS 4", and
-            // its last space-separated word "4" gives 4. If the string has no number in that
+            // Example: "Android OS 4.4.2 / API-19" is cut at the first '/' to "Android OS 4.4.2", and
+            // its last space-separated word "4.4.2" gives 4. If the string has no number in that
             // place, int.Parse throws.
             string osStr = SystemInfo.operatingSystem;
 
-            string[] aOsStr = osStr.Split( new char[] { '.' } );
-            osStr = aOsStr[0];
+            string[] aOsStr = osStr.Split( new char[] { '/' } );
+            osStr = aOsStr[0].Trim();
             aOsStr = osStr.Split( new char[] { ' ' } );
             osStr = aOsStr[aOsStr.Length - 1];
             int osVer = int.Parse( osStr.Split( new char[] { '.' } )[0] );
