@@ -268,9 +268,9 @@ namespace TALDAREN
                     IsSucceeded = true;
                 }
             }
-            // This is set even on failure, so a unit that could not be stored is marked as not in
-            // storage.
-            unit.inInventory = IsSucceeded;
+            // On failure the flag keeps its earlier value, so a unit already in storage stays
+            // marked as stored.
+            unit.inInventory = unit.inInventory || IsSucceeded;
             return IsSucceeded;
         }
 
@@ -503,8 +503,11 @@ namespace TALDAREN
                         isDone = true;
                         // Edit mode only ends after the server move command completes. On failure
                         // it stays on.
-                        isObjectEditMode = false;
-                        callback(true);
+                        if (isSuccess)
+                        {
+                            isObjectEditMode = false;
+                        }
+                        callback(isSuccess);
                     }, false));
 
                     if (null != BuildersManager.instance)
