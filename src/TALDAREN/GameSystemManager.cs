@@ -70,8 +70,8 @@ namespace TALDAREN
 	}
 
         /// <summary>
-        /// Yields every frame until the server answers without error; a failed request never sets
-        /// isDone, so the coroutine waits forever.
+        /// Yields every frame until the server answers; on an error the clock is left unadjusted
+        /// and the coroutine still ends.
         /// </summary>
         public IEnumerator ClockAdjust()
         {
@@ -82,11 +82,11 @@ namespace TALDAREN
             {
                 if (err == AsyncRequestError.None)
                 {
-                    // The clock is adjusted before isDone is set, so callers resuming after this
+                    // On success the clock is adjusted before isDone is set, so callers resuming after this
                     // coroutine already see server time.
                     Clock.instance.Adjust(response.server_unixtime);
-                    isDone = true;
                 }
+                isDone = true;
             });
 
             while (!isDone)
@@ -98,9 +98,9 @@ namespace TALDAREN
 		if (loadingWaitCtrl == null)
 		{
 			GameObject loadingScreen = Utility.FindChild(NGUIBridge.GetPanel(DepthPanel.Front), "LoadingContainer");
-			// Unlike StartLoadSpinner, this lookup has no null check, so a missing container
-			// throws here.
-			loadingWaitCtrl = loadingScreen.GetComponent<LoadingWait>();
+			// As in StartLoadSpinner, a missing container leaves loadingWaitCtrl null.
+			if( loadingScreen != null )
+			    loadingWaitCtrl = loadingScreen.GetComponent<LoadingWait>();
 		}
 
 		if( loadingWaitCtrl != null )
@@ -112,7 +112,8 @@ namespace TALDAREN
 		if (loadingWaitCtrl == null)
 		{
 			GameObject loadingScreen = Utility.FindChild(NGUIBridge.GetPanel(DepthPanel.Front) , "LoadingContainer");
-			loadingWaitCtrl = loadingScreen.GetComponent<LoadingWait>();
+			if( loadingScreen != null )
+			    loadingWaitCtrl = loadingScreen.GetComponent<LoadingWait>();
 		}
 
 		// Passing false shows the full loading screen rather than the spinner form used by
