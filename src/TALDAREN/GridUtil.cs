@@ -82,8 +82,8 @@ namespace TALDAREN
 					var csv = new GridVector2( curX, curZ );
 					if (false == isLogicGridRange(csv))
 					{
-						// Out-of-range cells are skipped without moving i, so the pixels that
-						// follow shift and the unfilled tail stays transparent black.
+						// Out-of-range cells are left transparent black.
+						i ++;
 						continue;
 					}
 
