@@ -315,9 +315,9 @@ namespace TALDAREN.Logic
                     floorInfo.id = (int)dict["id"];
                     floorInfo.creation_cost = Utility.TryGetValueInt(dict, "creation_cost");
                     floorInfo.creation_cost_type = Utility.TryGetValueInt(dict, "creation_cost_type");
-                    // Allocated as [size_x, size_z] but filled as [z, x], so each of the pattern's
+                    // Allocated as [size_z, size_x] and filled as [z, x], so each of the pattern's
                     // row and column counts must fit inside it.
-                    floorInfo.pattern = new int[size_x, size_z];
+                    floorInfo.pattern = new int[size_z, size_x];
 
                     // DBから取得した部屋配置情報(数値)
                     var pattern = ((object[])dict["pattern"]);
