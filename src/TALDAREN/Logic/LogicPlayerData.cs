@@ -758,8 +758,20 @@ namespace TALDAREN.Logic
 
 		public virtual void Clear( LogicPlayerData thisObj)
 		{
-			// This assigns only the local parameter, so the caller's object stays unchanged.
-			thisObj = new LogicPlayerData();
+			// Copies the default values of a new instance into the caller's object.
+			LogicPlayerData fresh = new LogicPlayerData();
+			thisObj.name = fresh.name;
+			thisObj.level = fresh.level;
+			thisObj.exp = fresh.exp;
+			thisObj.gem = fresh.gem;
+			thisObj.freeGem = fresh.freeGem;
+			thisObj.gold = fresh.gold;
+			thisObj.mana = fresh.mana;
+			thisObj.darkmana = fresh.darkmana;
+			thisObj.shield_expire_time = fresh.shield_expire_time;
+			thisObj.brisanixEquipments = fresh.brisanixEquipments;
+			thisObj.brisanixDecks = fresh.brisanixDecks;
+			thisObj._deck_slot_id = fresh._deck_slot_id;
 		}
 
 		public virtual void SetPlayerData(GameServer.Protocol.PlayersStatus.Response status) {}
