@@ -69,7 +69,7 @@ namespace TALDAREN.Logic
 		//---------------------------------
 		public string GetLocalizeName( int type)
 		{
-			return LocalizeManager.Get(GetResourceInfo( type).name);
+			return GetResourceInfo( type).name;
 		}
 
 		/// <summary>
@@ -215,11 +215,11 @@ namespace TALDAREN.Logic
 				long stock = playerData.GetResource( type);
 				long cap = GetCapacity( type);
 				long newStock = stock + value;
-				// The stock is clamped to the total storage capacity, so any excess is lost. For
-				// example, stock 900, cap 1000 and +300 give 1000.
+				// The stock is clamped to the total storage capacity, but never below the current
+				// stock, so any excess is lost. For example, stock 900, cap 1000 and +300 give 1000.
 				if( cap < newStock)
 				{
-					newStock = cap;
+					newStock = System.Math.Max( cap, stock);
 				}
 				// SetResource already refreshes the labels, so they are refreshed twice.
 				playerData.SetResource( type, newStock);
@@ -416,8 +416,8 @@ namespace TALDAREN.Logic
 		{
 			get
 			{
-				// Localises the stored key each time it is read. GetLocalizeName passes this
-				// result to LocalizeManager.Get again.
+				// Localises the stored key each time it is read. GetLocalizeName returns this
+				// result as it is.
 				return LocalizeManager.Get( m_name);
 			}
 			set
