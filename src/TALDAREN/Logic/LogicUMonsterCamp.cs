@@ -504,11 +504,11 @@ namespace TALDAREN.Logic
 				cost = new Cost(ResourceType.Gem, 0L);
 				return false;
 			}
-			// Adds one housingCost per queued entry, not per copy.
+			// Adds housingCost for every queued copy.
 			int num = this.usedCapacity;
 			foreach (LogicUnit.MonsterDesc current in this.aRefinings)
 			{
-				num += MonsterDataHelper.GetMonsterInfo(current.monster_id).housingCost;
+				num += current.num * MonsterDataHelper.GetMonsterInfo(current.monster_id).housingCost;
 			}
 			if (this.monsterCapacity >= num)
 			{
