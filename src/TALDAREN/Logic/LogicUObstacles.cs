@@ -53,10 +53,12 @@ namespace TALDAREN.Logic
 			{
 				return CommandResult.Failed;
 			}
-			// The cost is charged but its result is not checked, and the command succeeds either
-			// way.
+			// The cost is charged first, and the command fails if it cannot be paid.
+			if (!LogicCost.Pay(unitInfoCache.removeCost))
+			{
+				return CommandResult.Failed;
+			}
 			status = LogicUnitStatus.Removing;
-			LogicCost.Pay(unitInfoCache.removeCost);
 			removeCompleteTime = args.time + unitInfoCache.removeTime;
 			UpdateUnit(args.time);
 			return CommandResult.Success;
