@@ -90,16 +90,17 @@ namespace TALDAREN.Logic
 			{
 				return CommandResult.Failed;
 			}
+			Cost boostCost = this.boostCost;
+			LogicPlayerData playerData = LogicDataBase.instance.GetPlayerData();
+			if (!playerData.PayGem(boostCost.value))
+			{
+				return CommandResult.Failed;
+			}
 			this.CollectStock(args.time);
 			// Zeroed after collecting, so anything over the storage limit is lost when boosting.
 			this.tmpStockedSec = 0L;
-			Cost boostCost = this.boostCost;
-			LogicPlayerData playerData = LogicDataBase.instance.GetPlayerData();
-			if (playerData.PayGem(boostCost.value))
-			{
-				this.boostStartTime = args.time;
-				this.boostEndTime = args.time + this.boostTime;
-			}
+			this.boostStartTime = args.time;
+			this.boostEndTime = args.time + this.boostTime;
 			this.UpdateUnit(args.time);
 			return CommandResult.Success;
 		}
