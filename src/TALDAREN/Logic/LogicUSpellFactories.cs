@@ -203,6 +203,8 @@ public class LogicUSpellFactories : LogicUnit, IFactoryUnit
 			}
 
 			AddSpell( aRefinings, args.spellID );
+		} else {
+			return CommandResult.Failed;
 		}
 
 		UpdateState();
