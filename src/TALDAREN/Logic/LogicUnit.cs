@@ -1033,7 +1033,10 @@ namespace TALDAREN.Logic
 
 			// Only the finish time is moved to now; the level-up itself happens in the UpdateUnit
 			// call below.
-			buildCompleteTime = args.time;
+			if (status == LogicUnitStatus.Removing)
+				removeCompleteTime = args.time;
+			else
+				buildCompleteTime = args.time;
 
 			isQuickFinished = true;
 			SingletonMonoBehaviour<BuildersManager>.instance.ReleaseBuilder(args.unitID);
@@ -1323,10 +1326,9 @@ namespace TALDAREN.Logic
 		/// <returns></returns>
 		public virtual bool CanPlaceUnit(int x, int z, int ori)
 		{
-			// Only orientation 0 keeps master X and Z; any other value swaps them, unlike sizeX,
-			// which swaps only for direction 1.
-			int w = ori == 0 ? unitInfoCache.sizeX : unitInfoCache.sizeZ;
-			int h = ori == 0 ? unitInfoCache.sizeZ : unitInfoCache.sizeX;
+			// Only orientation 1 swaps master X and Z, matching sizeX and sizeZ.
+			int w = ori != 1 ? unitInfoCache.sizeX : unitInfoCache.sizeZ;
+			int h = ori != 1 ? unitInfoCache.sizeZ : unitInfoCache.sizeX;
 
 			// The unit's own ID is passed, presumably so cells it already occupies are not counted
 			// as blocked.
