@@ -25,7 +25,7 @@ namespace TALDAREN
             {
                 length = dolt / length;
 
-                Vector3 tmp =  Vector3.Normalize( lineVec );
+                Vector3 tmp =  lineVec;
                 tmp = tmp * length;
                 
                 intersection = linePoint + tmp;
