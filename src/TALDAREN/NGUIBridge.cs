@@ -295,15 +295,15 @@ namespace TALDAREN
         }
 
         /// <summary>
-        /// Despite the parameter name, only the children whose names are in the list are changed;
-        /// all other children are left untouched. A null array throws.
+        /// Children whose names are in the list are left untouched; all other children are
+        /// changed. A null array throws.
         /// </summary>
         public static void ChangeChildrenActive(GameObject parent, bool display, string[] ignoreObjectNames)
         {
             foreach (Transform t in parent.transform)
             {
                 int index = Array.IndexOf(ignoreObjectNames, t.name);
-                if (index != -1)
+                if (index == -1)
                 {
                     t.gameObject.SetActive(display);
                 }
@@ -536,8 +536,8 @@ namespace TALDAREN
             {
                 foreach (ColorChangeWidgetInfo info in widgets)
                 {
-                    // Widgets are set to black, not gray as in the other disable helpers.
-                    info.widget.color = Color.black;
+                    // Widgets are set to gray, as in the other disable helpers.
+                    info.widget.color = Color.gray;
                 }
             }
             enabled = false;
