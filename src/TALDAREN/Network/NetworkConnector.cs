@@ -202,6 +202,10 @@ namespace TALDAREN.Network
                                 {
                                     data = Encoding.UTF8.GetString(dataBytes);
                                 }
+                                else
+                                {
+                                    throw new IOException("gzip response could not be read");
+                                }
                             }
                             else
                             {
@@ -282,6 +286,10 @@ namespace TALDAREN.Network
                                 {
                                     callback(body, header, err2);
                                 }
+                            }
+                            else if (callback != null)
+                            {
+                                callback(default(Response), null, AsyncRequestError.BsPacketHeaderDecodeFaild);
                             }
 
                         }
