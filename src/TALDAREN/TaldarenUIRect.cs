@@ -15,7 +15,7 @@ namespace TALDAREN
 
         public override float CalculateFinalAlpha( int frameID )
         {
-            return 0.0f;
+            return 1.0f;
         }
 
         protected override void OnAnchor()
