@@ -153,6 +153,7 @@ namespace TALDAREN
 
 				// デフォルトの名無し、もしくは入力された文字列で調整.
 				uiInput.isSelected = false;
+				beforeIsSelected = false;
 			}
 
 			if (submitAction != null)
