@@ -64,7 +64,7 @@ namespace TALDAREN
 		/// </summary>
 		public int unitID           { get { return this.isTemporary ? -1 : (this.isTomb ? 0 : _logic.unitID); } }
 		public int floorCost        { get { return this.isTemporary ?
-			                                     ( Worker.WorkerMasterData.instance.buildingMaster [this.unitType]).floor_cost :	_logic.floorCost
+			                                     ( Worker.WorkerMasterData.instance.buildingMaster [this.unitType]).floor_cost : (this.isTomb ? 0 : _logic.floorCost)
 		                                     ; } }
 
 		public Transform unitTransform { get { return this.transform; } }
