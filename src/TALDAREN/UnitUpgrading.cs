@@ -37,8 +37,18 @@ namespace TALDAREN
         {
             if(this.upgradeMeter != null)
             {
-                Destroy(this.upgradeMeter);
+                Destroy(this.upgradeMeter.gameObject);
                 this.upgradeMeter = null;
+            }
+            if(this.reserchProgress != null)
+            {
+                Destroy(this.reserchProgress.gameObject);
+                this.reserchProgress = null;
+            }
+            if(this.genelarMeter != null)
+            {
+                Destroy(this.genelarMeter.gameObject);
+                this.genelarMeter = null;
             }
         }
 
