@@ -38,6 +38,10 @@ namespace TALDAREN
 		public static bool isEnhancerTutorialFinished = false;
 
 		public static void ClearLoginData() {
+			string api_url_string = NetworkConnector.instance.APIURL.ToString();
+			string key_string = string.Format ("{0}.{1}.", api_url_string, userID);
+			dataSaveUtil.SetString ( key_string + "password" , string.Empty );
+			dataSaveUtil.SetString ( string.Format("{0}.id", api_url_string) , string.Empty );
 			userID = string.Empty;
 			verifyID = 0;
 			password = string.Empty;
