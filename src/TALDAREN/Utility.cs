@@ -264,7 +264,7 @@ namespace TALDAREN
                 UnityEngine.Object.Destroy(trans.gameObject);
             }
 
-            foreach (Transform trans in parent)
+            foreach (Transform trans in parent.Cast<Transform>().ToList())
             {
                 trans.parent = dustbox;
             }
