@@ -45,6 +45,7 @@ public class TutorialFloorTask : EditFloorTaskBase
 			fsm.RegisterState(State.ApplyBuild, ApplyBuildCallback);
 			fsm.RegisterState(State.WaitEditAction, WaitEditActionCallback);
 			fsm.RegisterState(State.Close, CloseCallback);
+			fsm.RegisterState(State.Error, ErrorCallback);
 			fsm.RegisterState(State.End, EndCallback);
 		}
 	}
@@ -114,7 +115,10 @@ public class TutorialFloorTask : EditFloorTaskBase
 
 	private void ErrorCallback()
 	{
-
+		if (fsm.isStateChanged)
+		{
+			fsm.nextState = State.End;
+		}
 	}
 
 	private void EndCallback()
@@ -166,8 +170,7 @@ public class TutorialFloorTask : EditFloorTaskBase
 		FloorManager.instance.RefreshAllGate();
 		GameSystemManager.instance.StopLoadSpinner();
 
-		// Error has no registered callback, so a failed send leaves the task there without ever
-		// setting isDone.
+		// A failed send moves the task to Error, which passes on to End so isDone is set.
 		fsm.nextState = isSendSuccess.Value ? State.WaitEditAction : State.Error;
 	}
 
