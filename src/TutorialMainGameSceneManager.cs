@@ -242,6 +242,11 @@ public class TutorialMainGameSceneManager : SingletonMonoBehaviour<TutorialMainG
 				SetPlayerDataFromPlayerPrefs(player);
 			}
 		}));
+		if (null == player)
+		{
+			SingletonMonoBehaviour<BrisanixSceneChangeManager>.instance.LoadLevel(Scene.Title);
+			yield break;
+		}
 		yield return StartCoroutine(ViewRoomSceneManager.RequestUserUnitList(string.Empty, delegate(UserUnitsList.Response response, AsyncRequestError err)
 		{
 			if (AsyncRequestError.None == err)
@@ -258,8 +263,6 @@ public class TutorialMainGameSceneManager : SingletonMonoBehaviour<TutorialMainG
 		{
 			ViewRoomSceneManager.CreateUnit(unit);
 		}
-		// player stays null if the status request failed, so these dereferences assume the request
-		// succeeded.
 		if (null != player.skills)
 		{
 			Singleton<BrisanixSkillManager>.instance.SetPlayerSkillState(player.skills);
