@@ -468,14 +468,13 @@ public class TutorialPlayer : MonoBehaviour
 		
 		NGUIBridge.ChangeLabel(this.myselfContainer, "TutorialWindowLabel", text);
 		
-		// Several directions share a sprite name, e.g. Up, UpLeft and Center all use TopL. The
-		// later index switches an earlier one off, so Up and UpLeft end with their arrow hidden
-		// and only Center's last write stays.
+		// Several directions share a sprite name, e.g. Up, UpLeft and Center all use TopL. Each
+		// entry is compared by sprite name, so every entry sharing the chosen arrow keeps it shown.
 		for (int i = 0; i < tipTextArrowSpriteNames.Length; ++i) {
 			GameObject arrowObject = Utility.FindChild(this.myselfContainer, tipTextArrowSpriteNames[i]);
 			
 			if (arrowObject != null) {
-				arrowObject.SetActive(i == (int)arrowType);
+				arrowObject.SetActive(tipTextArrowSpriteNames[i] == tipTextArrowSpriteNames[(int)arrowType]);
 			}
 		}
 	}
