@@ -110,7 +110,7 @@ public class UITextureAnimation : MonoBehaviour
 		uvRect.y -= oneTileSize.y;
 
 		// 縦の位置がテクスチャ幅を超えると横をもとの位置に合わせ、上端に戻す
-		if (uvRect.y <= 0)
+		if (uvRect.y < -oneTileSize.y * 0.5f)
 		{
 			// ループする場合は上端に戻す
 			if (loopFlag)
