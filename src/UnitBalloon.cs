@@ -199,7 +199,7 @@ public class UnitBalloon : MonoBehaviour {
 
     private void GuildPortalExec()
     {
-        if ( guildPortalBallon == null && unit.logic != null)
+        if ( show && guildPortalBallon == null && unit.logic != null)
         {
             guildPortalBallon = Instantiate(guildPortalBallonPrefab).GetComponent<GuildPortalBillboradNGUI>();
             guildPortalBallon.target = this.transform;
@@ -211,8 +211,8 @@ public class UnitBalloon : MonoBehaviour {
             guildPortalBallon.UpdateState();
         }
 
-        // Closing leaves the reference null, so the next frame reopens the balloon at once. The
-        // show flag alone does not keep it hidden.
+        // Closing leaves the reference null, so the balloon is reopened once the show flag is set
+        // again.
         if ( show == false && guildPortalBallon != null )
         {
             guildPortalBallon.Close(true);
