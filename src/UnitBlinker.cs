@@ -32,9 +32,9 @@ public class UnitBlinker : MonoBehaviour
 			floor.OnDeselect += new Action(OnDeselect);
 		}
 
-		// Awake runs OnSelect to collect the renderers, then turns blink off, so the unit starts
+		// Awake collects the renderers and keeps blink off, so the unit starts
 		// with no blink and OnDeselect never finds a null renderers array.
-		OnSelect();
+		renderers = GetComponentsInChildren<Renderer>();
 
 		blink = false;
 	}
