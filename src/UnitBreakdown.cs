@@ -31,13 +31,14 @@ public class UnitBreakdown : MonoBehaviour
     private void Start()
     {
         unit = GetComponent<BrisanixUnit>();
-        // Rubble is only prepared for used or destroyed units. The other paths below depend on
+        // Rubble is prepared for used or destroyed units and for traps. The other paths below depend on
         // debriPrefab and unitModelRoot being set here.
-        if (IsUsed() || unit.IsDestroy())
+        if (IsUsed() || unit.IsDestroy() || unit.buildingType == 500)
         {
             // Picks a random debris time between 12 and 15 seconds by default. Exec waits for
             // unit.debriTimeRemain to reach zero, so something else must count it down.
-            unit.debriTimeRemain = Random.Range(debriTimeMin, debriTimeMax);
+            if (IsUsed() || unit.IsDestroy())
+                unit.debriTimeRemain = Random.Range(debriTimeMin, debriTimeMax);
             // Takes the first child as the model root. ExecTrap hides and restores only this
             // child.
             unitModelRoot = unit.transform.GetChild(0).gameObject;
