@@ -18,9 +18,8 @@ public class UnitProgressState
     {
         get
         {
-            // Ignores this object's own fields and reads the magic lab's current unit time
-            // instead.
-            return TALDAREN.Clock.instance.ConvertShieldFormatText(TALDAREN.SingletonMonoBehaviour<BrisanixMagicLabManager>.instance.currentUnit.GetRefiningSpellLeftTime());
+            // Formats this state's own remaining time.
+            return TALDAREN.Clock.instance.ConvertShieldFormatText(remainingTime);
         }
     }
 }
