@@ -336,7 +336,7 @@ namespace Worker
 			string jsonString = string.Empty;
 			byte[] data = null;
 			// Loading, decompressing and parsing happen on first use or when change is requested.
-			// Either way, Setup ignores the result once initialized.
+			// A requested change clears the initialized flag so Setup applies the new data.
 			if (isInitialized == false || change == true) {
 				string filePath = System.IO.Path.Combine (DataSaveUtil.AppExtPath, CommonDefine.MasterDataFileName);
 				data = DataSaveUtil.LoadPathComplete ( filePath );
@@ -352,6 +352,7 @@ namespace Worker
 				// and isInitialized stays false.
 				var res = JsonConvert.DeserializeObject<MasterDataResponse>(jsonString);
 
+				isInitialized = false;
 				Setup(res);
 			}
 		}
