@@ -639,8 +639,14 @@ public class BattleMenuManager : Photon.MonoBehaviour
 				rooms.Clear();
 				// Invited rooms are placed ahead of regular ones. On failure the previous cache is
 				// kept.
-				rooms.AddRange(response.invited_room_list);
-				rooms.AddRange(response.room_list);
+				if (response.invited_room_list != null)
+				{
+					rooms.AddRange(response.invited_room_list);
+				}
+				if (response.room_list != null)
+				{
+					rooms.AddRange(response.room_list);
+				}
 				if (callback != null)
 				{
 					callback(response, err);
