@@ -163,6 +163,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MatchingWaitsEndWhenTheConnectionToTheRoomWorkerIsLost()
+		{
+			BattleMenuManager menu = EnterMenu();
+			Run(menu, menu.CreateCoopPlayRoom(null, ok => { }));
+			PhotonNetwork.Disconnect();
+
+			Run(menu, menu.RequestMatchingForMasterSide());
+			Run(menu, menu.WaitForOtherPlayers(1, 0));
+		}
+
+		[Fact]
 		public void ARaidGoesThroughTheRoomWorkerToTheBattleAndItsBossComesOnceAtThePortalThatAsks()
 		{
 			BattleMenuManager menu = EnterMenu();
