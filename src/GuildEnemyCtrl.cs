@@ -381,7 +381,7 @@ public class GuildEnemyCtrl : EnemyCtrl
 		{
 			RPCManager.RPC(photonView, "SetConditionClientSide", PhotonTargets.All, photonView.viewID, (int)(CommonDefine.Condition.SpeedUp), BattleParams.instance.bonusParamSpeedUpTime, BattleParams.instance.bonusParamSpeedUpRate);
 		}
-		if(val4 > Random.Range(0.0f, 100.0f))
+		if(val4 * 100.0f > Random.Range(0.0f, 100.0f))
 		{
 			status.reflectionRate = BattleParams.instance.bonusParamReflectionDamageRate;
 
