@@ -159,8 +159,7 @@ public class BrisanixAnnounceController : MonoBehaviour
             return;
         }
         DateTime startTime = DateTime.Parse(startTimeString);
-        // This compares against UtcNow, while OpenEventAnnounce compares against local Now.
-        if (DateTime.UtcNow < startTime)
+        if (DateTime.Now < startTime)
         {
             OpenVersionAnnounce(true);
             return;
