@@ -141,7 +141,9 @@ public class RaidBossCtrl : EnemyCtrl
             SyncroState syncState = gameObject.AddComponent<SyncroState>();
             SyncroStateTable table = null;
             // raidCount past the end of the table falls back to the last entry.
-            if (BattleSceneCtrl.instance.stateTable.Length > raidCount)
+            if (BattleSceneCtrl.instance.stateTable == null)
+                table = null;
+            else if (BattleSceneCtrl.instance.stateTable.Length > raidCount)
                 table = BattleSceneCtrl.instance.stateTable[raidCount];
             else
                 table = BattleSceneCtrl.instance.stateTable[BattleSceneCtrl.instance.stateTable.Length - 1];
