@@ -155,6 +155,46 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASkillSlotSaveTheServerRefusesKeepsTheSkillPageOpenAndCachesNothing()
+		{
+			BrisanixLogicPlayerData player = LoadBase(1000);
+			// A player who has unlocked skill 1, so the class stands at level 1.
+			player.AddSkillPoint(1);
+			Run(BrisanixEditSkill_EditSkillPage2Controller.RequestUnlockSkill(new SkillMaster[] { WorkerMasterData.instance.skillMaster[1] }));
+			// The defence deck holds skill 1, which is not for boss use, so leaving the page sends the cleared slots.
+			player.SetSkillSlot(new[] { 1, 0, 0, 0 }, 99);
+			player.clear_event_tutorials.Add("1");
+			new GameObject("BrisanixGameSystemManager").AddComponent<BrisanixGameSystemManager>();
+			// The page's layout isn't here: its container with the children that the page looks up.
+			GameObject container = new GameObject("SkillEditPage");
+			foreach (string child in new[] { "SkillSlotContainer", "SkillPointContainer", "WeaponPartsSprite", "SkillPassiveDialogPanel", "SkillWeaponDialogPanel", "SkillOneMoreDialogPanel", "SkillHelpPanel", "SkillMaskPanel" })
+			{
+				new GameObject(child).transform.parent = container.transform;
+			}
+			GameObject slot = new GameObject("ActiveSkillSlotContainer");
+			slot.transform.parent = container.transform.Find("SkillSlotContainer");
+			slot.AddComponent<UISprite>();
+			slot.AddComponent<BrisanixEditSkill_DragSkillSurface>();
+			new GameObject("SkillPageScroll View").AddComponent<UIScrollView>().transform.parent = container.transform;
+			((GameObject)Resources.Load("Prefabs/UI/MyPage/EditSkill/ActiveSkillButton")).AddComponent<UISprite>();
+			BrisanixEditSkill_EditSkillPage2Controller page = new GameObject("page").AddComponent<BrisanixEditSkill_EditSkillPage2Controller>();
+			page.pageContainer = container;
+			page.OpenDeck(99);
+			GameServerStandIn.SetError("/user_decks/equip", (int)TALDAREN.Network.ApiErrorCode.ERROR_DATA_NOT_FOUND, "refused");
+
+			GameObject close = new GameObject("SkillEditCloseButton");
+			page.ClickButton(close.AddComponent<UIButton>());
+			Assert.True(Engine.StepUntil(() => { System.Threading.Thread.Sleep(5); return TALDAREN.Network.NetworkConnector.instance.currentErrorMessage == "refused"; }, 600));
+			Engine.Step();
+			Engine.Step();
+			Engine.Step();
+
+			Assert.True(page.isOpen);
+			Assert.Null(Singleton<MyPageSkillSetCache>.instance.Resotre(99, (BrisanixJobType)player.GetJobType(99)));
+			Assert.Equal(new[] { 1, 0, 0, 0 }, player.GetSkillSlot(99));
+		}
+
+		[Fact]
 		public void AForgeForgesWithTheMaterialsItNeedsAndTakesItsGoldOnceThroughTheMaterialDialog()
 		{
 			BrisanixLogicPlayerData player = LoadBase(1150);
