@@ -1000,6 +1000,9 @@ public class DefenceUpgradeDialog : TALDAREN.DialogManager.DialogBase {
             List<MonsterMaster> monsters = new List<MonsterMaster>();
             
             foreach(KeyValuePair<int, MonsterMaster> pair in Worker.WorkerMasterData.instance.monsterMaster) {
+                if(pair.Value.refinable_building_lvs == null) {
+                    continue;
+                }
                 // 一致する建物ＩＤを算出する
                 foreach(RefinableBuildingLv building in pair.Value.refinable_building_lvs) {
                     if(unitType != building.id) {
