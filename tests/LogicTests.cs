@@ -56,6 +56,24 @@ namespace Game.Tests
 			done();
 		}
 
+		[Fact]
+		public void AFailedMasterVersionRequestShowsTheRebootDialogInsteadOfWaiting()
+		{
+			new GameObject("GameInfoBrisanix").AddComponent<GameInfoBrisanix>();
+			new GameObject("WorkerMasterData").AddComponent<WorkerMasterData>();
+			BrisanixGameLoad loader = new GameObject("BrisanixGameLoad").AddComponent<BrisanixGameLoad>();
+			Assert.NotNull(BrisanixServiceManager.instance);
+			Engine.Step();
+			Program.SetArtPlaceholders();
+			NGUIBridge.CacheMainPanel();
+			new GameObject("BrisanixGameSystemManager").AddComponent<BrisanixGameSystemManager>();
+			GameServerStandIn.SetError("/master/version", (int)TALDAREN.Network.ApiErrorCode.ERROR_DATA_NOT_FOUND, "no such data");
+
+			loader.StartCoroutine(loader.LoadMasterData());
+
+			Assert.True(Engine.StepUntil(() => { System.Threading.Thread.Sleep(5); return DialogManager.instance.isActive; }, 600));
+		}
+
 		static CommandResult Build(int buildingID, int unitID, int x, int z)
 		{
 			return LogicCommandDispatcher.instance.Process(new LogicCommand(unitID, new CommandBuildArgs(buildingID, unitID, x, z)));
