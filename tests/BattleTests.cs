@@ -252,5 +252,22 @@ namespace Game.Tests
 			Assert.InRange(strong, 290, 292);
 			Assert.InRange(weak, 60, 62);
 		}
+
+		[Fact]
+		public void AWeakHitOnATargetWithTheDyingGuardTakesOnlyItsOwnDamage()
+		{
+			new GameObject("glow").AddComponent<GlowSymbolTrapManager>();
+			Worker.WorkerMasterData master = new GameObject("WorkerMasterData").AddComponent<Worker.WorkerMasterData>();
+			master.Setup(Newtonsoft.Json.JsonConvert.DeserializeObject<MasterDataResponse>(File.ReadAllText(Path.Combine(Application.dataPath, "masterdata.json"))));
+			master.skillMaster[99] = new SkillMaster { id = 99, passive_skill = new SkillMaster.PassiveSkill { type = (int)CommonDefine.PassiveSkillType.DyingDamageGuard, value = 0.5f } };
+			CharacterStatus attacker = MakeFighter("attacker", CommonDefine.EquipAttribute.NORMAL, 0);
+			attacker._Power = 5000;
+			CharacterStatus guarded = MakeFighter("guarded", CommonDefine.EquipAttribute.NORMAL, 0);
+			guarded._defence = 4990;
+			guarded.SetupPassiveSkill(new[] { new TALDAREN.Network.CommonResponse.SubDescription.Skills { id = 99 } }, false);
+
+			// 5000 power less 4990 defence: the hit is small, so the guard's HP-1 does not apply.
+			Assert.InRange(DamageUtil.CalcDamage(new AttackInfo(), attacker, guarded).damage, 10, 12);
+		}
 	}
 }

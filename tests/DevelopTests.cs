@@ -96,6 +96,12 @@ namespace Game.Tests
 				Assert.Equal(3, map.floor_list.Count);
 				Assert.Equal(2, map.unit_list.Count);
 				Assert.Equal(2, map.unit_list.Find(u => u.building_id == 901001).monsters[0].num);
+
+				// Changing the portal into a portal keeps one portal order; into another building leaves none.
+				DevelopFloorCreater.ChangeUnit(portal.unitID, 900001, 1);
+				Assert.Equal(2, editor.raidPortalOrderCounter);
+				DevelopFloorCreater.ChangeUnit(portal.unitID, 901001, 1);
+				Assert.Equal(1, editor.raidPortalOrderCounter);
 			}
 			finally
 			{
