@@ -832,7 +832,7 @@ public class SyncroStateAction
 			s = ss.actor.transform.rotation;
 			
 			Apex.WorldGeometry.IPositioned nextPos;
-			for (int i = 0; i < path.count; ++i) {
+			for (int i = 0; path != null && i < path.count; ++i) {
 				nextPos = path.PeekFront (i);
 				Vector3 e = nextPos.position;
 				Vector3 v = e - l;
