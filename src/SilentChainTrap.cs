@@ -26,7 +26,7 @@ public class SilentChainTrap : TrapBase
 		GameObject playerObject = BattleSceneCtrl.instance.myPlayer;
 		// Checked every update, so the bind is kept topped up while the local player stays inside
 		// the radius.
-		if (Vector3.Distance(playerObject.transform.position, this.transform.position) <= scale)
+		if (playerObject != null && Vector3.Distance(playerObject.transform.position, this.transform.position) <= scale)
 		{
 			float effectTIme = System.Convert.ToSingle(master.level_info[status.level - 1].effect_last_time);
 			PlayerCtrl pCtrl = playerObject.GetComponent<PlayerCtrl>();
