@@ -31,7 +31,7 @@ public class SlowMineTrap : TrapBase
 	protected override void TrapUpdate()
 	{
 		GameObject playerObject = BattleSceneCtrl.instance.myPlayer;
-		if (Vector3.Distance(playerObject.transform.position, this.transform.position) <= scale)
+		if (playerObject != null && Vector3.Distance(playerObject.transform.position, this.transform.position) <= scale)
 		{
 			float effectTIme = Convert.ToSingle(master.level_info[status.level - 1].property.effect_last_time);
 			PlayerCtrl pCtrl = playerObject.GetComponent<PlayerCtrl>();
