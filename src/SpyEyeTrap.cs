@@ -6,9 +6,10 @@ public class SpyEyeTrap : TrapBase
 
 	protected override void TrapExecute(int viewID)
 	{
-		PlayerCtrl pCtrl = BattleSceneCtrl.instance.myPlayer.GetComponent<PlayerCtrl>();
+		GameObject playerObject = BattleSceneCtrl.instance.myPlayer;
+		PlayerCtrl pCtrl = playerObject != null ? playerObject.GetComponent<PlayerCtrl>() : null;
 		// Only the player whose view triggered the trap gets aggro up and defence down.
-		if (pCtrl.photonView.viewID == viewID)
+		if (pCtrl != null && pCtrl.photonView.viewID == viewID)
 		{
 			float effectTIme = System.Convert.ToSingle(master.level_info[status.level - 1].property.effect_last_time);
 			float rate = System.Convert.ToSingle(master.level_info[status.level - 1].property.effect_coefficient);
