@@ -80,6 +80,10 @@ namespace Game.Tests
 				Assert.True(Engine.StepUntil(() => opened.HasValue, 600));
 				Assert.Equal(InGameStoreProcess.ErrorCode.Success, opened);
 				InGameStoreProcess.instance.Buy(3, "gem_500", result => bought = result.code);
+				// A second buy of another item while the first runs is turned away, and the first still credits its own item.
+				InGameStoreProcess.ErrorCode? second = null;
+				InGameStoreProcess.instance.Buy(1, "gem_500", result => second = result.code);
+				Assert.Equal(InGameStoreProcess.ErrorCode.Error_Process_Working, second);
 				Assert.True(Engine.StepUntil(() => { System.Threading.Thread.Sleep(5); return bought.HasValue; }, 600));
 				Assert.Equal(InGameStoreProcess.ErrorCode.Success, bought);
 				Assert.Contains("standin-verify-1", GameServerStandIn.LastPosted("/stores/end"));

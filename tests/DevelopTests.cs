@@ -51,6 +51,7 @@ namespace Game.Tests
 			new GameObject("NGWordManager").AddComponent<NGWordManager>();
 
 			Assert.True(NGWordManager.instance.CheckWord("A-d m_i N!"));
+			Assert.True(NGWordManager.instance.CheckWord("Knight admin"));
 			Assert.False(NGWordManager.instance.CheckWord("Knight Ada"));
 		}
 
