@@ -58,5 +58,38 @@ namespace Game.Tests
 				GameServerStandIn.Stop();
 			}
 		}
+
+		[Fact]
+		public void TitleGoesOnToCharacterCreationWhenTheServerTimeRequestFails()
+		{
+			Engine.Reset();
+			Application.SetDataRoot(Path.Combine(Path.GetTempPath(), "game-tests-start-" + Guid.NewGuid().ToString("N")));
+			string url = GameServerStandIn.Start(Application.dataPath);
+			GameServerStandIn.SetError("/servertime", (int)TALDAREN.Network.ApiErrorCode.ERROR_DATA_NOT_FOUND, "no such data");
+			Action<string> startScene = (name) => Program.StartScene(name, url);
+			Engine.sceneLoaded += startScene;
+			try
+			{
+				Program.SetArtPlaceholders();
+				Program.presses.Clear();
+				Program.presses.Enqueue("OkButtonSprite");
+				Program.presses.Enqueue("OKButton");
+				Engine.LoadScene("Title");
+
+				// The clock stays unadjusted and the load goes on.
+				Assert.True(Engine.StepUntil(() =>
+				{
+					Program.AnswerDialog();
+					Thread.Sleep(1);
+					return Engine.activeSceneName == "CharacterCreate";
+				}, 5000));
+				Assert.NotNull(GameServerStandIn.LastPosted("/servertime"));
+			}
+			finally
+			{
+				Engine.sceneLoaded -= startScene;
+				GameServerStandIn.Stop();
+			}
+		}
 	}
 }
