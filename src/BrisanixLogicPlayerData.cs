@@ -161,8 +161,7 @@ public class BrisanixLogicPlayerData : LogicPlayerData
 
     public override void Clear(LogicPlayerData thisObj)
     {
-        // This only reassigns the local parameter, so the caller's object is not changed.
-        thisObj = new BrisanixLogicPlayerData(); 
+        base.Clear(thisObj);
     }
 		
     public override void SetPlayerData(PlayersStatus.Response status)
