@@ -209,13 +209,15 @@ public class BuildFloorTask : EditFloorTaskBase
 	
 	private void ErrorCallback()
 	{
+		if ( this.fsm.isStateChanged ) {
+			this.fsm.nextState = State.Close;
+		}
 	}
 	
 	//==================================================
 	
 	private void EndCallback()
 	{
-		// Error has no transition out, so isDone is set only through End.
 		this.isDone = true;
 	}
 	
