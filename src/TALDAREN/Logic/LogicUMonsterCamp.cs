@@ -238,7 +238,6 @@ namespace TALDAREN.Logic
 			}
 			BrisanixLogicMonsterInfo monsterInfo = MonsterDataHelper.GetMonsterInfo(args.monsterID);
 			Cost cost = new Cost(monsterInfo.refine_cost_type, (long)monsterInfo.refine_cost);
-			// If payment fails, nothing is queued, yet the command still reports Success.
 			if (LogicCost.Pay(cost.type, cost.value))
 			{
 				// Only an empty queue resets the start time, so adding behind a running head keeps
@@ -248,6 +247,10 @@ namespace TALDAREN.Logic
 					this.refining_start_time = Clock.instance.GetTime();
 				}
 				this.AddMonster(this.aRefinings, args.monsterID);
+			}
+			else
+			{
+				return CommandResult.Failed;
 			}
 			this.UpdateState();
 			return CommandResult.Success;
