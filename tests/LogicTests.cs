@@ -143,6 +143,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ABoostWithoutTheGemsIsRefusedAndTheMineIsNotBoosted()
+		{
+			LoadBase(1000);
+			Assert.Equal(CommandResult.Success, Build(GoldVault, 11, 30, 30));
+			Assert.Equal(CommandResult.Success, Build(Mine, 12, 40, 40));
+			PassTime(20);
+
+			Assert.Equal(CommandResult.Failed, LogicCommandDispatcher.instance.Process(new LogicCommand(12, new CommandBoostArgs())));
+			Assert.False(LogicDataBase.instance.GetUnitObject(12).isBoosting);
+		}
+
+		[Fact]
+		public void RemovingAnObstacleWithoutTheGoldIsRefused()
+		{
+			BrisanixLogicPlayerData player = LoadBase(50);
+			LogicUnit plant = LogicDataBase.instance.GetUnitObject(3);
+
+			Assert.Equal(CommandResult.Failed, LogicCommandDispatcher.instance.Process(new LogicCommand(3, new CommandRemoveArgs())));
+			Assert.Equal(LogicUnitStatus.Normal, plant.status);
+			Assert.Equal(50, player.GetResource(ResourceType.Gold));
+		}
+
+		[Fact]
 		public void SelectingABuildingInTheShopOpensItsPlacementWithTheItem()
 		{
 			LoadBase(1000);
