@@ -306,8 +306,8 @@ public class EquipmentChanger2 : MonoBehaviour
 				prefab = AssetsManager.instance.LoadResourceFromCache<GameObject>( equip.path + "/" + equip.fallbackname );
 			}
 
-			// No null check: if both the named and the fallback load return null, Instantiate
-			// receives null.
+			// The slot is skipped when both the named and the fallback load return null.
+			if( prefab == null ){ continue; }
 			GameObject go = Instantiate(prefab, this.transform.position, this.transform.rotation) as GameObject;
 			
 			EquipmentProperty eq = go.GetComponent<EquipmentProperty>();
@@ -652,7 +652,7 @@ public class EquipmentChanger2 : MonoBehaviour
 			pre2 = pp;
 		}
 
-		if( pre2 != null )
+		if( pre2 != null && this.head1.name != string.Empty )
 		{
 			go2 = Instantiate(pre2, this.transform.position, this.transform.rotation) as GameObject;
 			var eq = go2.GetComponent<EquipmentProperty>();
