@@ -12,12 +12,13 @@ public class SirenCtrl : EnemyCtrl
 
 		// 回復量計算
 		SkillBase.SkillParam param = this.arm.skill.GetSkillParam(this.currentSkillId, this.currentSkillLv);
-		// A null param gives no heal, but param.target below is still read.
+		// A null param gives no heal, and the target is then looked up from the skill components.
 		float healFactor = (param != null) ? param.supportGainRecoverHp : 0.0f;
+		CommonDefine.SkillTarget skillTarget = (param != null) ? param.target : this.GetSkillTarget(this.currentSkillId, this.currentSkillLv);
 
 		// 自己回復スキルかそうでなければ、フロアのエネミーすべてをturgetMonsterリスト
 		List<EnemyCtrl> targetMonster = new List<EnemyCtrl>();
-		if (param.target == CommonDefine.SkillTarget.OwnerOnly)
+		if (skillTarget == CommonDefine.SkillTarget.OwnerOnly)
 		{
 			targetMonster.Add(this);
 		}
