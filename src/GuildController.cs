@@ -572,7 +572,8 @@ public class GuildController : PageControllerBase<GuildController>
             {
                 if(response.error_status == 0)
                 {
-                    applyListCache.RemoveAll(g => g.id == guild.id);
+                    if(applyListCache != null)
+                        applyListCache.RemoveAll(g => g.id == guild.id);
                     OpenMessageDialog(LocalizeManager.Get("Guild_Dialog_012_006", guild.name)); //「{0}」への加盟申請を取り消しました。
                     view.OpenGuildInfo(guild, false, false);
                 }
