@@ -140,6 +140,15 @@ namespace Game.Tests
 			FloorDataHelper.RegisterFloorDesc(Floor(3, 3, 0, 1));
 			FloorDataHelper.RegisterFloorDesc(Floor(4, 3, 1, 1));
 			Assert.False(FloorChecker.canBuildNewFloor);
+
+			// A layout with a floor cut off is not saved, and the spinner that the save showed goes away.
+			FloorDataHelper.RegisterFloorDesc(Floor(5, 3, 3, 3));
+			NGUIBridge.CacheMainPanel();
+			new GameObject("BrisanixGameSystemManager").AddComponent<BrisanixGameSystemManager>();
+			bool saved = false;
+			new GameObject("FloorManager").AddComponent<FloorManager>().SaveFloor(() => saved = true);
+			Assert.False(saved);
+			Assert.False(BrisanixGameSystemManager.instance.IsLoading());
 		}
 
 		[Fact]
