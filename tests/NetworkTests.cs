@@ -254,6 +254,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnApplyWhenTheAppliedListFailedToLoadStillShowsItsMessage()
+		{
+			LogicTests.LoadBase(1000);
+			Program.SetArtPlaceholders();
+			NGUIBridge.CacheMainPanel();
+			new GameObject("BrisanixGameSystemManager").AddComponent<BrisanixGameSystemManager>();
+			new GameObject("BrisanixSoundManager").AddComponent<BrisanixSoundManager>();
+			GuildPage();
+			GuildController guild = GuildController.instance;
+			BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			FieldInfo current = typeof(GuildController).GetField("currentGuild", flags);
+
+			// The info page goes on without the applied list; the apply is still accepted and said so.
+			GameServerStandIn.SetError("/guilds/apply_list", (int)ApiErrorCode.ERROR_DATA_NOT_FOUND, "no such data");
+			guild.OpenInfo("standin-guild-3");
+			Assert.True(WaitFor(() => current.GetValue(guild) != null));
+			Program.presses.Clear();
+			Program.presses.Enqueue("OKButton");
+			guild.StartCoroutine((IEnumerator)typeof(GuildController).GetMethod("WaitApply", flags).Invoke(guild, new object[] { current.GetValue(guild) }));
+			Assert.True(WaitFor(() => { Program.AnswerDialog(); return GameServerStandIn.LastPosted("/guilds/apply") != null; }));
+			Assert.True(WaitFor(() => DialogManager.instance.isActive));
+		}
+
+		[Fact]
 		public void TheLeagueRankingRequestFillsTheRankingThePageReads()
 		{
 			LogicTests.LoadBase(1000);
