@@ -962,10 +962,10 @@ public class BattleMenuMatchingController : PageControllerBase<BattleMenuMatchin
         public void ShowMemberInfo(int slot, BrisanixLogicPlayerData playerData, bool isActive)
         {
             var pageContainer = this.leftContainer;
-            var what = pageContainer.FindChild("MatchingTeam" + slot + "Button");
-            if (what == null)
+            var teamButton = pageContainer.FindChild("MatchingTeam" + slot + "Button");
+            if (teamButton == null)
                 return;
-            what.SetActive(isActive);
+            teamButton.SetActive(isActive);
 
             if (isActive)
             {
@@ -973,39 +973,39 @@ public class BattleMenuMatchingController : PageControllerBase<BattleMenuMatchin
                 var equipInfo = playerData.brisanixEquipments.GetEquipInfo(weapon_slot_id);
 
                 var lvLabel = LocalizeManager.Get("BattleMenu_005_004", playerData.level);
-                what.ChangeLabel("MatchingTeam" + slot + "LvLabel", lvLabel);
+                teamButton.ChangeLabel("MatchingTeam" + slot + "LvLabel", lvLabel);
                 var nameLabel = LocalizeManager.Get("BattleMenu_005_006", playerData.name);
-                what.ChangeLabel("MatchingTeam" + slot + "NameLabel", nameLabel);
+                teamButton.ChangeLabel("MatchingTeam" + slot + "NameLabel", nameLabel);
                 // deck_slot_id indexes this table directly, so only the values 1 to 3 give a set
                 // name.
                 var nameText = new string[] { string.Empty, "BattleMenu_005_022", "BattleMenu_005_023", "BattleMenu_005_024" }[playerData.deck_slot_id];
                 var setLabel = LocalizeManager.Get(nameText);
-                what.ChangeLabel("SetLabel" + slot, setLabel);
+                teamButton.ChangeLabel("SetLabel" + slot, setLabel);
 
                 var weaponImageName = "MatchingTeam" + slot + "EquipButton";
                 var weaponMasterId = equipInfo.id;
-                BattleMenuUtility.SetEquipButtonSprite(what, weaponImageName, weaponMasterId, null);
-                what.ChangeDisabled(weaponImageName, true);
+                BattleMenuUtility.SetEquipButtonSprite(teamButton, weaponImageName, weaponMasterId, null);
+                teamButton.ChangeDisabled(weaponImageName, true);
                 var weaponMaster = Worker.WorkerMasterData.instance.GetEquipmentInfo(weaponMasterId);
                 if (weaponMaster != null)
                 {
                     var attrSpriteName = BrisanixAttributeDesc.attributeSpriteNames[weaponMaster.attr];
-                    what.ChangeSprite("PropertySprite", attrSpriteName);
-                    BattleMenuUtility.SetEquipLvLabel(what, "LvLabel", BrisanixEquipmentCategoryType.WEAPON, equipInfo.lv, weaponMaster.max_lv, false);
+                    teamButton.ChangeSprite("PropertySprite", attrSpriteName);
+                    BattleMenuUtility.SetEquipLvLabel(teamButton, "LvLabel", BrisanixEquipmentCategoryType.WEAPON, equipInfo.lv, weaponMaster.max_lv, false);
                 }
 
                 BattleMenuUtility.ChangeFaceIcon(
-                    what,
+                    teamButton,
                     "MatchingTeam" + slot + "PlayerFaceSprite",
                     "MatchingTeam" + slot + "PlayerHairSprite",
                     playerData.figure
                );
 
                 var isSetRankIcon = (playerData.league_id != 0);
-                what.ChangeActive("MatchingTeam" + slot + "RankSprite", isSetRankIcon);
+                teamButton.ChangeActive("MatchingTeam" + slot + "RankSprite", isSetRankIcon);
                 if (isSetRankIcon)
                 {
-                    BattleMenuUtility.SetLeagueIcon(what, "MatchingTeam" + slot + "RankSprite", playerData.league_id);
+                    BattleMenuUtility.SetLeagueIcon(teamButton, "MatchingTeam" + slot + "RankSprite", playerData.league_id);
                 }
                 if (!string.IsNullOrEmpty(playerData.guildId))
                 {
@@ -1019,74 +1019,74 @@ public class BattleMenuMatchingController : PageControllerBase<BattleMenuMatchin
                     pageContainer.ChangeActive("MatchingTeam" + slot + "GuildSprite", false);
                 }
             }
-            what.ChangeActive("OK" + slot + "Sprite", false);
+            teamButton.ChangeActive("OK" + slot + "Sprite", false);
 
         }
 
         public void ShowMemberInfo(int slot, PhotonPlayer player, string memberUserId, bool isFirst, bool isDecidedBoss)
         {
-            var what = this.pageContainer.FindChild("MatchingTeam" + slot + "Button");
-            if (what == null)
+            var teamButton = this.pageContainer.FindChild("MatchingTeam" + slot + "Button");
+            if (teamButton == null)
                 return;
 
             if (player != null && BattleMenuManager.IsValidPlayer(player))
             {
-                what.SetActive(true);
+                teamButton.SetActive(true);
                 var props = player.customProperties;
                 if (props.ContainsKey("lv"))
                 {
                     var lvLabel = LocalizeManager.Get("BattleMenu_005_004", props["lv"]);
-                    what.ChangeLabel("MatchingTeam" + slot + "LvLabel", lvLabel);
+                    teamButton.ChangeLabel("MatchingTeam" + slot + "LvLabel", lvLabel);
                 }
                 if (props.ContainsKey("name"))
                 {
                     var nameLabel = props["name"].ToString();
-                    what.ChangeLabel("MatchingTeam" + slot + "NameLabel", nameLabel);
+                    teamButton.ChangeLabel("MatchingTeam" + slot + "NameLabel", nameLabel);
                 }
                 if (props.ContainsKey("deck_slot_id"))
                 {
                     var nameText = new string[] { string.Empty, "BattleMenu_005_022", "BattleMenu_005_023", "BattleMenu_005_024" }[(int)props["deck_slot_id"]];
                     var setLabel = LocalizeManager.Get(nameText);
-                    what.ChangeLabel("SetLabel" + slot, setLabel);
+                    teamButton.ChangeLabel("SetLabel" + slot, setLabel);
                 }
                 if (props.ContainsKey("weapon_master_id"))
                 {
                     var weaponImageName = "MatchingTeam" + slot + "EquipButton";
                     var weaponMasterId = (int)props["weapon_master_id"];
-                    BattleMenuUtility.SetEquipButtonSprite(what, weaponImageName, weaponMasterId, null);
+                    BattleMenuUtility.SetEquipButtonSprite(teamButton, weaponImageName, weaponMasterId, null);
                     // Every equip button except your own is disabled, since cycling your own deck
                     // goes through the click handler.
-                    what.ChangeDisabled(weaponImageName, UserSetting.userID == memberUserId);
+                    teamButton.ChangeDisabled(weaponImageName, UserSetting.userID == memberUserId);
                     var weaponMaster = Worker.WorkerMasterData.instance.GetEquipmentInfo(weaponMasterId);
                     if (weaponMaster != null)
                     {
                         var attrSpriteName = BrisanixAttributeDesc.attributeSpriteNames[weaponMaster.attr];
-                        what.ChangeSprite("PropertySprite", attrSpriteName);
+                        teamButton.ChangeSprite("PropertySprite", attrSpriteName);
                         // The weapon level defaults to 1 when the player has not published it.
                         var weaponEquipLv = props.ContainsKey("weapon_equip_lv") ? (int)props["weapon_equip_lv"] : 1;
-                        BattleMenuUtility.SetEquipLvLabel(what, "LvLabel", BrisanixEquipmentCategoryType.WEAPON, weaponEquipLv, weaponMaster.max_lv, false);
+                        BattleMenuUtility.SetEquipLvLabel(teamButton, "LvLabel", BrisanixEquipmentCategoryType.WEAPON, weaponEquipLv, weaponMaster.max_lv, false);
                     }
                 }
 
                 BattleMenuUtility.ChangeFaceIcon(
-                    what,
+                    teamButton,
                     "MatchingTeam" + slot + "PlayerFaceSprite",
                     "MatchingTeam" + slot + "PlayerHairSprite",
                     props
                );
                 var isSetRankIcon = props.ContainsKey("league_id");
-                what.ChangeActive("MatchingTeam" + slot + "RankSprite", isSetRankIcon);
-                BattleMenuUtility.SetLeagueIcon(what, "MatchingTeam" + slot + "RankSprite", isSetRankIcon ? (uint)((int)props["league_id"]) : 0u);
+                teamButton.ChangeActive("MatchingTeam" + slot + "RankSprite", isSetRankIcon);
+                BattleMenuUtility.SetLeagueIcon(teamButton, "MatchingTeam" + slot + "RankSprite", isSetRankIcon ? (uint)((int)props["league_id"]) : 0u);
                 if (props.ContainsKey("guild_name"))
                 {
-                    what.ChangeActive("MatchingTeam" + slot + "GuildSprite", true);
+                    teamButton.ChangeActive("MatchingTeam" + slot + "GuildSprite", true);
                     var guildLabel = LocalizeManager.Get("BattleMenu_005_007", props["guild_name"].ToString());
-                    what.ChangeLabel("MatchingTeam" + slot + "GuildLabel", guildLabel);
-                    BattleMenuUtility.SetGuildIcon(what, "MatchingTeam" + slot + "GuildSprite", (uint)(int)props["guild_symbol_id"]);
+                    teamButton.ChangeLabel("MatchingTeam" + slot + "GuildLabel", guildLabel);
+                    BattleMenuUtility.SetGuildIcon(teamButton, "MatchingTeam" + slot + "GuildSprite", (uint)(int)props["guild_symbol_id"]);
                 }
                 else
                 {
-                    what.ChangeActive("MatchingTeam" + slot + "GuildSprite", false);
+                    teamButton.ChangeActive("MatchingTeam" + slot + "GuildSprite", false);
                 }
                 if (props.ContainsKey("ready_for_battle_start"))
                 {
@@ -1099,12 +1099,12 @@ public class BattleMenuMatchingController : PageControllerBase<BattleMenuMatchin
                 // 最初だけfalseにする
                 if (isFirst)
                 {
-                    what.SetActive(false);
+                    teamButton.SetActive(false);
                     this.pageContainer.ChangeActive("OK" + slot + "Sprite", false);
                 }
                 else
                 {
-                    what.SetActive(memberUserId != null);
+                    teamButton.SetActive(memberUserId != null);
                     this.pageContainer.ChangeActive("OK" + slot + "Sprite", (memberUserId != null) && isDecidedBoss);
                 }
             }
@@ -1151,17 +1151,17 @@ public class BattleMenuMatchingController : PageControllerBase<BattleMenuMatchin
         /// </summary>
         public void ShowMatchingChangeButtonForCoop(uint remainingMatchingTimes)
         {
-            var what = this.rightContainer.FindChild("MatchingChangeButton");
-            if (what != null)
+            var changeButton = this.rightContainer.FindChild("MatchingChangeButton");
+            if (changeButton != null)
             {
-                what.ChangeActive("GoldIconSprite", false);
-                what.ChangeActive("GoldValueLabel", false);
-                what.ChangeActive("MatchingChangeLabel", true);
-                what.ChangeActive("MatchingChange2Label", false);
-                what.ChangeActive("MatchingChangeNumberLabel", true);
-                what.ChangeLabel("MatchingChangeLabel", LocalizeManager.Get("BattleMenu_005_008"));
-                what.ChangeLabel("MatchingChangeNumberLabel", LocalizeManager.Get("BattleMenu_005_020", remainingMatchingTimes));
-                var button = what.GetComponent<UIButton>();
+                changeButton.ChangeActive("GoldIconSprite", false);
+                changeButton.ChangeActive("GoldValueLabel", false);
+                changeButton.ChangeActive("MatchingChangeLabel", true);
+                changeButton.ChangeActive("MatchingChange2Label", false);
+                changeButton.ChangeActive("MatchingChangeNumberLabel", true);
+                changeButton.ChangeLabel("MatchingChangeLabel", LocalizeManager.Get("BattleMenu_005_008"));
+                changeButton.ChangeLabel("MatchingChangeNumberLabel", LocalizeManager.Get("BattleMenu_005_020", remainingMatchingTimes));
+                var button = changeButton.GetComponent<UIButton>();
                 if (button != null)
                 {
                     // The coop re-draw button is disabled once the tries reach zero.
@@ -1177,20 +1177,20 @@ public class BattleMenuMatchingController : PageControllerBase<BattleMenuMatchin
         /// </summary>
         public void ShowMatchingChangeButtonForSingle(Cost cost, bool hasCost)
         {
-            var what = this.rightContainer.FindChild("MatchingChangeButton");
-            if (what != null)
+            var changeButton = this.rightContainer.FindChild("MatchingChangeButton");
+            if (changeButton != null)
             {
-                what.ChangeActive("GoldIconSprite", true);
-                what.ChangeActive("GoldValueLabel", true);
-                what.ChangeActive("MatchingChangeLabel", false);
-                what.ChangeActive("MatchingChange2Label", true);
-                what.ChangeActive("MatchingChangeNumberLabel", false);
-                what.ChangeLabel("GoldValueLabel", LocalizeManager.Get("BattleMenu_005_021", string.Empty));
-                what.ChangeLabel("MatchingChange2Label", LocalizeManager.Get("BattleMenu_005_008"));
-                what.ChangeLabel("GoldValueLabel", LocalizeManager.Get("BattleMenu_005_021", cost.value));
-                what.ChangeLabel("MatchingChange2Label", LocalizeManager.Get("BattleMenu_005_008"));
-                what.ChangeColor<UILabel>("GoldValueLabel", hasCost ? Color.white : Color.red);
-                var button = what.GetComponent<UIButton>();
+                changeButton.ChangeActive("GoldIconSprite", true);
+                changeButton.ChangeActive("GoldValueLabel", true);
+                changeButton.ChangeActive("MatchingChangeLabel", false);
+                changeButton.ChangeActive("MatchingChange2Label", true);
+                changeButton.ChangeActive("MatchingChangeNumberLabel", false);
+                changeButton.ChangeLabel("GoldValueLabel", LocalizeManager.Get("BattleMenu_005_021", string.Empty));
+                changeButton.ChangeLabel("MatchingChange2Label", LocalizeManager.Get("BattleMenu_005_008"));
+                changeButton.ChangeLabel("GoldValueLabel", LocalizeManager.Get("BattleMenu_005_021", cost.value));
+                changeButton.ChangeLabel("MatchingChange2Label", LocalizeManager.Get("BattleMenu_005_008"));
+                changeButton.ChangeColor<UILabel>("GoldValueLabel", hasCost ? Color.white : Color.red);
+                var button = changeButton.GetComponent<UIButton>();
                 if (button != null)
                 {
                     // The single-play re-draw button is disabled, and the price turns red, when
