@@ -350,7 +350,7 @@ public class ActorCtrl : Photon.MonoBehaviour
 
     protected virtual void Attacking()
     {
-        if (arm.IsAttacking())
+        if (arm.IsAttackFinished())
         {
             ChangeState(CharaState.Walking);
         }

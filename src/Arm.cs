@@ -372,7 +372,7 @@ public class Arm : Photon.MonoBehaviour {
 
 
     //通常攻撃アニメーションの終了位置を判定する
-	public virtual bool IsAttacking()
+	public virtual bool IsAttackFinished()
 	{
 		if (charaAnimation.IsAttackFinished())
 		{

@@ -310,7 +310,7 @@ public class BossCtrl : EnemyCtrl
 					chainAttackNum = 0;
 				}
 			}
-			if (arm.IsAttacking())
+			if (arm.IsAttackFinished())
 			{
 				if (avoidFlag || syncPositionFlag)
 				{

@@ -1776,7 +1776,7 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 		}
 		else if ( oldConfusionFlag == true && status._confusion == false )
 		{
-			if ( arm.IsAttacking() )
+			if ( arm.IsAttackFinished() )
 			{
 				ConfuseSettings( false );
 			}
@@ -2855,7 +2855,7 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 			}
 		}
 
-		if (arm.IsAttacking())
+		if (arm.IsAttackFinished())
 		{
 			if ( ( status._confusion && oldConfusionFlag == false ) || ( status._confusion == false && oldConfusionFlag && ConfusionPrepare() ) )
 			{

@@ -334,7 +334,7 @@ public class GuildEnemyCtrl : EnemyCtrl
 			}
 		}
 
-		if (arm.IsAttacking())
+		if (arm.IsAttackFinished())
 		{
 			if (avoidFlag || syncPositionFlag)
 			{

@@ -1062,7 +1062,7 @@ public class PlayerCtrl : ActorCtrl
 
         if (status._paralyze || status._swoon)
         {
-            if (arm.IsAttacking())
+            if (arm.IsAttackFinished())
             {
                 ChangeState("Walking");
             }
@@ -1079,7 +1079,7 @@ public class PlayerCtrl : ActorCtrl
             {
                 arm.Combo();
             }
-            if (arm.IsAttacking())
+            if (arm.IsAttackFinished())
             {
                 ChangeState("Walking");
             }
