@@ -446,8 +446,7 @@ public class BrisanixCommandManager : SingletonMonoBehaviour<BrisanixCommandMana
 
 		Worker worker = new Worker(logicUnit, command);
 		worker.commandAction = () => {
-			var r = logicUnit.CommandQuickFinish(args);
-			return r;
+			return logicUnit.CommandQuickFinish(args);
 		};
 
 		yield return StartCoroutine(
@@ -478,8 +477,7 @@ public class BrisanixCommandManager : SingletonMonoBehaviour<BrisanixCommandMana
 
 		Worker worker = new Worker(unit.logic, command);
 		worker.commandAction = () => {
-			var r = unit.logic.CommandRemove(args);
-			return r;
+			return unit.logic.CommandRemove(args);
 		};
 
 		yield return StartCoroutine(
@@ -510,8 +508,7 @@ public class BrisanixCommandManager : SingletonMonoBehaviour<BrisanixCommandMana
 
 		Worker worker = new Worker(unit.logic, command);
 		worker.commandAction = () => {
-			var r = unit.logic.CommandRemoveCancel(args);
-			return r;
+			return unit.logic.CommandRemoveCancel(args);
 		};
 
 		yield return StartCoroutine(
