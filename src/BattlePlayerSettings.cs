@@ -115,7 +115,7 @@ public class BattlePlayerSettings : MonoBehaviour {
             int next_level = BattlePlayerStatus.instance.playerStatus.status.lv + 1;
             int need_exp = 0;
             if (WorkerMasterData.instance.userLevelMaster.ContainsKey(next_level)) {
-                need_exp = (int)WorkerMasterData.instance.userLevelMaster[next_level].need_exp;
+                need_exp = WorkerMasterData.instance.userLevelMaster[next_level].need_exp;
             } else {
                 need_exp = 0;
             }
