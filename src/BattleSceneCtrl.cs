@@ -3947,7 +3947,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
         {
             // Alive means a status exists, the died flag is not set, and the displayed HP is above
             // zero.
-            return (( status != null ) && ! status.died && (int)status._np_HP > 0);
+            return (( status != null ) && ! status.died && status._np_HP > 0);
         }
     }
 
