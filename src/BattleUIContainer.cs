@@ -322,24 +322,24 @@ public class BattleUIContainer : BattleUIInterface {
 			}
 
             // ステータス更新チェック
-            if (prevHP != (int)myPlayerStatus._np_HP || prevMaxHP != (int)myPlayerStatus._np_MaxHP)
+            if (prevHP != myPlayerStatus._np_HP || prevMaxHP != myPlayerStatus._np_MaxHP)
             {
                 // A MaxHP of 0 makes this division produce NaN or infinity, and that value goes
                 // straight into fillAmount. The same holds for MaxMP below.
-                UpdateHpBar(((int)myPlayerStatus._np_HP) / ((float)myPlayerStatus._np_MaxHP));
-				UpdateHpText((int)myPlayerStatus._np_HP, (int)myPlayerStatus._np_MaxHP);
+                UpdateHpBar(myPlayerStatus._np_HP / ((float)myPlayerStatus._np_MaxHP));
+				UpdateHpText(myPlayerStatus._np_HP, myPlayerStatus._np_MaxHP);
 
-				prevHP = (int)myPlayerStatus._np_HP;
-                prevMaxHP = (int)myPlayerStatus._np_MaxHP;
+				prevHP = myPlayerStatus._np_HP;
+                prevMaxHP = myPlayerStatus._np_MaxHP;
             }
 
-            if (prevMP != (int)myPlayerStatus._np_mp || prevMaxMP != (int)myPlayerStatus._np_maxMp)
+            if (prevMP != myPlayerStatus._np_mp || prevMaxMP != myPlayerStatus._np_maxMp)
             {
-                UpdateMpBar(((int)myPlayerStatus._np_mp) / ((float)myPlayerStatus._np_maxMp));
-				UpdateMpText((int)myPlayerStatus._np_mp, (int)myPlayerStatus._np_maxMp);
+                UpdateMpBar(myPlayerStatus._np_mp / ((float)myPlayerStatus._np_maxMp));
+				UpdateMpText(myPlayerStatus._np_mp, myPlayerStatus._np_maxMp);
 
-                prevMP = (int)myPlayerStatus._np_mp;
-                prevMaxMP = (int)myPlayerStatus._np_maxMp;
+                prevMP = myPlayerStatus._np_mp;
+                prevMaxMP = myPlayerStatus._np_maxMp;
             }
 
 			if(!GameInfoBrisanix.instance.IsReplay())
