@@ -86,7 +86,7 @@ public class BrisanixEditSkill_EditSkillPage2Controller : PageControllerBase<Bri
         var player = (BrisanixLogicPlayerData)LogicDataBase.instance.GetPlayerData();
         // Reset cost grows per used point and is capped. For example, with 12 used points, 50 per
         // point and a limit of 500, the cost is min(600, 500) = 500 mana.
-        var spResetCost = Mathf.Min(player.used_skill_point * (int)WorkerMasterData.instance.constants.skill_reset_cost_per_point, (int)WorkerMasterData.instance.constants.skill_reset_cost_limit);
+        var spResetCost = Mathf.Min(player.used_skill_point * WorkerMasterData.instance.constants.skill_reset_cost_per_point, WorkerMasterData.instance.constants.skill_reset_cost_limit);
         return new TALDAREN.Cost(TALDAREN.ResourceType.Mana, spResetCost);
     }
 
