@@ -634,9 +634,9 @@ public static class BattleMenuUtility
 					foreach(CommonResponse.SubDescription.Monster monster in monsterList)
 					{
 						CastleInfo.MonsterInfo monsterInfo = new CastleInfo.MonsterInfo();
-						monsterInfo.id  = (int)monster.monster_id;
-						monsterInfo.lv  = (int)monster.lv;
-						monsterInfo.num = (int)monster.num;
+						monsterInfo.id  = monster.monster_id;
+						monsterInfo.lv  = monster.lv;
+						monsterInfo.num = monster.num;
 						castleInfo.monsters.Add(monsterInfo);
 					}
 				}
@@ -645,26 +645,26 @@ public static class BattleMenuUtility
 				if(summonPlayerStatus!=null)
 				{
 					castleInfo.guildBoss = new CastleInfo.PlayerInfo();
-					castleInfo.guildBoss.equips = new List<int>{	(int)summonPlayerStatus.equipments.wpn_info.id,
-																	(int)summonPlayerStatus.equipments.hlm_info.id,
-																	(int)summonPlayerStatus.equipments.bda_info.id,
-																	(int)summonPlayerStatus.equipments.glv_info.id,
-																	(int)summonPlayerStatus.equipments.bts_info.id,
-																	(int)summonPlayerStatus.equipments.acs_info.id
+					castleInfo.guildBoss.equips = new List<int>{	summonPlayerStatus.equipments.wpn_info.id,
+																	summonPlayerStatus.equipments.hlm_info.id,
+																	summonPlayerStatus.equipments.bda_info.id,
+																	summonPlayerStatus.equipments.glv_info.id,
+																	summonPlayerStatus.equipments.bts_info.id,
+																	summonPlayerStatus.equipments.acs_info.id
 					};
-					castleInfo.guildBoss.lv = (int)summonPlayerStatus.status.lv;
+					castleInfo.guildBoss.lv = summonPlayerStatus.status.lv;
 				}
 			}
 			
 			// NPCの情報詰めます
 			castleInfo.npcBoss = new CastleInfo.PlayerInfo();
-			castleInfo.npcBoss.equips = new List<int>{	(int)userInfo.player_status.equipments.wpn_info.id,
-														(int)userInfo.player_status.equipments.hlm_info.id,
-														(int)userInfo.player_status.equipments.bda_info.id,
-														(int)userInfo.player_status.equipments.glv_info.id,
-														(int)userInfo.player_status.equipments.bts_info.id,
-														(int)userInfo.player_status.equipments.acs_info.id };
-			castleInfo.npcBoss.lv = (int)userInfo.player_status.status.lv;
+			castleInfo.npcBoss.equips = new List<int>{	userInfo.player_status.equipments.wpn_info.id,
+														userInfo.player_status.equipments.hlm_info.id,
+														userInfo.player_status.equipments.bda_info.id,
+														userInfo.player_status.equipments.glv_info.id,
+														userInfo.player_status.equipments.bts_info.id,
+														userInfo.player_status.equipments.acs_info.id };
+			castleInfo.npcBoss.lv = userInfo.player_status.status.lv;
 		}
 
 		return CalcCastleDifficulty(castleInfo);
