@@ -1481,7 +1481,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
             
                 Dictionary<int, MonsterMaster> monsterMaster = Worker.WorkerMasterData.instance.monsterMaster;
                 // The master's level table is zero-based, so level 1 reads entry 0.
-                int idx = (int)monster.lv - 1;
+                int idx = monster.lv - 1;
                 if (monsterMaster.ContainsKey(monster.monster_id) && monsterMaster[monster.monster_id].level_info.Length > idx)
                 {
                     // Level 3 of a monster whose prefab is "abc" becomes
