@@ -59,8 +59,8 @@ public class BrisanixEditSkill_ActiveSkillItem : UIDragDropItem
         if (!isEnable)
         {
             compDisableSprite.gameObject.SetActive(true);
-            UIDragDropItem component = GetComponent<UIDragDropItem>();
-            component.enabled = false;
+            UIDragDropItem dragItem = GetComponent<UIDragDropItem>();
+            dragItem.enabled = false;
             isEquip = true;
         }
         else
@@ -68,8 +68,8 @@ public class BrisanixEditSkill_ActiveSkillItem : UIDragDropItem
             // When enabled, the grey sprite still shows for skills that cannot be placed in this
             // deck.
             compDisableSprite.gameObject.SetActive(!isSettable);
-            UIDragDropItem component2 = GetComponent<UIDragDropItem>();
-            component2.enabled = true;
+            UIDragDropItem dragItem = GetComponent<UIDragDropItem>();
+            dragItem.enabled = true;
             isEquip = false;
         }
     }
@@ -96,10 +96,10 @@ public class BrisanixEditSkill_ActiveSkillItem : UIDragDropItem
             flag = true;
             if (surface != null)
             {
-                BrisanixEditSkill_DragSkillSurface component = surface.GetComponent<BrisanixEditSkill_DragSkillSurface>();
-                if (component != null && component.type != BrisanixEditSkill_DragSkillSurface.Type.Remove)
+                BrisanixEditSkill_DragSkillSurface dragSurface = surface.GetComponent<BrisanixEditSkill_DragSkillSurface>();
+                if (dragSurface != null && dragSurface.type != BrisanixEditSkill_DragSkillSurface.Type.Remove)
                 {
-                    flag = SetSkillSlot(surface, component);
+                    flag = SetSkillSlot(surface, dragSurface);
                 }
             }
             if (flag)
@@ -114,10 +114,10 @@ public class BrisanixEditSkill_ActiveSkillItem : UIDragDropItem
             flag = true;
             if (surface != null)
             {
-                BrisanixEditSkill_DragSkillSurface component2 = surface.GetComponent<BrisanixEditSkill_DragSkillSurface>();
-                if (component2 != null)
+                BrisanixEditSkill_DragSkillSurface dragSurface = surface.GetComponent<BrisanixEditSkill_DragSkillSurface>();
+                if (dragSurface != null)
                 {
-                    flag = SetSkillSlot(surface, component2);
+                    flag = SetSkillSlot(surface, dragSurface);
                 }
             }
             // An equipped item released off any valid target counts as removed if it moved more
@@ -125,12 +125,12 @@ public class BrisanixEditSkill_ActiveSkillItem : UIDragDropItem
             // slot.
             if (flag)
             {
-                float num = Vector3.Distance(mTrans.position, dragStartPos);
-                if (num > 0.3f)
+                float dragDistance = Vector3.Distance(mTrans.position, dragStartPos);
+                if (dragDistance > 0.3f)
                 {
                     isEquip = false;
-                    BrisanixEditSkill_DragSkillSurface component3 = mParent.GetComponent<BrisanixEditSkill_DragSkillSurface>();
-                    TALDAREN.SingletonMonoBehaviour<BrisanixEditSkill_EditSkillPage2Controller>.instance.UnequipSkill(component3.slotID);
+                    BrisanixEditSkill_DragSkillSurface parentSurface = mParent.GetComponent<BrisanixEditSkill_DragSkillSurface>();
+                    TALDAREN.SingletonMonoBehaviour<BrisanixEditSkill_EditSkillPage2Controller>.instance.UnequipSkill(parentSurface.slotID);
                     UnityEngine.Object.Destroy(base.gameObject);
                 }
                 else
@@ -166,42 +166,42 @@ public class BrisanixEditSkill_ActiveSkillItem : UIDragDropItem
             // before the new clone is added.
             if (TALDAREN.SingletonMonoBehaviour<BrisanixEditSkill_EditSkillPage2Controller>.instance.EquipSkillForList(base.gameObject, skillID, compSurface.slotID))
             {
-                GameObject gameObject = TALDAREN.Utility.FindChild(surface, SKILL_SLOT_ITEM_NAME);
-                UnityEngine.Object.Destroy(gameObject);
+                GameObject oldItem = TALDAREN.Utility.FindChild(surface, SKILL_SLOT_ITEM_NAME);
+                UnityEngine.Object.Destroy(oldItem);
             }
-            GameObject gameObject2 = MakeClone(surface, base.gameObject);
-            UISprite component = gameObject2.GetComponent<UISprite>();
+            GameObject clone = MakeClone(surface, base.gameObject);
+            UISprite cloneSprite = clone.GetComponent<UISprite>();
             // One above the slot widget so the icon draws over it.
-            component.depth = surface.GetComponent<UIWidget>().depth + 1;
-            BrisanixEditSkill_ActiveSkillItem component2 = gameObject2.GetComponent<BrisanixEditSkill_ActiveSkillItem>();
-            component2.enabled = true;
+            cloneSprite.depth = surface.GetComponent<UIWidget>().depth + 1;
+            BrisanixEditSkill_ActiveSkillItem cloneItem = clone.GetComponent<BrisanixEditSkill_ActiveSkillItem>();
+            cloneItem.enabled = true;
             // The clone becomes a slot item: no further cloning, free movement, handled as
             // equipped.
-            component2.cloneOnDrag = false;
-            component2.restriction = Restriction.None;
-            component2.isEquip = true;
+            cloneItem.cloneOnDrag = false;
+            cloneItem.restriction = Restriction.None;
+            cloneItem.isEquip = true;
         }
         else
         {
-            BrisanixEditSkill_DragSkillSurface component3 = mParent.GetComponent<BrisanixEditSkill_DragSkillSurface>();
-            if (component3.slotID == compSurface.slotID)
+            BrisanixEditSkill_DragSkillSurface parentSurface = mParent.GetComponent<BrisanixEditSkill_DragSkillSurface>();
+            if (parentSurface.slotID == compSurface.slotID)
             {
                 // Dropping back on its own slot changes nothing.
                 return true;
             }
             if (compSurface.type == BrisanixEditSkill_DragSkillSurface.Type.Remove)
             {
-                TALDAREN.SingletonMonoBehaviour<BrisanixEditSkill_EditSkillPage2Controller>.instance.UnequipSkill(component3.slotID);
+                TALDAREN.SingletonMonoBehaviour<BrisanixEditSkill_EditSkillPage2Controller>.instance.UnequipSkill(parentSurface.slotID);
             }
             else
             {
                 // On a swap, the icon already in the target slot moves to the source slot before
                 // the dragged icon is cloned in.
-                if (TALDAREN.SingletonMonoBehaviour<BrisanixEditSkill_EditSkillPage2Controller>.instance.EquipSkillForSlot(base.gameObject, skillID, compSurface.slotID, component3.slotID))
+                if (TALDAREN.SingletonMonoBehaviour<BrisanixEditSkill_EditSkillPage2Controller>.instance.EquipSkillForSlot(base.gameObject, skillID, compSurface.slotID, parentSurface.slotID))
                 {
-                    GameObject gameObject3 = TALDAREN.Utility.FindChild(surface, SKILL_SLOT_ITEM_NAME);
-                    MakeClone(mParent.gameObject, gameObject3);
-                    UnityEngine.Object.Destroy(gameObject3);
+                    GameObject targetItem = TALDAREN.Utility.FindChild(surface, SKILL_SLOT_ITEM_NAME);
+                    MakeClone(mParent.gameObject, targetItem);
+                    UnityEngine.Object.Destroy(targetItem);
                 }
                 MakeClone(surface, base.gameObject);
             }
@@ -223,8 +223,8 @@ public class BrisanixEditSkill_ActiveSkillItem : UIDragDropItem
         {
             // During any drag, equipped icons stop catching raycasts so the slot surface beneath
             // receives the drop.
-            BoxCollider component = GetComponent<BoxCollider>();
-            component.enabled = false;
+            BoxCollider boxCollider = GetComponent<BoxCollider>();
+            boxCollider.enabled = false;
         }
     }
 
@@ -232,8 +232,8 @@ public class BrisanixEditSkill_ActiveSkillItem : UIDragDropItem
     {
         if (isEquip)
         {
-            BoxCollider component = GetComponent<BoxCollider>();
-            component.enabled = true;
+            BoxCollider boxCollider = GetComponent<BoxCollider>();
+            boxCollider.enabled = true;
         }
     }
 
