@@ -610,9 +610,9 @@ public class BattleMenuRaidController : PageControllerBase<BattleMenuRaidControl
 
         public void SetRewardSprite(GameObject listItem, RaidRewardsList.Reward reward)
         {
-            GameObject somethingContainer = Utility.FindChild(listItem, "TreasureChestImageSprite");
+            GameObject treasureChestSprite = Utility.FindChild(listItem, "TreasureChestImageSprite");
             GameObject itemContainer = Utility.FindChild(listItem, "GoldImageSprite");
-            somethingContainer.SetActive(reward.is_treasured);
+            treasureChestSprite.SetActive(reward.is_treasured);
             itemContainer.SetActive(!reward.is_treasured);
             // Treasure chests are still closed, so their contents stay hidden until they are
             // opened.
