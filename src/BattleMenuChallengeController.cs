@@ -514,11 +514,11 @@ public class BattleMenuChallengeController : PageControllerBase<BattleMenuChalle
 				flashLightContainer.SetActive(isSelected);
 				if (isSelected)
 				{
-					var tweers = flashLightContainer.GetComponentsInChildren<UITweener>(true);
-					foreach (var tweet in tweers)
+					var tweeners = flashLightContainer.GetComponentsInChildren<UITweener>(true);
+					foreach (var tweener in tweeners)
 					{
-						tweet.ResetToBeginning();
-						tweet.PlayForward();
+						tweener.ResetToBeginning();
+						tweener.PlayForward();
 					}
 				}
 			}
