@@ -154,9 +154,9 @@ public class BrisanixCostDialog : DialogBase
         {
             compValue.text = cost.value.ToString();
 
-            var fine = Singleton<LogicResource>.instance.HasResource(cost);
+            var hasResource = Singleton<LogicResource>.instance.HasResource(cost);
             // Gem costs never turn red, even when the player lacks enough.
-            if ((cost.type != ResourceType.Gem) && (!fine))
+            if ((cost.type != ResourceType.Gem) && (!hasResource))
             {
                 compValue.color = UnityEngine.Color.red;
             }
