@@ -82,38 +82,38 @@ public class BrisanixBonusParameterManager : Singleton<BrisanixBonusParameterMan
     /// </summary>
     public string GetValueText(float value, ValueFormat format, ValueType type)
     {
-        string tend = string.Empty;
+        string valueText = string.Empty;
         switch (type)
         {
             case ValueType.Decimal:
                 // A whole value like 3.0 prints as "3" without a decimal part.
                 if ((int)value == value)
                 {
-                    tend = ((int)value).ToString();
+                    valueText = ((int)value).ToString();
                 }
                 else
                 {
-                    tend = Utility.ConvertSecondDecimalText(value);
+                    valueText = Utility.ConvertSecondDecimalText(value);
                 }
                 break;
             case ValueType.Ratio:
-                tend = Utility.ConvertParcentTextWithoutMark(value);
+                valueText = Utility.ConvertParcentTextWithoutMark(value);
                 break;
         }
 
         switch (format)
         {
             case ValueFormat.Default:
-                return LocalizeManager.Get("AboutUser_010_006", tend);
+                return LocalizeManager.Get("AboutUser_010_006", valueText);
             case ValueFormat.Percent:
-                return LocalizeManager.Get("AboutUser_010_007", tend);
+                return LocalizeManager.Get("AboutUser_010_007", valueText);
             case ValueFormat.Time_Sec:
-                return LocalizeManager.Get("AboutUser_010_008", tend);
+                return LocalizeManager.Get("AboutUser_010_008", valueText);
             case ValueFormat.None:
                 // None hides the value entirely, even though the number was already formatted.
                 return string.Empty;
             case ValueFormat.Times:
-                return LocalizeManager.Get("AboutUser_010_009", tend);
+                return LocalizeManager.Get("AboutUser_010_009", valueText);
             default:
                 return string.Empty;
         }
