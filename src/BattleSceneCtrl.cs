@@ -3877,7 +3877,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
     public Collider[] GetCollider(List<ColliderInfo> list, Vector3 position, float radius)
     {
         // Distances are compared squared to avoid a square root. A radius of 3 compares against 9.
-        var sqrndsPos = radius * radius;
+        var sqrRadius = radius * radius;
         List<Collider> result = new List<Collider>();
         foreach (var info in list)
         {
@@ -3885,7 +3885,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
             {
                 // The whole static group is skipped when even its combined bounds lie outside the
                 // radius.
-                if (info.staticBounds.SqrDistance(position) > sqrndsPos)
+                if (info.staticBounds.SqrDistance(position) > sqrRadius)
                 {
                     continue;
                 }
@@ -3896,7 +3896,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
                     {
                         continue;
                     }
-                    if (c.bounds.SqrDistance(position) <= sqrndsPos)
+                    if (c.bounds.SqrDistance(position) <= sqrRadius)
                     {
                         result.Add(c.collider);
                     }
@@ -3911,7 +3911,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
                     {
                         continue;
                     }
-                    if (c.bounds.SqrDistance(position) <= sqrndsPos)
+                    if (c.bounds.SqrDistance(position) <= sqrRadius)
                     {
                         result.Add(c);
                     }
