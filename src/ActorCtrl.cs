@@ -152,11 +152,11 @@ public class ActorCtrl : Photon.MonoBehaviour
         set { m_characterName = value; }
     }
 
-    bool _setupdEtc;
+    bool _setupedEtc;
     public bool setupedEtc
     {
-        get { return _setupdEtc; }
-        set { _setupdEtc = value; }
+        get { return _setupedEtc; }
+        set { _setupedEtc = value; }
     }
     #endregion
 
