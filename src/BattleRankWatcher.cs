@@ -138,13 +138,13 @@ public class BattleRankWatcher : MonoBehaviour {
 			OnRankUp ();
 		}
 
-		float undeflow = current;
+		float completedCount = current;
 		if (bossKilled) {
-			undeflow += 1f;
+			completedCount += 1f;
 		}
 		// The boss counts as one extra object on both sides of the fraction. For example, 10 of 10
 		// with the boss gives 11/11 = 100%; without the boss it gives 10/11, about 90.9%.
-		complete = ((undeflow) / (allObjectCount + 1)) * 100f;
+		complete = ((completedCount) / (allObjectCount + 1)) * 100f;
 
 		if (battleUI != null) {
 
