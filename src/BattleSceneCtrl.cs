@@ -766,7 +766,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
     private IEnumerator Exec()
     {
         Stopwatch sw = new Stopwatch();
-        long p1 = 0;
+        long setupElapsedMs = 0;
         sw.Start();
 
         GameInfoBrisanix.instance.SetWorkerUnique();
@@ -840,10 +840,10 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
         }
         isBossParamSetupComplate = true;
 
-        p1 = sw.ElapsedMilliseconds;
+        setupElapsedMs = sw.ElapsedMilliseconds;
         // Exec does not continue until asset preloading has finished and the player and units
         // exist, whether ExecLocalPlay set that or the InstantiateCompleteClientSide RPC did.
-        while (!IsExecReady(sw, p1)) {
+        while (!IsExecReady(sw, setupElapsedMs)) {
             yield return null;
         }
         yield return null;
@@ -916,7 +916,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
         }
     }
 
-    private bool IsExecReady(Stopwatch sw, long p1)
+    private bool IsExecReady(Stopwatch sw, long setupElapsedMs)
     {
         if (!AssetsManager.instance.preLoadComplete) {
             return false;
