@@ -4097,10 +4097,10 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
                 if (mvpPlayer.status.mvpPoint < elem.playerCtrl.status.mvpPoint) {
                     mvpPlayer = elem.playerCtrl;
                 } else if (mvpPlayer.status.mvpPoint == elem.playerCtrl.status.mvpPoint) {
-                    int myIndexM = GameInfoBrisanix.instance.SearchMine(mvpPlayer.ownerUserId);
-                    int myIndexP = GameInfoBrisanix.instance.SearchMine(elem.playerCtrl.ownerUserId);
+                    int mvpIndex = GameInfoBrisanix.instance.SearchMine(mvpPlayer.ownerUserId);
+                    int playerIndex = GameInfoBrisanix.instance.SearchMine(elem.playerCtrl.ownerUserId);
                     
-                    if (myIndexM > myIndexP) {
+                    if (mvpIndex > playerIndex) {
                         mvpPlayer = elem.playerCtrl;
                     }
                 }
