@@ -189,9 +189,9 @@ public class BattleUIStatusController : MonoBehaviour {
             string a = x.name.Substring(head, x.name.Length - head);
             string b = y.name.Substring(head, y.name.Length - head);
 
-            int xx = System.Convert.ToInt32(a);
-            int yy = System.Convert.ToInt32(b);
-            return xx - yy;
+            int xNumber = System.Convert.ToInt32(a);
+            int yNumber = System.Convert.ToInt32(b);
+            return xNumber - yNumber;
         });
     }
 
