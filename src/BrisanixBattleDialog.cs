@@ -201,28 +201,28 @@ public class BattleRaidRewardDialog : DialogBase
         {
             GameObject obj = NGUITools.AddChild(grid.gameObject, itemButton);
 
-            var currentEquipList = (int)list[i].rank;
-            var LineOffList = i + 1 < list.Count ? (int)list[i + 1].rank : -1;
-            var NextDrawManyList = currentEquipList + 1; //次に違うランク数字が出てくるランク数値
+            var rowRank = (int)list[i].rank;
+            var nextRowRank = i + 1 < list.Count ? (int)list[i + 1].rank : -1;
+            var nextRank = rowRank + 1; //次に違うランク数字が出てくるランク数値
 
             //次に出てくる違うランク数値を取得する
             for (int j = i + 1; j < list.Count; j++)
             {
-                if (currentEquipList != (int)list[j].rank)
+                if (rowRank != (int)list[j].rank)
                 {
-                    NextDrawManyList = (int)list[j].rank;
+                    nextRank = (int)list[j].rank;
                     break;
                 }
             }
 
             // Only the first row of a rank gets a label; later rows hide RankObject.
-            if (currentRank != currentEquipList)
+            if (currentRank != rowRank)
             {
-                currentRank = (uint)currentEquipList;
+                currentRank = (uint)rowRank;
                 //次のランク数値がすぐ隣の場合ここに来る
-                if (currentEquipList == NextDrawManyList - 1)
+                if (rowRank == nextRank - 1)
                 {
-                    switch (currentEquipList)
+                    switch (rowRank)
                     {
                         case 1:
                             NGUIBridge.ChangeSprite(obj, "ItemRankSprite", "icon_runk_gold");
@@ -235,12 +235,12 @@ public class BattleRaidRewardDialog : DialogBase
                             break;
                     }
 
-                    NGUIBridge.ChangeActive(obj, "ItemRankSprite", currentEquipList <= 3);
+                    NGUIBridge.ChangeActive(obj, "ItemRankSprite", rowRank <= 3);
                     NGUIBridge.ChangeLabel(obj, "ItemRankLabel",
-                        currentEquipList <= 3 ? LocalizeManager.Get("Raid_015_002", currentEquipList) : string.Empty);
+                        rowRank <= 3 ? LocalizeManager.Get("Raid_015_002", rowRank) : string.Empty);
 
                     NGUIBridge.ChangeLabel(obj, "4thLabel",
-                        currentEquipList > 3 ? LocalizeManager.Get("Raid_015_002", currentEquipList) : string.Empty);
+                        rowRank > 3 ? LocalizeManager.Get("Raid_015_002", rowRank) : string.Empty);
                 }
                 else
                 //ランクなる数字が次来るのが2個以上離れている場合ここに来る
@@ -251,7 +251,7 @@ public class BattleRaidRewardDialog : DialogBase
                     // A gap stands for a range, so ranks 4 then 11 show "4 to 10".
                     NGUIBridge.ChangeLabel(obj, "4thLabel",
                         LocalizeManager.Get("Raid_015_003",
-                            new System.Collections.ArrayList { currentEquipList, NextDrawManyList - 1 }));
+                            new System.Collections.ArrayList { rowRank, nextRank - 1 }));
                 }
             }
             else
@@ -260,7 +260,7 @@ public class BattleRaidRewardDialog : DialogBase
             }
 
             // The divider line shows only under the last row of a rank.
-            NGUIBridge.ChangeActive(obj, "LowLineSprite", currentEquipList != LineOffList);
+            NGUIBridge.ChangeActive(obj, "LowLineSprite", rowRank != nextRowRank);
             CommonDefine.PresentType prType = (CommonDefine.PresentType)list[i].present_type;
 
             //アイテムは個数を表示するようにする
