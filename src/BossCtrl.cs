@@ -368,7 +368,7 @@ public class BossCtrl : EnemyCtrl
 		foreach (PlayerCtrl current in playerList)
 		{
 			// Only living players on floor 1 can be targeted.
-			if (!current.status.died && current.onFloor == 1)
+			if (!current.status.died && current.onFloor == BossFloorId)
 			{
 				list.Add(current);
 			}
