@@ -126,7 +126,7 @@ public class BrisanixEditSkill_ActiveSkillItem : UIDragDropItem
             if (flag)
             {
                 float dragDistance = Vector3.Distance(mTrans.position, dragStartPos);
-                if (dragDistance > 0.3f)
+                if (dragDistance > unequipDistance)
                 {
                     isEquip = false;
                     BrisanixEditSkill_DragSkillSurface parentSurface = mParent.GetComponent<BrisanixEditSkill_DragSkillSurface>();
