@@ -26,8 +26,7 @@ namespace Brisanix.Logic
             dictionary.Add("place", new int[2] { relativeRoom.roomGridX, relativeRoom.roomGridZ });
             dictionary.Add("user_floor_id", relativeRoom.floorID);
             dictionary.Add("direction", orientation);
-            Dictionary<string, object> value = dictionary;
-            list.Add(value);
+            list.Add(dictionary);
             commands.command.Add("units", list);
             return commands;
         }
