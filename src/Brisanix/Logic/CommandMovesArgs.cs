@@ -26,9 +26,8 @@ namespace Brisanix.Logic
             commands.time = time;
             commands.type = "move";
             List<Dictionary<string, object>> list = new List<Dictionary<string, object>>();
-            Unit[] array = units;
             // An empty array sends an empty "units" list.
-            foreach (Unit unit in array)
+            foreach (Unit unit in units)
             {
                 RelativeRoomGrid relativeRoom = FloorGridUtil.LogicGrid2RelativeFloorGrid(unit.gridX, unit.gridZ);
                 Dictionary<string, object> dictionary = new Dictionary<string, object>();
@@ -36,8 +35,7 @@ namespace Brisanix.Logic
                 dictionary.Add("place", new int[2] { relativeRoom.roomGridX, relativeRoom.roomGridZ });
                 dictionary.Add("user_floor_id", relativeRoom.floorID);
                 dictionary.Add("direction", unit.direction);
-                Dictionary<string, object> value = dictionary;
-                list.Add(value);
+                list.Add(dictionary);
             }
             commands.command.Add("units", list);
             return commands;
