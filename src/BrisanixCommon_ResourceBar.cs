@@ -69,11 +69,11 @@ public class BrisanixCommon_ResourceBar : BrisanixCommon_ResourceInfoBase
 
 		// The step is a share of the remaining gap per second, at least one unit per frame, so a
 		// gap of 1000 at 60 fps moves about 17 a frame.
-		float tmp = deltaCount * Time.deltaTime * countSpeed;
+		float step = deltaCount * Time.deltaTime * countSpeed;
 		if (deltaCount > 0)
 		{
-			if (tmp < 1) tmp = 1;
-			currentCount += Convert.ToInt64(tmp);
+			if (step < 1) step = 1;
+			currentCount += Convert.ToInt64(step);
 			// Overshoot is clamped to the target and stops the animation.
 			if (currentCount > targetCount)
 			{
@@ -83,8 +83,8 @@ public class BrisanixCommon_ResourceBar : BrisanixCommon_ResourceInfoBase
 		}
 		else
 		{
-			if (tmp > -1) tmp = -1;
-			currentCount += Convert.ToInt64(tmp);
+			if (step > -1) step = -1;
+			currentCount += Convert.ToInt64(step);
 			if (currentCount < targetCount)
 			{
 				currentCount = targetCount;
