@@ -20,8 +20,8 @@ public class BrisanixEditSkill_DragSkillSurface : MonoBehaviour
     {
         if (type == Type.Slot)
         {
-            BoxCollider component = GetComponent<BoxCollider>();
-            component.enabled = true;
+            BoxCollider boxCollider = GetComponent<BoxCollider>();
+            boxCollider.enabled = true;
         }
     }
 
@@ -29,8 +29,8 @@ public class BrisanixEditSkill_DragSkillSurface : MonoBehaviour
     {
         if (type == Type.Slot)
         {
-            BoxCollider component = GetComponent<BoxCollider>();
-            component.enabled = false;
+            BoxCollider boxCollider = GetComponent<BoxCollider>();
+            boxCollider.enabled = false;
         }
     }
 }
