@@ -579,10 +579,10 @@ public class BattleRaidQuestViewController : PageControllerBase<BattleRaidQuestV
 
             // The holder is attached even when master data is missing, so list matching and
             // sorting by quest id still work.
-            var component = listItem.AddComponent<ListItemQuestHolder>();
-            component.Setup(quest);
+            var holder = listItem.AddComponent<ListItemQuestHolder>();
+            holder.Setup(quest);
 
-            return component;
+            return holder;
         }
 
         /// <summary>
