@@ -224,9 +224,9 @@ public class AcidCannonCtrl : EnemyUnitCtrl
 				Vector3 targetPos = player.transform.position;
 				// Range is measured in 3D from the cannon to the player, bounded on both ends by
 				// the unit's min and max attack range.
-				float psceedCheckerToMonsterDistance = Vector3.Distance( speedCheckerPosition, targetPos );
-				if( psceedCheckerToMonsterDistance >= (attackRangeMin) &&
-					psceedCheckerToMonsterDistance <= (attackRangeMax) &&
+				float speedCheckerToMonsterDistance = Vector3.Distance( speedCheckerPosition, targetPos );
+				if( speedCheckerToMonsterDistance >= (attackRangeMin) &&
+					speedCheckerToMonsterDistance <= (attackRangeMax) &&
 					player.status.died == false &&
 					floorID == player.onFloor )
 				{
