@@ -150,14 +150,14 @@ public class BattlePlayerSettings : MonoBehaviour {
         Vector3 offset = new Vector3(2, 0, 3);
         pos += offset;
 
-        GameObject accompanyndCharactor = RPCManager.Instantiate(sceneCtrl.companionPrefabName, pos, rot);
-        CompanionCtrl companionCtrl = accompanyndCharactor.GetComponent<CompanionCtrl>();
+        GameObject companionObject = RPCManager.Instantiate(sceneCtrl.companionPrefabName, pos, rot);
+        CompanionCtrl companionCtrl = companionObject.GetComponent<CompanionCtrl>();
         companionCtrl.accompanyTargetPlayer = sceneCtrl.myPlayerCtrl;
         companionCtrl.accompanyTargetStatus = sceneCtrl.myPlayerStatus;
         companionCtrl.aimode = CompanionCtrl.AIMode.AccompanyMode;
 
         // 여기서 이녀석의 status를 만들어서 넣어준다.
-        CharacterStatus charStatus = accompanyndCharactor.GetComponent<CharacterStatus>();
+        CharacterStatus charStatus = companionObject.GetComponent<CharacterStatus>();
         charStatus.CreateBonusParamArray();
         charStatus.SetBonusParameter(equip.wpn_info.bonus_params);
         charStatus.SetBonusParameter(equip.bda_info.bonus_params);
@@ -176,7 +176,7 @@ public class BattlePlayerSettings : MonoBehaviour {
         }
 
         // 액티브 스킬 세트 넣고
-        PlayerCtrl playerCtrl = accompanyndCharactor.GetComponent<PlayerCtrl>();
+        PlayerCtrl playerCtrl = companionObject.GetComponent<PlayerCtrl>();
 
         using (MemoryStream memoryStream = new MemoryStream()) {
             using (BinaryWriter binaryWriter = new BinaryWriter(memoryStream)) {
@@ -202,7 +202,7 @@ public class BattlePlayerSettings : MonoBehaviour {
         // The second argument is false for the companion, unlike the local player.
         charStatus.SetupPassiveSkill(equip.pskl, false);
 
-        StartCoroutine(SetParameter(accompanyndCharactor, charStatus));
+        StartCoroutine(SetParameter(companionObject, charStatus));
     }
 
 
