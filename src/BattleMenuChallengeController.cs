@@ -280,11 +280,11 @@ public class BattleMenuChallengeController : PageControllerBase<BattleMenuChalle
 				}
 
 				// Play the tween animation randomly
-				float randValuse = UnityEngine.Random.Range(0.0f, 1.0f);
+				float randValue = UnityEngine.Random.Range(0.0f, 1.0f);
 				var tweeners = uiSprite.GetComponents<UITweener>();
 				foreach (var t in tweeners)
 				{
-					t.tweenFactor = randValuse;
+					t.tweenFactor = randValue;
 					t.enabled = true;
 				}
 			}
