@@ -653,14 +653,14 @@ public class Arm : Photon.MonoBehaviour {
 
 
 		// 貫通フラグ
-		bool penetrationFrag = false;
+		bool penetrationFlag = false;
 
         CharacterStatus.Skill currentSkill = status.currentSkillExecuted;
         if (currentSkill != null)
         {
             SkillBase.SkillParam paramEx = skill.GetSkillParamEndKind (currentSkill.skillKind, currentSkill.levelIdx);
 
-            penetrationFrag = paramEx.penetration;
+            penetrationFlag = paramEx.penetration;
         }
 
 		// スタック数、角度計算部の切り出し
@@ -767,13 +767,13 @@ public class Arm : Photon.MonoBehaviour {
 						proj[i].skillFrag = false ;
 					}
 
-					proj[i].penetration = penetrationFrag ;
+					proj[i].penetration = penetrationFlag ;
 				}
                 else
                 {
 					proj[i].SetStatus(this.transform , status.projectileStub);
 
-					proj[i].penetration = penetrationFrag ;
+					proj[i].penetration = penetrationFlag ;
 				}
 
 			}
