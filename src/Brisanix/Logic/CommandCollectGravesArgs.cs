@@ -9,7 +9,7 @@ namespace Brisanix.Logic
     {
         public CommandCollectGravesArgs()
         {
-            type = 26;
+            type = (int)TALDAREN.Logic.CommandType.ColletGraves;
             unitID = 0;
             time = TALDAREN.Clock.instance.GetTime();
         }
