@@ -14,7 +14,7 @@ namespace Brisanix.Logic
     {
         public CommandForgingQuickFinishArgs(int unitID)
         {
-            type = 25;
+            type = (int)CommandType.ForgingQuickFinish;
             this.unitID = unitID;
             time = Clock.instance.GetTime();
         }
