@@ -16,7 +16,7 @@ namespace Brisanix.Logic
 
         public CommandForgingArgs(int unitID, int materialID)
         {
-            type = 24;
+            type = (int)CommandType.Forging;
             this.unitID = unitID;
             this.materialID = materialID;
             // The time is stored as uint because the request field is uint.
