@@ -15,7 +15,7 @@ namespace Brisanix.Logic
 
         public CommandMovesArgs(Unit[] units)
         {
-            type = 1;
+            type = (int)CommandType.Move;
             time = Clock.instance.GetTime();
             this.units = units;
         }
