@@ -3259,7 +3259,7 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
     public void CreateBattleUI(BattleUIType type, float destroyTime) {
 
         GameObject instancePrefab = null;
-        bool flag = true;
+        bool underRoot = true;
 
         if (uiRoot == null) {
             uiRoot = GameObject.Find("UI Root (2D)");
@@ -3273,34 +3273,34 @@ public partial class BattleSceneCtrl : Photon.MonoBehaviour
         switch (type) {
             case BattleUIType.START:
                 instancePrefab = gameStartPrefab;
-                flag = true;
+                underRoot = true;
                 break;
             case BattleUIType.CLEAR:
                 instancePrefab = gameClearPrefab;
-                flag = false;
+                underRoot = false;
                 break;
             case BattleUIType.BATTLECLEAR:
                 instancePrefab = battleClearPrefab;
-                flag = false;
+                underRoot = false;
                 break;
             case BattleUIType.LOSE:
 				BrisanixSoundManager.se.Play(Brisanix.SE.ID_242);
                 instancePrefab = gameLosePrefab;
-                flag = false;
+                underRoot = false;
                 break;
             case BattleUIType.WIN:
                 instancePrefab = gameWinPrefab;
-                flag = false;
+                underRoot = false;
                 break;
             case BattleUIType.TIMEUP:
 				BrisanixSoundManager.se.Play(Brisanix.SE.ID_242);
 				instancePrefab = gameTimeupPrefab;
-                flag = false;
+                underRoot = false;
                 break;
         }
 
         if (instancePrefab != null) {
-            if (flag) {
+            if (underRoot) {
                 Destroy(NGUITools.AddChild(uiRoot, instancePrefab), destroyTime);
             }
             else {
