@@ -1756,10 +1756,10 @@ public class BattleMenuManager : Photon.MonoBehaviour
 
 	void UpdateBossHPBackup()
 	{
-		int num = GameInfoBrisanix.instance.numberOfPlayerInStart;
-		if (Worker.WorkerMasterData.instance.balanceCoefficientMaster.ContainsKey(num))
+		int playerCount = GameInfoBrisanix.instance.numberOfPlayerInStart;
+		if (Worker.WorkerMasterData.instance.balanceCoefficientMaster.ContainsKey(playerCount))
 		{
-			var current = Worker.WorkerMasterData.instance.balanceCoefficientMaster[num];
+			var current = Worker.WorkerMasterData.instance.balanceCoefficientMaster[playerCount];
 			BalanceCoefficientMaster rateOfId;
 			int id = GameInfoBrisanix.instance.GetBalanceID();
 			if (Worker.WorkerMasterData.instance.balanceCoefficientMaster.ContainsKey(id))
