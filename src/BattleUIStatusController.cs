@@ -27,15 +27,15 @@ public class BattleUIStatusController : MonoBehaviour {
 
     void CheckConditions()
     {
-        GameObject c = BattleSceneCtrl.instance.myPlayer;
+        GameObject player = BattleSceneCtrl.instance.myPlayer;
         // With no player, the list keeps its last state and the icons still refresh from it.
-        if (c == null)
+        if (player == null)
             return;
 
-        if (targetPlayer != c)
+        if (targetPlayer != player)
         {
-            targetPlayer = c;
-            targetStatus = c.GetComponent<CharacterStatus>();
+            targetPlayer = player;
+            targetStatus = player.GetComponent<CharacterStatus>();
         }
 
         //状態が発生しているかチェック。発生時刻を記録する。
