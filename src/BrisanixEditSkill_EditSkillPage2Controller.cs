@@ -797,9 +797,8 @@ public class BrisanixEditSkill_EditSkillPage2Controller : PageControllerBase<Bri
                 {
                     child.SetActive(true);
                     var info = skills[i];
-                    var go = child;
-                    InitSkillItem(go, info, false, equipped);
-                    skillObjList[info.id.ToString()] = go;
+                    InitSkillItem(child, info, false, equipped);
+                    skillObjList[info.id.ToString()] = child;
                 }
                 else
                 {
