@@ -1141,10 +1141,10 @@ public class ActorCtrl : Photon.MonoBehaviour
     [PunRPC]
     public void AddConditionTime(int conditionBit, float time)
     {
-        int Toggle = 1;//0000 0001
+        int mask = 1;//0000 0001
         for (int i = 0; i < CommonDefine.ConditionNum; ++i)
         {
-            if ((Toggle & conditionBit) != 0 && status.CheckCondition((CommonDefine.Condition)i) == true)
+            if ((mask & conditionBit) != 0 && status.CheckCondition((CommonDefine.Condition)i) == true)
             {
                 if (i == (int)CommonDefine.Condition.Animation || i == (int)CommonDefine.Condition.Change)
                 {
@@ -1156,23 +1156,23 @@ public class ActorCtrl : Photon.MonoBehaviour
                 }
             }
 
-            Toggle <<= 1;
+            mask <<= 1;
         }
     }
 
     [PunRPC]
     public void CancelCondition(int conditionBit)
     {
-        int Toggle = 1;//0000 0001
+        int mask = 1;//0000 0001
         int cancelID = -1;
         for (int i = 0; i < CommonDefine.ConditionNum; ++i)
         {
-            if ((Toggle & conditionBit) != 0 && status.CheckCondition((CommonDefine.Condition)i) == true)
+            if ((mask & conditionBit) != 0 && status.CheckCondition((CommonDefine.Condition)i) == true)
             {
                 status.CancelCondition((CommonDefine.Condition)i);
                 cancelID = i;
             }
-            Toggle <<= 1;
+            mask <<= 1;
         }
         if (cancelID != -1 && cancelID <= (int)CommonDefine.Condition.InfectionTiny)
         {
