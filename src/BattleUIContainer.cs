@@ -699,20 +699,20 @@ public class BattleUIContainer : BattleUIInterface {
 			// raidUISwitch.
 			var raidUi = TALDAREN.Utility.FindComponentAll<Transform>(gameObject, "BattleRaidUI");
 			var raidUiReplay = TALDAREN.Utility.FindComponentAll<Transform>(gameObject, "RaidContainer");
-			GameObject RaidContainer = null;
+			GameObject activeRaidContainer = null;
 
 			if (GameInfoBrisanix.instance.IsReplay()) {
 				raidUISwitch = raidUiReplay;
-				RaidContainer = raidUiReplay.gameObject;
+				activeRaidContainer = raidUiReplay.gameObject;
 			} else {
 				raidUISwitch = raidUi;
-				RaidContainer = raidContainer;
+				activeRaidContainer = raidContainer;
 			}
 
-			raidBossNameLabel = TALDAREN.Utility.FindComponentAll<UILabel>(RaidContainer, "RaidBossNameLabel");
-			raidBossHPLabel = TALDAREN.Utility.FindComponentAll<UILabel>(RaidContainer, "DestroyRateLabel");
+			raidBossNameLabel = TALDAREN.Utility.FindComponentAll<UILabel>(activeRaidContainer, "RaidBossNameLabel");
+			raidBossHPLabel = TALDAREN.Utility.FindComponentAll<UILabel>(activeRaidContainer, "DestroyRateLabel");
 			raidHPSlider = raidUISwitch.GetComponentInChildren<UISlider>();
-			raidBossIcon = TALDAREN.Utility.FindComponentAll<NGUIStatusIcon>(RaidContainer,"RaidBossStatusSprite");
+			raidBossIcon = TALDAREN.Utility.FindComponentAll<NGUIStatusIcon>(activeRaidContainer,"RaidBossStatusSprite");
 		} else {
 			raidUISwitch = null;
 			raidBossNameLabel = null;
