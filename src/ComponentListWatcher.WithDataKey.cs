@@ -89,8 +89,8 @@ where TCompare : System.IComparable<TCompare>
     {
         // Rebuilt from scratch each time; duplicate compare values collapse into one entry.
         compareList.Clear();
-        var mooTargets = getTargets();
-        foreach (var target in mooTargets)
+        var targets = getTargets();
+        foreach (var target in targets)
         {
             TCompare compareValue;
             if (compareMethod(target, out compareValue))
