@@ -257,18 +257,18 @@ public class BrisanixForge_ForgingMaterialPage : PageControllerBase<BrisanixForg
 				var button = AddEmptyIcon (view . compForgingPicBookScrollViewGrid);
 				if (button != null)
 				{
-					var fvlb = button . gameObject . ReplaceComponent <UIButton, ForgeEquipButton> (button);
+					var equipButton = button . gameObject . ReplaceComponent <UIButton, ForgeEquipButton> (button);
 					// gridSortID fixes the slot order for PicBookUIGrid, which sorts children by
 					// this id instead of by name.
-					fvlb . gridSortID = i;
-					fvlb . SetupEmpty ();
-					fvlb . useGrayMode = true;
+					equipButton . gridSortID = i;
+					equipButton . SetupEmpty ();
+					equipButton . useGrayMode = true;
 
 					// Destroy裏処理で順序がくるうのでここで破棄
-					var listOpt = fvlb . gameObject . GetComponent <ScrollViewListOpt> ();
+					var listOpt = equipButton . gameObject . GetComponent <ScrollViewListOpt> ();
 					UnityEngine.Object . Destroy (listOpt);
 
-					acquiredListButtons . Add (fvlb);
+					acquiredListButtons . Add (equipButton);
 				}
 			}
 			BrisanixGameSystemManager . instance . StopLoadSpinner ();
