@@ -312,9 +312,9 @@ public class BrisanixForge_ForgingMaterialPage : PageControllerBase<BrisanixForg
 		List<BrisanixForge_ForgingMaterialButton> retList = new List<BrisanixForge_ForgingMaterialButton> (materialList . Count);
 		foreach (ForgingMaterialDesc desc in materialList)
 		{
-			var smb = BrisanixForge_ForgingMaterialButton . Create (desc, compGrid . gameObject);
-			smb . gameObject . name = desc . material_id . ToString ();
-			retList . Add (smb);	// リストで保持
+			var materialButton = BrisanixForge_ForgingMaterialButton . Create (desc, compGrid . gameObject);
+			materialButton . gameObject . name = desc . material_id . ToString ();
+			retList . Add (materialButton);	// リストで保持
 		}
 		return retList;
 	}
