@@ -771,15 +771,15 @@ public partial class BrisanixForge_EnhancePage : PageControllerBase<BrisanixForg
         isAnimationStarted = true;
 
         // ピクシー、武器をロード
-        var fobPixie = AssetsManager.instance.LoadResourceFromCache<GameObject>("Monsters/Mst_pxi");
+        var pixiePrefab = AssetsManager.instance.LoadResourceFromCache<GameObject>("Monsters/Mst_pxi");
         // If the pixie asset is missing, no animation starts but isAnimationStarted stays true, so
         // finish and skip still work.
-        if(fobPixie == null) {
+        if(pixiePrefab == null) {
             return;
         }
 
         // right pixie
-        var pixie0 = Instantiate(fobPixie) as GameObject;
+        var pixie0 = Instantiate(pixiePrefab) as GameObject;
 
         if(pixie0 == null) {
             return;
@@ -809,7 +809,7 @@ public partial class BrisanixForge_EnhancePage : PageControllerBase<BrisanixForg
 
 
         // left pixie
-        var pixie1 = Instantiate(fobPixie) as GameObject;
+        var pixie1 = Instantiate(pixiePrefab) as GameObject;
         if(pixie1 == null) {
             return;
         }
