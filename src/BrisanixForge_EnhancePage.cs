@@ -994,10 +994,10 @@ public partial class BrisanixForge_EnhancePage : PageControllerBase<BrisanixForg
                 btn.normalSprite = string.Empty;
                 return btn;
             }
-            UIAtlas foundAtlat = TALDAREN.SingletonMonoBehaviour<BrisanixForge_EnhancePage>.instance.atlasCache.Search(this.equipment.master.atlas_name);
-            UISpriteData fountSprite = foundAtlat.GetSprite(this.equipment.master.sprite_name);
-            if (fountSprite != null) {
-                sprite.atlas = foundAtlat;
+            UIAtlas foundAtlas = TALDAREN.SingletonMonoBehaviour<BrisanixForge_EnhancePage>.instance.atlasCache.Search(this.equipment.master.atlas_name);
+            UISpriteData foundSprite = foundAtlas.GetSprite(this.equipment.master.sprite_name);
+            if (foundSprite != null) {
+                sprite.atlas = foundAtlas;
                 if(btn != null){
                     btn.normalSprite = this.equipment.master.sprite_name;
                     containAtlas = true;
@@ -1482,8 +1482,8 @@ public partial class BrisanixForge_EnhancePage : PageControllerBase<BrisanixForg
         private bool MakeEquipmentInfoSprite(GameObject rootSpriteObject, string atlasName, string spriteName, bool isEquipped, bool is_favorite, BrisanixEquipmentCategoryType categoryType, int attr) {
             var compSprite = rootSpriteObject.GetComponent<UISprite>();
             if (compSprite != null) {
-                UIAtlas foundAtlat = BrisanixForge_EnhancePage.instance.atlasCache.Search(atlasName);
-                compSprite.atlas = foundAtlat;
+                UIAtlas foundAtlas = BrisanixForge_EnhancePage.instance.atlasCache.Search(atlasName);
+                compSprite.atlas = foundAtlas;
                 compSprite.spriteName = spriteName;
 
                 // 比較装備バッジオブジェクトの全アクティブを切る
