@@ -1634,13 +1634,13 @@ public partial class BrisanixForge_EnhancePage : PageControllerBase<BrisanixForg
                     }
                 }
 
-                var ebs = equipment.bonusParam;
+                var bonusParams = equipment.bonusParam;
                 for (int i = 0; i < equipInfoEquipBonusParams.Count; i++) {
-                    var exitEbs = (ebs != null && i < ebs.Length);
-                    if (exitEbs) {
+                    var hasBonusParam = (bonusParams != null && i < bonusParams.Length);
+                    if (hasBonusParam) {
                         equipInfoEquipBonusParams[i].Enable(
-                            BrisanixBonusParameterManager.instance.GetLocalizeName(ebs[i].type),
-                            BrisanixBonusParameterManager.instance.GetValueText(ebs[i])
+                            BrisanixBonusParameterManager.instance.GetLocalizeName(bonusParams[i].type),
+                            BrisanixBonusParameterManager.instance.GetValueText(bonusParams[i])
                         );
                     } else {
                         equipInfoEquipBonusParams[i].Disable();
