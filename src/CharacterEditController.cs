@@ -541,7 +541,7 @@ public class CharacterEditController : PageControllerBase<CharacterEditControlle
     private IEnumerator UserCreate(string name, int selectGender,
         int selectFaceType, int selectFaceColorType, int selectHairType, int selectHairColorType)
     {
-        BrisanixGameLoad ogl = FindObjectOfType(typeof(BrisanixGameLoad)) as BrisanixGameLoad;
+        BrisanixGameLoad gameLoad = FindObjectOfType(typeof(BrisanixGameLoad)) as BrisanixGameLoad;
 
         // Gender is read back from PlayerPrefs, so a stored value outside the enum's count falls
         // back to Male; the check uses the count of names, so it assumes gender values run
@@ -602,7 +602,7 @@ public class CharacterEditController : PageControllerBase<CharacterEditControlle
         EquipmentDescMaster equipDesc = null;
         WorkerMasterData.instance.equipmentMaster.TryGetValue(weaponMasterId, out equipDesc);
         yield return StartCoroutine(
-            ogl.UserAuthentication(
+            gameLoad.UserAuthentication(
             name, selectGender, selectFaceType, selectFaceColorType, selectHairType, selectHairColorType,
             (BrisanixJobType)(equipDesc != null ? equipDesc.job_type : 2),
             deckInfo.gesture_id,
