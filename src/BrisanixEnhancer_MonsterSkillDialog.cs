@@ -242,14 +242,14 @@ public class BrisanixEnhancer_MonsterSkillDialog : DialogBase
 		SkillBase.SkillParam nextSkillParam = baseSkill.GetSkillParam(skillID, nextLv);
 		
 		//スキルのタイプ、攻撃補正等を取得
-		ActiveSkillMaster skiilType = Worker.WorkerMasterData.instance.GetActiveSkill(skillID,lv);
+		ActiveSkillMaster activeSkill = Worker.WorkerMasterData.instance.GetActiveSkill(skillID,lv);
 		// If either level lacks a parameter row, nothing is written and the labels keep their
 		// prefab content.
-		if( skillParam == null || nextSkillParam == null || skiilType == null )
+		if( skillParam == null || nextSkillParam == null || activeSkill == null )
 			return;
 		
 		// スキルのタイプの設定
-		SetType(skiilType.skill_type_info,skillIndex,ref labelIndex);
+		SetType(activeSkill.skill_type_info,skillIndex,ref labelIndex);
 		
 		// 攻撃補正の設定
 		SetDamageBoost(skillParam, nextSkillParam, skillIndex,ref labelIndex);
@@ -258,10 +258,10 @@ public class BrisanixEnhancer_MonsterSkillDialog : DialogBase
 		SetTime(skillParam, nextSkillParam, skillIndex,  ref labelIndex);
 		
 		//射程の設定
-		SetDistance(skiilType.skill_distance_info,skillIndex, ref labelIndex);
+		SetDistance(activeSkill.skill_distance_info,skillIndex, ref labelIndex);
 		
 		//範囲の設定
-		SetRange(skiilType.skill_range_info,skillIndex, ref labelIndex);
+		SetRange(activeSkill.skill_range_info,skillIndex, ref labelIndex);
 
 		//余白の設定
 		SetAir(skillIndex,ref labelIndex);
@@ -292,12 +292,12 @@ public class BrisanixEnhancer_MonsterSkillDialog : DialogBase
 		SkillBase.SkillParam skillParam = baseSkill.GetSkillParam(skillID, lv);
 		
 		//スキルのタイプ、攻撃補正等を取得
-		ActiveSkillMaster skiilType = Worker.WorkerMasterData.instance.GetActiveSkill(skillID,lv);
-		if(skillParam == null || skiilType == null)
+		ActiveSkillMaster activeSkill = Worker.WorkerMasterData.instance.GetActiveSkill(skillID,lv);
+		if(skillParam == null || activeSkill == null)
 			return;
 		
 		// スキルのタイプの設定
-		SetType(skiilType.skill_type_info,skillIndex,ref labelIndex);
+		SetType(activeSkill.skill_type_info,skillIndex,ref labelIndex);
 		
 		// 攻撃補正の設定
 		SetDamageBoost(skillParam, skillIndex,ref labelIndex);
@@ -306,10 +306,10 @@ public class BrisanixEnhancer_MonsterSkillDialog : DialogBase
 		SetTime(skillParam, skillIndex,  ref labelIndex);
 		
 		//射程の設定
-		SetDistance(skiilType.skill_distance_info,skillIndex, ref labelIndex);
+		SetDistance(activeSkill.skill_distance_info,skillIndex, ref labelIndex);
 		
 		//範囲の設定
-		SetRange(skiilType.skill_range_info,skillIndex, ref labelIndex);
+		SetRange(activeSkill.skill_range_info,skillIndex, ref labelIndex);
 
 		//余白の設定
 		SetAir(skillIndex,ref labelIndex);
