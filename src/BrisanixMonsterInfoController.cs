@@ -242,12 +242,12 @@ public class BrisanixMonsterInfoController : PageControllerBase<BrisanixMonsterI
 			break;
 		}
 		TALDAREN.NGUIBridge.ChangeSprite (creationContainer, "ElementSprite", "badge_" + element);
-		bool legent = false;
+		bool isLegend = false;
 		// The legend icon stays hidden when the monster ID is not in the master data.
 		if (Worker.WorkerMasterData.instance.monsterMaster.ContainsKey (nowlevelinfo.monsterID)) {
-			legent = Worker.WorkerMasterData.instance.monsterMaster [nowlevelinfo.monsterID].legend;
+			isLegend = Worker.WorkerMasterData.instance.monsterMaster [nowlevelinfo.monsterID].legend;
 		}
-		TALDAREN.NGUIBridge.ChangeActive (creationContainer, "LIconSprite", legent);
+		TALDAREN.NGUIBridge.ChangeActive (creationContainer, "LIconSprite", isLegend);
 		text = TALDAREN.LocalizeManager.Get ("Defenses_Enhancer_001_041");
 		TALDAREN.NGUIBridge.ChangeLabelInChildren (creationContainer, "SummonLabel", text);
 		text = TALDAREN.LocalizeManager.Get ("Defenses_Enhancer_001_042", TALDAREN.Clock.instance.ConvertShieldFormatText (nowlevelinfo.refiningTime));
