@@ -10,7 +10,7 @@ using TALDAREN.Logic;
 /// </summary>
 public class BrisanixMessageContainerPresentHeader : BrisanixMessageContainerSectionLeaderHeader
 {
-    private List<BrisanixMessageContainerItem> omcItems = new List<BrisanixMessageContainerItem>();
+    private List<BrisanixMessageContainerItem> messageItems = new List<BrisanixMessageContainerItem>();
 
     public BrisanixMessageContainerPresentHeader()
     {
@@ -19,15 +19,15 @@ public class BrisanixMessageContainerPresentHeader : BrisanixMessageContainerSec
     public override void AddItem(MessagesList.Header header)
     {
         // A row is added to the grid even for a null header, but only non-null headers get set up
-        // and tracked in omcItems.
+        // and tracked in messageItems.
         var gameObject = this.CommonAddItem();
         if (header != null)
         {
             // The cast assumes every header handed to this tab is a PresentHeader; any other type
             // throws here.
             gameObject.SendMessage("Setup", (MessagesList.PresentHeader)header);
-            BrisanixMessageContainerItem omcItem = gameObject.GetComponent<BrisanixMessageContainerItem>();
-            this.omcItems.Add(omcItem);
+            BrisanixMessageContainerItem messageItem = gameObject.GetComponent<BrisanixMessageContainerItem>();
+            this.messageItems.Add(messageItem);
         }
         // Started by name so it runs the base class's private UpdateScrollBar coroutine.
         StartCoroutine("UpdateScrollBar");
@@ -37,7 +37,7 @@ public class BrisanixMessageContainerPresentHeader : BrisanixMessageContainerSec
     {
         // Clear the tracked components before the base destroys their GameObjects so no destroyed
         // rows stay referenced.
-        this.omcItems.Clear();
+        this.messageItems.Clear();
         base.ClearItems();
     }
 
@@ -80,12 +80,12 @@ public class BrisanixMessageContainerPresentHeader : BrisanixMessageContainerSec
         int i = 0;
         // Every row with a matching id is updated, not just the first, in case the same id is
         // listed twice.
-        for (int c = this.omcItems.Count; i < c; i++) {
-            BrisanixMessageContainerItem omcItem = this.omcItems[i];
-            if (ph.id == omcItem.id) {
+        for (int c = this.messageItems.Count; i < c; i++) {
+            BrisanixMessageContainerItem messageItem = this.messageItems[i];
+            if (ph.id == messageItem.id) {
                 // Index 1 of newMark is the marker hidden for a read gift; the array must hold at
                 // least two entries.
-                omcItem.newMark[1].SetActive(false);
+                messageItem.newMark[1].SetActive(false);
             }
         }
 
