@@ -109,9 +109,9 @@ public class BrisanixReplayLog_Manager: MonoBehaviour {
 		bool needUpdateNotify = false;
 		bool isFailed = false;
 		BrisanixGameSystemManager.instance.StartLoadSpinner ();
-		GameServer.Protocol.ReplaysList.Request requet = new GameServer.Protocol.ReplaysList.Request ();
+		GameServer.Protocol.ReplaysList.Request request = new GameServer.Protocol.ReplaysList.Request ();
 		// The callback may run after several frames; the loop below waits on isDone.
-		BrisanixServiceManager.service.gsConnection.ReplaysList (requet, (response, err) => {
+		BrisanixServiceManager.service.gsConnection.ReplaysList (request, (response, err) => {
 			if(response == null){
 				isFailed = true;
 				isDone = true;
