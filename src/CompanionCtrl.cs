@@ -1119,9 +1119,9 @@ public class CompanionCtrl : MonoBehaviour, ActorCtrl.PlayerInput
             var col = go.AddComponent<ColliderCheck>();
             col.triggerArea = triggerArea;
 
-            var aa = go.GetComponent<AttackArea>();
-            if( aa != null ) {
-                Destroy(aa) ;
+            var attackArea = go.GetComponent<AttackArea>();
+            if( attackArea != null ) {
+                Destroy(attackArea) ;
             }
             var coll = go.GetComponent<Collider>();
             ret.Add(coll);
