@@ -1032,8 +1032,7 @@ public class CompanionCtrl : MonoBehaviour, ActorCtrl.PlayerInput
 
         //仮想スティックの入力を3Dに変換する
         var viewRotation = PadInputController.instance.camRotate;
-        var AnalogDir = viewRotation * inputDir;
-		return AnalogDir;
+		return viewRotation * inputDir;
 	}
 
     /// <summary>
