@@ -776,7 +776,7 @@ public class CompanionCtrl : MonoBehaviour, ActorCtrl.PlayerInput
     float CalcTargetScore(ActorCtrl actor) {
         var status = actor.status;
         if (status == null) return 0;
-        if (status.died || (int)status._np_HP <= 0) {
+        if (status.died || status._np_HP <= 0) {
             return 0;
         }
         var ha = actor.GetComponentInChildren<HitArea>();
@@ -797,7 +797,7 @@ public class CompanionCtrl : MonoBehaviour, ActorCtrl.PlayerInput
         }
         if (status.isType == CommonDefine.UnitType.Enemy) {
             const int limit = 1000;
-            var hp = Math.Min(limit, (int)status._np_HP);
+            var hp = Math.Min(limit, status._np_HP);
             // Enemies gain up to double weight as HP falls below 1000. HP 250 gives 1 + 750/1000 =
             // 1.75; HP of 1000 or more gives 1.
             var up = 1 + (limit - hp) / (float)limit;
@@ -1080,7 +1080,7 @@ public class CompanionCtrl : MonoBehaviour, ActorCtrl.PlayerInput
     /// スキルクリップを取得する
     /// </summary>
     AnimationClip GetSkillClip(int slotNo) {
-        return (skillParam[slotNo] != null) ? mClipChanger.skills[(int)skillParam[slotNo].skillClipNo]: null;
+        return (skillParam[slotNo] != null) ? mClipChanger.skills[skillParam[slotNo].skillClipNo]: null;
     }
 
     /// <summary>
