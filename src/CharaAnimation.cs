@@ -204,7 +204,7 @@ public class CharaAnimation : Photon.MonoBehaviour {
       }
     }
 
-    animator.SetInteger("HP", (int)status._np_HP);
+    animator.SetInteger("HP", status._np_HP);
 
     // A nonzero appealNumber requests an appeal; isAppealFinished is cleared only after the
     // request goes back to 0.
