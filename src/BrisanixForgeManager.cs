@@ -216,7 +216,7 @@ public class BrisanixForgeManager : SingletonMonoBehaviour<BrisanixForgeManager>
 				if( isCapacityOver == false ) {
 					// The server-side count replaces the local value directly, so it is not capped
 					// at MaterialCapacity here.
-					SingletonMonoBehaviour<BrisanixForgeManager>.instance.materials [response.material_id].SetNum ((int)response.after_material_num);
+					SingletonMonoBehaviour<BrisanixForgeManager>.instance.materials [response.material_id].SetNum (response.after_material_num);
 				}
 
 				LogicPlayerData logicPlayerData = LogicDataBase.instance.GetPlayerData ();
