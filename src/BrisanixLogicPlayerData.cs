@@ -607,7 +607,7 @@ public class BrisanixLogicPlayerData : LogicPlayerData
         {
             // nextExp is 0 at max level.
             if (!isMaxLv)
-                return (int)nextLevelInfo.need_exp;
+                return nextLevelInfo.need_exp;
             else
                 return 0;
         }
