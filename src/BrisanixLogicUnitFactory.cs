@@ -203,7 +203,7 @@ public class BrisanixLogicUnitFactory{
     newLogic.RefreshStatus();
 
     // 床単位の位置からセル単位の位置に変換し、ロジックへ設定
-    GridVector2 logic_pos = FloorGridUtil.RelativeGrid2LogicGrid(u.user_floor_id, (int)u.x, (int)u.z);
+    GridVector2 logic_pos = FloorGridUtil.RelativeGrid2LogicGrid(u.user_floor_id, u.x, u.z);
     newLogic.SetPosition(logic_pos.x, logic_pos.z);
 
     return newLogic;
