@@ -144,7 +144,7 @@ public class BrisanixShopManager : SingletonMonoBehaviour<BrisanixShopManager>
     {
         foreach (GameServer.Protocol.PlayersStatus.Shield.Info info in shieldState.shop_infos)
         {
-            var item = ShopDataHelper.FindItem((int)info.shop_id);
+            var item = ShopDataHelper.FindItem(info.shop_id);
             if (item != null)
             {
                 item.shieldRepurchaseTime = info.purchasable_at;
@@ -1869,7 +1869,7 @@ public class BrisanixShopManager : SingletonMonoBehaviour<BrisanixShopManager>
         {
             // The items are looked up with the second FindItem argument set to true. Each shared
             // ShopItemInfo gets the slot's data assigned, so the last lineup overwrites it.
-            pixieShopItemInfoAry[i] = ShopDataHelper.FindItem( (int)pixieShopItemInfoList[i].shop_id, true );
+            pixieShopItemInfoAry[i] = ShopDataHelper.FindItem( pixieShopItemInfoList[i].shop_id, true );
             pixieShopItemInfoAry[i].pixieDesc = pixieShopItemInfoList[i];
         }
 
