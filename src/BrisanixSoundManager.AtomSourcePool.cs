@@ -349,8 +349,7 @@ public partial class BrisanixSoundManager {
 
 		public override bool IsPaused(int handle)
 		{
-			bool ret = atomSourcePool.IsPaused(handle);
-			return ret;
+			return atomSourcePool.IsPaused(handle);
 		}
 
 		#endregion
@@ -646,15 +645,13 @@ public partial class BrisanixSoundManager {
 		public bool	IsPlayingCueID(int cueID)
 		{
 			int? nVoiceNo = FindCue(cueID);
-			bool ret = nVoiceNo == null ? false : aSoundSource[nVoiceNo.Value].isPlaying;
-			return ret;
+			return nVoiceNo == null ? false : aSoundSource[nVoiceNo.Value].isPlaying;
 		}
 
 		public int	GetHandle(int cueID)
 		{
 			int? nVoiceNo = FindCue(cueID);
-			int ret =( nVoiceNo == null) ? 0 : aSoundSource[nVoiceNo.Value].handle;
-			return ret;
+			return ( nVoiceNo == null) ? 0 : aSoundSource[nVoiceNo.Value].handle;
 		}
 
 		public bool IsPlaying( int handle )
