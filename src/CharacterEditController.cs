@@ -271,8 +271,7 @@ public class CharacterEditController : PageControllerBase<CharacterEditControlle
         else
             target = GameObject.Find(src.name);
 
-        T ret = target.GetComponent<T>();
-        return ret;
+        return target.GetComponent<T>();
     }
 
     public void GenderSelect(CommonDefine.Gender gen)
