@@ -338,8 +338,7 @@ public partial class BrisanixSoundManager : TaldarenSoundManagerBase<BrisanixSou
 	}
 	string	Cvf( string param )
 	{
-		var   seed = param;
-		return seed;
+		return param;
 	}
 
 	private static byte[][]		fileType = null;
