@@ -319,7 +319,7 @@ public partial class BrisanixSoundManager : TaldarenSoundManagerBase<BrisanixSou
 	{
 		bool err = false;
 
-		var path = Path.Combine( Application.persistentDataPath, Cvf(name) );
+		var path = Path.Combine( Application.persistentDataPath, ConvertFileName(name) );
 
 		try {
 			// Any write failure is swallowed and shows up only as a false return.
@@ -333,10 +333,10 @@ public partial class BrisanixSoundManager : TaldarenSoundManagerBase<BrisanixSou
 	}
 	bool	ExistsFile( string fileName )
 	{
-		var path = Path.Combine( Application.persistentDataPath, Cvf(fileName) );
+		var path = Path.Combine( Application.persistentDataPath, ConvertFileName(fileName) );
 		return File.Exists(path);
 	}
-	string	Cvf( string param )
+	string	ConvertFileName( string param )
 	{
 		return param;
 	}
