@@ -257,27 +257,24 @@ public class BrisanixLogicMonsterInfo
             {
                 case 1008:
                     {
-                        string item3 = text;
                         System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
                         arrayList.Add(effectValue);
                         arrayList.Add(effectValue * 100f);
-                        return TALDAREN.LocalizeManager.Get(item3, arrayList);
+                        return TALDAREN.LocalizeManager.Get(text, arrayList);
                     }
                 case 1005:
                     {
-                        string item2 = text;
                         System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
                         arrayList.Add(Worker.WorkerMasterData.instance.constants.minotaur_passive_skill_invoke_remain_hp_percent * 100f);
                         arrayList.Add(effectValue * 100f);
-                        return TALDAREN.LocalizeManager.Get(item2, arrayList);
+                        return TALDAREN.LocalizeManager.Get(text, arrayList);
                     }
                 default:
                     {
-                        string item = text;
                         System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
                         arrayList.Add(effectValue * 100f);
                         arrayList.Add(effectValue * 100f);
-                        return TALDAREN.LocalizeManager.Get(item, arrayList);
+                        return TALDAREN.LocalizeManager.Get(text, arrayList);
                     }
             }
         }
@@ -292,27 +289,24 @@ public class BrisanixLogicMonsterInfo
             {
                 case 1008:
                     {
-                        string item3 = text;
                         System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
                         arrayList.Add(effectValue);
                         arrayList.Add(effectValue * 100f);
-                        return TALDAREN.LocalizeManager.Get(item3, arrayList);
+                        return TALDAREN.LocalizeManager.Get(text, arrayList);
                     }
                 case 1005:
                     {
-                        string item2 = text;
                         System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
                         arrayList.Add(Worker.WorkerMasterData.instance.constants.minotaur_passive_skill_invoke_remain_hp_percent * 100f);
                         arrayList.Add(effectValue * 100f);
-                        return TALDAREN.LocalizeManager.Get(item2, arrayList);
+                        return TALDAREN.LocalizeManager.Get(text, arrayList);
                     }
                 default:
                     {
-                        string item = text;
                         System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
                         arrayList.Add(effectValue * 100f);
                         arrayList.Add(effectValue * 100f);
-                        return TALDAREN.LocalizeManager.Get(item, arrayList);
+                        return TALDAREN.LocalizeManager.Get(text, arrayList);
                     }
             }
         }
