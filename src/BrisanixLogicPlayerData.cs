@@ -840,18 +840,18 @@ public class BrisanixLogicPlayerData : LogicPlayerData
         {
             get
             {
-                var time_sec = base_count;
+                var baseCount = base_count;
                 var repair_num = 0;
                 // Regeneration only runs while the stored count is below base_count, and a
                 // calculated_at of zero turns it off. The count regained is capped at the
                 // shortfall, so it can reach base_count but never pass it through time alone.
                 // Example: num 2, base 5, interval 300, 1000 seconds since calculated_at gives
                 // min(3, 3) = 3, so the result is 5.
-                if (_param.num < time_sec && _param.calculated_at != 0) {
+                if (_param.num < baseCount && _param.calculated_at != 0) {
                     // The elapsed seconds are divided by interval_sec as whole numbers, so a
                     // partly finished interval adds nothing. An interval_sec of zero would raise a
                     // divide-by-zero exception here.
-                    repair_num = Mathf.Min((int)(time_sec - _param.num), (int)(Clock.instance.GetTime() - (long)_param.calculated_at) / (int)interval_sec);
+                    repair_num = Mathf.Min((int)(baseCount - _param.num), (int)(Clock.instance.GetTime() - (long)_param.calculated_at) / (int)interval_sec);
                 }
                 return _param.num + (uint)repair_num;
             }
