@@ -205,8 +205,7 @@ public partial class BrisanixForge_EnhancePage : PageControllerBase<BrisanixForg
 
         // ソート用要素の保持を防ぐ為にオブジェクト丸ごと破棄する
         foreach (var button in cacheButtons.Values) {
-            var prefab = button;
-            Destroy(prefab.transform.parent.gameObject);
+            Destroy(button.transform.parent.gameObject);
         }
         cacheButtons.Clear();
 
