@@ -100,7 +100,7 @@ public class BrisanixForge_ForgingGetEquipmentPage : PageControllerBase< Brisani
             case BrisanixEquipmentLargeCategory.Armor :
             	// Armor type 4 shows three rows including evasion, while other armor shows only
             	// defense and attribute, leaving row 3 empty.
-            	if( equipmentDesc.armor_type == 4 )
+            	if( equipmentDesc.armor_type == (int)BrisanixEquipmentArmorCategory.Shield )
             	{
 	                compStatusLabel_M1.text = LocalizeManager.Get( "Forging_005_013" );
 	                compStatusLabel_M2.text = LocalizeManager.Get( "Forging_005_015" );
