@@ -239,7 +239,7 @@ public class BrisanixShop_ItemButtonBase : MonoBehaviour {
 
         // This one building id gets the pixie-bench treatment: its level takes the place of built
         // count and cap, and its cost comes from the bench.
-        bool isPixie = (master.building_id == 102001);
+        bool isPixie = (master.building_id == (int)BrisanixUnitTypes.PixiesBench);
         Utility.FindChild(gameObject, "_BuildingContainer").gameObject.SetActive(true);
 
         // 情報行表示
