@@ -94,7 +94,7 @@ public class BrisanixSpellManager : TALDAREN.Singleton<BrisanixSpellManager>
         List<LogicUnit> units = LogicDataBase.instance.GetAllUnit();
         // Only a unit of type 301001 with level above 0 counts as present; a level 0 unit is
         // ignored.
-        LogicUnit foundUnit = units.Find((LogicUnit unit) => { return unit.unitType == 301001 && unit.level > 0; });
+        LogicUnit foundUnit = units.Find((LogicUnit unit) => { return unit.unitType == (int)BrisanixUnitTypes.MagicLab && unit.level > 0; });
         if (foundUnit != null)
         {
             return true;
