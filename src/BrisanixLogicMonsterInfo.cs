@@ -361,7 +361,7 @@ public class BrisanixLogicMonsterInfo
             return false;
         }
         // Only enemy category 1 can be created by type, and building level is not checked here.
-        if (master.enemy_category != 1)
+        if (master.enemy_category != (uint)CommonDefine.EnemyCategory.Enemy)
         {
             return false;
         }
