@@ -56,9 +56,9 @@ public class CollectEffect : MonoBehaviour
 		// Resource types other than 1, 2 or 3 play nothing.
 		switch (resourceType)
 		{
-		case 3: effPref = manaCollectEffectPrefab; break;	// マナ
-		case 2: effPref = goldCollectEffectPrefab; break;	// ゴールド
-		case 1: effPref = gemCollectEffectPrefab; break;	// ジェム
+		case (int)ResourceType.Mana: effPref = manaCollectEffectPrefab; break;	// マナ
+		case (int)ResourceType.Gold: effPref = goldCollectEffectPrefab; break;	// ゴールド
+		case (int)ResourceType.Gem: effPref = gemCollectEffectPrefab; break;	// ジェム
 		}
 		if(effPref != null)
 		{
