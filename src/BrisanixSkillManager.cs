@@ -167,7 +167,7 @@ public class BrisanixSkillManager : TALDAREN.Singleton<BrisanixSkillManager>
     private static Comparison<SkillMaster> cp_funcA1 = new Comparison<SkillMaster>((a, b) => a.skill_seq_id - b.skill_seq_id);
     public SkillMaster[] GetClassSkillList(int jobType)
     {
-        Predicate<SkillMaster> cp_funcA2 = new Predicate<SkillMaster>((masterInfo) =>
+        Predicate<SkillMaster> isClassSkill = new Predicate<SkillMaster>((masterInfo) =>
         {
             // Keeps skills of the class whose required job level is at or below the current class
             // level.
@@ -180,7 +180,7 @@ public class BrisanixSkillManager : TALDAREN.Singleton<BrisanixSkillManager>
                 return false;
             }
         });
-        SkillMaster[] result = Array.FindAll<SkillMaster>(this.cachedAllSkillInfo, cp_funcA2);
+        SkillMaster[] result = Array.FindAll<SkillMaster>(this.cachedAllSkillInfo, isClassSkill);
         Array.Sort<SkillMaster>(result, BrisanixSkillManager.cp_funcA1);
         return result;
 
@@ -188,7 +188,7 @@ public class BrisanixSkillManager : TALDAREN.Singleton<BrisanixSkillManager>
     private static Comparison<SkillMaster> cp_funcB1 = new Comparison<SkillMaster>((a, b) => a.skill_seq_id - b.skill_seq_id);
     public SkillMaster[] GetClassSkillList(int jobType, int lv, BrisanixSkillType type)
     {
-        Predicate<SkillMaster> cp_funcB2 =  new Predicate<SkillMaster>((masterInfo) =>
+        Predicate<SkillMaster> isSkillAtLevel =  new Predicate<SkillMaster>((masterInfo) =>
         {
             // Exact match on required job level and skill type, unlike the at-or-below test in the
             // other overload.
@@ -201,7 +201,7 @@ public class BrisanixSkillManager : TALDAREN.Singleton<BrisanixSkillManager>
                 return false;
             }
         });
-        SkillMaster[] result = Array.FindAll<SkillMaster>(this.cachedAllSkillInfo, cp_funcB2);
+        SkillMaster[] result = Array.FindAll<SkillMaster>(this.cachedAllSkillInfo, isSkillAtLevel);
         Array.Sort<SkillMaster>(result, BrisanixSkillManager.cp_funcB1);
         return result;
 
