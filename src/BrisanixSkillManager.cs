@@ -164,7 +164,7 @@ public class BrisanixSkillManager : TALDAREN.Singleton<BrisanixSkillManager>
     /// Orders by skill_seq_id ascending; the subtraction assumes the values are small enough not to
     /// overflow.
     /// </summary>
-    private static Comparison<SkillMaster> cp_funcA1 = new Comparison<SkillMaster>((a, b) => a.skill_seq_id - b.skill_seq_id);
+    private static Comparison<SkillMaster> classSkillOrder = new Comparison<SkillMaster>((a, b) => a.skill_seq_id - b.skill_seq_id);
     public SkillMaster[] GetClassSkillList(int jobType)
     {
         Predicate<SkillMaster> isClassSkill = new Predicate<SkillMaster>((masterInfo) =>
@@ -181,11 +181,11 @@ public class BrisanixSkillManager : TALDAREN.Singleton<BrisanixSkillManager>
             }
         });
         SkillMaster[] result = Array.FindAll<SkillMaster>(this.cachedAllSkillInfo, isClassSkill);
-        Array.Sort<SkillMaster>(result, BrisanixSkillManager.cp_funcA1);
+        Array.Sort<SkillMaster>(result, BrisanixSkillManager.classSkillOrder);
         return result;
 
     }
-    private static Comparison<SkillMaster> cp_funcB1 = new Comparison<SkillMaster>((a, b) => a.skill_seq_id - b.skill_seq_id);
+    private static Comparison<SkillMaster> skillAtLevelOrder = new Comparison<SkillMaster>((a, b) => a.skill_seq_id - b.skill_seq_id);
     public SkillMaster[] GetClassSkillList(int jobType, int lv, BrisanixSkillType type)
     {
         Predicate<SkillMaster> isSkillAtLevel =  new Predicate<SkillMaster>((masterInfo) =>
@@ -202,7 +202,7 @@ public class BrisanixSkillManager : TALDAREN.Singleton<BrisanixSkillManager>
             }
         });
         SkillMaster[] result = Array.FindAll<SkillMaster>(this.cachedAllSkillInfo, isSkillAtLevel);
-        Array.Sort<SkillMaster>(result, BrisanixSkillManager.cp_funcB1);
+        Array.Sort<SkillMaster>(result, BrisanixSkillManager.skillAtLevelOrder);
         return result;
 
     }
