@@ -114,10 +114,10 @@ public class BrisanixEnhancer_PageController : PageControllerBase<BrisanixEnhanc
     {
         this.isOpen = false;
         this.compUpgradingItems = null;
-        Transform transform = this.compGrid.gameObject.transform;
-        foreach (Transform transform2 in transform)
+        Transform grid = this.compGrid.gameObject.transform;
+        foreach (Transform child in grid)
         {
-            UnityEngine.Object.Destroy(transform2.gameObject);
+            UnityEngine.Object.Destroy(child.gameObject);
         }
     }
 
