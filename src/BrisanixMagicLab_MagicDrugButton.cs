@@ -40,12 +40,12 @@ public class BrisanixMagicLab_MagicDrugButton : MonoBehaviour
 	/// </summary>
 	public static BrisanixMagicLab_MagicDrugButton Create(int spellID, GameObject parent, BrisanixMagicLab_MagicDrugButton.Type type)
 	{
-		GameObject gameObject = (Resources.Load("Prefabs/UI/MagicLab/MagicDrugButton") as GameObject);
-		GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-		BrisanixMagicLab_MagicDrugButton brisanixMagicLab_MagicDrugButton = gameObject2.AddComponent<BrisanixMagicLab_MagicDrugButton>();
+		GameObject prefab = (Resources.Load("Prefabs/UI/MagicLab/MagicDrugButton") as GameObject);
+		GameObject buttonObject = UnityEngine.Object.Instantiate<GameObject>(prefab);
+		BrisanixMagicLab_MagicDrugButton brisanixMagicLab_MagicDrugButton = buttonObject.AddComponent<BrisanixMagicLab_MagicDrugButton>();
 		brisanixMagicLab_MagicDrugButton.spellID = spellID;
 		brisanixMagicLab_MagicDrugButton.type = type;
-		NGUIBridge.ChangeParent(parent, gameObject2);
+		NGUIBridge.ChangeParent(parent, buttonObject);
 		// Refresh returns early while spellID is 0, so a button created with 0 stays uninitialized
 		// until RefreshRifining or RefreshEquipment assigns an ID.
 		brisanixMagicLab_MagicDrugButton.Refresh();
