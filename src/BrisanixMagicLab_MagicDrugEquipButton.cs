@@ -25,12 +25,12 @@ public class BrisanixMagicLab_MagicDrugEquipButton : MonoBehaviour
 	/// </summary>
 	public static BrisanixMagicLab_MagicDrugEquipButton Create(int index, int spellID, GameObject parent)
 	{
-		GameObject gameObject = (Resources.Load("Prefabs/UI/MagicLab/MagicDrugEquipButton") as GameObject);
-		GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-		BrisanixMagicLab_MagicDrugEquipButton brisanixMagicLab_MagicDrugButton = gameObject2.AddComponent<BrisanixMagicLab_MagicDrugEquipButton>();
+		GameObject prefab = (Resources.Load("Prefabs/UI/MagicLab/MagicDrugEquipButton") as GameObject);
+		GameObject buttonObject = UnityEngine.Object.Instantiate<GameObject>(prefab);
+		BrisanixMagicLab_MagicDrugEquipButton brisanixMagicLab_MagicDrugButton = buttonObject.AddComponent<BrisanixMagicLab_MagicDrugEquipButton>();
 		brisanixMagicLab_MagicDrugButton.index=index;
 		brisanixMagicLab_MagicDrugButton.spellID = spellID;
-		NGUIBridge.ChangeParent(parent, gameObject2);
+		NGUIBridge.ChangeParent(parent, buttonObject);
 		return brisanixMagicLab_MagicDrugButton;
 	}
 	public void Initialize()
