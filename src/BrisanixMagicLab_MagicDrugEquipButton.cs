@@ -27,11 +27,11 @@ public class BrisanixMagicLab_MagicDrugEquipButton : MonoBehaviour
 	{
 		GameObject prefab = (Resources.Load("Prefabs/UI/MagicLab/MagicDrugEquipButton") as GameObject);
 		GameObject buttonObject = UnityEngine.Object.Instantiate<GameObject>(prefab);
-		BrisanixMagicLab_MagicDrugEquipButton brisanixMagicLab_MagicDrugButton = buttonObject.AddComponent<BrisanixMagicLab_MagicDrugEquipButton>();
-		brisanixMagicLab_MagicDrugButton.index=index;
-		brisanixMagicLab_MagicDrugButton.spellID = spellID;
+		BrisanixMagicLab_MagicDrugEquipButton equipButton = buttonObject.AddComponent<BrisanixMagicLab_MagicDrugEquipButton>();
+		equipButton.index=index;
+		equipButton.spellID = spellID;
 		NGUIBridge.ChangeParent(parent, buttonObject);
-		return brisanixMagicLab_MagicDrugButton;
+		return equipButton;
 	}
 	public void Initialize()
 	{
