@@ -50,8 +50,8 @@ public class BrisanixLogicMonsterInfo
         {
             // Level 1 maps to index 0. Levels at or past the maximum are clamped to the last
             // entry.
-            int num = ((level >= maxLv) ? (maxLv - 1) : (level - 1));
-            return Worker.WorkerMasterData.instance.monsterMaster[monsterID].level_info[num];
+            int index = ((level >= maxLv) ? (maxLv - 1) : (level - 1));
+            return Worker.WorkerMasterData.instance.monsterMaster[monsterID].level_info[index];
         }
     }
 
@@ -61,8 +61,8 @@ public class BrisanixLogicMonsterInfo
         {
             // Next level uses index = level, so at max level it returns the current last entry
             // instead of going out of range. Level 0 would make nowLevelInfo index -1.
-            int num = ((level >= maxLv) ? (maxLv - 1) : level);
-            return Worker.WorkerMasterData.instance.monsterMaster[monsterID].level_info[num];
+            int index = ((level >= maxLv) ? (maxLv - 1) : level);
+            return Worker.WorkerMasterData.instance.monsterMaster[monsterID].level_info[index];
         }
     }
 
