@@ -489,7 +489,7 @@ public class BrisanixLogicPlayerData : LogicPlayerData
                     case CommonDefine.ItemType.ENERGY:
                         // Energy items grant their value through AddEnergy, which is capped at
                         // energy_max_count.
-                        AddEnergy((uint)master.value);
+                        AddEnergy(master.value);
                         break;
                 }
             }
