@@ -1124,8 +1124,8 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 					condition |= (1 << i);
 				}
 
-				RPCManager.RPC( photonView, "CancelCondition", PhotonTargets.Others, (int)condition );
-				CancelCondition( (int)condition );
+				RPCManager.RPC( photonView, "CancelCondition", PhotonTargets.Others, condition );
+				CancelCondition( condition );
 			}
 
 			if(attackerStatus._damageGivenHPDrain){
@@ -3077,7 +3077,7 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 
 			if ( ec != null &&
 				 ec.startFloorID == startFloorID ) {
-				retList.Add ( (ActorCtrl)ec );
+				retList.Add ( ec );
 			}
 		}
 
@@ -3102,7 +3102,7 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 			if ( ec != null &&
 				 ec != this &&
 				 ec.startFloorID == startFloorID ) {
-				retList.Add ( (ActorCtrl)ec );
+				retList.Add ( ec );
 			}
 		}
 
