@@ -84,7 +84,7 @@ public class DebugBattlePageEnemyConfirmTop : DebugBattlePageConfirmBase
 			var gui = DebugBattleCheckOperator.instance.gui;
 			// Copies the captured monster id and initial so the page gets the values of the first
 			// matching entry.
-			gui.AddPage(() => { return new DebugBattlePageEnemyLvSelect((int)info.monsterID, initial); });
+			gui.AddPage(() => { return new DebugBattlePageEnemyLvSelect(info.monsterID, initial); });
 			return;
 		}
 	}
