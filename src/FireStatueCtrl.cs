@@ -216,7 +216,7 @@ public class FireStatueCtrl : EnemyUnitCtrl
 		fire = new FireStatueEffectOnOff[activeMuzzleLength];
 		for(int i = 0; i < activeMuzzleLength; ++i )
 		{
-			GameObject tmpFire = (GameObject)base.sceneCtrl.effectContainer.GetFromCache(
+			GameObject tmpFire = base.sceneCtrl.effectContainer.GetFromCache(
 					fireParticle,
 					wkTransform.position,
 					wkTransform.rotation * Quaternion.Euler( new Vector3(0, activeMuzzle[i],0) ),
