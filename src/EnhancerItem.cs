@@ -48,11 +48,11 @@ public class EnhancerItem
 			switch(researchType)
 			{
 				case UserEnhancersResearch.ResearchType.Monster:
-					var monster = (BrisanixLogicMonsterInfo)MonsterDataHelper.GetMonsterInfo(id);
+					var monster = MonsterDataHelper.GetMonsterInfo(id);
 					name = monster.spriteName;
 					break;
 				case UserEnhancersResearch.ResearchType.Spell:
-					var spell = (BrisanixLogicSpellInfo)LogicDataBase.instance.GetSpellInfo(id);
+					var spell = LogicDataBase.instance.GetSpellInfo(id);
 					name = spell.sprite_name;
 					break;
 				case UserEnhancersResearch.ResearchType.EquipmentCost:
@@ -72,11 +72,11 @@ public class EnhancerItem
 			switch(researchType)
 			{
 				case UserEnhancersResearch.ResearchType.Monster:
-					var monster = (BrisanixLogicMonsterInfo)MonsterDataHelper.GetMonsterInfo(id);
+					var monster = MonsterDataHelper.GetMonsterInfo(id);
 					atlas = monster.atlas;
 					break;
 				case UserEnhancersResearch.ResearchType.Spell:
-					var spell = (BrisanixLogicSpellInfo)LogicDataBase.instance.GetSpellInfo(id);
+					var spell = LogicDataBase.instance.GetSpellInfo(id);
 					atlas = spell.atlas;
 					break;
 				case UserEnhancersResearch.ResearchType.EquipmentCost:
@@ -96,12 +96,12 @@ public class EnhancerItem
 			switch(researchType)
 			{
 				case UserEnhancersResearch.ResearchType.Monster:
-					var monster = (BrisanixLogicMonsterInfo)MonsterDataHelper.GetMonsterInfo(id);
+					var monster = MonsterDataHelper.GetMonsterInfo(id);
 					cost.value = monster.research_cost;
 					cost.type = (ResourceType)monster.research_cost_type;
 					break;
 				case UserEnhancersResearch.ResearchType.Spell:
-					var spell = (BrisanixLogicSpellInfo)LogicDataBase.instance.GetSpellInfo(id);
+					var spell = LogicDataBase.instance.GetSpellInfo(id);
 					cost.value = spell.research_cost;
 					cost.type = (ResourceType)spell.research_cost_type;
 					break;
@@ -136,7 +136,7 @@ public class EnhancerItem
 			var attr = -1;
 			if (researchType == UserEnhancersResearch.ResearchType.Monster)
 			{
-				var monster = (BrisanixLogicMonsterInfo)MonsterDataHelper.GetMonsterInfo(id);
+				var monster = MonsterDataHelper.GetMonsterInfo(id);
 				attr = monster.attr;
 			}
 			return attr;
