@@ -205,7 +205,7 @@ public class DefenceUpgradeDialog : TALDAREN.DialogManager.DialogBase {
             helper.SetConditionText(unit, (int)this.GetLayoutType() ,(int)DefensesUpgradeParamCommon.Condition);
             // Passing null clears the target icon sprite. The statue layout re-centres the icon
             // afterwards.
-            helper.SetTargetIconSprite((string)null);
+            helper.SetTargetIconSprite(null);
 
             // The preview shows the model of the next level, not the current one.
             preview.Setup(unit.unitType, next.lv, helper.GetViewport());
