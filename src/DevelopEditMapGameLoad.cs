@@ -125,12 +125,12 @@ public class DevelopEditMapGameLoad : SingletonMonoBehaviour<DevelopEditMapGameL
         string hash = string.Empty;
         if (File.Exists(path) == true) {
 
-            var md5 = System.Security.Cryptography.SHA256.Create();
-            md5.Initialize();
+            var sha256 = System.Security.Cryptography.SHA256.Create();
+            sha256.Initialize();
             using (var fs = new FileStream(path, FileMode.Open))
             {
-                byte[] hashBytes = md5.ComputeHash(fs);
-                md5.Clear();
+                byte[] hashBytes = sha256.ComputeHash(fs);
+                sha256.Clear();
 
                 var sb = new System.Text.StringBuilder();
                 foreach (byte b in hashBytes)
