@@ -292,8 +292,8 @@ public class DebugBattleCheckOperator : SingletonMonoBehaviour<DebugBattleCheckO
 
         targetCharacter = playerCtrl.gameObject;
         //ヒットエリア生成
-        var ca = targetCharacter.GetComponentInChildren<CapsuleCollider>();
-        if (null != ca) { ca.enabled = true; }
+        var hitCollider = targetCharacter.GetComponentInChildren<CapsuleCollider>();
+        if (null != hitCollider) { hitCollider.enabled = true; }
 
         //カメラ追従
         if (null != m_PlayerTraceCamera) { m_PlayerTraceCamera.SetLookTarget(targetCharacter.transform); }
@@ -425,8 +425,8 @@ public class DebugBattleCheckOperator : SingletonMonoBehaviour<DebugBattleCheckO
         var move = targetCharacter.GetComponent<CharacterMove>();
         if (null != move) { move.enabled = true; }
         //ヒットエリア生成
-        var ca = targetCharacter.GetComponent<CharacterController>();
-        if (null != ca) { ca.enabled = true; }
+        var characterController = targetCharacter.GetComponent<CharacterController>();
+        if (null != characterController) { characterController.enabled = true; }
 
         //カメラ追従
         if (null != m_PlayerTraceCamera) { m_PlayerTraceCamera.SetLookTarget(targetCharacter.transform); }
@@ -518,8 +518,8 @@ public class DebugBattleCheckOperator : SingletonMonoBehaviour<DebugBattleCheckO
         var move = targetCharacter.GetComponent<CharacterMove>();
         if (null != move) { move.enabled = true; }
         //ヒットエリア生成
-        var ca = targetCharacter.GetComponent<CharacterController>();
-        if (null != ca) { ca.enabled = true; }
+        var characterController = targetCharacter.GetComponent<CharacterController>();
+        if (null != characterController) { characterController.enabled = true; }
 
         //カメラ追従
         if (null != m_PlayerTraceCamera) { m_PlayerTraceCamera.SetLookTarget(targetCharacter.transform); }
