@@ -434,11 +434,11 @@ public class DebugBattleCheckOperator : SingletonMonoBehaviour<DebugBattleCheckO
         //ドラッグ回転
         if (null == targetCharacter.GetComponent<DebugBattleDragRotator>())
         {
-            var drr = targetCharacter.AddComponent<DebugBattleDragRotator>();
+            var dragRotator = targetCharacter.AddComponent<DebugBattleDragRotator>();
             // Only the pixie, whose mover is added here, may be moved by dragging; the others can
             // only be rotated.
-            drr.canMoveOperation = isPixie;
-            drr.canRotateOperation = true;
+            dragRotator.canMoveOperation = isPixie;
+            dragRotator.canRotateOperation = true;
         }
 
         // Making the dummy target also points BattleSceneCtrl at it, so from here on myPlayer is
@@ -528,10 +528,10 @@ public class DebugBattleCheckOperator : SingletonMonoBehaviour<DebugBattleCheckO
         if (null == targetCharacter.GetComponent<DebugBattleDragRotator>())
         {
             //非移動
-            var drr = targetCharacter.AddComponent<DebugBattleDragRotator>();
+            var dragRotator = targetCharacter.AddComponent<DebugBattleDragRotator>();
             // Raid bosses may be rotated by dragging but never moved.
-            drr.canMoveOperation = false;
-            drr.canRotateOperation = true;
+            dragRotator.canMoveOperation = false;
+            dragRotator.canRotateOperation = true;
         }
 
         var fireTarget = InstatiateFireTraget();
