@@ -664,10 +664,10 @@ public class DebugBattleCheckOperator : SingletonMonoBehaviour<DebugBattleCheckO
             // Placed 5 units along +Z from the character. Example: a character at (192, 0.05, 192)
             // gets a target at (192, 0.05, 197).
             gameObj.transform.localPosition = targetCharacter.transform.localPosition + new Vector3(0.0f, 0.0f, 5.0f);
-            var msg = gameObj.AddComponent<PhotonView>();
+            var targetView = gameObj.AddComponent<PhotonView>();
             // Gives the dummy a fixed view id so code that reads it from PhotonView finds a value;
             // a second view with the same id in the scene would clash.
-            msg.viewID = 999;
+            targetView.viewID = 999;
         }
 
         //プレイヤーコンポーネント追加
