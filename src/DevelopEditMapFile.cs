@@ -13,12 +13,10 @@ public class DevelopEditMapFile {
     public static string RaidMapSaveDirPath { get { return Path.GetFullPath(Path.Combine(Application.dataPath, "../..")); } }
 
     public static T Import<T>(string fileName) where T : class {
-        var ret = DevelopFileSave.JsonRead<T>(fileName);
-        return ret;
+        return DevelopFileSave.JsonRead<T>(fileName);
     }
 
     public static bool Export<T>(string fileName, T exportData) where T : class {
-        bool ret = DevelopFileSave.JsonWrite(fileName, exportData);
-        return ret;
+        return DevelopFileSave.JsonWrite(fileName, exportData);
     }
 }
