@@ -130,8 +130,7 @@ public class DevelopLogicGrid
     public int ConvertMapIndex(GridVector2 pos)
     {
         // Row-major index. Example: (x = 3, z = 2) gives 2 * 95 + 3 = 193.
-        int ret = pos.z * (sizeX) + (pos.x);
-        return ret;
+        return pos.z * (sizeX) + (pos.x);
     }
     public void SetAllGridBarrier()
     {
