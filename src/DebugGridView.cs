@@ -56,8 +56,7 @@ public class DebugGridView : MonoBehaviour
 		if( battlesceneCtrlCache.floorMap.battleFloorInfo.ContainsKey( floorID ) ){
 			Vector3 pos = battlesceneCtrlCache.floorMap.battleFloorInfo[floorID].pos;
 			// Raised by 0.001 to sit just above the floor and avoid z-fighting.
-			Vector3 tmp = new Vector3( pos.x + roomX, 0.001f, pos.z + roomZ );
-			transform.position = tmp;
+			transform.position = new Vector3( pos.x + roomX, 0.001f, pos.z + roomZ );
 		}
 	}
 }
