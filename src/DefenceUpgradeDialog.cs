@@ -1546,8 +1546,8 @@ public class DefenceUpgradeDialog : TALDAREN.DialogManager.DialogBase {
         /// 1.2000000x.
         /// </summary>
         private float CalcRange2Grid(float range) {
-            float tmp = range * 0.5f;
-            return Mathf.Round(tmp * 10.0f) * 0.1f;
+            float gridRange = range * 0.5f;
+            return Mathf.Round(gridRange * 10.0f) * 0.1f;
         }
         
         public override LayoutType GetLayoutType()
@@ -1759,8 +1759,8 @@ public class DefenceUpgradeDialog : TALDAREN.DialogManager.DialogBase {
         /// gives 2.0.
         /// </summary>
         private float CalcRange2Grid(float range) {
-            float tmp = range * 0.5f;
-            return Mathf.Round(tmp * 10.0f) * 0.1f;
+            float gridRange = range * 0.5f;
+            return Mathf.Round(gridRange * 10.0f) * 0.1f;
         }
         
         public override LayoutType GetLayoutType()
