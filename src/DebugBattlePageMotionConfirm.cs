@@ -268,8 +268,8 @@ public class DebugBattlePageMotionConfirm : DebugBattlePageBase
 
     // Each press halves the time scale, e.g. 1 to 0.5 to 0.25; a paused or negative scale starts
     // again from 1, so the result is always a positive half.
-    float tt = 0.0f >= Time.timeScale ? 1.0f : Time.timeScale;
-    Time.timeScale     = tt * 0.5f * ( 0.0f < tt ? +1 : -1 );
+    float scale = 0.0f >= Time.timeScale ? 1.0f : Time.timeScale;
+    Time.timeScale     = scale * 0.5f * ( 0.0f < scale ? +1 : -1 );
 
     AnimatorStateInfo info = this.m_Animator.GetCurrentAnimatorStateInfo( 0 );
     // Replays the current state at its current position, keeping the pose in place while the scale
