@@ -51,51 +51,51 @@ public class DefenceInfoDialogContainerHelper : DefenceDialogContainerHelperBase
 			GameObject parent = UnityEngine.Object.Instantiate<GameObject>(this.prefab);
 			NGUIBridge.ChangeParent(this.compGrid.gameObject, parent);
 			this.compGrid.Reposition();
-			UILabel componentDeep = Utility.GetComponentDeep<UILabel>(parent, "IconLabel");
-			UISprite componentDeep2 = Utility.GetComponentDeep<UISprite>(parent, "IconSprite");
-			UISprite componentDeep3 = Utility.GetComponentDeep<UISprite>(parent, "DisableSprite");
+			UILabel iconLabel = Utility.GetComponentDeep<UILabel>(parent, "IconLabel");
+			UISprite iconSprite = Utility.GetComponentDeep<UISprite>(parent, "IconSprite");
+			UISprite disableSprite = Utility.GetComponentDeep<UISprite>(parent, "DisableSprite");
 			// A slot is shown locked only when no desc is given for it and the unit is below its
 			// unlock level.
 			if (descs.Length <= i && BrisanixMagicLabManager.instance.currentUnit.level < BrisanixMagicLabManager.instance.GetCapacityUnlockLv(i))
 			{
-				componentDeep3.gameObject.SetActive(true);
-				componentDeep2.gameObject.SetActive(false);
-				componentDeep.text = LocalizeManager.Get("Defenses_UpGrade_003_009", BrisanixMagicLabManager.instance.GetCapacityUnlockLv(i));
+				disableSprite.gameObject.SetActive(true);
+				iconSprite.gameObject.SetActive(false);
+				iconLabel.text = LocalizeManager.Get("Defenses_UpGrade_003_009", BrisanixMagicLabManager.instance.GetCapacityUnlockLv(i));
 			}
 			else
 			{
-				componentDeep3.gameObject.SetActive(false);
-				componentDeep2.gameObject.SetActive(true);
-				componentDeep.text = string.Empty;
+				disableSprite.gameObject.SetActive(false);
+				iconSprite.gameObject.SetActive(true);
+				iconLabel.text = string.Empty;
 				// An unlocked slot with no desc stays blank, and a slot at or past capacity keeps
 				// the default prefab look.
 				if (descs.Length <= i)
 				{
-					componentDeep2.gameObject.SetActive(false);
+					iconSprite.gameObject.SetActive(false);
 				}
 				else if (capacity > i)
 				{
-					if (!(null == componentDeep) && !(null == componentDeep2))
+					if (!(null == iconLabel) && !(null == iconSprite))
 					{
 						parent.SetActive(true);
 						// A null desc or empty sprite name in a slot within capacity shows
 						// emptyText instead of an icon.
 						if (!this.IsAvailableItemIconDesc(descs, i))
 						{
-							componentDeep.text = emptyText;
-							componentDeep.cachedGameObject.SetActive(true);
-							componentDeep2.cachedGameObject.SetActive(false);
+							iconLabel.text = emptyText;
+							iconLabel.cachedGameObject.SetActive(true);
+							iconSprite.cachedGameObject.SetActive(false);
 						}
 						else
 						{
 							DefenceInfoDialogContainerHelper.ItemIconDesc itemIconDesc = descs[i];
 							if (null != itemIconDesc.atlas)
 							{
-								componentDeep2.atlas = itemIconDesc.atlas;
+								iconSprite.atlas = itemIconDesc.atlas;
 							}
-							componentDeep2.spriteName = itemIconDesc.spriteName;
-							componentDeep.cachedGameObject.SetActive(false);
-							componentDeep2.cachedGameObject.SetActive(true);
+							iconSprite.spriteName = itemIconDesc.spriteName;
+							iconLabel.cachedGameObject.SetActive(false);
+							iconSprite.cachedGameObject.SetActive(true);
 						}
 					}
 				}
