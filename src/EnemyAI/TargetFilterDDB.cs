@@ -97,21 +97,21 @@ namespace EnemyAI
 		/// </summary>
 		private static List<ActorCtrl> DoTargetFilter(System.Object param, TargetCandidate targetCandidate, TargetFilterCondition targetFilterCondition)
 		{
-			List<ActorCtrl> tmpResult1 = new List<ActorCtrl>();
+			List<ActorCtrl> matches = new List<ActorCtrl>();
 			List<ActorCtrl> candidateTargets = targetCandidate();
 			foreach (var candidateTarget in candidateTargets)
 			{
 				if (targetFilterCondition(candidateTarget))
 				{
-					tmpResult1.Add(candidateTarget);
+					matches.Add(candidateTarget);
 				}
 			}
 			List<ActorCtrl> result = new List<ActorCtrl>();
-			if (0 < tmpResult1.Count)
+			if (0 < matches.Count)
 			{
 				// Random.Range with int arguments excludes the maximum, so the index stays within
 				// 0..Count-1.
-				result.Add(tmpResult1[UnityEngine.Random.Range(0, tmpResult1.Count)]);
+				result.Add(matches[UnityEngine.Random.Range(0, matches.Count)]);
 			}
 			return result;
 		}
@@ -171,7 +171,7 @@ namespace EnemyAI
 			// Starting at 0 means candidates whose stat is negative are never chosen. If every
 			// value is 0, all of them tie, for example HP 0, 0, 0 picks one of the three.
 			int highestParam = 0;
-			List<ActorCtrl> tmpResult1 = new List<ActorCtrl>();
+			List<ActorCtrl> matches = new List<ActorCtrl>();
 			foreach (var candidateTarget in candidateTargets)
 			{
 				int nowParam = 0;
@@ -205,18 +205,18 @@ namespace EnemyAI
 				if (highestParam < nowParam)
 				{
 					highestParam = nowParam;
-					tmpResult1.Clear();
-					tmpResult1.Add(candidateTarget);
+					matches.Clear();
+					matches.Add(candidateTarget);
 				}
 				else if (highestParam == nowParam)
 				{
-					tmpResult1.Add(candidateTarget);
+					matches.Add(candidateTarget);
 				}
 			}
 			List<ActorCtrl> result = new List<ActorCtrl>();
-			if (0 < tmpResult1.Count)
+			if (0 < matches.Count)
 			{
-				result.Add(tmpResult1[UnityEngine.Random.Range(0, tmpResult1.Count)]);
+				result.Add(matches[UnityEngine.Random.Range(0, matches.Count)]);
 			}
 			return result;
 		}
@@ -227,7 +227,7 @@ namespace EnemyAI
 			// Starting at int.MaxValue lets any real value replace it. A mode outside 0..5 leaves
 			// every value at MaxValue, so all candidates tie.
 			int lowestParam = int.MaxValue;
-			List<ActorCtrl> tmpResult1 = new List<ActorCtrl>();
+			List<ActorCtrl> matches = new List<ActorCtrl>();
 			foreach (var candidateTarget in candidateTargets)
 			{
 				int nowParam = int.MaxValue;
@@ -259,18 +259,18 @@ namespace EnemyAI
 				if (lowestParam > nowParam)
 				{
 					lowestParam = nowParam;
-					tmpResult1.Clear();
-					tmpResult1.Add(candidateTarget);
+					matches.Clear();
+					matches.Add(candidateTarget);
 				}
 				else if (lowestParam == nowParam)
 				{
-					tmpResult1.Add(candidateTarget);
+					matches.Add(candidateTarget);
 				}
 			}
 			List<ActorCtrl> result = new List<ActorCtrl>();
-			if (0 < tmpResult1.Count)
+			if (0 < matches.Count)
 			{
-				result.Add(tmpResult1[UnityEngine.Random.Range(0, tmpResult1.Count)]);
+				result.Add(matches[UnityEngine.Random.Range(0, matches.Count)]);
 			}
 			return result;
 		}
