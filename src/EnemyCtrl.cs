@@ -402,9 +402,9 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 					{
 						float dropRate = Worker.WorkerMasterData.instance.monsterMaster[monsterID].drop_rate;
 						dropRate = (sceneCtrl.myPlayerStatus != null) ? sceneCtrl.myPlayerStatus.CalcMaterialDropRate(dropRate) : dropRate;
-						float dr = UnityEngine.Random.Range(0, 1.0f);
+						float dropRoll = UnityEngine.Random.Range(0, 1.0f);
 
-						DieExp(dr <= dropRate);
+						DieExp(dropRoll <= dropRate);
 					}
 					else
 					{
