@@ -528,8 +528,8 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 		int addIndex = ( int)(long)(avoidTime * _avoidIntervalReciprocal) % 4;
 		if (addIndex < 0) addIndex += 4;
 
-		int md = enemyFloorIndex + addIndex;
-		Vector3 pos = AvoidanceManager.instance.GetAvoidancePosition(floorCenter, avoidPosition, avoidParam.maxDistance, avoidParam.minDistance, md);
+		int avoidanceIndex = enemyFloorIndex + addIndex;
+		Vector3 pos = AvoidanceManager.instance.GetAvoidancePosition(floorCenter, avoidPosition, avoidParam.maxDistance, avoidParam.minDistance, avoidanceIndex);
 
 		SetAdjustTarget(pos);
 		avoidFlag = false;
