@@ -643,13 +643,13 @@ public class EquipmentChanger2 : MonoBehaviour
 		GameObject pre2 = null;
 		GameObject go2 = null;
 		
-		var pp = AssetsManager.instance.LoadResourceFromCache<GameObject>(this.head1.path + "/" + this.head1.name );
-		if( pp == null )
+		var head1Prefab = AssetsManager.instance.LoadResourceFromCache<GameObject>(this.head1.path + "/" + this.head1.name );
+		if( head1Prefab == null )
 		{
 			pre2 = AssetsManager.instance.LoadResourceFromCache<GameObject>(this.head1.path + "/" + this.head1.fallbackname );
 		} else
 		{
-			pre2 = pp;
+			pre2 = head1Prefab;
 		}
 
 		if( pre2 != null && this.head1.name != string.Empty )
