@@ -104,16 +104,16 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 		string[] sexString = { "none", "male", "female", "s3", "s4", "s5" };
 		// Only 1 (male) and 2 (female) get buttons; the other strings are never shown.
 		for(int i = 1; i <= 2; i++) {
-			int ii = i;
+			int figureNo = i;
 			GameObject icon = Instantiate(iconPrefab) as GameObject;
 			icon.transform.parent = this.gridContainer.gameObject.transform;
 			icon.transform.localScale = new Vector3(1f, 1f, 1f);
 			icon.transform.localPosition = Vector3.zero;
-			NGUIBridge.ChangeLabelInChildren(icon, "Label", sexString[ii]);
+			NGUIBridge.ChangeLabelInChildren(icon, "Label", sexString[figureNo]);
 			// The player's current choice gets a red label; every other option is white.
-			bool check = player.figure.sex == ii ? true : false;
+			bool check = player.figure.sex == figureNo ? true : false;
 			NGUIBridge.ChangeLabelColorInChildren(icon, "Label", check ? Color.red : Color.white);
-			ButtonDesc buttonDesc = new ButtonDesc(this, FigureType.sex, ii, icon);
+			ButtonDesc buttonDesc = new ButtonDesc(this, FigureType.sex, figureNo, icon);
 			UIButton button = icon.GetComponent<UIButton>();
 			EventDelegate.Set(button.onClick, buttonDesc.OnClick);
 			aButton.Add(buttonDesc);
@@ -123,7 +123,7 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 			for(int i = 0; i < skinColorTable.colors.Length; i++) {
 				// Colour numbers are one higher than table indices: colors[0] is shown and sent as
 				// skin colour 1.
-				int ii = i + 1;
+				int figureNo = i + 1;
 				GameObject icon = Instantiate(iconPrefab) as GameObject;
 				icon.transform.parent = this.gridContainer.gameObject.transform;
 				icon.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -133,11 +133,11 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 				// aButton.
 				if (button != null) {
 				 	button.defaultColor = skinColorTable.colors[i];
-					NGUIBridge.ChangeLabelInChildren(icon, "Label", "skin\ncolor\n" + ii);
+					NGUIBridge.ChangeLabelInChildren(icon, "Label", "skin\ncolor\n" + figureNo);
 					NGUIBridge.ChangeColorAll(icon, skinColorTable.colors[i]);
-					bool check = player.figure.skin_color == ii ? true : false;
+					bool check = player.figure.skin_color == figureNo ? true : false;
 					NGUIBridge.ChangeLabelColorInChildren(icon, "Label", check ? Color.red : Color.white);
-					ButtonDesc buttonDesc = new ButtonDesc(this, FigureType.skin_color, ii, icon);
+					ButtonDesc buttonDesc = new ButtonDesc(this, FigureType.skin_color, figureNo, icon);
 					EventDelegate.Set(button.onClick, buttonDesc.OnClick);
 					aButton.Add(buttonDesc);
 				}
@@ -146,7 +146,7 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 		//hair_color
 		if (hairColorTable != null) {
 			for(int i = 0; i < hairColorTable.colors.Length; i++) {
-				int ii = i + 1;
+				int figureNo = i + 1;
 				GameObject icon = Instantiate(iconPrefab) as GameObject;
 				icon.transform.parent = this.gridContainer.gameObject.transform;
 				icon.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -154,11 +154,11 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 				UIButton button = icon.GetComponent<UIButton>();
 				if (button != null) {
 					button.defaultColor = hairColorTable.colors[i];
-					NGUIBridge.ChangeLabelInChildren(icon, "Label", "hair\ncolor\n" + ii);
+					NGUIBridge.ChangeLabelInChildren(icon, "Label", "hair\ncolor\n" + figureNo);
 					NGUIBridge.ChangeColorAll(icon, hairColorTable.colors[i]);
-					bool check = player.figure.hair_color == ii ? true : false;
+					bool check = player.figure.hair_color == figureNo ? true : false;
 					NGUIBridge.ChangeLabelColorInChildren(icon, "Label", check ? Color.red : Color.white);
-					ButtonDesc buttonDesc = new ButtonDesc(this, FigureType.hair_color, ii, icon);
+					ButtonDesc buttonDesc = new ButtonDesc(this, FigureType.hair_color, figureNo, icon);
 					EventDelegate.Set(button.onClick, buttonDesc.OnClick);
 					aButton.Add(buttonDesc);
 				}
@@ -166,30 +166,30 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 		}
 		//face_type
 		for(int i = 1; i <= 6; i++) {
-			int ii = i;
+			int figureNo = i;
 			GameObject icon = Instantiate(iconPrefab) as GameObject;
 			icon.transform.parent = this.gridContainer.gameObject.transform;
 			icon.transform.localScale = new Vector3(1f, 1f, 1f);
 			icon.transform.localPosition = Vector3.zero;
-			NGUIBridge.ChangeLabelInChildren(icon, "Label", "face\n" + ii);
-			bool check = player.figure.face_type == ii ? true : false;
+			NGUIBridge.ChangeLabelInChildren(icon, "Label", "face\n" + figureNo);
+			bool check = player.figure.face_type == figureNo ? true : false;
 			NGUIBridge.ChangeLabelColorInChildren(icon, "Label", check ? Color.red : Color.white);
-			ButtonDesc buttonDesc = new ButtonDesc(this, FigureType.face_type, ii, icon);
+			ButtonDesc buttonDesc = new ButtonDesc(this, FigureType.face_type, figureNo, icon);
 			UIButton button = icon.GetComponent<UIButton>();
 			EventDelegate.Set(button.onClick, buttonDesc.OnClick);
 			aButton.Add(buttonDesc);
 		}
 		//hair_type
 		for(int i = 1; i <= 5; i++) {
-			int ii = i;
+			int figureNo = i;
 			GameObject icon = Instantiate(iconPrefab) as GameObject;
 			icon.transform.parent = this.gridContainer.gameObject.transform;
 			icon.transform.localScale = new Vector3(1f, 1f, 1f);
 			icon.transform.localPosition = Vector3.zero;
-			NGUIBridge.ChangeLabelInChildren(icon, "Label", "hair\n" + ii);
-			bool check = player.figure.hair_type == ii ? true : false;
+			NGUIBridge.ChangeLabelInChildren(icon, "Label", "hair\n" + figureNo);
+			bool check = player.figure.hair_type == figureNo ? true : false;
 			NGUIBridge.ChangeLabelColorInChildren(icon, "Label", check ? Color.red : Color.white);
-			ButtonDesc buttonDesc = new ButtonDesc(this, FigureType.hair_type, ii, icon);
+			ButtonDesc buttonDesc = new ButtonDesc(this, FigureType.hair_type, figureNo, icon);
 			UIButton button = icon.GetComponent<UIButton>();
 			EventDelegate.Set(button.onClick, buttonDesc.OnClick);
 			aButton.Add(buttonDesc);
