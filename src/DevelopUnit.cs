@@ -7,7 +7,7 @@ using TALDAREN;
 /// </summary>
 public class DevelopUnit : DevelopUnitBase
 {
-	private const int WatchTowerUnitType = 900001;
+	private const int RaidPortalUnitType = 900001;
 
 	public int raidPortalOrder;
 	public Dictionary<int, DevelopEditMapMonsterDesc> monsterTable = new Dictionary<int, DevelopEditMapMonsterDesc>();
@@ -22,7 +22,7 @@ public class DevelopUnit : DevelopUnitBase
 	{
 		this.unitType = unitType;
 		this.lv = lv;
-		if (unitType == WatchTowerUnitType)
+		if (unitType == RaidPortalUnitType)
 		{
 			raidPortalOrder = DevelopEditMapController.instance.raidPortalOrderCounter++;
 		}
@@ -59,7 +59,7 @@ public class DevelopUnit : DevelopUnitBase
 
 	public void OnFloorDestroyed()
 	{
-		if (unitType == WatchTowerUnitType)
+		if (unitType == RaidPortalUnitType)
 		{
 			DevelopEditMapController.instance.OnRaidPortalDestroyed(raidPortalOrder);
 		}
