@@ -12,7 +12,7 @@ public class DevelopFloorCreater
 	public const int FloorMaxNum = 25;
 	private const int FixedPatternID = 2;
 	private const int FloorGridSize = 19;
-	private const int WatchTowerUnitType = 900001;
+	private const int RaidPortalUnitType = 900001;
 	//ユニットに付番するId用のカウンタ.
 	public static int unitIDCounter = 1;
 	public static int floorIDCounter = 1;
@@ -251,7 +251,7 @@ public class DevelopFloorCreater
 		DestroyUnit(unit, true);
 		// The portal is removed here, as DestroyUnit leaves it alone when isChange is set; a unit
 		// that stays a watch tower gets a new portal order in ChangeInitialize.
-		if (unit.unitType == WatchTowerUnitType)
+		if (unit.unitType == RaidPortalUnitType)
 		{
 			//レイドポータルを削除して始末
 			DevelopEditMapController.instance.OnRaidPortalDestroyed(unit.raidPortalOrder);
@@ -278,7 +278,7 @@ public class DevelopFloorCreater
 			DevelopEditMapController.instance.logicGrid.Revert(floorInfo.patternID, unit.fixedPosition.grid.x, unit.fixedPosition.grid.z, unit.fixedPosition.sizeX, unit.fixedPosition.sizeZ);
 		}
 
-		if (unit.unitType == WatchTowerUnitType && !isChange)
+		if (unit.unitType == RaidPortalUnitType && !isChange)
 		{
 			//レイドポータルを削除して始末
 			DevelopEditMapController.instance.OnRaidPortalDestroyed(unit.raidPortalOrder);
