@@ -121,18 +121,18 @@ public class DevelopEditMapList : Singleton<DevelopEditMapList> {
         var editUnits = SingletonMonoBehaviour<DevelopEditMapController>.instance.units;
         var editFloors = SingletonMonoBehaviour<DevelopEditMapController>.instance.editFlooMap;
 
-        var portalIndex = editUnits.FindIndex(u => u.unitType == 900001);
+        var portalIndex = editUnits.FindIndex(u => u.unitType == (int)BrisanixUnitTypes.RaidPortal);
 
         if (portalIndex == -1) return false;
 
         var allPositioned = editUnits.FindAll(u => u.appliedPosition);
         if (editUnits.Count != allPositioned.Count) return false;
 
-        var targets = editUnits.FindAll(u => u.buildingType == 901);
+        var targets = editUnits.FindAll(u => u.buildingType == (int)BuildingType.RaidBossBuilding);
         var withDefender = targets.Find(u => u.IsMonsterEmpty());
         if (withDefender != null) return false;
 
-        var portals = editUnits.FindAll(u => u.buildingType == 900);
+        var portals = editUnits.FindAll(u => u.buildingType == (int)BuildingType.RaidEntranceBuilding);
 
         var floorIDSet = new HashSet<int>();
         foreach (var p in portals) {
