@@ -172,7 +172,7 @@ public class DevelopEditMapController : SingletonMonoBehaviour<DevelopEditMapCon
         foreach (var unit in units) {
             // Closes the gap in portal numbering: removing portal 2 of 4 makes portals 3 and 4
             // become 2 and 3.
-            if (unit.unitType == 900001 && unit.raidPortalOrder > order) {
+            if (unit.unitType == (int)BrisanixUnitTypes.RaidPortal && unit.raidPortalOrder > order) {
                 unit.raidPortalOrder--;
             }
         }
