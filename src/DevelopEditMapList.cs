@@ -95,7 +95,7 @@ public class DevelopEditMapList : Singleton<DevelopEditMapList> {
                 foreach (var monster in serialUnit.monsters) {
                     unit.SetupMonster(monster.monster_id, monster.lv, monster.num, forceEditUpdate: true);
                 }
-                if (unit.unitType == 900001) {
+                if (unit.unitType == (int)BrisanixUnitTypes.RaidPortal) {
                     unit.raidPortalOrder = serialUnit.unit_id;
                 }
                 if (unit.unitID > DevelopFloorCreater.unitIDCounter)
