@@ -145,7 +145,7 @@ public class DebriManagerForBattleScene : MonoBehaviour
 			float offsetZ = (count - 1) * 0.00390625f;
 			
 			var position = new Vector3(desc.position.x, desc.position.y + offsetZ, desc.position.z);
-			GameObject rubble = (GameObject)Instantiate(prefab, position, desc.rotation);
+			GameObject rubble = Instantiate(prefab, position, desc.rotation);
 			rubble.transform.localScale = desc.scale;
 			rubble.transform.parent = folder.transform;
 			rubble.name = desc.unitName + "_rubble";
@@ -156,7 +156,7 @@ public class DebriManagerForBattleScene : MonoBehaviour
 				materialGO.transform.position = desc.position;
 				materialGO.transform.rotation = Quaternion.identity;
 
-				var effect = Instantiate(dropEffectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				var effect = Instantiate(dropEffectPrefab, Vector3.zero, Quaternion.identity);
 				effect.transform.parent = materialGO.transform;
 				effect.transform.localPosition = Vector3.zero;
 				effect.transform.localRotation = Quaternion.identity;
