@@ -64,7 +64,7 @@ public abstract class DebugBattlePageBase
 		m_Behaviour.page = this;
 
 		GameObject prefab = DebugBattleCheckUtility.LoadDatabaseAssetAtPath<GameObject>(PREFAB_FOLDER + prefabName);
-		GameObject content = (null != prefab) ? (GameObject)Object.Instantiate(prefab) : new GameObject(prefabName);
+		GameObject content = (null != prefab) ? Object.Instantiate(prefab) : new GameObject(prefabName);
 		content.transform.SetParent(root.transform, false);
 		m_Behaviour.contentRoot = content;
 
