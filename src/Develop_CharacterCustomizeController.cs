@@ -105,7 +105,7 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 		// Only 1 (male) and 2 (female) get buttons; the other strings are never shown.
 		for(int i = 1; i <= 2; i++) {
 			int figureNo = i;
-			GameObject icon = Instantiate(iconPrefab) as GameObject;
+			GameObject icon = Instantiate(iconPrefab);
 			icon.transform.parent = this.gridContainer.gameObject.transform;
 			icon.transform.localScale = new Vector3(1f, 1f, 1f);
 			icon.transform.localPosition = Vector3.zero;
@@ -124,7 +124,7 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 				// Colour numbers are one higher than table indices: colors[0] is shown and sent as
 				// skin colour 1.
 				int figureNo = i + 1;
-				GameObject icon = Instantiate(iconPrefab) as GameObject;
+				GameObject icon = Instantiate(iconPrefab);
 				icon.transform.parent = this.gridContainer.gameObject.transform;
 				icon.transform.localScale = new Vector3(1f, 1f, 1f);
 				icon.transform.localPosition = Vector3.zero;
@@ -147,7 +147,7 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 		if (hairColorTable != null) {
 			for(int i = 0; i < hairColorTable.colors.Length; i++) {
 				int figureNo = i + 1;
-				GameObject icon = Instantiate(iconPrefab) as GameObject;
+				GameObject icon = Instantiate(iconPrefab);
 				icon.transform.parent = this.gridContainer.gameObject.transform;
 				icon.transform.localScale = new Vector3(1f, 1f, 1f);
 				icon.transform.localPosition = Vector3.zero;
@@ -167,7 +167,7 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 		//face_type
 		for(int i = 1; i <= 6; i++) {
 			int figureNo = i;
-			GameObject icon = Instantiate(iconPrefab) as GameObject;
+			GameObject icon = Instantiate(iconPrefab);
 			icon.transform.parent = this.gridContainer.gameObject.transform;
 			icon.transform.localScale = new Vector3(1f, 1f, 1f);
 			icon.transform.localPosition = Vector3.zero;
@@ -182,7 +182,7 @@ public class Develop_CharacterCustomizeController : PageControllerBase<Develop_C
 		//hair_type
 		for(int i = 1; i <= 5; i++) {
 			int figureNo = i;
-			GameObject icon = Instantiate(iconPrefab) as GameObject;
+			GameObject icon = Instantiate(iconPrefab);
 			icon.transform.parent = this.gridContainer.gameObject.transform;
 			icon.transform.localScale = new Vector3(1f, 1f, 1f);
 			icon.transform.localPosition = Vector3.zero;
