@@ -117,7 +117,7 @@ public class DummyCtrl : ActorCtrl
             r.enabled = false;
         }
 
-        blinkingEffectObject = Instantiate(blinkingEffect, Vector3.zero, Quaternion.identity) as GameObject;
+        blinkingEffectObject = Instantiate(blinkingEffect, Vector3.zero, Quaternion.identity);
         blinkingEffectObject.transform.SetParent(transform);
         blinkingEffectObject.transform.localPosition = Vector3.zero;
     }
@@ -162,7 +162,7 @@ public class DummyCtrl : ActorCtrl
 		//装飾玉がLv3以上か
 		if (level >= ChangeDummyExplosionLevel)
 		{
-			var ef = Instantiate(explosionEffects[1], Vector3.zero, Quaternion.identity) as GameObject;
+			var ef = Instantiate(explosionEffects[1], Vector3.zero, Quaternion.identity);
 			if (ef)
 			{
 				ef.transform.parent = this.transform;
@@ -188,7 +188,7 @@ public class DummyCtrl : ActorCtrl
 		}
 		else
 		{
-			var ef = Instantiate(explosionEffects[0], Vector3.zero, Quaternion.identity) as GameObject;
+			var ef = Instantiate(explosionEffects[0], Vector3.zero, Quaternion.identity);
 			if (ef)
 			{
 				ef.transform.parent = this.transform;
