@@ -429,7 +429,7 @@ public class EditFloorProcess : TALDAREN.SingletonMonoBehaviour<EditFloorProcess
 		{
 			foreach (CacheFloorInfo.UnitDesc logicUnit in floor.units) 
 			{
-				var unitRoot = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/FloorModeUnitBox"));
+				var unitRoot = Object.Instantiate(Resources.Load<GameObject>("Prefabs/FloorModeUnitBox"));
 				// A buildingType of -1 marks a grave entry, set in UnitDesc(int, TombInfo), so the
 				// prefab comes from the tomb manager.
 				if (logicUnit.buildingType != -1)
@@ -448,7 +448,7 @@ public class EditFloorProcess : TALDAREN.SingletonMonoBehaviour<EditFloorProcess
 				// Falls back to a fixed building prefab when the path loads nothing.
 				if (prefab == null) prefab = AssetsManager.instance.LoadResourceFromCache<GameObject>("Buildings/Bld_clu_gsw_prefab");
 
-				var unitModel = Object.Instantiate(prefab) as GameObject;
+				var unitModel = Object.Instantiate(prefab);
 				unitModel.name = TALDAREN.UnitManager.unitModelName;
 				
 				unitModel.transform.parent = unitRoot.transform;
