@@ -17,7 +17,7 @@ public class EffectCacheElement : MonoBehaviour
 	/// </summary>
 	public static EffectCacheElement Create(GameObject src, GameObject folder)
 	{
-		GameObject obj = Instantiate(src) as GameObject;
+		GameObject obj = Instantiate(src);
 		obj.name = src.name;
 		if (folder != null)
 		{
