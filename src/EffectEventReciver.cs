@@ -39,7 +39,7 @@ public class EffectEventReciver : MonoBehaviour
 			return null;
 		}
 		Transform at = data.bone != null ? data.bone : transform;
-		GameObject effect = Instantiate(data.prefab, at.position, at.rotation) as GameObject;
+		GameObject effect = Instantiate(data.prefab, at.position, at.rotation);
 		if (data.attach)
 		{
 			effect.transform.parent = at;
