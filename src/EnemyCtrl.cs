@@ -1549,7 +1549,7 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 		// 幻影士 幻影陣のエフェクト作成 
 		//========================================
 		GameObject glowSymbol = EffectResourceManager.instance.GetEffect( EffectResourceManager.EffectResourceIndex.GlowSymbol );
-		GameObject effect = ( GameObject )GameObject.Instantiate(glowSymbol, Vector3.zero, Quaternion.identity);
+		GameObject effect = GameObject.Instantiate(glowSymbol, Vector3.zero, Quaternion.identity);
 		effect.transform.parent = transform;
 		effect.transform.localPosition = Vector3.zero;
 
@@ -4072,7 +4072,7 @@ public class EnemyCtrl : ActorCtrl, ITargetCondate
 		}
 
 		GameObject go = AssetsManager.instance.LoadResourceFromCache( "AI/NavigationNotice" ) as GameObject;
-		moveNoticeObject = (GameObject)GameObject.Instantiate(go, transform.position, transform.rotation);
+		moveNoticeObject = GameObject.Instantiate(go, transform.position, transform.rotation);
 		moveNoticeObject.transform.parent = this.gameObject.transform;
 		moveNoticeCollider = moveNoticeObject.GetComponent<SphereCollider>();
 		moveNoticeCollider.radius = characterController.radius;
