@@ -90,7 +90,7 @@ public class EnemyGen : MonoBehaviour, IRotatableModel
 		{
 			return;
 		}
-		visibleEnemy = Instantiate(prefab, position, angle) as GameObject;
+		visibleEnemy = Instantiate(prefab, position, angle);
 		visibleEnemy.transform.localScale = scale;
 	}
 
