@@ -228,7 +228,7 @@ public class EnemyUnitCtrl : ActorCtrl {
         if( modelPrefab == null ) {
             modelPrefab = AssetsManager.instance.LoadResourceFromCache<GameObject>( "Buildings/Bld_clu_gsw_prefab" );
         }
-        modelObject = (GameObject)GameObject.Instantiate( modelPrefab, this.transform.position, this.transform.rotation );
+        modelObject = GameObject.Instantiate( modelPrefab, this.transform.position, this.transform.rotation );
         modelObject.transform.parent = this.gameObject.transform;
         modelObject.transform.localScale = Vector3.one;
         var hit_area = modelObject.transform.FindChild( "hit_area" );
@@ -964,7 +964,7 @@ public class EnemyUnitCtrl : ActorCtrl {
             if( fenceRes != null ) {
                 fencePrefab = fenceRes;
 
-                var obj = (GameObject)GameObject.Instantiate( fencePrefab, this.transform.position, this.transform.rotation );
+                var obj = GameObject.Instantiate( fencePrefab, this.transform.position, this.transform.rotation );
                 obj.transform.parent = this.transform;
                 obj.transform.localScale = new Vector3( 1f, 1f, 1f );
             }
