@@ -89,7 +89,7 @@ public class EquipmentChanger : MonoBehaviour {
 			if(equip.prefab==null)continue;
 			
 			GameObject prefab = equip.prefab;
-			GameObject loadObject = Instantiate(prefab,transform.position,transform.rotation) as GameObject;
+			GameObject loadObject = Instantiate(prefab,transform.position,transform.rotation);
 			
 			GameObject[] attachObject = Attach(loadObject);
 			equip.SetObjects(attachObject);
