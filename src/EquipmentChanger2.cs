@@ -308,7 +308,7 @@ public class EquipmentChanger2 : MonoBehaviour
 
 			// The slot is skipped when both the named and the fallback load return null.
 			if( prefab == null ){ continue; }
-			GameObject go = Instantiate(prefab, this.transform.position, this.transform.rotation) as GameObject;
+			GameObject go = Instantiate(prefab, this.transform.position, this.transform.rotation);
 			
 			EquipmentProperty eq = go.GetComponent<EquipmentProperty>();
 			if( eq != null )
@@ -426,7 +426,7 @@ public class EquipmentChanger2 : MonoBehaviour
 			if( prefab != null || this.head1.name == string.Empty )
 			{
 
-				GameObject go = prefab != null ? Instantiate(prefab, this.transform.position, this.transform.rotation) as GameObject : null;
+				GameObject go = prefab != null ? Instantiate(prefab, this.transform.position, this.transform.rotation) : null;
 				var eq = go != null ? go.GetComponent<EquipmentProperty>() : null;
 				// A missing EquipmentProperty counts as not hiding the face, so head2 is loaded;
 				// in SetupAsyncUI a missing component skips head2.
@@ -450,7 +450,7 @@ public class EquipmentChanger2 : MonoBehaviour
 
 						if( prefab2 != null )
 						{
-							GameObject go2 = Instantiate(prefab2, this.transform.position, this.transform.rotation) as GameObject;
+							GameObject go2 = Instantiate(prefab2, this.transform.position, this.transform.rotation);
 					
 							var objects2 = Attach(go2);
 							this.head2.SetObjects(objects2);
@@ -557,7 +557,7 @@ public class EquipmentChanger2 : MonoBehaviour
 
 			if( prefab != null )
 			{
-				go = Instantiate(prefab, this.transform.position, this.transform.rotation) as GameObject;
+				go = Instantiate(prefab, this.transform.position, this.transform.rotation);
 
 				var animator = go.GetComponent<Animator>();
 				if(animator != null )
@@ -629,7 +629,7 @@ public class EquipmentChanger2 : MonoBehaviour
 
 			if( prefab != null )
 			{
-				go = Instantiate(prefab, this.transform.position, this.transform.rotation) as GameObject;
+				go = Instantiate(prefab, this.transform.position, this.transform.rotation);
 
 				var objects = Attach(go);
 				equip.SetObjects(objects);
@@ -654,7 +654,7 @@ public class EquipmentChanger2 : MonoBehaviour
 
 		if( pre2 != null && this.head1.name != string.Empty )
 		{
-			go2 = Instantiate(pre2, this.transform.position, this.transform.rotation) as GameObject;
+			go2 = Instantiate(pre2, this.transform.position, this.transform.rotation);
 			var eq = go2.GetComponent<EquipmentProperty>();
 			// Here head2 is loaded only when head1 has an EquipmentProperty with eraceHead false.
 			if( eq != null && eq.eraceHead == false )
@@ -674,7 +674,7 @@ public class EquipmentChanger2 : MonoBehaviour
 
 				if( prefab3 != null )
 				{
-					go3 = Instantiate(prefab3, this.transform.position, this.transform.rotation) as GameObject;
+					go3 = Instantiate(prefab3, this.transform.position, this.transform.rotation);
 					
 					var objects3 = Attach(go3);
 					this.head2.SetObjects(objects3);
