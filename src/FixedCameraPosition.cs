@@ -42,7 +42,6 @@ public class FixedCameraPosition : MonoBehaviour {
   bool IntersectScreenCenterToPlane( out Vector3 hitPos ) {
     Ray ray = Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 0));
     // The plane is horizontal and passes through this object's current position.
-    bool isHit = MathUtility.LinePlaneIntersection( out hitPos, ray.origin, ray.direction, Vector3.up, transform.position );
-    return isHit;
+    return MathUtility.LinePlaneIntersection( out hitPos, ray.origin, ray.direction, Vector3.up, transform.position );
   }
 }
