@@ -58,8 +58,7 @@ public class FloorDesc
         {
             // Replaces the placeholder with the pattern ID padded to two digits, so pattern 3
             // gives "03".
-            string preStr = skinMaster.prefab_name.Replace("[floor_type]", String.Format("{0:D2}", patternID));
-            return preStr;
+            return skinMaster.prefab_name.Replace("[floor_type]", String.Format("{0:D2}", patternID));
         }
     }
 
@@ -67,8 +66,7 @@ public class FloorDesc
     {
         get
         {
-            string preStr = Worker.WorkerMasterData.instance.floorMaster.skinTable["0"].prefab_name.Replace("[floor_type]", String.Format("{0:D2}", patternID));
-            return preStr;
+            return Worker.WorkerMasterData.instance.floorMaster.skinTable["0"].prefab_name.Replace("[floor_type]", String.Format("{0:D2}", patternID));
         }
     }
 
