@@ -107,8 +107,7 @@ public class FloorGridUtil
     public static Vector3 GridCenter2World(float x, float z)
     {
         var pos = Grid2World(x, z);
-        var world_pos = pos + new Vector3(FloorConfig.GetFloorWidth() / 2.0f, 0, FloorConfig.GetFloorHeight() / 2.0f);
-        return world_pos;
+        return pos + new Vector3(FloorConfig.GetFloorWidth() / 2.0f, 0, FloorConfig.GetFloorHeight() / 2.0f);
     }
 
     /// <summary>
