@@ -43,8 +43,7 @@ public class FloorModeUnit : MonoBehaviour,IUnit {
         if(capacity <= 0){
             return 0;
         }
-        float ret = stock / capacity;
-        return ret;
+        return stock / capacity;
     }
     
     private void Start(){
