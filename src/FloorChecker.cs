@@ -149,7 +149,7 @@ public class FloorChecker
         /// Sized 5 by 5 to match FloorGridSizeX and FloorGridSizeZ; every desc must lie within
         /// 0..4, or the index throws.
         /// </summary>
-        public ConnectMapInfo[,] checkMap = new ConnectMapInfo[5,5];
+        public ConnectMapInfo[,] checkMap = new ConnectMapInfo[FloorConfig.FloorGridSizeX,FloorConfig.FloorGridSizeZ];
 		List<FloorDesc> targetMap;
         /// <summary>
         /// コンストラクタ
