@@ -35,7 +35,7 @@ public class FloorGridUtil
     public static bool IsInsideGrid(int floorGridX, int floorGridZ)
     {
         // The floor grid is fixed at 5x5, with valid cells 0 to 4 on each axis.
-        if (floorGridX >= 5 || floorGridZ >= 5 || floorGridX < 0 || floorGridZ < 0)
+        if (floorGridX >= FloorConfig.FloorGridSizeX || floorGridZ >= FloorConfig.FloorGridSizeZ || floorGridX < 0 || floorGridZ < 0)
         {
             return false;
         }
@@ -154,8 +154,8 @@ public class FloorGridUtil
     /// <param name="length"></param>
     public static void GetGridSize(out int width, out int length)
     {
-        width = 5;
-        length = 5;
+        width = FloorConfig.FloorGridSizeX;
+        length = FloorConfig.FloorGridSizeZ;
     }
 
     /// <summary>
