@@ -81,7 +81,7 @@ public class FloorManager : SingletonMonoBehaviour<FloorManager> {
     /// held elsewhere goes stale.
     /// </summary>
     private void ClearGridSate(){
-        floorGridState = new FloorGridState[5, 5];
+        floorGridState = new FloorGridState[FloorConfig.FloorGridSizeX, FloorConfig.FloorGridSizeZ];
         for( int x=0; x< floorGridState.GetLength(0); ++x ){
             for( int z=0; z< floorGridState.GetLength(1); ++z ){
                 floorGridState[x, z] = new FloorGridState();
