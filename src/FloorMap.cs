@@ -10,7 +10,7 @@ public class FloorMap {
     /// one.
     /// </summary>
     public FloorMap( List<FloorDesc> floorList ) {
-        this.map = new FloorDesc[5, 5];
+        this.map = new FloorDesc[FloorConfig.FloorGridSizeX, FloorConfig.FloorGridSizeZ];
         foreach( FloorDesc desc in floorList ) {
             if( FloorGridUtil.IsInsideGrid( desc.gridX, desc.gridZ ) ) {
                 this.map[desc.gridX, desc.gridZ] = desc;
