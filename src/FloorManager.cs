@@ -189,7 +189,7 @@ public class FloorManager : SingletonMonoBehaviour<FloorManager> {
             GridVector2 logicGrid = FloorGridUtil.FloorGrid2LogicGrid(desc.gridX, desc.gridZ);
             // Each floor covers a 20x20 block of logic cells, from its origin to origin plus 19
             // inclusive.
-            LogicGrid.instance.CopyFloorPattern(desc.patternID, logicGrid.x, logicGrid.z, logicGrid.x + 19, logicGrid.z + 19);
+            LogicGrid.instance.CopyFloorPattern(desc.patternID, logicGrid.x, logicGrid.z, logicGrid.x + CommonDefine.FLOOR_GRID_WIDTH, logicGrid.z + CommonDefine.FLOOR_GRID_HEIGHT);
         }
         // Gates are refreshed only after all floors exist, because a floor's parts depend on its
         // neighbours.
