@@ -53,11 +53,11 @@ public class FloorGate : MonoBehaviour
 				// Positions are given in logic-grid units, 19 per floor. A Right gate sits at
 				// offset (16, 8) within the floor and a Left gate at (8, 16), each then pushed out
 				// by half the gate size along its own axis.
-				worldPos = TALDAREN.GridUtil.Grid2World(19 * desc.gridX + 16, 19 * desc.gridZ + 8f);
+				worldPos = TALDAREN.GridUtil.Grid2World(CommonDefine.FLOOR_GRID_WIDTH * desc.gridX + 16, CommonDefine.FLOOR_GRID_HEIGHT * desc.gridZ + 8f);
 				worldPos.x += FloorConfig.GetFloorGateSizeX() * 0.5f;
                 break;
             case Direction.Left:
-                worldPos = TALDAREN.GridUtil.Grid2World(19 * desc.gridX + 8f, 19 * desc.gridZ + 16);
+                worldPos = TALDAREN.GridUtil.Grid2World(CommonDefine.FLOOR_GRID_WIDTH * desc.gridX + 8f, CommonDefine.FLOOR_GRID_HEIGHT * desc.gridZ + 16);
 				worldPos.z += FloorConfig.GetFloorGateSizeZ() * 0.5f;
                 break;
         }
