@@ -210,7 +210,7 @@ public class Floor : MonoBehaviour
 		collider.center = new Vector3(0, gridSize * -0.125f, 0f);
 		// With gridSize 1 this is a 19 by 0.25 by 19 box whose top lies on y = 0, matching
 		// RoomGridSizeX and RoomGridSizeZ.
-		collider.size = new Vector3(19f * gridSize, 0.25f * gridSize, 19f * gridSize);
+		collider.size = new Vector3(FloorConfig.RoomGridSizeX * gridSize, 0.25f * gridSize, FloorConfig.RoomGridSizeZ * gridSize);
 		collider.isTrigger = true;
 
 		GameObject hitGameObject = Utility.FindChild(self, "hit");
