@@ -115,13 +115,13 @@ public class FloorManager : SingletonMonoBehaviour<FloorManager> {
         ClearGridSate( );
         // Server value seeds the id for the next created floor so new ids continue after existing
         // ones.
-        last_user_floor_id = (int)response.last_user_floor_id;
+        last_user_floor_id = response.last_user_floor_id;
         if (isBattleMode == false) {
             FloorDataHelper.ClearFloorDesc();
         }
         for (int i=0; i<response.floor_list.Length; ++i) {
             FloorDesc desc = new FloorDesc();
-            desc.id = (int)response.floor_list[i].user_floor_id;
+            desc.id = response.floor_list[i].user_floor_id;
             desc.patternID = response.floor_list[i].mst_floor_id;
             desc.gridX = response.floor_list[i].x;
             desc.gridZ = response.floor_list[i].z;
