@@ -569,7 +569,7 @@ public class GameInfoBrisanix : MonoBehaviour
             string key = "Replay.Record";
             // Stored as an int flag: any nonzero value means recording is on, and a missing key
             // means off.
-            return TALDAREN.UserSetting.dataSaveUtil.GetInt(key, (int)0) != 0;
+            return TALDAREN.UserSetting.dataSaveUtil.GetInt(key, 0) != 0;
         }
     }
     /// <summary>
