@@ -81,7 +81,7 @@ public class LifeMeter : MonoBehaviour {
 			if (ratio > 0f && ratio <= BattleParams.instance.gaugeRemainHpRate && status.isType != CommonDefine.UnitType.Institution)
 			{
 				//復活スキルの有無で処理を変える
-				if (status.isType == CommonDefine.UnitType.Enemy && (int)status._np_HP == 1 && status._resurrectionFlag)
+				if (status.isType == CommonDefine.UnitType.Enemy && status._np_HP == 1 && status._resurrectionFlag)
 				{
 					ratio = 0;
 				}
