@@ -2944,7 +2944,7 @@ public partial class MyPageDeckController : PageControllerBase<MyPageDeckControl
 
         if (accessoryList.Count > 0)
         {
-            accessoryList.Sort((EquipmentSortValue a, EquipmentSortValue b) => { return (int)b.tier.CompareTo(a.tier); });
+            accessoryList.Sort((EquipmentSortValue a, EquipmentSortValue b) => { return b.tier.CompareTo(a.tier); });
             deck.user_accessory_id = accessoryList[0].uniqueID;
         }
     }
