@@ -12,13 +12,13 @@ public class MyPageController : PageControllerBase<MyPageController>
 	{
 		base.Open ();
 		
-		var button = ((GameObject) pageContainer).FindChild("AttackDeck1Button");
+		var button = pageContainer.FindChild("AttackDeck1Button");
 		if(button != null)
 		{
 			button.ChangeLabel("Label", LocalizeManager.Get("AboutUser_002_010"));
 		}
 		
-		((GameObject) pageContainer).ChangeActive("AttackDeck1Badge", EditRoom_SceneUIController.instance.isNewSkillPoint);
+		pageContainer.ChangeActive("AttackDeck1Badge", EditRoom_SceneUIController.instance.isNewSkillPoint);
 		//アクティブスキルメニューが動作してたら終了する！
 		BrisanixActiveMenuManager.instance.Close(false);
 
@@ -55,7 +55,7 @@ public class MyPageController : PageControllerBase<MyPageController>
 		}
 		
 		//開発中パネル非表示
-		var developPanel = ((GameObject) pageContainer).FindChild("+150_DevelopPanel");
+		var developPanel = pageContainer.FindChild("+150_DevelopPanel");
 		if(developPanel != null)
 		{
 			developPanel.ChangeChildrenActive(false);
