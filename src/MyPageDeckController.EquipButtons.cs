@@ -231,10 +231,10 @@ public partial class MyPageDeckController
         /// </summary>
         private void UpdateValueLabel(int? baseValue, int itemValue)
         {
-            var labelType = (LabelType)(!baseValue.HasValue ? LabelType.Equal
+            var labelType = !baseValue.HasValue ? LabelType.Equal
                 : (itemValue > baseValue) ? LabelType.Plus
                 : (itemValue == baseValue) ? LabelType.Equal
-                : LabelType.Minus);
+                : LabelType.Minus;
             var prefix = GetNumberPrefix(labelType);
             var num = (itemValue - (baseValue.HasValue ? baseValue.Value : 0));
             this.ChangeLabel(labelType, (num == 0) ? string.Empty : prefix + num);
