@@ -91,7 +91,7 @@ public class GameServerConnectionService_Turorial : GameServerConnectionServiceP
     public void PlayersStatus(GameServer.Protocol.PlayersStatus.Request req, AsyncCallback<GameServer.Protocol.PlayersStatus.Response> callback) {
         // The result starts as Success and changes only inside the catch below. Any exception
         // while decoding therefore becomes a decode failure, not a crash.
-        AsyncRequestError __retode = AsyncRequestError.Success;
+        AsyncRequestError __retcode = AsyncRequestError.Success;
         // Pre-built so the callback still gets a non-null, empty Response when decoding fails. If
         // rp.message is null, the callback gets null with Success.
         GameServer.Protocol.PlayersStatus.Response __retobj = new GameServer.Protocol.PlayersStatus.Response();
@@ -103,13 +103,13 @@ public class GameServerConnectionService_Turorial : GameServerConnectionServiceP
             // dereferences null. An empty player_status string also ends in the catch.
             ResponsePacket<GameServer.Protocol.PlayersStatus.Response> rp = JsonConvert.DeserializeObject<ResponsePacket<GameServer.Protocol.PlayersStatus.Response>>(WorkerMasterData.instance.tutorial.player_status);
             __retobj = rp.message;
-        } catch (Exception) { __retode = AsyncRequestError.BsPacketDecodeFaild; }
+        } catch (Exception) { __retcode = AsyncRequestError.BsPacketDecodeFaild; }
 
         // The callback is called outside the try. Because of this, an exception thrown by the
         // caller's own handler propagates upward and is not misreported as a packet decode
         // failure. Exactly one callback is made per call, on both the success path and the failure
         // path.
-        if(null != callback) { callback(__retobj, __retode); }
+        if(null != callback) { callback(__retobj, __retcode); }
     }
 
     //! 【ユーザユニット操作】ユーザユニット一覧取得
