@@ -124,15 +124,15 @@ public class GuildInfoController : PageControllerBase<GuildInfoController>
 		int manualHeight = uIRoot.manualHeight;
 		// UI width is derived from the manual height and the screen aspect ratio, since NGUI
 		// scales by height.
-		float manualWidth12 = uIRoot.manualHeight * ((float)Screen.width / Screen.height);
-		float manualWidthOffset = manualWidth12 * 0.5f;
+		float manualWidth = uIRoot.manualHeight * ((float)Screen.width / Screen.height);
+		float manualWidthOffset = manualWidth * 0.5f;
 		float manualHeightOffset = (float)manualHeight * 0.5f;
 		float x1 = manualWidthOffset + rect.x;
 		float x2 = manualWidthOffset + rect.xMax;
 		float y1 = manualHeightOffset + rect.y;
 		float y2 = manualHeightOffset + rect.yMax;
-		float cameraX1 = x1 / manualWidth12;
-		float cameraX2 = x2 / manualWidth12;
+		float cameraX1 = x1 / manualWidth;
+		float cameraX2 = x2 / manualWidth;
 		float cameraY1 = y1 / manualHeight;
 		float cameraY2 = y2 / manualHeight;
 		camera.rect = new Rect(cameraX1, cameraY1, cameraX2 - cameraX1, cameraY2 - cameraY1);
