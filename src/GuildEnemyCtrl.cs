@@ -363,31 +363,31 @@ public class GuildEnemyCtrl : EnemyCtrl
 			status.AddEternalCondition(CommonDefine.Condition.AvoidNockback);
 		}
 		
-		float val1 = status.GetBonusParameter(CommonDefine.BonusParam.DontKnokbackPercent);
-		float val2 = status.GetBonusParameter(CommonDefine.BonusParam.DontTrapPercent);
-		float val3 = status.GetBonusParameter(CommonDefine.BonusParam.ConditionSpeedUpPercent);
-		float val4 = status.GetBonusParameter(CommonDefine.BonusParam.ReflectionPercent);
-		float val5 = status.GetBonusParameter(CommonDefine.BonusParam.RessurectionPercent);
+		float dontKnockbackChance = status.GetBonusParameter(CommonDefine.BonusParam.DontKnokbackPercent);
+		float dontTrapChance = status.GetBonusParameter(CommonDefine.BonusParam.DontTrapPercent);
+		float speedUpChance = status.GetBonusParameter(CommonDefine.BonusParam.ConditionSpeedUpPercent);
+		float reflectionChance = status.GetBonusParameter(CommonDefine.BonusParam.ReflectionPercent);
+		float resurrectionChance = status.GetBonusParameter(CommonDefine.BonusParam.RessurectionPercent);
 		
-		if(val1 * 100.0f > Random.Range(0.0f, 100.0f))
+		if(dontKnockbackChance * 100.0f > Random.Range(0.0f, 100.0f))
 		{
 			RPCManager.RPC(photonView, "SetConditionClientSide", PhotonTargets.All, photonView.viewID, (int)CommonDefine.Condition.AvoidNockback, BattleParams.instance.bonusParamDontNockBackTime, 0);
 		}
-		if(val2 * 100.0f > Random.Range(0.0f, 100.0f))
+		if(dontTrapChance * 100.0f > Random.Range(0.0f, 100.0f))
 		{
 			RPCManager.RPC(photonView, "SetConditionClientSide", PhotonTargets.All, photonView.viewID, (int)CommonDefine.Condition.AvoidTrap, BattleParams.instance.bonusParamDontTrapTime, 0);
 		}
-		if(val3 * 100.0f > Random.Range(0.0f, 100.0f))
+		if(speedUpChance * 100.0f > Random.Range(0.0f, 100.0f))
 		{
 			RPCManager.RPC(photonView, "SetConditionClientSide", PhotonTargets.All, photonView.viewID, (int)(CommonDefine.Condition.SpeedUp), BattleParams.instance.bonusParamSpeedUpTime, BattleParams.instance.bonusParamSpeedUpRate);
 		}
-		if(val4 * 100.0f > Random.Range(0.0f, 100.0f))
+		if(reflectionChance * 100.0f > Random.Range(0.0f, 100.0f))
 		{
 			status.reflectionRate = BattleParams.instance.bonusParamReflectionDamageRate;
 
 			RPCManager.RPC(photonView, "SetConditionClientSide", PhotonTargets.All, photonView.viewID, (int)(CommonDefine.Condition.PersistentReflectDamage), 100f, 0);
 		}
-		if(val5 * 100.0f > Random.Range(0.0f, 100.0f))
+		if(resurrectionChance * 100.0f > Random.Range(0.0f, 100.0f))
 		{
 			RPCManager.RPC(photonView, "SetResurrectionFlag", PhotonTargets.MasterClient, true);
 		}
