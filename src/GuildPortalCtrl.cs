@@ -59,7 +59,7 @@ public class GuildPortalCtrl : SummoningPortalCtrl
 			{
 				BattleResourceGuildEnemy current = enumerator.Current;
 				// The master client runs the spawn; this client only asks.
-				RPCManager.RPC(photonView, "GuildEnemyGenerateOwnerSide", PhotonTargets.MasterClient, guildGenerator.guildenemyPrefabName, spManager.CountPlayers(floorID), unitID, 2000, current.status.lv);
+				RPCManager.RPC(photonView, "GuildEnemyGenerateOwnerSide", PhotonTargets.MasterClient, guildGenerator.guildenemyPrefabName, spManager.CountPlayers(floorID), unitID, guildBossMonsterID, current.status.lv);
 				return true;
 			}
 		}
