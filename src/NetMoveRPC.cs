@@ -46,8 +46,8 @@ public class NetMoveRPC : Photon.MonoBehaviour
         prevQuaternion = transform.rotation;
         // Seeding the previous values from the current state means the first send only carries
         // fields that changed after spawn.
-        prevHP = (int)status._np_HP;
-        prevMP = (int)status._np_mp;
+        prevHP = status._np_HP;
+        prevMP = status._np_mp;
         prevStatus = PackStatus();
         prevMVPPoint = status.mvpPoint;
         playerCtrl = GetComponent<PlayerCtrl>();
@@ -142,8 +142,8 @@ public class NetMoveRPC : Photon.MonoBehaviour
     {
         Vector3 position = this.transform.position;
         Quaternion quaternion = this.transform.rotation;
-        int hp = (int)status._np_HP;
-        int mp = (int)status._np_mp;
+        int hp = status._np_HP;
+        int mp = status._np_mp;
         int sendStatus = PackStatus();
         int condition = status.GetConditionBitField();
         int hate = status.hate;
@@ -411,14 +411,14 @@ public class NetMoveRPC : Photon.MonoBehaviour
         {
             status.attacking = (statusbits & (int)StatusFlags.Attacking) != 0;
             status.died = (statusbits & (int)StatusFlags.Died) != 0;
-            int combo = (int)(statusbits >> ComboBitFieldStart) & 3;
+            int combo = (statusbits >> ComboBitFieldStart) & 3;
             status.comboStage = combo;
-            int skill = (int)(statusbits >> SkillBitFieldStart) & 15;
+            int skill = (statusbits >> SkillBitFieldStart) & 15;
             status.skillTrigger = skill;
             // The masks must match the field widths used in PackStatus, or neighbouring fields
             // will be misread.
-            status.appealNumber = (int)(statusbits >> AppealBitFieldStart) & 31;
-            status.damageStage = (int)(statusbits >> DamageStageBitFieldStart) & 31;
+            status.appealNumber = (statusbits >> AppealBitFieldStart) & 31;
+            status.damageStage = (statusbits >> DamageStageBitFieldStart) & 31;
         }
     }
 
