@@ -119,9 +119,9 @@ public class NetMoveRPC : Photon.MonoBehaviour
         TALDAREN.GridVector2 currentPosition = FloorGridUtil.WoldToGrid(this.transform.position);
         // Each floor grid cell spans 19 units per axis, scaled by 2, e.g. cell (1,2) is centred at
         // (38,0,76).
-        Vector3 gridCenterPosition = new Vector3((float)(currentPosition.x * 19),
+        Vector3 gridCenterPosition = new Vector3((float)(currentPosition.x * CommonDefine.FLOOR_GRID_WIDTH),
                                                  0,
-                                                 (float)(currentPosition.z * 19)) * 2f;
+                                                 (float)(currentPosition.z * CommonDefine.FLOOR_GRID_HEIGHT)) * 2f;
         // Halving turns the offset into local cell coordinates; values of 16 or more are clamped
         // to 15 below, but negatives are left as they are.
         onGridPosition = (onGridPosition - gridCenterPosition) / 2f;
