@@ -132,7 +132,7 @@ public class NetMovePhoton : Photon.MonoBehaviour
 			status.attacking = (statusbits & (int)StatusFlags.Attacking) != 0;
 			status.died = (statusbits & (int)StatusFlags.Died) != 0;
 			// Masking with 3 restores the 0-3 combo stage packed at bit 2.
-			int combo = ((int)(statusbits >> comboBitFieldStart) & 3);
+			int combo = ((statusbits >> comboBitFieldStart) & 3);
 			status.comboStage = combo;
 		}
 	}
