@@ -549,7 +549,7 @@ public class PadInputController : MonoBehaviour, ActorCtrl.PlayerInput
 		// stopped, so a second read in the same frame returns false unless the gamepad button is
 		// still in its down frame.
 		OneShotButton button = magicButtons[buttonID];
-		bool result = button.state || buttonStatus.magic[(int)buttonID];
+		bool result = button.state || buttonStatus.magic[buttonID];
 		button.state = false;
 		if (button.coroutine != null) {
 			StopCoroutine(button.coroutine);
@@ -570,7 +570,7 @@ public class PadInputController : MonoBehaviour, ActorCtrl.PlayerInput
 	public bool GetMagicButtonState(int buttonID, bool hide)
 	{
 		OneShotButton button = magicButtons[buttonID];
-		bool  result = button.state || buttonStatus.magic[(int)buttonID];
+		bool  result = button.state || buttonStatus.magic[buttonID];
 		button.state = false;
 		if (button.coroutine != null) {
 			StopCoroutine(button.coroutine);
