@@ -703,9 +703,9 @@ public class PadInputController : MonoBehaviour, ActorCtrl.PlayerInput
 	// ステーションリアクション実行などで変化する、入力可能の状態を切り替え.
 	public InputEnable SetInputEnable( InputEnable enable ) {
 		// Returns the previous state so the caller can restore it after a station reaction.
-		InputEnable tmp = inputEnable;
+		InputEnable previous = inputEnable;
 		inputEnable = enable;
-		return tmp;
+		return previous;
 	}
 
 	public void SetMaxHp(int maxhp) {
