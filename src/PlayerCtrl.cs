@@ -1680,7 +1680,7 @@ public class PlayerCtrl : ActorCtrl
                     if (damageInfo.conditions[i] != (int)CommonDefine.Condition.None
                     )
                     {
-                        RPCManager.RPC(this.photonView, "SetConditionClientSide", PhotonTargets.All, viewID, (int)damageInfo.conditions[i], damageInfo.time[i], damageInfo.effect[i]);
+                        RPCManager.RPC(this.photonView, "SetConditionClientSide", PhotonTargets.All, viewID, damageInfo.conditions[i], damageInfo.time[i], damageInfo.effect[i]);
                     }
                 }
             }
