@@ -2050,22 +2050,22 @@ public class PlayerCtrl : ActorCtrl
         Vector3 src = transform.position;
         GameObject targetEnemy = null;
         CharacterStatus targetStatus = null;
-        List<BattleSceneCtrl.TargetCacheInfo> tmp = new List<BattleSceneCtrl.TargetCacheInfo>();
+        List<BattleSceneCtrl.TargetCacheInfo> candidates = new List<BattleSceneCtrl.TargetCacheInfo>();
         float unitBias = unitTargetBias * unitTargetBias;
         float enemyBias = monsterTargetBias * monsterTargetBias;
         float sqrMinDistance = targetMinDistance * targetMinDistance;
 
         if (elist != null && elist.Count > 0)
         {
-            SearchNearestTargetAny(src, elist, rangeDeg, lengthSqr, enemyBias, right, left, tmp);
+            SearchNearestTargetAny(src, elist, rangeDeg, lengthSqr, enemyBias, right, left, candidates);
         }
         if (ulist != null && ulist.Count > 0)
         {
-            SearchNearestTargetAny(src, ulist, rangeDeg, lengthSqr, unitBias, right, left, tmp);
+            SearchNearestTargetAny(src, ulist, rangeDeg, lengthSqr, unitBias, right, left, candidates);
         }
 
         float minDistance = float.MaxValue;
-        tmp.ForEach(e => {
+        candidates.ForEach(e => {
             if (e.sqrLength < minDistance)
             {
                 minDistance = e.sqrLength;
@@ -2101,7 +2101,7 @@ public class PlayerCtrl : ActorCtrl
         {
             // A held attack button keeps the current target only if it is still a candidate in
             // range and within targetMinDistance; otherwise the nearest candidate wins.
-            if (nowTarget != null && targetEnemy != null && targetLockButton && playerInput.GetAttackButtonDown() == true && tmp.FindIndex(c => c.obj == nowTarget) != -1)
+            if (nowTarget != null && targetEnemy != null && targetLockButton && playerInput.GetAttackButtonDown() == true && candidates.FindIndex(c => c.obj == nowTarget) != -1)
             {
                 Vector3 toTarget = nowTarget.transform.position - src;
                 if (toTarget.sqrMagnitude <= sqrMinDistance)
