@@ -1510,10 +1510,10 @@ public class PlayerCtrl : ActorCtrl
             // The attacker's combo rate is zeroed only for this calculation and then restored, so
             // combo bonus never applies to damage taken by a player. The restore must stay right
             // after the call.
-            float bka = attackerStatus.comboDamageRate;
+            float savedComboDamageRate = attackerStatus.comboDamageRate;
             attackerStatus.comboDamageRate = 0.0f;
             damageInfo = DamageUtil.DamageManager(attackInfo, status);
-            attackerStatus.comboDamageRate = bka;
+            attackerStatus.comboDamageRate = savedComboDamageRate;
 
             if (status._reflection)
             {
