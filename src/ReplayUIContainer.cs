@@ -72,7 +72,7 @@ public class ReplayUIContainer : BattleUIInterface {
             UILabel lb = t.GetComponent< UILabel >();
             if( lb != null ) {
                 // Fast_Forward_001_001 의 텍스트 정보를 받아와서 적어준다
-                UILabel b = lb; var c = "Fast_Forward_001_001"; var a = new System.Collections.ArrayList(); a.Add("1");  b.text = TALDAREN.LocalizeManager.Get(c, a);;
+                var args = new System.Collections.ArrayList(); args.Add("1"); lb.text = TALDAREN.LocalizeManager.Get("Fast_Forward_001_001", args);
             }
         }
         
@@ -207,7 +207,7 @@ public class ReplayUIContainer : BattleUIInterface {
             if( !this.hpLabel.enabled ) {
                 this.hpLabel.enabled = true;
             }
-            UILabel lb = this.hpLabel; var n = "BattleMode_001_007"; var m = new ArrayList(); m.Add( hp.ToString() ); m.Add( maxHP.ToString() ); lb.text = TALDAREN.LocalizeManager.Get( n, m );;
+            var args = new ArrayList(); args.Add( hp.ToString() ); args.Add( maxHP.ToString() ); this.hpLabel.text = TALDAREN.LocalizeManager.Get( "BattleMode_001_007", args );
         }
     }
 
@@ -217,7 +217,7 @@ public class ReplayUIContainer : BattleUIInterface {
             if( !this.mpLabel.enabled ) {
                 this.mpLabel.enabled = true;
             }
-            UILabel lb = this.mpLabel; var n = "BattleMode_001_007"; var m = new ArrayList(); m.Add( mp.ToString() ); m.Add( maxMP.ToString() ); lb.text = TALDAREN.LocalizeManager.Get( n, m );;
+            var args = new ArrayList(); args.Add( mp.ToString() ); args.Add( maxMP.ToString() ); this.mpLabel.text = TALDAREN.LocalizeManager.Get( "BattleMode_001_007", args );
         }
     }
     // HP바를 갱신함
