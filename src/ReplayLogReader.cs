@@ -687,10 +687,10 @@ public partial class ReplayLogReader : Photon.MonoBehaviour
 		// The tutorial defence mode takes the first PlayerCtrl found, once.
 		if (GameInfoBrisanix.instance.battleMode == GameInfoBrisanix.BattleMode.TUTORIAL_DEFENCE &&
 		   setTutorialDefenceBruteSet == false) {
-			PlayerCtrl test = GameObject.FindObjectOfType<PlayerCtrl> ();
-			if (test != null) {
+			PlayerCtrl firstPlayer = GameObject.FindObjectOfType<PlayerCtrl> ();
+			if (firstPlayer != null) {
 				setTutorialDefenceBruteSet = true;
-				ChangeCamView (test.gameObject, test.photonView.viewID);
+				ChangeCamView (firstPlayer.gameObject, firstPlayer.photonView.viewID);
 			}
 		}
 	}
