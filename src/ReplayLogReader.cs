@@ -778,8 +778,8 @@ public partial class ReplayLogReader : Photon.MonoBehaviour
 			TimeSpan timeabs = DateTime.Now - createTime;
 			// Whole hours since creation; a file is deleted only past loglifeHours, e.g. 187 hours
 			// with the limit at 186.
-			int ts = Mathf.FloorToInt (Convert.ToSingle (timeabs.TotalHours));
-			if (ts > loglifeHours) {
+			int ageHours = Mathf.FloorToInt (Convert.ToSingle (timeabs.TotalHours));
+			if (ageHours > loglifeHours) {
 				File.Delete (filename);
 			}
 
