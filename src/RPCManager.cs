@@ -830,8 +830,7 @@ public class RPCManager : Photon.MonoBehaviour {
       return null;
     }
 
-    object[] res = (object[])Protocol.Deserialize(realBuffer);
-    return res;
+    return (object[])Protocol.Deserialize(realBuffer);
   }
 
   // ----------------------------------------------------
