@@ -30,7 +30,7 @@ public class NavigationObstacle : DynamicObstacleBase {
 	}
 
 	public void SetFloor(int floorID) {
-		var box = GetComponent<Collider>();;
+		var box = GetComponent<Collider>();
 		if (loscollist != null && box != null) {
 			// Moves the collider out of the previous floor's dynamic list before joining the new
 			// one, so it is listed on one floor only.
