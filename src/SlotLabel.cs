@@ -97,7 +97,7 @@ public class SlotLabel : MonoBehaviour
 			}
 			else
 			{
-				sign = Sign.Minus;;
+				sign = Sign.Minus;
 				changeValue = -changeValue;
 			}
 			startTime = Time.time;
