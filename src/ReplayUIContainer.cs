@@ -146,7 +146,7 @@ public class ReplayUIContainer : BattleUIInterface {
         }
     }
     public int GetElapsedTime() {
-        float n = 0f;
+        float elapsed = 0f;
         BattleSceneCtrl b = BattleSceneCtrl.instance;
         // Before the battle scene starts, show 0 if the clock has never started, otherwise the
         // replay's in-game time.
@@ -163,11 +163,11 @@ public class ReplayUIContainer : BattleUIInterface {
         // Whole seconds since the battle scene started, capped below at the replay's own in-game
         // time, so the counter never runs ahead of the recording. Example: 12.7s of wall time with
         // inGameTime 10 shows 10.
-        n = Mathf.FloorToInt( Time.time - this.startTime );
-        if( ReplayLogReader.instance.inGameTime < n ) {
+        elapsed = Mathf.FloorToInt( Time.time - this.startTime );
+        if( ReplayLogReader.instance.inGameTime < elapsed ) {
             return Convert.ToInt32( ReplayLogReader.instance.inGameTime );
         }
-        return Mathf.FloorToInt( n );
+        return Mathf.FloorToInt( elapsed );
     }
     public void SetFaceSpriteVisible( bool visible ) {
         if( this.playerSprite != null ) {
