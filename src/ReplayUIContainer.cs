@@ -147,10 +147,10 @@ public class ReplayUIContainer : BattleUIInterface {
     }
     public int GetElapsedTime() {
         float elapsed = 0f;
-        BattleSceneCtrl b = BattleSceneCtrl.instance;
+        BattleSceneCtrl battleScene = BattleSceneCtrl.instance;
         // Before the battle scene starts, show 0 if the clock has never started, otherwise the
         // replay's in-game time.
-        if( !b.battleSceneStart ) {
+        if( !battleScene.battleSceneStart ) {
             if( this.startTime < 0 ) {
                 return 0;
             }
