@@ -884,10 +884,10 @@ public class ResultUIContainer : MonoBehaviour
     }
     private void GetDent(List<UISprite> list, GameObject parent, string childName)
     {
-        Transform Contlt = Utility.FindComponentAll<Transform>(parent, childName);
-        for (int i = 0; i < Contlt.childCount; ++i)
+        Transform dentContainer = Utility.FindComponentAll<Transform>(parent, childName);
+        for (int i = 0; i < dentContainer.childCount; ++i)
         {
-            list.Add(Contlt.GetChild(i).GetComponent<UISprite>());
+            list.Add(dentContainer.GetChild(i).GetComponent<UISprite>());
         }
     }
 
