@@ -870,10 +870,10 @@ public class ResultUIContainer : MonoBehaviour
         Transform pouchContainer = Utility.FindComponentAll<Transform>(materialContainer.gameObject, "PouchMovingContainer").FindChild("Lower");
         for (int i = 0; i < pouchContainer.childCount; ++i)
         {
-            Transform TempTransform = pouchContainer.GetChild(i);
+            Transform pouchSlot = pouchContainer.GetChild(i);
             TweenAfterEffect tweenAfterEffect = new TweenAfterEffect();
 
-            Transform transformX = TempTransform.transform.GetChild(0);
+            Transform transformX = pouchSlot.transform.GetChild(0);
             Transform transformY = transformX.GetChild(0);
             tweenAfterEffect.x = transformX;
             tweenAfterEffect.y = transformY;
