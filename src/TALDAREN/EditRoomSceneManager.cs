@@ -135,10 +135,10 @@ namespace TALDAREN
 
 				GameObject obj = UnitManager.instance.CreateAndMove(desc);
 				// 生成時にはUnitDataが無いので、この場所でコマンド
-				Unit uuu = obj.GetComponent<Unit>();
+				Unit unitComponent = obj.GetComponent<Unit>();
 				// The logic unit is attached after creation because Desc carries only placement
 				// data.
-				uuu.SetLogic(unit);
+				unitComponent.SetLogic(unit);
 			}
 
 			if (null != BuildersManager.instance) {
