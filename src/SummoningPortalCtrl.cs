@@ -110,11 +110,11 @@ public class SummoningPortalCtrl : EnemyUnitCtrl
 		
 		if(map.ContainsKey (unitID))
 		{
-			var dststus = map[unitID];
+			var monsterPassives = map[unitID];
 			
-			foreach(var key in dststus.Keys)
+			foreach(var key in monsterPassives.Keys)
 			{
-				foreach(var skill in dststus[key]) // これで対象のスキルが発動する
+				foreach(var skill in monsterPassives[key]) // これで対象のスキルが発動する
 				{
 					// Each skill gets the shared effect object plus the effective value from the
 					// master entry of the monster id it is filed under.
