@@ -373,9 +373,9 @@ public class SyncroState : Photon.MonoBehaviour {
 		return true;
 	}
 	private void InitSyncServerTime() {
-		var tmp = new List<ServerTime> (clientServerTime.Values).ToArray ();
-		var timeList = Array.ConvertAll (tmp, d => d.time);
-		var rttList = Array.ConvertAll (tmp, d => d.rtt);
+		var serverTimes = new List<ServerTime> (clientServerTime.Values).ToArray ();
+		var timeList = Array.ConvertAll (serverTimes, d => d.time);
+		var rttList = Array.ConvertAll (serverTimes, d => d.rtt);
 		Array.Sort (timeList);
 		Array.Sort (rttList);
 		this.syncServerTime = timeList [0];
@@ -419,13 +419,13 @@ public class SyncroState : Photon.MonoBehaviour {
 			Array.Copy (calcParameter.individual, arr, calcParameter.individual.Length);
 		}
 		arr [index] = p;
-		var tmp = new CalcParameter () {
+		var requestParameter = new CalcParameter () {
 			common = mineParameter.common,
 			executeCount = mineParameter.executeCount,
 			executeTime = mineParameter.executeTime,
 			individual = arr
 		};
-		var param = CalcParamToBinary (tmp);
+		var param = CalcParamToBinary (requestParameter);
 		RPCManager.RPC (photonView, "SyncRequestMasterSide", PhotonTargets.MasterClient, new object[]{mineParameter.executeCount, param});
 	}
 	[PunRPC]
