@@ -1206,8 +1206,8 @@ public class SyncroState : Photon.MonoBehaviour {
 	}
 
 	public void CheckNeedSync(Action nextAction) {
-		bool nil = (nextAction == null || nextAction.GetType () == typeof(SyncroStateAction.Action_YIELD));
-		if (!context.isSyncStart && !context.isSyncDone && nil) {
+		bool noNextAction = (nextAction == null || nextAction.GetType () == typeof(SyncroStateAction.Action_YIELD));
+		if (!context.isSyncStart && !context.isSyncDone && noNextAction) {
 			int currentTime = updateTime - context.actionStartTime;
 			if (context.commandTime > 0 && context.commandTime - syncHesitateTime <= currentTime) {
 			    if (context.commandTime <= 0 && !context.isInterrupt) {
