@@ -28,7 +28,7 @@ public class SyncroState : Photon.MonoBehaviour {
 	public static Dictionary<CommonDefine.Condition, CharacterStatus.Status> StatusConditionDictionary;
 	public static Dictionary<string, TimerID> timerDictionoary;
 	protected MotionSet[] motionSets;
-	protected AttackAreaActivator aaa;
+	protected AttackAreaActivator attackAreaActivator;
 	private List<Unit> spawnUnit = new List<Unit>();
 	private List<int> removeUnit = new List<int>();
 	// 遅延が大きいとアクションがキャンセルされてしまうため、遅延したら少しフェードさせる
@@ -551,7 +551,7 @@ public class SyncroState : Photon.MonoBehaviour {
 		effectReceiver = GetComponent<EffectEventReciver> ();
 		clientServerTime = new Dictionary<int, ServerTime> ();
 		motionSets = arm.motionSets;
-		aaa = GetComponent<AttackAreaActivator> ();
+		attackAreaActivator = GetComponent<AttackAreaActivator> ();
 		mineParameter = new SyncParameter () {
 			individual = new SyncIndividualParameter (),
 			common = new SyncCommonParameter ()
@@ -1003,7 +1003,7 @@ public class SyncroState : Photon.MonoBehaviour {
 				context.idleMotion = 0;
 			}
 			table.BeginState (setting);
-			setting.SetAttackArea (aaa);
+			setting.SetAttackArea (attackAreaActivator);
 			if (onSyncStart != null) {
 				onSyncStart ();
 			}
