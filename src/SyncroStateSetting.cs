@@ -282,15 +282,15 @@ public class SyncroStateSetting
     }
 
     /// <summary> 攻撃判定の設定 </summary>
-    public void SetAttackArea(AttackAreaActivator aaa)
+    public void SetAttackArea(AttackAreaActivator attackAreaActivator)
     {
         // Only definitions are cleared, so earlier targets resolve again against the current
         // activator.
         attackAreaResolution.ClearDefine();
-        int[] attackIDs = aaa.GetAttackID();
+        int[] attackIDs = attackAreaActivator.GetAttackID();
         Array.ForEach(attackIDs, i =>
             {
-                List<AttackArea> areas = aaa.GetAttackAreaGroup(i);
+                List<AttackArea> areas = attackAreaActivator.GetAttackAreaGroup(i);
                 if (areas != null)
                 {
                     AttackArea[] group = areas.ToArray();
