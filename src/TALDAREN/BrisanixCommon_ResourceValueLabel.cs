@@ -103,11 +103,11 @@ namespace TALDAREN
 			
 			// The step is the whole gap times frame time and speed, at least one unit per frame,
 			// clamped at the target.
-			float tmp = deltaCount * Time.deltaTime * countSpeed;
+			float step = deltaCount * Time.deltaTime * countSpeed;
 			if (deltaCount > 0)
 			{
-				if (tmp < 1) tmp = 1;
-				currentCount += Convert.ToInt64(tmp);
+				if (step < 1) step = 1;
+				currentCount += Convert.ToInt64(step);
 				if (currentCount > targetCount)
 				{
 					currentCount = targetCount;
@@ -116,8 +116,8 @@ namespace TALDAREN
 			}
 			else
 			{
-				if (tmp > -1) tmp = -1;
-				currentCount += Convert.ToInt64(tmp);
+				if (step > -1) step = -1;
+				currentCount += Convert.ToInt64(step);
 				if (currentCount < targetCount)
 				{
 					currentCount = targetCount;
