@@ -228,12 +228,12 @@ namespace TALDAREN.Logic
 		{
 			if(unitObjectHash.ContainsKey((object)unitID))
 			{
-				LogicUnit tmp = unitObjectHash[(object)unitID] as LogicUnit;
+				LogicUnit unit = unitObjectHash[(object)unitID] as LogicUnit;
 				//count
-				if(unitsNum.ContainsKey(tmp.unitType.ToString()))
+				if(unitsNum.ContainsKey(unit.unitType.ToString()))
 				{
 					// The count can reach 0 but its key stays in the table.
-					unitsNum[tmp.unitType.ToString()] = GetUnitTypeNum(tmp.unitType) -1;
+					unitsNum[unit.unitType.ToString()] = GetUnitTypeNum(unit.unitType) -1;
 				}
 				
 				unitObjectHash.Remove((object)unitID);
@@ -246,8 +246,8 @@ namespace TALDAREN.Logic
 		{
 			List<LogicUnit> ret = new List<LogicUnit>();
 			// The order of the returned list follows the Hashtable and is not stable.
-			foreach(object tmp in unitObjectHash.Values)
-				ret.Add(tmp as LogicUnit);
+			foreach(object unit in unitObjectHash.Values)
+				ret.Add(unit as LogicUnit);
 			return ret;
 		}
 
@@ -256,11 +256,11 @@ namespace TALDAREN.Logic
 			List<LogicUnit> ret = new List<LogicUnit>();
 			// A foreach cast to LogicUnit throws if a value of any other type was ever stored in
 			// the table.
-			foreach(LogicUnit tmp in unitObjectHash.Values)
+			foreach(LogicUnit unit in unitObjectHash.Values)
 			{
-				if(tmp.unitType == unitType)
+				if(unit.unitType == unitType)
 				{
-					ret.Add(tmp);
+					ret.Add(unit);
 				}
 			}
 			return ret;
@@ -269,10 +269,10 @@ namespace TALDAREN.Logic
 		public List<LogicUnit> FindAllLogicUnitsByBuildingType(int buildingType)
 		{
 			List<LogicUnit> ret = new List<LogicUnit>();
-			foreach(LogicUnit tmp in unitObjectHash.Values)
+			foreach(LogicUnit unit in unitObjectHash.Values)
 			{
-				if(tmp.buildingType == buildingType)
-					ret.Add(tmp);
+				if(unit.buildingType == buildingType)
+					ret.Add(unit);
 			}
 			return ret;
 		}
@@ -298,8 +298,8 @@ namespace TALDAREN.Logic
 		public List<BrisanixLogicSpellInfo> getAllSpellInfo()
 		{
 			List<BrisanixLogicSpellInfo> ret = new List<BrisanixLogicSpellInfo>();
-			foreach (object tmp in spellInfoHash.Values) {
-				ret.Add(tmp as BrisanixLogicSpellInfo);
+			foreach (object spellInfo in spellInfoHash.Values) {
+				ret.Add(spellInfo as BrisanixLogicSpellInfo);
 			}
 			
 			return ret;
