@@ -186,11 +186,11 @@ namespace TALDAREN.Logic
 		/// </summary>
 		public bool AddLogicUnit (LogicUnit unit)
 		{
-			if (unitObjectHash.ContainsKey ((object)unit.unitID)) {
+			if (unitObjectHash.ContainsKey (unit.unitID)) {
 						return false;
 				}
 	
-				unitObjectHash.Add ((object)unit.unitID, (object)unit);
+				unitObjectHash.Add (unit.unitID, unit);
 		
 				//count
 		unitsNum[unit.unitType.ToString()] = GetUnitTypeNum(unit.unitType) + 1;
@@ -210,8 +210,8 @@ namespace TALDAREN.Logic
 				
 		public LogicUnit GetUnitObject(int unitID)
 		{
-			if(unitObjectHash.ContainsKey((object)unitID))
-				return unitObjectHash[(object)unitID] as LogicUnit;
+			if(unitObjectHash.ContainsKey(unitID))
+				return unitObjectHash[unitID] as LogicUnit;
 			LogicLog.LogWarning("Can't find unit");
 			return null;
 		}
@@ -226,9 +226,9 @@ namespace TALDAREN.Logic
 
 		public bool RemoveUnitObject(int unitID)
 		{
-			if(unitObjectHash.ContainsKey((object)unitID))
+			if(unitObjectHash.ContainsKey(unitID))
 			{
-				LogicUnit unit = unitObjectHash[(object)unitID] as LogicUnit;
+				LogicUnit unit = unitObjectHash[unitID] as LogicUnit;
 				//count
 				if(unitsNum.ContainsKey(unit.unitType.ToString()))
 				{
@@ -236,7 +236,7 @@ namespace TALDAREN.Logic
 					unitsNum[unit.unitType.ToString()] = GetUnitTypeNum(unit.unitType) -1;
 				}
 				
-				unitObjectHash.Remove((object)unitID);
+				unitObjectHash.Remove(unitID);
 				return true;
 			}
 			return false;
