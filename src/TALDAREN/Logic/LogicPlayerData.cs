@@ -573,7 +573,7 @@ namespace TALDAREN.Logic
 				}
 				
 				// IDの若い順になるようにソートする
-				List<TALDAREN.Network.CommonResponse.SubDescription.BonusParam> tmp = new List< TALDAREN.Network.CommonResponse.SubDescription.BonusParam>();
+				List<TALDAREN.Network.CommonResponse.SubDescription.BonusParam> sortedParams = new List< TALDAREN.Network.CommonResponse.SubDescription.BonusParam>();
 				foreach( var param in bonusParam)
 				{
 					bool isAdded = false;
@@ -582,7 +582,7 @@ namespace TALDAREN.Logic
 					{
 						// In compact mode, entries of the same type are merged into one whose
 						// value is the sum. For example, (atk, 5) and (atk, 3) become (atk, 8).
-						foreach( var t_param in tmp)
+						foreach( var t_param in sortedParams)
 						{
 							if( t_param.type == param.type)
 							{
@@ -599,19 +599,19 @@ namespace TALDAREN.Logic
 						TALDAREN.Network.CommonResponse.SubDescription.BonusParam addParam = new TALDAREN.Network.CommonResponse.SubDescription.BonusParam();
 						addParam.type = param.type;
 						addParam.value = param.value;
-						tmp.Add( addParam);
+						sortedParams.Add( addParam);
 					}
 				}
 
 				// List.Sort is not stable, so without compaction the order of duplicate types is
 				// not fixed.
-				tmp.Sort(
+				sortedParams.Sort(
 					delegate( TALDAREN.Network.CommonResponse.SubDescription.BonusParam a, TALDAREN.Network.CommonResponse.SubDescription.BonusParam b)
 					{
 						return a.type.CompareTo( b.type);
 					} );
 			
-				return tmp.ToArray();
+				return sortedParams.ToArray();
 			}
 		}
 
