@@ -397,9 +397,9 @@ namespace TALDAREN.Logic
 			{
 				LogicUnit.MonsterDesc monsterDesc = this.aRefinings[i];
 				// The head entry's first copy is already counted by GetRefiningLeftTime.
-				int num2 = (i != 0) ? monsterDesc.num : (monsterDesc.num - 1);
+				int copies = (i != 0) ? monsterDesc.num : (monsterDesc.num - 1);
 				BrisanixLogicMonsterInfo monsterInfo = MonsterDataHelper.GetMonsterInfo(monsterDesc.monster_id);
-				num += monsterInfo.refiningTime * num2;
+				num += monsterInfo.refiningTime * copies;
 			}
 			return num;
 		}
