@@ -586,28 +586,28 @@ namespace TALDAREN.Logic
 		{
 			this.reRefineMonsterID = monsters.re_refine_monster_id;
 			this.refining_start_time = monsters.refining_start_time;
-			LogicUnit.MonsterDesc[] array = new LogicUnit.MonsterDesc[monsters.stocked.Length];
-			for (int i = 0; i < array.Length; i++)
+			LogicUnit.MonsterDesc[] stocked = new LogicUnit.MonsterDesc[monsters.stocked.Length];
+			for (int i = 0; i < stocked.Length; i++)
 			{
-				array[i] = new LogicUnit.MonsterDesc(monsters.stocked[i].monster_id, monsters.stocked[i].num);
+				stocked[i] = new LogicUnit.MonsterDesc(monsters.stocked[i].monster_id, monsters.stocked[i].num);
 			}
-			this.SetMonsterList(LogicUMonsterCamp.ListType.Stocked, array);
-			LogicUnit.MonsterDesc[] array2 = new LogicUnit.MonsterDesc[monsters.refinings.Length];
-			for (int j = 0; j < array2.Length; j++)
+			this.SetMonsterList(LogicUMonsterCamp.ListType.Stocked, stocked);
+			LogicUnit.MonsterDesc[] refinings = new LogicUnit.MonsterDesc[monsters.refinings.Length];
+			for (int j = 0; j < refinings.Length; j++)
 			{
-				array2[j] = new LogicUnit.MonsterDesc(monsters.refinings[j].monster_id, monsters.refinings[j].num);
+				refinings[j] = new LogicUnit.MonsterDesc(monsters.refinings[j].monster_id, monsters.refinings[j].num);
 			}
-			this.SetMonsterList(LogicUMonsterCamp.ListType.Refining, array2);
+			this.SetMonsterList(LogicUMonsterCamp.ListType.Refining, refinings);
 			if (monsters.history != null)
 			{
 				if (this.history == null)
 				{
 					this.history = new Dictionary<int, LogicUnit.HistoryDesc>();
 				}
-				UserUnitsList.Monsters.History[] array3 = monsters.history;
-				for (int k = 0; k < array3.Length; k++)
+				UserUnitsList.Monsters.History[] histories = monsters.history;
+				for (int k = 0; k < histories.Length; k++)
 				{
-					UserUnitsList.Monsters.History history = array3[k];
+					UserUnitsList.Monsters.History history = histories[k];
 					LogicUnit.HistoryDesc historyDesc = null;
 					// Overwrites rather than adds, so a restore sets the counts to the saved
 					// values.
