@@ -190,11 +190,11 @@ namespace TALDAREN.Logic
 			{
 				return 0L;
 			}
-			int num = 2;
-			long b = (base.boostEndTime <= this.lastCollectTime) ? this.lastCollectTime : Math.Min(base.boostEndTime, currentTime);
-			long num2 = b - this.lastCollectTime;
-			long num3 = currentTime - this.lastCollectTime - num2;
-			return Math.Min(this.tmpStockedSec + num3 + num2 * (long)num, this.ResourceToSec(this.GetTmpCapacity(resourceType)));
+			int boostRate = 2;
+			long boostEnd = (base.boostEndTime <= this.lastCollectTime) ? this.lastCollectTime : Math.Min(base.boostEndTime, currentTime);
+			long boostedSec = boostEnd - this.lastCollectTime;
+			long unboostedSec = currentTime - this.lastCollectTime - boostedSec;
+			return Math.Min(this.tmpStockedSec + unboostedSec + boostedSec * (long)boostRate, this.ResourceToSec(this.GetTmpCapacity(resourceType)));
 		}
 
 		public override long GetStock(ResourceType resourceType)
