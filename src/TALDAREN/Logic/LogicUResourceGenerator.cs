@@ -43,8 +43,8 @@ namespace TALDAREN.Logic
 		{
 			long stock = this.GetStock(this.resourceType);
 			// Collecting needs at least 5% of capacity in stock. Example: capacity 1000 needs 50.
-			float num = (float)base.unitInfoCache.resourceCapacity * 0.05f;
-			if ((float)stock >= num)
+			float minStock = (float)base.unitInfoCache.resourceCapacity * 0.05f;
+			if ((float)stock >= minStock)
 			{
 				if (Singleton<LogicResource>.instance.IsFullStorage((int)this.resourceType))
 				{
