@@ -129,7 +129,7 @@ namespace TALDAREN.Logic
 		public override void RefreshStatus()
 		{
 			this.lastCollectTime = base.lastResourceCollectedTime;
-			this.tmpCapacity = (long)base.unitInfoCache.resourceCapacity;
+			this.tmpCapacity = base.unitInfoCache.resourceCapacity;
 			this.tmpStockedSec = base.resourceStockedSec;
 		}
 
@@ -164,7 +164,7 @@ namespace TALDAREN.Logic
 		private double ProductionPerSec()
 		{
 			int productRate = base.unitInfoCache.productRate;
-			return (double)productRate / 3600.0;
+			return productRate / 3600.0;
 		}
 
 		private long SecToResource(long sec)
@@ -172,12 +172,12 @@ namespace TALDAREN.Logic
 			// Floor here and Ceiling in ResourceToSec mean partial units stay as seconds and are
 			// not paid out early. Example: 100 per hour is 1/36 per second, so 50s gives 1 unit
 			// and 1 unit costs 36s.
-			return (long)Math.Floor((double)sec * this.ProductionPerSec());
+			return (long)Math.Floor(sec * this.ProductionPerSec());
 		}
 
 		private long ResourceToSec(long res)
 		{
-			return (long)Math.Ceiling((double)res / this.ProductionPerSec());
+			return (long)Math.Ceiling(res / this.ProductionPerSec());
 		}
 
 		/// <summary>
@@ -194,7 +194,7 @@ namespace TALDAREN.Logic
 			long boostEnd = (base.boostEndTime <= this.lastCollectTime) ? this.lastCollectTime : Math.Min(base.boostEndTime, currentTime);
 			long boostedSec = boostEnd - this.lastCollectTime;
 			long unboostedSec = currentTime - this.lastCollectTime - boostedSec;
-			return Math.Min(this.tmpStockedSec + unboostedSec + boostedSec * (long)boostRate, this.ResourceToSec(this.GetTmpCapacity(resourceType)));
+			return Math.Min(this.tmpStockedSec + unboostedSec + boostedSec * boostRate, this.ResourceToSec(this.GetTmpCapacity(resourceType)));
 		}
 
 		public override long GetStock(ResourceType resourceType)
@@ -229,7 +229,7 @@ namespace TALDAREN.Logic
 		protected override void LevelUpEvent(long time)
 		{
 			this.lastCollectTime = time;
-			this.tmpCapacity = (long)base.unitInfoCache.resourceCapacity;
+			this.tmpCapacity = base.unitInfoCache.resourceCapacity;
 			this.tmpStockedSec = 0L;
 		}
 
