@@ -855,21 +855,21 @@ public class SyncroStateAction
 					
 					float f_walkSpeed = m / walkSpeed;
 					
-					int tT = SyncroState.FloatToTime (r);
-					int mT = SyncroState.FloatToTime (f_walkSpeed);
+					int turnDuration = SyncroState.FloatToTime (r);
+					int moveDuration = SyncroState.FloatToTime (f_walkSpeed);
 					pointList.Add (new Point () {
 						pos = l,
 						dir = v,
 						q = q,
 						time = time,
-						moveTime = mT,
-						turnTime = tT,
+						moveTime = moveDuration,
+						turnTime = turnDuration,
 						direction = (delta >= 0) ? SyncroStateDefine.Direction.Right : SyncroStateDefine.Direction.Left,
 						rturn = (f_turnSpeed > float.Epsilon) ? 1f / r : 1f,
 						rmove = 1f / f_walkSpeed,
 					});
 					
-					time = time + tT + mT;
+					time = time + turnDuration + moveDuration;
 				}
 				l = e;
 				d = y;
