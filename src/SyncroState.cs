@@ -830,9 +830,9 @@ public class SyncroState : Photon.MonoBehaviour {
 						if (calcParameter.common.units != null) {
 							Array.ForEach (calcParameter.common.units, u => {
 								if (u.status == 1) {
-									var pu = BattleSceneCtrl.instance.targetableUnits.Find (t => t.photonView.viewID == u.viewID);
-									if (pu != null && !unitDictionary.ContainsKey (u.viewID)) {
-										AddObstalce (pu);
+									var enemyUnit = BattleSceneCtrl.instance.targetableUnits.Find (t => t.photonView.viewID == u.viewID);
+									if (enemyUnit != null && !unitDictionary.ContainsKey (u.viewID)) {
+										AddObstalce (enemyUnit);
 									}
 									syncedTargetableUnit [u.viewID] = new TargetableUnit () {
 										floorID = u.floorID,
