@@ -395,13 +395,13 @@ public class SummoningPortalManager : MonoBehaviour
 		}
 
 		// A floor with no monster entry yet counts as having no monsters.
-		var eg = GetEnemys(floorID);
+		var enemies = GetEnemys(floorID);
 
 		var enemyGroupeNumber = 0;
-		for (int c = 0; c < eg.Count; c++)
+		for (int c = 0; c < enemies.Count; c++)
 		{
 			//レイドモンスターはカウントしない
-			if (GameInfoBrisanix.instance.isRaid && eg[c] is RaidBossCtrl)
+			if (GameInfoBrisanix.instance.isRaid && enemies[c] is RaidBossCtrl)
 			{
 				continue;
 			}
