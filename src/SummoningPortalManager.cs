@@ -434,10 +434,10 @@ public class SummoningPortalManager : MonoBehaviour
 		{
 			if (!ec.isBoss)
 			{
-				var mm = Worker.WorkerMasterData.instance.monsterMaster;
-				if (mm.ContainsKey(ec.monsterID))
+				var monsterMaster = Worker.WorkerMasterData.instance.monsterMaster;
+				if (monsterMaster.ContainsKey(ec.monsterID))
 				{
-					if (mm[ec.monsterID].legend)
+					if (monsterMaster[ec.monsterID].legend)
 					{
 						return true;
 					}
