@@ -611,8 +611,7 @@ public class SyncroState : Photon.MonoBehaviour {
 		if (constructor == null) {
 			return default(T);
 		}
-		var f = (T)constructor.Invoke (null);
-		return f;
+		return (T)constructor.Invoke (null);
 	}
 	private static Dictionary<string, IFactory<A>> ConvertFactory<ATTR, A>(Type[] tarray)
 		where ATTR : NamedAttribute
@@ -1116,8 +1115,7 @@ public class SyncroState : Photon.MonoBehaviour {
 
 	public SyncroStateDefine.AnimationEventData GetClip(SyncroStateDefine.MotionData m) {
 		var index = (m.condition != null)? m.condition.index (this) : 0;
-		var ae = (index < m.clip.Length) ?  m.clip[index] : null;
-		return ae;
+		return (index < m.clip.Length) ?  m.clip[index] : null;
 	}
 
 	public float GetMotionTime(SyncroStateDefine.AnimationEventData ae, float rspeed, out float skipTime) {
