@@ -5210,7 +5210,7 @@ public class StoryCommandLauncher
 			}
 
 			// Same 16:9 base as the launcher: 1.7777778 divided by the screen aspect.
-			param.bgCamera.orthographicSize = 1.7777778f / ((float)Screen.width / (float)Screen.height);
+			param.bgCamera.orthographicSize = StoryCommandDefines.REFERENCE_ASPECT / ((float)Screen.width / (float)Screen.height);
 			this.Done();
 		}
 	}
@@ -5252,7 +5252,7 @@ public class StoryCommandLauncher
 				return;
 			}
 
-			param.fgCamera.orthographicSize = 1.7777778f / ((float)Screen.width / (float)Screen.height);
+			param.fgCamera.orthographicSize = StoryCommandDefines.REFERENCE_ASPECT / ((float)Screen.width / (float)Screen.height);
 			this.Done();
 		}
 	}
@@ -5375,7 +5375,7 @@ public class StoryCommandLauncher
 		{
 			// Scales the ortho size against a 16:9 base: 1920x1080 gives 1.7777778 / 1.7777778 =
 			// 1.0, and 1024x768 gives 1.7777778 / 1.3333 ≈ 1.333.
-			this.m_CommandTaskParameter.bgCamera.orthographicSize = 1.7777778f / ((float)Screen.width / (float)Screen.height);
+			this.m_CommandTaskParameter.bgCamera.orthographicSize = StoryCommandDefines.REFERENCE_ASPECT / ((float)Screen.width / (float)Screen.height);
 			// The background camera sits at depth 5 and the foreground at 6, so foreground drawing
 			// lands on top. Cleanup puts both back to 0.
 			this.m_CommandTaskParameter.bgCamera.depth = 5.0f;
@@ -5785,7 +5785,7 @@ public class StoryCommandLauncher
 		// The (1.7777778 / aspect) factor keeps x inside the 16:9 width on wider screens. At
 		// 2400x1080, aspect is 2.222 and the factor is 0.8.
 		pos.x = xRatio * ((float)Screen.width * ratio * 0.5f) * 
-			(1.7777778f / aspect);
+			(StoryCommandDefines.REFERENCE_ASPECT / aspect);
 
 		pos.y = yRatio * ((float)Screen.height * ratio * 0.5f);
 		return pos;
