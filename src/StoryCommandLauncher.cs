@@ -5378,12 +5378,12 @@ public class StoryCommandLauncher
 			this.m_CommandTaskParameter.bgCamera.orthographicSize = StoryCommandDefines.REFERENCE_ASPECT / ((float)Screen.width / (float)Screen.height);
 			// The background camera sits at depth 5 and the foreground at 6, so foreground drawing
 			// lands on top. Cleanup puts both back to 0.
-			this.m_CommandTaskParameter.bgCamera.depth = 5.0f;
+			this.m_CommandTaskParameter.bgCamera.depth = StoryCommandDefines.BACKGROUND_CAMERA_DEPTH;
 			this.m_CommandTaskParameter.bgCamera.gameObject.SetActive(true);
 		}
 		if (null != this.m_CommandTaskParameter.fgCamera)
 		{
-			this.m_CommandTaskParameter.fgCamera.depth = 6.0f;
+			this.m_CommandTaskParameter.fgCamera.depth = StoryCommandDefines.FOREGROUND_CAMERA_DEPTH;
 			this.m_CommandTaskParameter.fgCamera.gameObject.SetActive(true);
 		}
 		if (null != gradationTop)
