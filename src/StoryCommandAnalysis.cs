@@ -114,12 +114,12 @@ public static class StoryCommandAnalysis
 
 				// ":group-end" is tested before ":group" because it also starts with ":group" and
 				// would otherwise raise the level.
-				if(line.StartsWith(":group-end"))
+				if(line.StartsWith(StoryCommandDefines.CMD_GROUP_END))
 				{
 					groupLevel--;
 					continue;
 				}
-				else if(line.StartsWith(":group"))
+				else if(line.StartsWith(StoryCommandDefines.CMD_GROUP))
 				{
 					groupLevel++;
 					continue;
@@ -205,7 +205,7 @@ public static class StoryCommandAnalysis
 
 			var cmd = info[0];
 
-			if(":group" != cmd)
+			if(StoryCommandDefines.CMD_GROUP != cmd)
 			{
 				continue;
 			}
@@ -266,7 +266,7 @@ public static class StoryCommandAnalysis
 
 			var cmd = info[0];
 
-			if(":group-end" == cmd)
+			if(StoryCommandDefines.CMD_GROUP_END == cmd)
 			{
 				return Result.SUCCESS;
 			}
