@@ -2850,7 +2850,7 @@ public class StoryCommandLauncher
 				var standParent = go.transform.parent;
 				// A wrapper is created only once, and later quake commands reuse the existing
 				// ":stand" parent.
-				if (null == standParent || standParent.name != ":stand")
+				if (null == standParent || standParent.name != StoryCommandDefines.STORY_OBJ_NAME_STAND)
 				{
 					var standGo = new GameObject(":stand");
 					var standTransform = standGo.transform;
