@@ -124,16 +124,16 @@ namespace TALDAREN
             RaycastHit hit;
             if (Physics.Raycast(ray, out hit, Mathf.Infinity, floorLayerMask))
             {
-                Floor selected2 = null;
+                Floor hitFloor = null;
                 Transform t = hit.collider.transform;
                 // The collider can sit on a child object, so the loop walks up the parents until
                 // it finds a Floor or reaches the root.
-                while (selected2 == null && t != null)
+                while (hitFloor == null && t != null)
                 {
-                    selected2 = t.GetComponent<Floor>();
+                    hitFloor = t.GetComponent<Floor>();
                     t = t.parent;
                 }
-                selected = selected2;
+                selected = hitFloor;
             }
             return selected;
         }
