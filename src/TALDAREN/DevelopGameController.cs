@@ -459,8 +459,8 @@ namespace TALDAREN
 								// The camera target is moved only 0.1 viewport units from the
 								// centre toward the unit on each frame, so the pan stays slow and
 								// steady.
-								Vector3 dirtmp = new Vector3(v_pos.x-0.5f, v_pos.y-0.5f, 0.0f).normalized * 0.1f;	// ゆっくり動かしたい為.
-								Vector3 p0 = new Vector3(0.5f,0.5f,v_pos.z)+dirtmp;
+								Vector3 panStep = new Vector3(v_pos.x-0.5f, v_pos.y-0.5f, 0.0f).normalized * 0.1f;	// ゆっくり動かしたい為.
+								Vector3 p0 = new Vector3(0.5f,0.5f,v_pos.z)+panStep;
 								var w_pos = CameraCtrl.instance.GetComponent<Camera>().ViewportToWorldPoint(p0);
 		
 								CameraCtrl.instance.LookAtInterporate(w_pos, CameraCtrl.instance.GetCameraAngle());
