@@ -536,9 +536,9 @@ public class SyncroState : Photon.MonoBehaviour {
 		}
 	}
 	private void SwitchComponent<C>(bool e) where C : MonoBehaviour {
-		var ai = GetComponent<C> ();
-		if (ai != null) {
-			ai.enabled = e;
+		var component = GetComponent<C> ();
+		if (component != null) {
+			component.enabled = e;
 		}
 	}
 	private void Awake() {
