@@ -16,14 +16,14 @@ namespace TALDAREN
             intersection = Vector3.zero;
 
             float length;
-            float dolt;
+            float dotNumerator;
 
-            dolt = Vector3.Dot( planePoint - linePoint, planeNormal );
+            dotNumerator = Vector3.Dot( planePoint - linePoint, planeNormal );
             length = Vector3.Dot( lineVec, planeNormal );
 
             if ( length != 0.0f )
             {
-                length = dolt / length;
+                length = dotNumerator / length;
 
                 Vector3 tmp =  lineVec;
                 tmp = tmp * length;
