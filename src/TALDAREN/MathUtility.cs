@@ -25,10 +25,10 @@ namespace TALDAREN
             {
                 length = dotNumerator / length;
 
-                Vector3 tmp =  lineVec;
-                tmp = tmp * length;
+                Vector3 offset =  lineVec;
+                offset = offset * length;
                 
-                intersection = linePoint + tmp;
+                intersection = linePoint + offset;
                 
                 return true;
             }
