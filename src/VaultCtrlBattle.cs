@@ -37,8 +37,8 @@ public class VaultCtrlBattle : EnemyUnitCtrl
 
     protected void SetResource()
     {
-        int num = vaultUnitCapacity(resourceElement.deprived);
-        droppedResource = num;
+        int dropped = vaultUnitCapacity(resourceElement.deprived);
+        droppedResource = dropped;
         AnimationState animationState = anim[anim.clip.name];
         animationState.speed = 0f;
         anim.Play();
@@ -48,16 +48,16 @@ public class VaultCtrlBattle : EnemyUnitCtrl
 
     protected void CheckResource()
     {
-        int num = vaultUnitCapacity(resourceElement.deprived);
+        int dropped = vaultUnitCapacity(resourceElement.deprived);
         // Only re-samples when the dropped amount has changed.
-        if (droppedResource != num)
+        if (droppedResource != dropped)
         {
-            droppedResource = num;
+            droppedResource = dropped;
             AnimationState animationState = anim[anim.clip.name];
-            float num2 = AnimationUpdate();
-            if (animationState.time != num2)
+            float frame = AnimationUpdate();
+            if (animationState.time != frame)
             {
-                animationState.time = num2;
+                animationState.time = frame;
                 anim.Sample();
             }
         }
@@ -65,25 +65,25 @@ public class VaultCtrlBattle : EnemyUnitCtrl
 
     private float AnimationUpdate()
     {
-        int num = vaultUnitCapacity(info.resources);
-        int num2 = droppedResource;
-        float num3 = 0f;
-        if (num <= 0)
+        int capacity = vaultUnitCapacity(info.resources);
+        int dropped = droppedResource;
+        float fill = 0f;
+        if (capacity <= 0)
         {
-            num3 = 0f;
+            fill = 0f;
         }
         else
         {
             // Fill is (capacity - dropped) / capacity. For example, 1000 stored with 250 dropped
             // gives 0.75 and frame 2. The result is not clamped below 0, and the Clamp call
             // handles that.
-            num3 = (float)(num - num2) / (float)num;
-            if (num3 > 1f)
+            fill = (float)(capacity - dropped) / (float)capacity;
+            if (fill > 1f)
             {
-                num3 = 1f;
+                fill = 1f;
             }
         }
-        return Mathf.Floor(Mathf.Clamp(num3 * 3f, 0f, 3f) + 0.01f);
+        return Mathf.Floor(Mathf.Clamp(fill * 3f, 0f, 3f) + 0.01f);
     }
 
     protected int vaultUnitCapacity(SubDataResource data)
