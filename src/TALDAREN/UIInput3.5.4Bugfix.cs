@@ -171,14 +171,14 @@ namespace TALDAREN
 		{
 			int[] charCategorys = Worker.WorkerMasterData.instance.constants.permit_name_char_categorys;
 
-			var sis = new StringInfo(input);
+			var stringInfo = new StringInfo(input);
 
 			var retVlaue = new System.Text.StringBuilder();
-			var textElementNum = sis.LengthInTextElements;
+			var textElementNum = stringInfo.LengthInTextElements;
 
 			for (var i = 0; i < textElementNum; i++)
 			{
-				var singleCharStr = sis.SubstringByTextElements(i, 1);
+				var singleCharStr = stringInfo.SubstringByTextElements(i, 1);
 				var chars = singleCharStr.ToCharArray();
 
 				var successed = true;
