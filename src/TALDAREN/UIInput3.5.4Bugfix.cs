@@ -173,7 +173,7 @@ namespace TALDAREN
 
 			var stringInfo = new StringInfo(input);
 
-			var retVlaue = new System.Text.StringBuilder();
+			var result = new System.Text.StringBuilder();
 			var textElementNum = stringInfo.LengthInTextElements;
 
 			for (var i = 0; i < textElementNum; i++)
@@ -203,11 +203,11 @@ namespace TALDAREN
 
 				if (successed)
 				{
-					retVlaue.Append(singleCharStr);
+					result.Append(singleCharStr);
 				}
 			}
 
-			return retVlaue.ToString();
+			return result.ToString();
 		}
 	}
 
