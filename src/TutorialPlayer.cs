@@ -299,11 +299,11 @@ public class TutorialPlayer : MonoBehaviour
 	/// </summary>
 	public static TalkWindowPlayer.Talk MakeTalk(TalkerEmotion talker, string text, Action action=Action.None, int voiceId=0, float waitSec=0.0f)
 	{
-		TalkWindowPlayer.Talk tmp = talkerTable[talker];
+		TalkWindowPlayer.Talk template = talkerTable[talker];
 		return new TalkWindowPlayer.Talk(
-			tmp.talkerId,
-			tmp.spriteName,
-			((action != Action.None) ? tmp.tweenGroup + (int)action : default(int?)),
+			template.talkerId,
+			template.spriteName,
+			((action != Action.None) ? template.tweenGroup + (int)action : default(int?)),
 			(action == Action.Appear || action == Action.Disappear),		// アニメ終了後にポーズしないのは現時点では Appear/Disappear だけ
 			text,
 			voiceId,
