@@ -53,14 +53,14 @@ public class TitleManager : MonoBehaviour
 
         AndroidStatusBar.instance.Hide();
         
-        AndroidBackButtonController acon = GetComponent<AndroidBackButtonController>();
+        AndroidBackButtonController backButtonController = GetComponent<AndroidBackButtonController>();
 
-        if (null != acon)
+        if (null != backButtonController)
         {
             // The back button handlers are replaced so the back key only acts on dialogs here.
-            acon.ClearEventListener(AndroidBackButtonController.Priority.EndDefault);
-            acon.ClearEventListener(AndroidBackButtonController.Priority.Rapid);
-            acon.RegisterEventListener(AndroidBackButtonController.Priority.Rapid, new AndroidBackButtonController.AndroidBackButtonForDialiog());
+            backButtonController.ClearEventListener(AndroidBackButtonController.Priority.EndDefault);
+            backButtonController.ClearEventListener(AndroidBackButtonController.Priority.Rapid);
+            backButtonController.RegisterEventListener(AndroidBackButtonController.Priority.Rapid, new AndroidBackButtonController.AndroidBackButtonForDialiog());
         }
 
         if (BrisanixServerRoutineSubscription.instance != null)
