@@ -347,9 +347,9 @@ namespace TALDAREN
 			return CommandResult.Success;
 		}
 
-		public bool CanPlaceUnit_InventoryMode(int grixX,int gridZ,int? direction_)
+		public bool CanPlaceUnit_InventoryMode(int gridX,int gridZ,int? direction_)
 		{
-			var floorGridPosition = FloorGridUtil.LogicGrid2FloorGrid(grixX,gridZ);
+			var floorGridPosition = FloorGridUtil.LogicGrid2FloorGrid(gridX,gridZ);
 			if( FloorGridUtil.IsInsideGrid( floorGridPosition.x , floorGridPosition.z) == true ){
 				int floorID = FloorGridUtil.GetFloorID(floorGridPosition.x,floorGridPosition.z,null);
 				// The floor cost check is skipped when the position is outside the floor grid, has
@@ -369,10 +369,10 @@ namespace TALDAREN
 			}
 			// 下記は通常の配置可能かどうか。
 			if( logic == null ) {
-				return  TALDAREN.Logic.LogicUnit.CanPlaceTmpUnit ( grixX, gridZ,defaultUnit);
+				return  TALDAREN.Logic.LogicUnit.CanPlaceTmpUnit ( gridX, gridZ,defaultUnit);
 			}
 			// The given direction lets a caller test a rotation before applying it.
-			return logic.CanPlaceUnit (grixX,gridZ,direction_.HasValue ? direction_.Value : direction );
+			return logic.CanPlaceUnit (gridX,gridZ,direction_.HasValue ? direction_.Value : direction );
 		}
 		
 		public void ChangeDirection()
