@@ -170,7 +170,7 @@ namespace TALDAREN.Network
 
                             string data = string.Empty;
 
-                            AsyncRequestError err2 = AsyncRequestError.Success;
+                            AsyncRequestError responseError = AsyncRequestError.Success;
                             Stream resStream = result.response.GetResponseStream();
 
 							const string contentEncodingKey = "Content-Encoding";
@@ -250,7 +250,7 @@ namespace TALDAREN.Network
                                 header = JsonConvert.DeserializeObject<ResponsePacket<Dictionary<string, object>>>(data);
                             }     
                             catch (Exception) {
-                                err2 = AsyncRequestError.BsPacketHeaderDecodeFaild;
+                                responseError = AsyncRequestError.BsPacketHeaderDecodeFaild;
                                 header = null;
                             }
                             if (header != null)
@@ -260,7 +260,7 @@ namespace TALDAREN.Network
                                 if (header.error_id != 0)
                                 {
                                     _currentErrorMessage = header.error_message;
-                                    err2 = (AsyncRequestError)(10000 + header.error_id);                                    
+                                    responseError = (AsyncRequestError)(10000 + header.error_id);                                    
                                     
                                     //CMSのリターンがエラーハンドリングされないものならここでパースを打ち切る 
                                     const string contentTypeKey = "Content-Type";
@@ -279,12 +279,12 @@ namespace TALDAREN.Network
                                         body = packet.message;
                                     }
                                     catch (Exception) {
-                                        err2 = AsyncRequestError.BsPacketDecodeFaild;
+                                        responseError = AsyncRequestError.BsPacketDecodeFaild;
                                     }
                                 }
                                 if (callback != null)
                                 {
-                                    callback(body, header, err2);
+                                    callback(body, header, responseError);
                                 }
                             }
                             else if (callback != null)
