@@ -260,7 +260,7 @@ namespace TALDAREN.Network
                                 if (header.error_id != 0)
                                 {
                                     _currentErrorMessage = header.error_message;
-                                    responseError = (AsyncRequestError)(10000 + header.error_id);                                    
+                                    responseError = (AsyncRequestError)((int)AsyncRequestError.ServerError + header.error_id);                                    
                                     
                                     //CMSのリターンがエラーハンドリングされないものならここでパースを打ち切る 
                                     const string contentTypeKey = "Content-Type";
