@@ -244,7 +244,7 @@ namespace TALDAREN.Logic
 			get
 			{
 				var info = GetLevelInfo(0);
-				return (int)info.creation_time;
+				return info.creation_time;
 			}
 		}
 
@@ -255,7 +255,7 @@ namespace TALDAREN.Logic
 		{
 			get
 			{
-				return (int)nextLevelInfo.creation_time;
+				return nextLevelInfo.creation_time;
 			}
 		}
 
