@@ -156,7 +156,7 @@ namespace TALDAREN
 		/// <returns></returns>
 		public virtual int buildingID
 		{
-			get { return (int)master.building_id; }
+			get { return master.building_id; }
 		}
 
 		/// <summary>
