@@ -228,7 +228,7 @@ using System;
 							}
 							else
 							{
-								cost = FloorUtility.GetBuyPrice(FloorChecker.currentFloorNum, (int)master.property.floor_id);
+								cost = FloorUtility.GetBuyPrice(FloorChecker.currentFloorNum, master.property.floor_id);
 							}
 						}
 						break;
@@ -251,7 +251,7 @@ using System;
 				TALDAREN.Cost cost = null;
 				if(eventType == (int)ShopItemEventType.Floor)
 				{
-					cost = FloorUtility.GetReplacePrice(FloorChecker.currentFloorNum, (int)master.property.floor_id);
+					cost = FloorUtility.GetReplacePrice(FloorChecker.currentFloorNum, master.property.floor_id);
 				}
 				return cost;
 			}
@@ -334,7 +334,7 @@ using System;
         {
             get
             {
-                return (int)master.building_id;
+                return master.building_id;
             }
         }
 
@@ -393,8 +393,8 @@ using System;
 
 		public void	GetExchangeInfo( out TALDAREN.ResourceType type, out int percentage )
 		{
-			type = (TALDAREN.ResourceType)(Int32)master.resource_type;
-			percentage = (int)master.percent;
+			type = (TALDAREN.ResourceType)master.resource_type;
+			percentage = master.percent;
 		}
 		
 		public void	SetExchangeInfo()
@@ -402,10 +402,10 @@ using System;
 			exchangeInfo = new TALDAREN.ExchangeInfo();
 			// The amount received is computed first because the gem price is derived from that
 			// amount.
-			long value = TALDAREN.Singleton<TALDAREN.Logic.LogicResource>.instance.GetValueForExchange( (TALDAREN.ResourceType)(Int32)master.resource_type, (int)master.percent );
+			long value = TALDAREN.Singleton<TALDAREN.Logic.LogicResource>.instance.GetValueForExchange( (TALDAREN.ResourceType)master.resource_type, master.percent );
 			
-			exchangeInfo.payGem = TALDAREN.LogicCost.GetGemForExchange( (TALDAREN.ResourceType)(Int32)master.resource_type, value );
-			exchangeInfo.getResource.type = (TALDAREN.ResourceType)(Int32)master.resource_type;
+			exchangeInfo.payGem = TALDAREN.LogicCost.GetGemForExchange( (TALDAREN.ResourceType)master.resource_type, value );
+			exchangeInfo.getResource.type = (TALDAREN.ResourceType)master.resource_type;
 			exchangeInfo.getResource.value = value;
 		}
 
@@ -423,7 +423,7 @@ using System;
         {
             get
             {
-                return (int)master.gem;
+                return master.gem;
             }
         }
 
@@ -431,7 +431,7 @@ using System;
         {
             get
             {
-                return (int)master.free_gem;
+                return master.free_gem;
             }
         }
 
@@ -455,14 +455,14 @@ using System;
         {
             get
             {
-                return (int)master.floor_id;
+                return master.floor_id;
             }
         }
         public Int32 orb
         {
             get
             {
-                return (int)master.orb_num;
+                return master.orb_num;
             }
         }
 
@@ -470,14 +470,14 @@ using System;
         {
             get
             {
-                return (int)master.material_id;
+                return master.material_id;
             }
         }
         public Int32 materialNum
         {
             get
             {
-                return (int)master.material_num;
+                return master.material_num;
             }
         }
     }
