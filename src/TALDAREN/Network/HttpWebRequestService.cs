@@ -434,9 +434,7 @@ namespace TALDAREN.Network
 				RSAParameters rsaParameters = rsaCrypt.ExportParameters(false);
 				// Hex text with the dashes removed, e.g. bytes 0A 1B become "0A1B", for plain
 				// string comparison.
-				string retVal = System.BitConverter.ToString(rsaParameters.Modulus).Replace("-", string.Empty);
-
-				return retVal;
+				return System.BitConverter.ToString(rsaParameters.Modulus).Replace("-", string.Empty);
 			}
 			return string.Empty;
 		}
