@@ -94,8 +94,7 @@ namespace TALDAREN
 					res = res + unit.rearmCost.value;
 				}
 			}
-			Cost cost = new Cost( rearmCostType, res );
-			return cost;
+			return new Cost( rearmCostType, res );
 		}
 		
 		/// <summary>
