@@ -58,9 +58,7 @@ namespace TALDAREN
 				    cost += item.rearmCost.value;
 			}
 
-			Cost returndCost = new Cost( CostType , cost );
-
-			return returndCost;
+			return new Cost( CostType , cost );
 		}
 	}
 }
