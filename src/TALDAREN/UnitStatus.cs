@@ -208,8 +208,7 @@ namespace TALDAREN
             {
                 return 0 ;
             }
-            float ratio = amount / capacity;
-            return ratio;
+            return amount / capacity;
         }
 
         public int[] GetActiveMenu(int modeNo)
