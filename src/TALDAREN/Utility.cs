@@ -72,9 +72,7 @@ namespace TALDAREN
                 childObj = childTransform.gameObject;
             }
 
-            TComponent comp = childObj.GetComponent<TComponent>();
-
-            return comp;
+            return childObj.GetComponent<TComponent>();
         }
 
         public static TComponent GetComponentDeep<TComponent>(GameObject parentObj) where TComponent : Component
