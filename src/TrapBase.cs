@@ -250,8 +250,7 @@ public class TrapBase : EnemyUnitCtrl
 	}
 	protected GameObject EffectPlay(GameObject effectSource, Vector3 target)
 	{
-		var obj = (GameObject)Instantiate(effectSource, target, Quaternion.identity);
-		return obj;
+		return (GameObject)Instantiate(effectSource, target, Quaternion.identity);
 	}
 
 	protected virtual void TrapExecute(int viewID)
