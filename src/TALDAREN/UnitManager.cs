@@ -430,7 +430,7 @@ namespace TALDAREN
 		{
 			List<LogicUnit> listUnit = LogicDataBase.instance.GetAllUnit();
 			LogicUnit logicUnit = listUnit.Find( delegate(LogicUnit logicUnit2) {
-				return 100001 == logicUnit2.unitType;
+				return (int)BrisanixUnitTypes.BrisanixStone == logicUnit2.unitType;
 			});
 			return logicUnit;
 		}
@@ -438,7 +438,7 @@ namespace TALDAREN
 		public BrisanixLogicUPixiesBench FindPixiesBench(){
 			List<LogicUnit> listUnit = LogicDataBase.instance.GetAllUnit();
 			LogicUnit logicUnit = listUnit.Find( delegate( LogicUnit logicUnit2) {
-				return 102001 == logicUnit2.unitType;
+				return (int)BrisanixUnitTypes.PixiesBench == logicUnit2.unitType;
 			});
 			// Null when no unit has this type; a found unit of another class throws
 			// InvalidCastException.
@@ -458,9 +458,9 @@ namespace TALDAREN
 			BuildingMaster building = Worker.WorkerMasterData.instance.buildingMaster[unitType];
 			// The order of checks fixes the result: type 100001 skips the level check, and missing
 			// storage capacity is reported before missing resources.
-			if(unitType != 100001)
+			if(unitType != (int)BrisanixUnitTypes.BrisanixStone)
 			{
-				int townHallLv = Singleton<LogicUnitUtility>.instance.GetMaxLevel(100001);
+				int townHallLv = Singleton<LogicUnitUtility>.instance.GetMaxLevel((int)BrisanixUnitTypes.BrisanixStone);
 				if(townHallLv < building.buildTriggerLv)
 					return CostActionCheckResult.NotEnoughTownhallLv;
 			}
