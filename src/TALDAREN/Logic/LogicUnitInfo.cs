@@ -531,11 +531,11 @@ namespace TALDAREN.Logic
 		public virtual bool HaveNeedTownhallLvForUpgrade(int lv)
 		{
 			// Type 100001 is treated as the townhall and never needs a townhall level to upgrade.
-			if (unitType == 100001) return true;
+			if (unitType == (int)BrisanixUnitTypes.BrisanixStone) return true;
 
 			// The highest level among all owned townhalls is used; with none owned this is 0,
 			// which passes only when the requirement is 0.
-			int townhallLv = Singleton<LogicUnitUtility>.instance.GetMaxLevel(100001);
+			int townhallLv = Singleton<LogicUnitUtility>.instance.GetMaxLevel((int)BrisanixUnitTypes.BrisanixStone);
 			if (townhallLv >= upgradeTriggerLv)
 				return true;
 
@@ -548,9 +548,9 @@ namespace TALDAREN.Logic
 		/// <returns></returns>
 		public virtual bool HasBrisanixStoneLvForBuild()
 		{
-			if (unitType == 100001) return true;
+			if (unitType == (int)BrisanixUnitTypes.BrisanixStone) return true;
 
-			int townhallLv = Singleton<LogicUnitUtility>.instance.GetMaxLevel(100001);
+			int townhallLv = Singleton<LogicUnitUtility>.instance.GetMaxLevel((int)BrisanixUnitTypes.BrisanixStone);
 			if (townhallLv >= buildTriggerLv)
 				return true;
 
