@@ -54,7 +54,7 @@ namespace TALDAREN.Logic
 				var master = WorkerMasterData.instance.buildingMaster[type];
 
 				//建物数マスターは   常に本丸LV依存のため、本丸LV取得
-				int ownTownhallLv = GetMaxLevel(100001);
+				int ownTownhallLv = GetMaxLevel((int)BrisanixUnitTypes.BrisanixStone);
 	
 				// Returns -1 when the townhall level is 0 or has no entry in the master's list.
 				return master.GetBuildingMaxNum(ownTownhallLv);
