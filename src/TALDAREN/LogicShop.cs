@@ -270,7 +270,7 @@ namespace TALDAREN
 		{
 			// Unlocked once the highest level of unit type 300001's neighbour 100001 reaches
 			// townhallLv. For example, a level of 4 unlocks items whose townhallLv is 4 or lower.
-			if( Singleton<TALDAREN.Logic.LogicUnitUtility>.instance.GetMaxLevel( 100001 ) < item.townhallLv )
+			if( Singleton<TALDAREN.Logic.LogicUnitUtility>.instance.GetMaxLevel( (int)BrisanixUnitTypes.BrisanixStone ) < item.townhallLv )
 				return false;
 			return true;
 		}
