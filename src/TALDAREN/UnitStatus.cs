@@ -152,10 +152,10 @@ namespace TALDAREN
 								compCollectEffect.OnCollect ();
 							}
 							switch (_logic.unitType) {
-							case 200001 :
+							case (int)BrisanixUnitTypes.Mine :
 								BrisanixSoundManager.se.Play (Brisanix.SE.ID_081);
 								break;
-							case 200002 :
+							case (int)BrisanixUnitTypes.ManaProcessor :
 								BrisanixSoundManager.se.Play (Brisanix.SE.ID_082);
 								break;
 							}
@@ -322,7 +322,7 @@ namespace TALDAREN
 		{
 			switch (this._logic.unitType)
 			{
-				case 102001:
+				case (int)BrisanixUnitTypes.PixiesBench:
 					if (!SingletonMonoBehaviour<BrisanixShopManager>.instance.IsShowPixieBenchBallon())
 					{
 						this.compBallon.show = true;
@@ -332,10 +332,10 @@ namespace TALDAREN
 						this.compBallon.show = false;
 					}	
 				break;
-				case 103001:
+				case (int)BrisanixUnitTypes.GuildPortal:
 					this.compBallon.show = true;
 				break;
-				case 104001:
+				case (int)BrisanixUnitTypes.Forge:
 				{
 					BrisanixLogicUForge logic = (BrisanixLogicUForge)_logic; 
 					switch (logic.state)
@@ -360,9 +360,9 @@ namespace TALDAREN
 				}
 				break;
 
-				case 300001:
-				case 300002:
-				case 300003:
+				case (int)BrisanixUnitTypes.SummoningPortal:
+				case (int)BrisanixUnitTypes.MiniSummoningPortal:
+				case (int)BrisanixUnitTypes.LegendarySummoningPortal:
 				{
 					BrisanixLogicUSummonPortal logic = (BrisanixLogicUSummonPortal)_logic;
 					bool alreadyFull = false;
@@ -377,7 +377,7 @@ namespace TALDAREN
 						this.compBallon.show = false;
 					}
 					
-					if((logic.unitType)==300003)
+					if((logic.unitType)==(int)BrisanixUnitTypes.LegendarySummoningPortal)
 					{
 						// For type 300003, a resummon balloon takes priority over the full-stock
 						// balloon. The balloon is hidden only if the full-stock branch did not
