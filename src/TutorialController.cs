@@ -234,7 +234,7 @@ public class TutorialController : PageControllerBase<TutorialController>
 		// Keeps the first unit whose unitType is 300001 and ignores any later match.
 		foreach (var iter in units)
 		{
-			if (iter.unitType == 300001)
+			if (iter.unitType == (int)BrisanixUnitTypes.SummoningPortal)
 			{
 				this.summonPortal = iter;
 				break;
