@@ -110,7 +110,7 @@ using System;
 				{
 				// Building id 102001 is the builder spawn item and is reported apart from ordinary
 				// buildings.
-				case ShopItemEventType.Building:			return	master.building_id == 102001 ? ShopItemType.SpawnBuilder : ShopItemType.BuildingBuy;
+				case ShopItemEventType.Building:			return	master.building_id == (int)BrisanixUnitTypes.PixiesBench ? ShopItemType.SpawnBuilder : ShopItemType.BuildingBuy;
 				case ShopItemEventType.InAppPurchase:		return	master.product_type == 1 ? ShopItemType.Gem2 : ShopItemType.Gem;
 				case ShopItemEventType.ExchangeResource:	return	ShopItemType.ExchangeResource;
 				case ShopItemEventType.Shield:				return	ShopItemType.Shield;
@@ -170,7 +170,7 @@ using System;
 			{
 				// The castle unit 100001 must have reached townhall_lv; its current max level is
 				// checked, not a stored value.
-				if( TALDAREN.Singleton<TALDAREN.Logic.LogicUnitUtility>.instance.GetMaxLevel( 100001 ) < townhallLv )
+				if( TALDAREN.Singleton<TALDAREN.Logic.LogicUnitUtility>.instance.GetMaxLevel( (int)BrisanixUnitTypes.BrisanixStone ) < townhallLv )
 					return	false;
 
 				return	true;
@@ -205,7 +205,7 @@ using System;
 				switch((ShopItemEventType)eventType)
 				{
 					case ShopItemEventType.Building:
-						if (buildingID == 102001) // スポーン建築ID
+						if (buildingID == (int)BrisanixUnitTypes.PixiesBench) // スポーン建築ID
 							cost = TALDAREN.SingletonMonoBehaviour<TALDAREN.BuildersManager>.instance.GetUpgradeCost();
 						else
 							cost = this.cost[0];
