@@ -202,7 +202,7 @@ public class TutorialMainGameSceneManager : SingletonMonoBehaviour<TutorialMainG
 		SingletonMonoBehaviour<BrisanixActiveMenuManager>.instance.CreateButtons();
 		// Any saved state numerically below 101000 is treated as not started and reset to the
 		// first chapter.
-		if (101000 > (int)GameInfoBrisanix.instance.currentTutorialState)
+		if ((int)GameInfoBrisanix.TutorialState.NChapter1 > (int)GameInfoBrisanix.instance.currentTutorialState)
 		{
 			GameInfoBrisanix.instance.currentTutorialState = GameInfoBrisanix.TutorialState.NChapter1;
 		}
