@@ -33,7 +33,7 @@ public class UnitBreakdown : MonoBehaviour
         unit = GetComponent<BrisanixUnit>();
         // Rubble is prepared for used or destroyed units and for traps. The other paths below depend on
         // debriPrefab and unitModelRoot being set here.
-        if (IsUsed() || unit.IsDestroy() || unit.buildingType == 500)
+        if (IsUsed() || unit.IsDestroy() || unit.buildingType == BrisanixBuildingTypes.Traps)
         {
             // Picks a random debris time between 12 and 15 seconds by default. Exec waits for
             // unit.debriTimeRemain to reach zero, so something else must count it down.
@@ -59,11 +59,11 @@ public class UnitBreakdown : MonoBehaviour
             }
         }
         // Traps (type 500) get no meter. Other destroyed buildings show the remaining debris time.
-        if (unit.buildingType != 500 && unit.IsDestroy())
+        if (unit.buildingType != BrisanixBuildingTypes.Traps && unit.IsDestroy())
         {
             SendMessage("ShowGeneralMeter", unit.debriTimeRemain);
         }
-        if (unit.buildingType == 500)
+        if (unit.buildingType == BrisanixBuildingTypes.Traps)
         {
             // The destroy flag is cleared before the coroutine starts, so the same destruction is
             // not handled twice.
