@@ -360,8 +360,8 @@ namespace TALDAREN.Logic
 			{
 				switch (buildingType)
 				{
-					case 300: return searchRange;
-					case 500: return radius;
+					case (int)BuildingTypes.MonsterCamps: return searchRange;
+					case (int)BuildingTypes.Traps: return radius;
 					default: return maxAtkRange;
 				}
 			}
