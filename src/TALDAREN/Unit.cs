@@ -154,7 +154,7 @@ namespace TALDAREN
 			}
 
 			switch(_logic.buildingType){
-			case 200:	// resource producers (building id / 1000)
+			case (int)BuildingTypes.ResourceGenerators:	// resource producers (building id / 1000)
 				var canCollect = Collect();
 				if (canCollect) {
 					var nowResourceVal = (long)0;
