@@ -281,7 +281,7 @@ namespace TALDAREN
                         {
                             switch(this.logic.buildingType)
                             {
-                                case 700:
+                                case (int)BuildingTypes.Obstacles:
                                     CollectEffectPlayDestroyAttachment destroyAttachment = this.gameObject.AddComponent<CollectEffectPlayDestroyAttachment> ();
                                     destroyAttachment.effectType = ResourceType.Gem;
                                     destroyAttachment.Run ();
@@ -292,7 +292,7 @@ namespace TALDAREN
                                     OnRemoveFinished ();
 								break;
 
-                                case 600:
+                                case (int)BuildingTypes.Accessories:
                                     CollectEffectPlayDestroyAttachment raidDestroyAttachment = this.gameObject.AddComponent<CollectEffectPlayDestroyAttachment> ();
                                     raidDestroyAttachment.effectType = this.logic.sellPayback.type;
                                     raidDestroyAttachment.Run ();
