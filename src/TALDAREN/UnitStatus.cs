@@ -46,7 +46,7 @@ namespace TALDAREN
         /// no logic.
         /// </summary>
         public bool isTemporary { get { return (_logic == null && !isTomb); } }
-        public bool isTomb { get { return this.defaultUnit == 800001 || this.defaultUnit == 800002; } }
+        public bool isTomb { get { return this.defaultUnit == (int)BrisanixUnitTypes.Tomb || this.defaultUnit == (int)BrisanixUnitTypes.HighTomb; } }
 		public bool hasFloorCost { get { return !(_logic == null); } }
 
 		/// <summary>
