@@ -253,7 +253,7 @@ namespace TALDAREN
 			string prefabName;
 			// These two types take their prefab from desc.tombPrefab instead of the building
 			// master.
-			if( desc.unitType == 800001 || desc.unitType == 800002) {
+			if( desc.unitType == (int)BrisanixUnitTypes.Tomb || desc.unitType == (int)BrisanixUnitTypes.HighTomb) {
 				prefabName = desc.tombPrefab;
 			} else { 
 				BuildingMaster buildingMaster = WorkerMasterData.instance.buildingMaster[ desc.unitType ];
