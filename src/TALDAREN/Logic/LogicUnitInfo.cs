@@ -406,7 +406,7 @@ namespace TALDAREN.Logic
 		{
 			get
 			{
-				return (float)nowLevelInfo.search_range;
+				return nowLevelInfo.search_range;
 			}
 		}
 
