@@ -71,7 +71,7 @@ public class UIButtonsAsTab
 			{
 				continue;
 			}
-			bool b = (selectedButton == compButton);
+			bool isSelected = (selectedButton == compButton);
 
 			if (this.overwrapSrpiteName == null)
 			{
@@ -81,10 +81,10 @@ public class UIButtonsAsTab
 				{
 					// Without an overlay sprite, the selected tab is marked by disabling its
 					// button and showing its pressed sprite.
-					compButton.enabled = !b;
+					compButton.enabled = !isSelected;
 					string spriteName = compButton.normalSprite;
 					string spriteName2 = compButton.pressedSprite;
-					compSprite.spriteName = b && !string.IsNullOrEmpty(spriteName2) ? spriteName2 : spriteName;
+					compSprite.spriteName = isSelected && !string.IsNullOrEmpty(spriteName2) ? spriteName2 : spriteName;
 				}
 			}
 			else
@@ -92,7 +92,7 @@ public class UIButtonsAsTab
 				UISprite compSprite = Utility.FindComponentAll<UISprite>(compButton.gameObject, this.overwrapSrpiteName);
 				if (compSprite != null)
 				{
-					compSprite.enabled = b;
+					compSprite.enabled = isSelected;
 				}
 			}
 		}
