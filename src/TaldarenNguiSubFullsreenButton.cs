@@ -64,24 +64,24 @@ public class TaldarenNguiSubFullsreenButton : UIButton {
 				}
 				else if (UICamera.selectedObject != baseBtnGo)
 				{
-					UIButton sobButton = UICamera.selectedObject.GetComponent<UIButton>();
-					if (null == sobButton)
+					UIButton selectedButton = UICamera.selectedObject.GetComponent<UIButton>();
+					if (null == selectedButton)
 					{
 						isUpdate = true;
 					}
-					else if (false == sobButton.enabled)
+					else if (false == selectedButton.enabled)
 					{
 						isUpdate = true;
 					}
-					else if (0 >= sobButton.onClick.Count)
+					else if (0 >= selectedButton.onClick.Count)
 					{
 						isUpdate = true;
 					}
-					else if (null == sobButton.GetComponent<Collider>())
+					else if (null == selectedButton.GetComponent<Collider>())
 					{
 						isUpdate = true;
 					}
-					else if (false == sobButton.GetComponent<Collider>().enabled)
+					else if (false == selectedButton.GetComponent<Collider>().enabled)
 					{
 						isUpdate = true;
 					}
