@@ -254,9 +254,9 @@ namespace TALDAREN
 			// Above the last row the price is split up. Gold 15,000,000 is priced as 3000 for
 			// 10,000,000 plus the price of the remaining 5,000,000, and the recursion repeats
 			// until the remainder falls inside the table.
-			double power = Calculate(table, value - table[table.GetLength(0)-1,0]);
+			double remainderPrice = Calculate(table, value - table[table.GetLength(0)-1,0]);
 			double value2 = Calculate(table, table[table.GetLength(0)-1,0]);
-			return power + value2;
+			return remainderPrice + value2;
 		}
 	}
 }
