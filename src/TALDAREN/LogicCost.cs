@@ -255,8 +255,8 @@ namespace TALDAREN
 			// 10,000,000 plus the price of the remaining 5,000,000, and the recursion repeats
 			// until the remainder falls inside the table.
 			double remainderPrice = Calculate(table, value - table[table.GetLength(0)-1,0]);
-			double value2 = Calculate(table, table[table.GetLength(0)-1,0]);
-			return remainderPrice + value2;
+			double lastRowPrice = Calculate(table, table[table.GetLength(0)-1,0]);
+			return remainderPrice + lastRowPrice;
 		}
 	}
 }
