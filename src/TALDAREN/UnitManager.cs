@@ -429,16 +429,16 @@ namespace TALDAREN
 		public LogicUnit FindBrisanixStone()
 		{
 			List<LogicUnit> listUnit = LogicDataBase.instance.GetAllUnit();
-			LogicUnit logicUnit = listUnit.Find( delegate(LogicUnit logicUnit2) {
-				return (int)BrisanixUnitTypes.BrisanixStone == logicUnit2.unitType;
+			LogicUnit logicUnit = listUnit.Find( delegate(LogicUnit candidate) {
+				return (int)BrisanixUnitTypes.BrisanixStone == candidate.unitType;
 			});
 			return logicUnit;
 		}
 		
 		public BrisanixLogicUPixiesBench FindPixiesBench(){
 			List<LogicUnit> listUnit = LogicDataBase.instance.GetAllUnit();
-			LogicUnit logicUnit = listUnit.Find( delegate( LogicUnit logicUnit2) {
-				return (int)BrisanixUnitTypes.PixiesBench == logicUnit2.unitType;
+			LogicUnit logicUnit = listUnit.Find( delegate( LogicUnit candidate) {
+				return (int)BrisanixUnitTypes.PixiesBench == candidate.unitType;
 			});
 			// Null when no unit has this type; a found unit of another class throws
 			// InvalidCastException.
@@ -447,8 +447,8 @@ namespace TALDAREN
 
 		public List<LogicUnit> FindBuildingTyps( int buildType ){
 			List<LogicUnit> listUnit = LogicDataBase.instance.GetAllUnit();
-			List<LogicUnit> logicUnits = listUnit.FindAll( delegate( LogicUnit logicUnit2) {
-				return buildType == logicUnit2.buildingType;
+			List<LogicUnit> logicUnits = listUnit.FindAll( delegate( LogicUnit candidate) {
+				return buildType == candidate.buildingType;
 			});
 			return logicUnits;
 		}
