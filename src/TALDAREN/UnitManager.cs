@@ -429,10 +429,9 @@ namespace TALDAREN
 		public LogicUnit FindBrisanixStone()
 		{
 			List<LogicUnit> listUnit = LogicDataBase.instance.GetAllUnit();
-			LogicUnit logicUnit = listUnit.Find( delegate(LogicUnit candidate) {
+			return listUnit.Find( delegate(LogicUnit candidate) {
 				return (int)BrisanixUnitTypes.BrisanixStone == candidate.unitType;
 			});
-			return logicUnit;
 		}
 		
 		public BrisanixLogicUPixiesBench FindPixiesBench(){
@@ -447,10 +446,9 @@ namespace TALDAREN
 
 		public List<LogicUnit> FindBuildingTyps( int buildType ){
 			List<LogicUnit> listUnit = LogicDataBase.instance.GetAllUnit();
-			List<LogicUnit> logicUnits = listUnit.FindAll( delegate( LogicUnit candidate) {
+			return listUnit.FindAll( delegate( LogicUnit candidate) {
 				return buildType == candidate.buildingType;
 			});
-			return logicUnits;
 		}
 
 		public virtual CostActionCheckResult CanCreateUnit( int unitType )
