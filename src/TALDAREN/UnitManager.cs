@@ -441,7 +441,7 @@ namespace TALDAREN
 			});
 			// Null when no unit has this type; a found unit of another class throws
 			// InvalidCastException.
-			return (BrisanixLogicUPixiesBench)(object)logicUnit;
+			return (BrisanixLogicUPixiesBench)logicUnit;
 		}
 
 		public List<LogicUnit> FindBuildingTyps( int buildType ){
