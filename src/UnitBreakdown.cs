@@ -99,15 +99,15 @@ public class UnitBreakdown : MonoBehaviour
             // debris-tagged child is found.
             if (trapBreakdownEffect != null && !IsUsed())
             {
-                int tagNum2 = 0;
+                int tagNum = 0;
                 foreach (Transform item in unit.transform)
                 {
                     if (item.tag == TALDAREN.UnitManager.unitDebriTag)
                     {
-                        tagNum2++;
+                        tagNum++;
                     }
                 }
-                if (tagNum2 > 0)
+                if (tagNum > 0)
                 {
                     EffectLoopOnOff component = trapBreakdownEffect.GetComponent<EffectLoopOnOff>();
                     // Turns the loop off and destroys the effect 5 s later so the playing
