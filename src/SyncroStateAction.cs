@@ -97,7 +97,7 @@ public class SyncroStateAction
 			SyncroState.Condition SyncroState.IFactory<SyncroState.Condition>.Create(string[] parameter)
 			{
 				return new Condition_HP_RATIO() {
-					threshold = parameter == null ? 0.0f : float.Parse(parameter[0]),
+					threshold = parameter == null ? 0.0f : float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture),
 				};
 			}
 		}
@@ -119,7 +119,7 @@ public class SyncroStateAction
 			SyncroState.Condition SyncroState.IFactory<SyncroState.Condition>.Create(string[] parameter)
 			{
 				return new Condition_BATTLE_TIMER() {
-					timer = SyncroState.FloatToTime(float.Parse(parameter[0])),
+					timer = SyncroState.FloatToTime(float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture)),
 				};
 			}
 		}
@@ -142,7 +142,7 @@ public class SyncroStateAction
 			SyncroState.Condition SyncroState.IFactory<SyncroState.Condition>.Create(string[] parameter)
 			{
 				return new Condition_STATE_TIMER() {
-					timer = SyncroState.FloatToTime(float.Parse(parameter[0])),
+					timer = SyncroState.FloatToTime(float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture)),
 				};
 			}
 		}
@@ -273,7 +273,7 @@ public class SyncroStateAction
 			SyncroState.Condition SyncroState.IFactory<SyncroState.Condition>.Create(string[] parameter)
 			{
 				return new Condition_STATE_DAMAGE_PERCENTAGE() {
-					damage = (float.Parse(parameter[0]) * bias / 100f).ToInt(),
+					damage = (float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture) * bias / 100f).ToInt(),
 				};
 			}
 		}
@@ -317,7 +317,7 @@ public class SyncroStateAction
 			SyncroState.Condition SyncroState.IFactory<SyncroState.Condition>.Create(string[] parameter)
 			{
 				return new Condition_FLOOR_DAMAGE_PERCENTAGE() {
-					damage = (float.Parse(parameter[0]) * bias / 100f).ToInt(),
+					damage = (float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture) * bias / 100f).ToInt(),
 				};
 			}
 		}
@@ -341,7 +341,7 @@ public class SyncroStateAction
 			SyncroState.Condition SyncroState.IFactory<SyncroState.Condition>.Create(string[] parameter)
 			{
 				return new Condition_TARGET_DISTANCE() {
-					threshold = float.Parse(parameter[0]),
+					threshold = float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture),
 				};
 			}
 		}
@@ -360,7 +360,7 @@ public class SyncroStateAction
 			SyncroState.Condition SyncroState.IFactory<SyncroState.Condition>.Create(string[] parameter)
 			{
 				return new Condition_RANDOM() {
-					threshold = float.Parse(parameter[0]),
+					threshold = float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture),
 				};
 			}
 		}
@@ -457,7 +457,7 @@ public class SyncroStateAction
 			{
 				return new Condition_TIME() {
 					timer = SyncroState.timerDictionoary[parameter[0]],
-					time = SyncroState.FloatToTime(float.Parse(parameter[1])),
+					time = SyncroState.FloatToTime(float.Parse(parameter[1], System.Globalization.CultureInfo.InvariantCulture)),
 				};
 			}
 		}
@@ -735,7 +735,7 @@ public class SyncroStateAction
 			SyncroState.Action SyncroState.IFactory<SyncroState.Action>.Create(string[] parameter)
 			{
 				return new Action_SET_RANGE() {
-					attackRange = Array.ConvertAll(parameter, (p)=>{ return float.Parse(p); }),
+					attackRange = Array.ConvertAll(parameter, (p)=>{ return float.Parse(p, System.Globalization.CultureInfo.InvariantCulture); }),
 				};
 			}
 		}
@@ -760,7 +760,7 @@ public class SyncroStateAction
 			SyncroState.Action SyncroState.IFactory<SyncroState.Action>.Create(string[] parameter)
 			{
 				return new Action_SET_SPEED() {
-					speedThreshold = Array.ConvertAll(parameter, (p)=>{ return float.Parse(p); }),
+					speedThreshold = Array.ConvertAll(parameter, (p)=>{ return float.Parse(p, System.Globalization.CultureInfo.InvariantCulture); }),
 				};
 			}
 		}
@@ -1022,9 +1022,9 @@ public class SyncroStateAction
 			int SyncroState.IFactory<SyncroState.Action>.ParameterCount() { return 3; }
 			SyncroState.Action SyncroState.IFactory<SyncroState.Action>.Create(string[] parameter) {
 				return new Action_NAVIGATE() {
-					turn_speed = Mathf.Deg2Rad * float.Parse(parameter[0]),
-					move_speed = float.Parse(parameter[1]),
-					navigateTime = SyncroState.FloatToTime(float.Parse(parameter[2])),
+					turn_speed = Mathf.Deg2Rad * float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture),
+					move_speed = float.Parse(parameter[1], System.Globalization.CultureInfo.InvariantCulture),
+					navigateTime = SyncroState.FloatToTime(float.Parse(parameter[2], System.Globalization.CultureInfo.InvariantCulture)),
 				};
 			}
 		}
@@ -1210,8 +1210,8 @@ public class SyncroStateAction
 			SyncroState.Action SyncroState.IFactory<SyncroState.Action>.Create(string[] parameter)
 			{
 				return new Action_LOCATE() {
-					x = float.Parse(parameter[0]),
-					z = float.Parse(parameter[1]),
+					x = float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture),
+					z = float.Parse(parameter[1], System.Globalization.CultureInfo.InvariantCulture),
 				};
 			}
 		}
@@ -1395,7 +1395,7 @@ public class SyncroStateAction
 			SyncroState.Action SyncroState.IFactory<SyncroState.Action>.Create(string[] parameter)
 			{
 				return new Action_TURN_TO_TARGET() {
-					speed = Mathf.Deg2Rad * float.Parse(parameter[0]),
+					speed = Mathf.Deg2Rad * float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture),
 				};
 			}
 		}
@@ -1497,7 +1497,7 @@ public class SyncroStateAction
 			SyncroState.Action SyncroState.IFactory<SyncroState.Action>.Create(string[] parameter)
 			{
 				return new Action_MOVE_TO_TARGET() {
-					speed = float.Parse(parameter[0]),
+					speed = float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture),
 				};
 			}
 		}
@@ -1716,7 +1716,7 @@ public class SyncroStateAction
 			SyncroState.Action SyncroState.IFactory<SyncroState.Action>.Create(string[] parameter)
 			{
 				return new Action_WAIT() {
-					timer = (parameter == null) ? 0 : SyncroState.FloatToTime(float.Parse(parameter[0])),
+					timer = (parameter == null) ? 0 : SyncroState.FloatToTime(float.Parse(parameter[0], System.Globalization.CultureInfo.InvariantCulture)),
 				};
 			}
 		}
@@ -2037,7 +2037,7 @@ public class SyncroStateAction
 			SyncroState.Action SyncroState.IFactory<SyncroState.Action>.Create(string[] parameter) {
 				return new Action_START_TIMER() {
 					timer = SyncroState.timerDictionoary[parameter[0]],
-					time = SyncroState.FloatToTime(float.Parse(parameter[1])),
+					time = SyncroState.FloatToTime(float.Parse(parameter[1], System.Globalization.CultureInfo.InvariantCulture)),
 				};
 			}
 		}
@@ -2120,7 +2120,7 @@ public class SyncroStateAction
 				return new Action_SET_STATUS() {
 					status = parameter[0],
 					flag = (parameter.Length > 1) ? int.Parse(parameter[1]) == 1 : false,
-					time = (parameter.Length > 2) ? SyncroState.FloatToTime(float.Parse(parameter[2])) : -1,
+					time = (parameter.Length > 2) ? SyncroState.FloatToTime(float.Parse(parameter[2], System.Globalization.CultureInfo.InvariantCulture)) : -1,
 				};
 			}
 		}
