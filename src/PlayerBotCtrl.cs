@@ -756,7 +756,7 @@ public class PlayerBotCtrl : MonoBehaviour
 
     public bool IsAttacking() {
         PlayerCtrl player = playerCtrl;
-        return player != null && !player.status.died && (player.arm.IsAttackFinished() || player.arm.IsSkillUsing());
+        return player != null && !player.status.died && (!player.arm.IsAttackFinished() || player.arm.IsSkillUsing());
     }
 
     public bool IsEmoting() {
