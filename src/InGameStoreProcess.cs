@@ -111,16 +111,26 @@ public class InGameStoreProcess : ConnectionProcessBase<InGameStoreProcess>
 	}
 
   System.Action<Result> callback;
-	public void OnShopOpened(System.Action<Result> callback)
+
+	// A call while a flow runs ends with Error_Process_Working. The new caller gets its own
+	// result, and the running flow keeps its callback, item and state.
+	bool RefuseWhileWorking(System.Action<Result> callback)
 	{
-	// A second open while a flow runs ends with Error_Process_Working. The new caller gets its
-	// own result, and the running flow keeps its callback and state.
-	if(result.state == ProcessState.Process)
+	if(result.state != ProcessState.Process)
 	{
+	return false;
+	}
 	if(callback!=null)
 	{
 	callback(new Result{ state = ProcessState.Finished, code = ErrorCode.Error_Process_Working });
 	}
+	return true;
+	}
+
+	public void OnShopOpened(System.Action<Result> callback)
+	{
+	if(RefuseWhileWorking(callback))
+	{
 	return;
 	}
 	this.callback = callback;
@@ -143,13 +153,8 @@ public class InGameStoreProcess : ConnectionProcessBase<InGameStoreProcess>
 
 	public void Buy(int shopItemID, string productID, System.Action<Result> callback)
 	{
-	// A call while a flow runs gets its own result, and the running flow keeps its callback and item.
-	if(result.state == ProcessState.Process)
+	if(RefuseWhileWorking(callback))
 	{
-	if(callback!=null)
-	{
-	callback(new Result{ state = ProcessState.Finished, code = ErrorCode.Error_Process_Working });
-	}
 	return;
 	}
 	this.callback = callback;
