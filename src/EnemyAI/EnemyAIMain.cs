@@ -30,26 +30,26 @@ namespace EnemyAI
 		/// </summary>
 		public static EnemyAIMain GrabJsonData(string enemyAIJsonName)
 		{
-			List<Logic> list = null;
+			List<Logic> logics = null;
 			string getTestAIName = EnemyAIDebugForceNameChange.getTestAIName;
-			List<Logic> list2 = null;
+			List<Logic> testLogics = null;
 			if (string.IsNullOrEmpty(getTestAIName) == false)
 			{
-				list2 = EnemyAIJson.getLogicPack(getTestAIName);
+				testLogics = EnemyAIJson.getLogicPack(getTestAIName);
 			}
-			if (list2 != null)
+			if (testLogics != null)
 			{
-				list = list2;
+				logics = testLogics;
 			}
 			else
 			{
-				list = EnemyAIJson.getLogicPack(enemyAIJsonName);
+				logics = EnemyAIJson.getLogicPack(enemyAIJsonName);
 			}
-			if (list == null)
+			if (logics == null)
 			{
 				return CreateTestData();
 			}
-			EnemyAIMain result = new EnemyAIMain(list);
+			EnemyAIMain result = new EnemyAIMain(logics);
 			result.testData = false;
 			return result;
 		}
@@ -61,29 +61,28 @@ namespace EnemyAI
 		public static EnemyAIMain CreateTestData()
 		{
 			ITargetCondate tc = TargetSelector.instance;
-			List<Logic> list = new List<Logic>();
-			List<Pattern> list2 = new List<Pattern>();
+			List<Logic> logics = new List<Logic>();
+			List<Pattern> patterns = new List<Pattern>();
 			LogicCondition logicCondition = new LogicCondition(new LogicCD(LogicConditionDDB.OnwerNowHP_Percent), 0, 100);
-			List<CommandCondition> list3 = new List<CommandCondition>();
-			TargetFilterCD[] array = EnemyAIDebug.testdata_targetFilterConditions;
-			for (int i = 0; i < array.Length; i++)
+			List<CommandCondition> commandConditions = new List<CommandCondition>();
+			TargetFilterCD[] filterConditions = EnemyAIDebug.testdata_targetFilterConditions;
+			for (int i = 0; i < filterConditions.Length; i++)
 			{
-				List<Command> list4 = new List<Command>();
-				list4.Add(new Command(ActionDDB.BasicAttack, 100));
-				CommandProbability item = new CommandProbability(list4, 100);
-				List<TargetFilter> list5 = new List<TargetFilter>();
-				list5.Add(new TargetFilter(array[i], null, new TargetCandidate(tc.GetPlayerList)));
-				list2.Add(new Pattern(0, item, list5, list3));
+				List<Command> attackCommands = new List<Command>();
+				attackCommands.Add(new Command(ActionDDB.BasicAttack, 100));
+				CommandProbability attackProbability = new CommandProbability(attackCommands, 100);
+				List<TargetFilter> playerFilters = new List<TargetFilter>();
+				playerFilters.Add(new TargetFilter(filterConditions[i], null, new TargetCandidate(tc.GetPlayerList)));
+				patterns.Add(new Pattern(0, attackProbability, playerFilters, commandConditions));
 			}
-			List<Command> list6 = new List<Command>();
-			list6.Add(new Command(ActionDDB.Wait, 100));
-			CommandProbability item2 = new CommandProbability(list6, 100);
-			List<TargetFilter> list7 = new List<TargetFilter>();
-			list7.Add(new TargetFilter(new TargetFilterCD(TargetFilterDDB.Unconditional), null, new TargetCandidate(tc.GetOwnerList)));
-			list2.Add(new Pattern(0, item2, list7, list3));
-			Logic item3 = new Logic(logicCondition, list2);
-			list.Add(item3);
-			EnemyAIMain enemyAIMain = new EnemyAIMain(list);
+			List<Command> waitCommands = new List<Command>();
+			waitCommands.Add(new Command(ActionDDB.Wait, 100));
+			CommandProbability waitProbability = new CommandProbability(waitCommands, 100);
+			List<TargetFilter> ownerFilters = new List<TargetFilter>();
+			ownerFilters.Add(new TargetFilter(new TargetFilterCD(TargetFilterDDB.Unconditional), null, new TargetCandidate(tc.GetOwnerList)));
+			patterns.Add(new Pattern(0, waitProbability, ownerFilters, commandConditions));
+			logics.Add(new Logic(logicCondition, patterns));
+			EnemyAIMain enemyAIMain = new EnemyAIMain(logics);
 			enemyAIMain.testData = true;
 			return enemyAIMain;
 		}
