@@ -23,18 +23,18 @@ namespace EnemyAI
 		/// </summary>
 		public static void Load()
 		{
-			List<List<Command>> obj = new List<List<Command>>();
+			List<List<Command>> commandPacks = new List<List<Command>>();
 			Worker.WorkerMasterData instance = Worker.WorkerMasterData.instance;
 			JSON_AIMasterData monsterAiMaster = instance.monsterAiMaster;
 			JSON_CommandPackPackage[] commandpack_package_list = monsterAiMaster.commandpack_package_list;
 			foreach (JSON_CommandPackPackage jSON_CommandPackPackage in commandpack_package_list)
 			{
-				List<Command> list = new List<Command>();
+				List<Command> pack = new List<Command>();
 				JSON_CommandPack[] commandpack = jSON_CommandPackPackage.commandpack;
 				foreach (JSON_CommandPack jSON_CommandPack in commandpack)
 				{
 					Command command = null;
-					List<Command> list2 = null;
+					List<Command> levelCommands = null;
 					switch (jSON_CommandPack.type)
 					{
 					case 0:
@@ -55,25 +55,25 @@ namespace EnemyAI
 						if (skillId_Lv != string.Empty)
 						{
 							string[] array = skillId_Lv.Split('_');
-							int num = int.Parse(array[0]);
-							int num2 = int.Parse(array[1]);
+							int skillId = int.Parse(array[0]);
+							int skillLv = int.Parse(array[1]);
 							// Level 0 expands to one command per existing level 1 to 5, each with
 							// the same probability; levels missing from the master are left out.
-							if (num2 == 0)
+							if (skillLv == 0)
 							{
-								list2 = new List<Command>();
+								levelCommands = new List<Command>();
 								for (int j = 0; j < 5; j++)
 								{
-									ActiveSkillMaster activeSkill2 = instance.GetActiveSkill(num, j + 1);
+									ActiveSkillMaster activeSkill2 = instance.GetActiveSkill(skillId, j + 1);
 									if (activeSkill2 != null)
 									{
-										list2.Add(new Command(activeSkill2.skill_id, activeSkill2.skill_lv, activeSkill2.consum_mp, activeSkill2.change_status, jSON_CommandPack.probability));
+										levelCommands.Add(new Command(activeSkill2.skill_id, activeSkill2.skill_lv, activeSkill2.consum_mp, activeSkill2.change_status, jSON_CommandPack.probability));
 									}
 								}
 							}
 							else
 							{
-								ActiveSkillMaster activeSkill = instance.GetActiveSkill(num, num2);
+								ActiveSkillMaster activeSkill = instance.GetActiveSkill(skillId, skillLv);
 								if (activeSkill != null)
 								{
 									command = new Command(activeSkill.skill_id, activeSkill.skill_lv, activeSkill.consum_mp, activeSkill.change_status, jSON_CommandPack.probability);
@@ -93,23 +93,23 @@ namespace EnemyAI
 						command = new Command(actionInfoList[jSON_CommandPack.action], jSON_CommandPack.probability);
 						break;
 					}
-					if (list2 != null)
+					if (levelCommands != null)
 					{
-						foreach (Command item in list2)
+						foreach (Command item in levelCommands)
 						{
-							list.Add(item);
+							pack.Add(item);
 						}
 					}
 					else
 					{
 						// Unknown types and skills not found in the master still add a null entry,
 						// so positions within the pack stay aligned with the source list.
-						list.Add(command);
+						pack.Add(command);
 					}
 				}
-				obj.Add(list);
+				commandPacks.Add(pack);
 			}
-			commandPackList = obj.ToArray();
+			commandPackList = commandPacks.ToArray();
 		}
 
 		public static bool logicPackCreateCompleted
@@ -171,22 +171,22 @@ namespace EnemyAI
 					{
 						continue;
 					}
-					List<Pattern> list = new List<Pattern>();
+					List<Pattern> patterns = new List<Pattern>();
 					JSON_Pattern[] pattern_list = jSON_LogicPack.pattern_list;
 					foreach (JSON_Pattern jSON_Pattern in pattern_list)
 					{
 						JSON_Command command = jSON_Pattern.command;
 						CommandProbability commandProbability = null;
-						List<CommandProbability> list2 = null;
+						List<CommandProbability> levelProbabilities = null;
 						switch (command.type)
 						{
 						case 0:
 						{
-							List<Command> list3 = new List<Command>();
+							List<Command> attackCommands = new List<Command>();
 							// The inner command is always 100 so that it fires whenever its
 							// pattern is chosen; the pattern's own probability does the weighting.
-							list3.Add(new Command(ActionDDB.BasicAttack, 100));
-							commandProbability = new CommandProbability(list3, command.probability);
+							attackCommands.Add(new Command(ActionDDB.BasicAttack, 100));
+							commandProbability = new CommandProbability(attackCommands, command.probability);
 							break;
 						}
 						case 1:
@@ -201,22 +201,22 @@ namespace EnemyAI
 							{
 								string[] array = skillId_Lv.Split('_');
 								int id = int.Parse(array[0]);
-								int lv2 = int.Parse(array[1]);
-								if (lv2 == 0)
+								int skillLv = int.Parse(array[1]);
+								if (skillLv == 0)
 								{
-									list2 = new List<CommandProbability>();
+									levelProbabilities = new List<CommandProbability>();
 									for (int j = 0; j < 5; j++)
 									{
 										ActiveSkillMaster activeSkill2 = data.GetActiveSkill(id, j + 1);
 										if (activeSkill2 != null)
 										{
-											list2.Add(new CommandProbability(activeSkill2.skill_id, activeSkill2.skill_lv, activeSkill2.consum_mp, activeSkill2.change_status, command.probability));
+											levelProbabilities.Add(new CommandProbability(activeSkill2.skill_id, activeSkill2.skill_lv, activeSkill2.consum_mp, activeSkill2.change_status, command.probability));
 										}
 									}
 								}
 								else
 								{
-									ActiveSkillMaster activeSkill = data.GetActiveSkill(id, lv2);
+									ActiveSkillMaster activeSkill = data.GetActiveSkill(id, skillLv);
 									if (activeSkill != null)
 									{
 										commandProbability = new CommandProbability(activeSkill.skill_id, activeSkill.skill_lv, activeSkill.consum_mp, activeSkill.change_status, command.probability);
@@ -225,11 +225,11 @@ namespace EnemyAI
 							}
 							else
 							{
-								List<Command> list5 = new List<Command>();
-								Command command5 = new Command(ActionDDB.Get(command.action), 100);
-								command5.useMonsterSkillNumber = command.action;
-								list5.Add(command5);
-								commandProbability = new CommandProbability(list5, command.probability);
+								List<Command> monsterSkillCommands = new List<Command>();
+								Command monsterSkillCommand = new Command(ActionDDB.Get(command.action), 100);
+								monsterSkillCommand.useMonsterSkillNumber = command.action;
+								monsterSkillCommands.Add(monsterSkillCommand);
+								commandProbability = new CommandProbability(monsterSkillCommands, command.probability);
 							}
 							break;
 						}
@@ -239,39 +239,39 @@ namespace EnemyAI
 							break;
 						case 3:
 						{
-							List<Command> list4 = new List<Command>();
-							list4.Add(new Command(actionInfoList[command.action], 100));
-							commandProbability = new CommandProbability(list4, command.probability);
+							List<Command> groupCommands = new List<Command>();
+							groupCommands.Add(new Command(actionInfoList[command.action], 100));
+							commandProbability = new CommandProbability(groupCommands, command.probability);
 							break;
 						}
 						}
 						JSON_TargetFilter targetFilter = jSON_Pattern.targetFilter;
 						// A JSON target value outside 0 to 3 throws an index error here.
-						TargetFilter item2 = new TargetFilter(TargetFilterDDB.Get(targetFilter.condition), targetFilter.param, targetCandites[targetFilter.target]);
-						List<TargetFilter> list6 = new List<TargetFilter>();
-						list6.Add(item2);
+						TargetFilter filter = new TargetFilter(TargetFilterDDB.Get(targetFilter.condition), targetFilter.param, targetCandites[targetFilter.target]);
+						List<TargetFilter> targetFilters = new List<TargetFilter>();
+						targetFilters.Add(filter);
 						targetFilter = jSON_Pattern.commandCondition1;
 						CommandCondition commandCondition = new CommandCondition(CommandConditionDDB.Get(targetFilter.condition), targetFilter.param, targetCandites[targetFilter.target]);
 						targetFilter = jSON_Pattern.commandCondition2;
 						CommandCondition commandCondition2 = new CommandCondition(CommandConditionDDB.Get(targetFilter.condition), targetFilter.param, targetCandites[targetFilter.target]);
-						List<CommandCondition> list7 = new List<CommandCondition>();
-						list7.Add(commandCondition);
-						list7.Add(commandCondition2);
-						if (list2 != null)
+						List<CommandCondition> commandConditions = new List<CommandCondition>();
+						commandConditions.Add(commandCondition);
+						commandConditions.Add(commandCondition2);
+						if (levelProbabilities != null)
 						{
-							foreach (CommandProbability item3 in list2)
+							foreach (CommandProbability levelProbability in levelProbabilities)
 							{
 								// An expanded level 0 skill becomes one pattern per level, and
 								// every one shares the same filter and condition lists.
-								list.Add(new Pattern(jSON_Pattern.flag1, item3, list6, list7));
+								patterns.Add(new Pattern(jSON_Pattern.flag1, levelProbability, targetFilters, commandConditions));
 							}
 						}
 						else
 						{
-							list.Add(new Pattern(jSON_Pattern.flag1, commandProbability, list6, list7));
+							patterns.Add(new Pattern(jSON_Pattern.flag1, commandProbability, targetFilters, commandConditions));
 						}
 					}
-					logicPack.Add(new Logic(logiccondition, list));
+					logicPack.Add(new Logic(logiccondition, patterns));
 				}
 				logicPacks.Add(item.name, logicPack);
 				yield return null;
@@ -296,17 +296,16 @@ namespace EnemyAI
 						_actionInfoList = new List<ActionInfo>[activeSkillGroupDevide.Length];
 						for (int i = 0; i < activeSkillGroupDevide.Length; i++)
 						{
-							ActiveSkillMaster[] array = activeSkillGroupDevide[i];
-							List<ActionInfo> list = new List<ActionInfo>();
-							ActiveSkillMaster[] array2 = array;
-							foreach (ActiveSkillMaster activeSkillMaster in array2)
+							ActiveSkillMaster[] group = activeSkillGroupDevide[i];
+							List<ActionInfo> actionInfos = new List<ActionInfo>();
+							foreach (ActiveSkillMaster activeSkillMaster in group)
 							{
 								if (activeSkillMaster.skill_boss_use)
 								{
-									list.Add(new ActionInfo(activeSkillMaster.skill_id, activeSkillMaster.skill_lv, activeSkillMaster.consum_mp, activeSkillMaster.change_status));
+									actionInfos.Add(new ActionInfo(activeSkillMaster.skill_id, activeSkillMaster.skill_lv, activeSkillMaster.consum_mp, activeSkillMaster.change_status));
 								}
 							}
-							_actionInfoList[i] = list;
+							_actionInfoList[i] = actionInfos;
 						}
 					}
 				}
