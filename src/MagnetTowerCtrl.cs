@@ -205,13 +205,13 @@ public class MagnetTowerCtrl : EnemyUnitCtrl
 					}
 					if (needPullObj.status.isPullingMagnetUnitID == unitID)
 					{
-						CharacterMove component2 = needPullObj.GetComponent<CharacterMove>();
+						CharacterMove characterMove = needPullObj.GetComponent<CharacterMove>();
 						// Pull speed scales with the player's walk speed; e.g. walkSpeed 4 and
 						// pullRate 0.5 moves 2 units per second.
-						float num2 = component2.walkSpeed * pullRate;
+						float pullSpeed = characterMove.walkSpeed * pullRate;
 						Vector3 normalized = (base.transform.position - needPullObj.transform.position).normalized;
-						Vector3 magnetMove = normalized * num2 * Time.deltaTime;
-						component2.AddMove(magnetMove);
+						Vector3 magnetMove = normalized * pullSpeed * Time.deltaTime;
+						characterMove.AddMove(magnetMove);
 					}
 				}
 				else if (needPullObj.status.isPullingMagnetUnitID == unitID)
