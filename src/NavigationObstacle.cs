@@ -401,16 +401,16 @@ public class NavigationObstacle : DynamicObstacleBase {
 		/// </summary>
 		public bool Resolve() {
 			bool modified = false;
-			var list = NewList();
-			var list2 = LastList();
-			foreach (var cell in list) {
-				if (!list2.Contains(cell)) {
+			var newCells = NewList();
+			var lastCells = LastList();
+			foreach (var cell in newCells) {
+				if (!lastCells.Contains(cell)) {
 					modified = true;
 					cell.AddDynamicObstacle(_parent);
 				}
 			}
-			foreach (var cell in list2) {
-				if (!list.Contains(cell)) {
+			foreach (var cell in lastCells) {
+				if (!newCells.Contains(cell)) {
 					modified = true;
 					cell.RemoveDynamicObstacle(_parent);
 				}
@@ -424,8 +424,8 @@ public class NavigationObstacle : DynamicObstacleBase {
 		/// グリッドスクリチェック
 		/// </summary>
 		public bool Update(Cell c) {
-			var vector3 = new Vector3(_cellSize, _cellSize, _cellSize);
-			var cellbounds = new Bounds(c.position, vector3);
+			var cubeSize = new Vector3(_cellSize, _cellSize, _cellSize);
+			var cellbounds = new Bounds(c.position, cubeSize);
 
 
 			// With empty new coverage no cell is recorded, so Resolve removes the obstacle from
