@@ -8,8 +8,8 @@ namespace Game.Tests
 {
 	public class StartTests
 	{
-		[Fact]
-		public void TitleTakesANewPlayerThroughCharacterCreationToTheTutorialAgainstTheServerStandIn()
+		// Runs play against a fresh server stand-in, each scene it loads started by the program, with presses queued for the run's dialogs.
+		static void WithServer(Action play, params string[] presses)
 		{
 			Engine.Reset();
 			Application.SetDataRoot(Path.Combine(Path.GetTempPath(), "game-tests-start-" + Guid.NewGuid().ToString("N")));
@@ -20,17 +20,37 @@ namespace Game.Tests
 			{
 				Program.SetArtPlaceholders();
 				Program.presses.Clear();
-				Program.presses.Enqueue("OkButtonSprite");
-				Program.presses.Enqueue("OKButton");
-				Program.presses.Enqueue("Button1Sprite");
+				foreach (string press in presses)
+				{
+					Program.presses.Enqueue(press);
+				}
+				play();
+			}
+			finally
+			{
+				Engine.sceneLoaded -= startScene;
+				GameServerStandIn.Stop();
+			}
+		}
+
+		static bool StepToCharacterCreate()
+		{
+			return Engine.StepUntil(() =>
+			{
+				Program.AnswerDialog();
+				Thread.Sleep(1);
+				return Engine.activeSceneName == "CharacterCreate";
+			}, 5000);
+		}
+
+		[Fact]
+		public void TitleTakesANewPlayerThroughCharacterCreationToTheTutorialAgainstTheServerStandIn()
+		{
+			WithServer(() =>
+			{
 				Engine.LoadScene("Title");
 
-				bool reached = Engine.StepUntil(() =>
-				{
-					Program.AnswerDialog();
-					Thread.Sleep(1);
-					return Engine.activeSceneName == "CharacterCreate";
-				}, 5000);
+				bool reached = StepToCharacterCreate();
 
 				Assert.True(reached);
 				Assert.NotNull(UnityEngine.Object.FindObjectOfType<CharacterCreationManager>());
@@ -51,45 +71,21 @@ namespace Game.Tests
 				Assert.Equal(1001, player.brisanixEquipments.GetMasterID(player.brisanixDecks[0].user_weapon_id));
 				Assert.Equal(1, player.brisanixDecks[0].active_skill_ids[0]);
 				Assert.Empty(Program.presses);
-			}
-			finally
-			{
-				Engine.sceneLoaded -= startScene;
-				GameServerStandIn.Stop();
-			}
+			}, "OkButtonSprite", "OKButton", "Button1Sprite");
 		}
 
 		[Fact]
 		public void TitleGoesOnToCharacterCreationWhenTheServerTimeRequestFails()
 		{
-			Engine.Reset();
-			Application.SetDataRoot(Path.Combine(Path.GetTempPath(), "game-tests-start-" + Guid.NewGuid().ToString("N")));
-			string url = GameServerStandIn.Start(Application.dataPath);
-			GameServerStandIn.SetError("/servertime", (int)TALDAREN.Network.ApiErrorCode.ERROR_DATA_NOT_FOUND, "no such data");
-			Action<string> startScene = (name) => Program.StartScene(name, url);
-			Engine.sceneLoaded += startScene;
-			try
+			WithServer(() =>
 			{
-				Program.SetArtPlaceholders();
-				Program.presses.Clear();
-				Program.presses.Enqueue("OkButtonSprite");
-				Program.presses.Enqueue("OKButton");
+				GameServerStandIn.SetError("/servertime", (int)TALDAREN.Network.ApiErrorCode.ERROR_DATA_NOT_FOUND, "no such data");
 				Engine.LoadScene("Title");
 
 				// The clock stays unadjusted and the load goes on.
-				Assert.True(Engine.StepUntil(() =>
-				{
-					Program.AnswerDialog();
-					Thread.Sleep(1);
-					return Engine.activeSceneName == "CharacterCreate";
-				}, 5000));
+				Assert.True(StepToCharacterCreate());
 				Assert.NotNull(GameServerStandIn.LastPosted("/servertime"));
-			}
-			finally
-			{
-				Engine.sceneLoaded -= startScene;
-				GameServerStandIn.Stop();
-			}
+			}, "OkButtonSprite", "OKButton");
 		}
 	}
 }
