@@ -35,6 +35,32 @@ namespace Game.Tests
 			Assert.False(manager == null);
 		}
 
+		class BackListener : AndroidBackButtonEventListener
+		{
+			public int presses;
+
+			public bool OnAndroidBackButtonPressed()
+			{
+				presses++;
+				return true;
+			}
+		}
+
+		[Fact]
+		public void UnregisteringABackListenerFromAPriorityWithoutListenersRegistersNothing()
+		{
+			// The title's manager requires the controller.
+			AndroidBackButtonController controller = new GameObject("TitleManager").AddComponent<AndroidBackButtonController>();
+			BackListener listener = new BackListener();
+
+			controller.UnregisterEventListener(AndroidBackButtonController.Priority.Immediate, listener);
+			Input.PressKey(KeyCode.Escape);
+			Engine.Step();
+			Engine.Step();
+
+			Assert.Equal(0, listener.presses);
+		}
+
 		[Fact]
 		public void ASceneChangeAskedForInTheNewScenesFirstFrameIsCarriedOut()
 		{

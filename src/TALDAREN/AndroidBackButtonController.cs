@@ -152,15 +152,10 @@ public class AndroidBackButtonController : MonoBehaviour
 		}
 
 		List<AndroidBackButtonEventListener> wkListeners = null;
-		// If the priority has no list, this method creates one containing the listener instead of
-		// removing anything.
+		// A priority with no list has nothing to remove.
 		if(!m_EventListeners.TryGetValue((int)priority, out wkListeners) || null == wkListeners)
 		{
 			m_EventListeners.Remove((int)priority);
-
-			wkListeners = new List<AndroidBackButtonEventListener>(){ listener };
-
-			m_EventListeners.Add((int)priority, wkListeners);
 
 			return;
 		}
