@@ -138,6 +138,8 @@ namespace TALDAREN
 		/// </summary>
 		public ShopItemInfo(ShopItem master)
 		{
+			id = master.id;
+
 			// 料金を初期化
 			{
 				// One Cost per price entry in master, each converted to long and tagged with
