@@ -123,6 +123,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ABuildOverAnotherUnitLeavesNoCellMarkedWithItsID()
+		{
+			LoadBase(1000);
+			Assert.Equal(CommandResult.Success, Build(Mine, 11, 30, 30));
+
+			// The footprint's first cells are free and its last one is the first mine's.
+			Build(Mine, 12, 29, 29);
+
+			Assert.Equal(0, LogicGrid.instance.map[29, 29]);
+			Assert.Equal(11, LogicGrid.instance.map[30, 30]);
+		}
+
+		[Fact]
 		public void AMineCollectsWhatItMadeThenUpgradesForItsCost()
 		{
 			BrisanixLogicPlayerData player = LoadBase(1000);

@@ -165,11 +165,12 @@ namespace TALDAREN.Logic
         }
 
         /// <summary>
-        /// Uses the same per-cell rule as CanPlaceUnit, but writes each cell as soon as it passes.
+        /// Writes the cells only when CanPlaceUnit passes for the whole area, so a refused place
+        /// leaves the map as it was.
         /// </summary>
         public bool PlaceUnit(int x, int z, int unitSizeX, int unitSizeZ, int unitID)
         {
-            if (!CheckRange(x, z, unitSizeX, unitSizeZ))
+            if (!CanPlaceUnit(x, z, unitSizeX, unitSizeZ, unitID))
                 return false;
 
             for (int i = z; i < (z + unitSizeZ); i++)
