@@ -136,6 +136,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void QueuedMonstersAndSpellsAllFinishWhenTheirTimesHavePassed()
+		{
+			LoadBase(1000);
+			new GameObject("BrisanixSoundManager").AddComponent<BrisanixSoundManager>();
+			for (int i = 0; i < 3; i++)
+			{
+				Assert.Equal(CommandResult.Success, LogicCommandDispatcher.instance.Process(new LogicCommand(7, new CommandMonsterRefineArgs(1))));
+			}
+			Assert.Equal(CommandResult.Success, RefineSpell());
+			Assert.Equal(CommandResult.Success, RefineSpell());
+
+			// Three 20 s monsters and two 60 s spells.
+			PassTime(120);
+
+			Assert.Equal(3, ((LogicUMonsterCamp)LogicDataBase.instance.GetUnitObject(7)).GetStockedNum(1));
+			Assert.Equal(2, LogicDataBase.instance.GetUnitObject(8).GetStockedSpells()[0].num);
+		}
+
+		static CommandResult RefineSpell()
+		{
+			return LogicCommandDispatcher.instance.Process(new LogicCommand(8, new CommandSpellRefineArgs(1)));
+		}
+
+		[Fact]
 		public void AMineCollectsWhatItMadeThenUpgradesForItsCost()
 		{
 			BrisanixLogicPlayerData player = LoadBase(1000);

@@ -186,14 +186,13 @@ namespace TALDAREN.Logic
 		}
 
 		/// <summary>
-		/// Finishes at most one monster per call, even if enough time passed for several. The clock
-		/// restarts at the current time, not at the moment the monster was due, so time beyond
-		/// refiningTime is not carried over.
+		/// Finishes every monster whose time has passed. The clock moves on by each finished
+		/// monster's refiningTime, so time beyond it is carried over to the next one.
 		/// </summary>
 		public override bool UpdateUnit(long time)
 		{
 			bool flag = base.UpdateUnit(time);
-			if (this.aRefinings.Count > 0)
+			while (this.aRefinings.Count > 0)
 			{
 				int num = LogicUnit.Span(this.refining_start_time, Clock.instance.GetTime());
 				// A negative span means the start time is ahead of the clock; the base result is
@@ -209,13 +208,15 @@ namespace TALDAREN.Logic
 						this.RegisterLastCreateMonster(monsterDesc.monster_id);
 						this.AddHistoryCreationCount(monsterDesc.monster_id, 1u);
 						SingletonMonoBehaviour<BrisanixSummonPortalManager>.instance.CallQuest03(monsterDesc.monster_id);
-						this.refining_start_time = Clock.instance.GetTime();
+						this.refining_start_time += monsterInfo.refiningTime;
+						continue;
 					}
 				}
 				else
 				{
 					flag = false;
 				}
+				break;
 			}
 			this.UpdateState();
 			return flag;

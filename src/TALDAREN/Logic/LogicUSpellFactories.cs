@@ -127,7 +127,7 @@ public class LogicUSpellFactories : LogicUnit, IFactoryUnit
 	{
 		bool ret = base.UpdateUnit( time );
 
-		if( aRefinings.Count > 0 ) {
+		while( aRefinings.Count > 0 ) {
 			// Only the head entry of the queue is timed; refining_start_time marks when its
 			// current unit began. A negative span means the clock is behind the start time, and
 			// the tick is reported as failed without changing the queue.
@@ -136,9 +136,8 @@ public class LogicUSpellFactories : LogicUnit, IFactoryUnit
 				SpellDesc target = aRefinings[0];
 				SpellMaster spell_master = Worker.WorkerMasterData.instance.spellMaster[target.spell_id];
 				if( spell_master != null ) {
-					// At most one unit completes per call, even if several refining times have
-					// passed. The start time is then reset to now rather than advanced by
-					// refining_time, so leftover time is not carried to the next unit.
+					// Every unit whose time has passed completes. The start time is advanced by
+					// refining_time, so leftover time is carried to the next unit.
 					if( time_refining >= spell_master.refining_time ) {
 						BrisanixSoundManager.se.Play( Brisanix.SE.ID_205 );	//default効果音再生
 						
@@ -152,13 +151,15 @@ public class LogicUSpellFactories : LogicUnit, IFactoryUnit
 						//魔法工房にて精製した時の通知
 						SingletonMonoBehaviour<BrisanixMagicLabManager>.instance.CallQuest05( target.spell_id );
 						
-						refining_start_time = Clock.instance.GetTime();	//時間をリセット.
+						refining_start_time += spell_master.refining_time;	//次の精製の開始時刻.
+						continue;
 					}
 				}
 			} else {
 				//時間が整合しない時、更新不可.
 				ret = false;
 			}
+			break;
 		}
 		
 		UpdateState();
