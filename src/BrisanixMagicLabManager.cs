@@ -61,7 +61,7 @@ public class BrisanixMagicLabManager : SingletonMonoBehaviour<BrisanixMagicLabMa
 		{
 			return CreateCheckResult.AlreadyCreated;
 		}
-		if (refinings.Count + stocked.Count >= currentUnit.capacity)
+		if (!currentUnit.HasCapacity())
 		{
 			return CreateCheckResult.NotEnoughCapacity;
 		}

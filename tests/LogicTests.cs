@@ -154,6 +154,19 @@ namespace Game.Tests
 			Assert.Equal(2, LogicDataBase.instance.GetUnitObject(8).GetStockedSpells()[0].num);
 		}
 
+		[Fact]
+		public void AMagicLabCountsEverySpellOfAnEntryAgainstItsCapacity()
+		{
+			LoadBase(1000);
+			LogicUSpellFactories lab = (LogicUSpellFactories)LogicDataBase.instance.GetUnitObject(8);
+
+			// Two of the same spell fill the lab's two places.
+			Assert.Equal(CommandResult.Success, RefineSpell());
+			Assert.Equal(CommandResult.Success, RefineSpell());
+
+			Assert.False(lab.HasCapacity());
+		}
+
 		static CommandResult RefineSpell()
 		{
 			return LogicCommandDispatcher.instance.Process(new LogicCommand(8, new CommandSpellRefineArgs(1)));

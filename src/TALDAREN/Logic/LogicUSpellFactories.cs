@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TALDAREN.Logic
 {
@@ -424,7 +425,7 @@ public class LogicUSpellFactories : LogicUnit, IFactoryUnit
 	public virtual bool HasCapacity()
 	{
 		//精製中も保管庫に出現するので、空きがあるかどうかで判定する。
-		int	cnt = aRefinings.Count + aStocked.Count;
+		int	cnt = aRefinings.Sum( desc => desc.num ) + aStocked.Sum( desc => desc.num );
 		
 		//+1する理由は、現在の数は製作が終了していない可能性があるため。
 		if(capacity >= cnt + 1)
@@ -442,9 +443,9 @@ public class LogicUSpellFactories : LogicUnit, IFactoryUnit
 			return false;
 		}
 
-		// Here the entry count only has to fit within capacity, without the extra slot HasCapacity
+		// Here the unit count only has to fit within capacity, without the extra slot HasCapacity
 		// requires.
-		int need_capacity = aStocked.Count + aRefinings.Count;
+		int need_capacity = aStocked.Sum( desc => desc.num ) + aRefinings.Sum( desc => desc.num );
 		if( capacity >= need_capacity ) {
 			cost = GetQuickFinishCost( Clock.instance.GetTime() );
 			if( Singleton<LogicResource>.instance.HasResource( cost ) ) {
