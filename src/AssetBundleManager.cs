@@ -333,7 +333,10 @@ public partial class AssetBundleManager: MonoBehaviour
                 if (!bundles.ContainsKey(info.Key) && !info.Key.Contains("EXTSND"))
                 {
                     AssetBundle bundle = CreateAssetBundle(info.Key);
-                    bundles.Add(info.Key, bundle);
+                    if (bundle != null)
+                    {
+                        bundles.Add(info.Key, bundle);
+                    }
                 }
             }
         }
@@ -360,6 +363,11 @@ public partial class AssetBundleManager: MonoBehaviour
         }
 
         AssetBundle bundle = CreateAssetBundle(bundleName);
+        if (bundle == null)
+        {
+            return null;
+        }
+
         if (!bundle.Contains(prefabName))
         {
             bundle.Unload(true);

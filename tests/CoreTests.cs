@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO.Compression;
 using System.Threading;
 using GameServer.Protocol;
 using TALDAREN;
@@ -84,6 +85,35 @@ namespace Game.Tests
 			finally
 			{
 				GameServerStandIn.Stop();
+			}
+		}
+
+		[Fact]
+		public void BundlesWhoseFileIsGoneAreSkippedOnLevelLoadAndOnLoad()
+		{
+			AssetBundleManager manager = new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+			UnityEngine.Object.DontDestroyOnLoad(manager.gameObject);
+			string heroes = System.IO.Path.Combine(DataSaveUtil.AppExtPath, AssetBundleInfo.EncodeName("heroes"));
+			using (ZipArchive zip = ZipFile.Open(heroes, ZipArchiveMode.Create)) zip.CreateEntry("Hero.prefab");
+			manager.assetBundleList = new[] { new AssetBundleInfo("heroes", 1, 0), new AssetBundleInfo("missing", 1, 0) };
+			manager.OverriteAssetBundleInfo();
+			try
+			{
+				Assert.NotNull(manager.Load("Hero"));
+
+				// A level loads while the bundle "missing" has no file, then the bundles are released.
+				Engine.LoadScene("MainGame");
+				manager.ReleaseAllBundles();
+
+				// Hero is still marked to heroes, whose file is gone now.
+				System.IO.File.Delete(heroes);
+				Assert.Null(manager.Load("Hero"));
+			}
+			finally
+			{
+				System.IO.File.Delete(heroes);
+				manager.assetBundleList = new AssetBundleInfo[0];
+				manager.OverriteAssetBundleInfo();
 			}
 		}
 
