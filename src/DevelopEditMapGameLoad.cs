@@ -37,10 +37,12 @@ public class DevelopEditMapGameLoad : SingletonMonoBehaviour<DevelopEditMapGameL
         bool change = false;
 
         bool isDone = false;
+        bool failed = false;
 
         //バージョンhashのチェック
         var request = new GameServer.Protocol.MasterVersion.Request();
-        // The callback sets isDone only on success; after an error the loop below keeps waiting.
+        // The callback sets isDone on success and on failure; a failed request shows the connection
+        // error dialog below.
         BrisanixServiceManager.service.gsConnection.MasterVersion(request, (response, err) => {
             if (err == AsyncRequestError.None) {
                 hash = response.hash;
@@ -50,11 +52,20 @@ public class DevelopEditMapGameLoad : SingletonMonoBehaviour<DevelopEditMapGameL
                 url = response.url;
                 key = response.key_base64;
                 vec = response.iv_base64;
+            } else {
+                failed = true;
+                isDone = true;
             }
         });
 
         while (!isDone) {
             yield return null;
+        }
+        if (failed) {
+            DialogManager.DialogBase dialog = new BrisanixConfirmDialog(LocalizeManager.Get("ConnectionError_TITLE"), LocalizeManager.Get("ConnectionError_MESSAGE"), LocalizeManager.Get("Button_Txt_006"), false);
+            yield return StartCoroutine(SingletonMonoBehaviour<DialogManager>.instance.Exec(dialog, false, (buttonName) => {
+            }));
+            yield break;
         }
 
         string path = Path.Combine(DataSaveUtil.AppExtPath, CommonDefine.MasterDataFileName);

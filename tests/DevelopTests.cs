@@ -113,6 +113,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFailedMasterVersionRequestShowsTheConnectionErrorDialogInsteadOfWaiting()
+		{
+			Engine.Reset();
+			Program.SetArtPlaceholders();
+			Program.StartScene("DevelopEditMap", GameServerStandIn.Start(Application.dataPath));
+			NGUIBridge.CacheMainPanel();
+			Assert.NotNull(BrisanixServiceManager.instance);
+			Assert.NotNull(DevelopEditMapController.instance);
+			new GameObject("BrisanixGameSystemManager").AddComponent<BrisanixGameSystemManager>();
+			GameServerStandIn.SetError("/master/version", (int)TALDAREN.Network.ApiErrorCode.ERROR_DATA_NOT_FOUND, "no such data");
+			try
+			{
+				Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return DialogManager.instance.isActive; }, 600));
+			}
+			finally
+			{
+				GameServerStandIn.Stop();
+			}
+		}
+
+		[Fact]
 		public void OptionPageBackgroundButtonReachesTheOperator()
 		{
 			Engine.Reset();
