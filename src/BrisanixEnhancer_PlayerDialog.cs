@@ -48,7 +48,7 @@ public class BrisanixEnhancer_PlayerDialog : DialogBase
 		BrisanixMonsterInfo_Container monsterContainer = this.dialogGameObject.GetComponent<BrisanixMonsterInfo_Container>();
 		// The monster info component on the shared container is disabled so it does not fill in
 		// the labels set below.
-		monsterContainer.gameObject.SetActive(false);
+		monsterContainer.enabled = false;
 		
 		//↓パラメーターの表示
 		BrisanixLogicPlayerData playerData = LogicDataBase.instance.GetPlayerData() as BrisanixLogicPlayerData;
@@ -128,14 +128,14 @@ public class BrisanixEnhancer_PlayerDialog : DialogBase
 			charaRotateButton = button.gameObject.ReplaceComponent<UIButton, CharacterViewHelper.ManipulateAreaButton>(button);
 		}
 		
+		// The character generator is found anywhere in the scene rather than under the dialog; if
+		// there is none, no model or camera is shown.
+		playerGen = GameObject.FindObjectOfType( typeof(PlayerGen) ) as PlayerGen;
+		
 		//  回転クラスにプレイヤーを渡す
 		if (charaRotateButton != null) {
 			charaRotateButton.Setup( playerGen );
 		}
-		
-		// The character generator is found anywhere in the scene rather than under the dialog; if
-		// there is none, no model or camera is shown.
-		playerGen = GameObject.FindObjectOfType( typeof(PlayerGen) ) as PlayerGen;
 		
 		PlayerGen.EquipmentsDesc ed = new PlayerGen.EquipmentsDesc();
 		

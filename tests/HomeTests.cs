@@ -103,6 +103,32 @@ namespace Game.Tests
 			Assert.Equal(100, player.GetResource(ResourceType.Gold));
 		}
 
+		// A dialog's container with the children its constructor looks up, each with the given component.
+		static GameObject DialogContainer<T>(string path, params string[] children) where T : Component
+		{
+			GameObject container = Engine.CreateAsset(path.Substring(path.LastIndexOf('/') + 1));
+			foreach (string child in children)
+			{
+				Engine.CreateAsset(child, container.transform).AddComponent<T>();
+			}
+			Resources.SetPlaceholder("Prefabs/Dialog/" + path, container);
+			return container;
+		}
+
+		[Fact]
+		public void TheEnhancersPlayerDialogStaysShownWithOnlyItsMonsterInfoOff()
+		{
+			LogicTests.LoadBase(0);
+			Program.SetArtPlaceholders();
+			NGUIBridge.CacheMainPanel();
+			DialogContainer<UISprite>("Common/Brisanix3DCharacterDialogContainer").AddComponent<BrisanixMonsterInfo_Container>();
+
+			BrisanixEnhancer_PlayerDialog dialog = new BrisanixEnhancer_PlayerDialog(null);
+
+			Assert.True(dialog.dialogGameObject.activeSelf);
+			Assert.False(dialog.dialogGameObject.GetComponent<BrisanixMonsterInfo_Container>().enabled);
+		}
+
 		[Fact]
 		public void TheServersUnitListPutsEachUnitOnItsFloor()
 		{
