@@ -5,7 +5,14 @@ using System.Collections.Generic;
 /// </summary>
 public class BrisanixPicBookDialog : TALDAREN.DialogManager.DialogBase
 {
-    private readonly Dictionary<CommonDefine.EquipAttribute, string> elementTable;
+    private readonly Dictionary<CommonDefine.EquipAttribute, string> elementTable = new Dictionary<CommonDefine.EquipAttribute, string>()
+    {
+        { CommonDefine.EquipAttribute.Fire, "InfoItemFireSprite" },
+        { CommonDefine.EquipAttribute.Water, "InfoItemWaterSprite" },
+        { CommonDefine.EquipAttribute.Forest, "InfoItemForestSprite" },
+        { CommonDefine.EquipAttribute.Light, "InfoItemLightSprite" },
+        { CommonDefine.EquipAttribute.Dark, "InfoItemDarkSprite" },
+    };
 
     /// <summary>
     /// A null equipLv shows stats at the master's max_lv.

@@ -130,6 +130,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ThePicBookDialogShowsOnlyTheEquipmentsElement()
+		{
+			LogicTests.LoadBase(0);
+			Program.SetArtPlaceholders();
+			NGUIBridge.CacheMainPanel();
+			GameObject container = DialogContainer<UILabel>("PicBookDialogContainer", "InfoWeaponAtkLabel", "InfoWeaponCrtLabel", "InfoWeaponEvaLabel",
+				"InfoWeaponAtkValueLabel", "InfoWeaponCrtValueLabel", "InfoWeaponEvaValueLabel", "SwordIconSprite_ele", "ShieldIconSprite_ele");
+			Transform info = Engine.CreateAsset("InfoSprite", container.transform).transform;
+			foreach (string element in new string[] { "Fire", "Water", "Forest", "Light", "Dark" })
+			{
+				Engine.CreateAsset("InfoItem" + element + "Sprite", info).AddComponent<UISprite>();
+			}
+			Worker.WorkerMasterData.instance.equipmentMaster[1001].attr = (int)CommonDefine.EquipAttribute.Water;
+
+			BrisanixPicBookDialog dialog = new BrisanixPicBookDialog(new UIAtlasCache("Atlas/Equipments/"), new EquipmentInfo(1001));
+
+			Transform shown = dialog.dialogGameObject.transform.Find("InfoSprite");
+			Assert.True(shown.Find("InfoItemWaterSprite").gameObject.activeSelf);
+			Assert.False(shown.Find("InfoItemFireSprite").gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void TheServersUnitListPutsEachUnitOnItsFloor()
 		{
 			LogicTests.LoadBase(1000);
