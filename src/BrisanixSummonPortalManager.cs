@@ -315,10 +315,18 @@ public class BrisanixSummonPortalManager : SingletonMonoBehaviour<BrisanixSummon
             var reqParam = new UserMonstersRerefine.Request();
             reqParam.time = Clock.instance.GetTime();
             reqParam.unit_monsters = reqUMs.ToArray();
-            // The mana is already spent when the request is sent, and the empty handler ignores
-            // both the response and any error.
+            // The mana is already spent when the request is sent. An error shows the reboot dialog
+            // and returns to the title, as a failed portal command does.
             BrisanixServiceManager.service.gsConnection.UserMonstersRerefine(reqParam, (UserMonstersRerefine.Response response, AsyncRequestError err) =>
              {
+                 if (err != AsyncRequestError.None)
+                 {
+                     DialogManager.DialogBase dialog = new BrisanixRebootDialog(LocalizeManager.Get("CommunicationError_TITLE"), LocalizeManager.Get("CommunicationError_HAKONIWA"), LocalizeManager.Get("Button_Txt_001"), false);
+                     StartCoroutine(DialogManager.instance.Exec(dialog, false, (string buttonName) =>
+                     {
+                         BrisanixSceneChangeManager.instance.LoadLevel(Scene.Title);
+                     }));
+                 }
              });
         }
     }

@@ -103,6 +103,26 @@ namespace Game.Tests
 			Assert.Equal(100, player.GetResource(ResourceType.Gold));
 		}
 
+		[Fact]
+		public void AFailedResummonRequestShowsTheRebootDialog()
+		{
+			BrisanixLogicPlayerData player = LogicTests.LoadBase(0);
+			player.SetResource(ResourceType.Mana, 100);
+			UserUnitsList.Unit portal = new UserUnitsList.Unit { unit_id = 11, building_id = 300003, level = 1, user_floor_id = 2, x = 2, z = 2 };
+			BrisanixLogicUSummonPortal logic = (BrisanixLogicUSummonPortal)BrisanixLogicUnitFactory.instance.RegisterUnit(portal);
+			logic.reRefineMonsterID = 1;
+			LogicDataBase.instance.AddLogicUnit(logic);
+			Program.SetArtPlaceholders();
+			NGUIBridge.CacheMainPanel();
+			GameServerStandIn.SetError("/user_monsters/re_refine", (int)TALDAREN.Network.ApiErrorCode.ERROR_DATA_NOT_FOUND, "no such data");
+
+			BrisanixSummonPortalManager manager = SingletonMonoBehaviour<BrisanixSummonPortalManager>.instance;
+			manager.StartCoroutine(manager.AllResummon());
+
+			Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return DialogManager.instance.isActive; }, 600));
+			Assert.Equal(75, player.GetResource(ResourceType.Mana));
+		}
+
 		// A dialog's container with the children its constructor looks up, each with the given component.
 		static GameObject DialogContainer<T>(string path, params string[] children) where T : Component
 		{
