@@ -104,6 +104,74 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFailedResummonRequestShowsTheRebootDialog()
+		{
+			BrisanixLogicPlayerData player = LogicTests.LoadBase(0);
+			player.SetResource(ResourceType.Mana, 100);
+			UserUnitsList.Unit portal = new UserUnitsList.Unit { unit_id = 11, building_id = 300003, level = 1, user_floor_id = 2, x = 2, z = 2 };
+			BrisanixLogicUSummonPortal logic = (BrisanixLogicUSummonPortal)BrisanixLogicUnitFactory.instance.RegisterUnit(portal);
+			logic.reRefineMonsterID = 1;
+			LogicDataBase.instance.AddLogicUnit(logic);
+			Program.SetArtPlaceholders();
+			NGUIBridge.CacheMainPanel();
+			GameServerStandIn.SetError("/user_monsters/re_refine", (int)TALDAREN.Network.ApiErrorCode.ERROR_DATA_NOT_FOUND, "no such data");
+
+			BrisanixSummonPortalManager manager = SingletonMonoBehaviour<BrisanixSummonPortalManager>.instance;
+			manager.StartCoroutine(manager.AllResummon());
+
+			Assert.True(Engine.StepUntil(() => { Thread.Sleep(5); return DialogManager.instance.isActive; }, 600));
+			Assert.Equal(75, player.GetResource(ResourceType.Mana));
+		}
+
+		// A dialog's container with the children its constructor looks up, each with the given component.
+		static GameObject DialogContainer<T>(string path, params string[] children) where T : Component
+		{
+			GameObject container = Engine.CreateAsset(path.Substring(path.LastIndexOf('/') + 1));
+			foreach (string child in children)
+			{
+				Engine.CreateAsset(child, container.transform).AddComponent<T>();
+			}
+			Resources.SetPlaceholder("Prefabs/Dialog/" + path, container);
+			return container;
+		}
+
+		[Fact]
+		public void TheEnhancersPlayerDialogStaysShownWithOnlyItsMonsterInfoOff()
+		{
+			LogicTests.LoadBase(0);
+			Program.SetArtPlaceholders();
+			NGUIBridge.CacheMainPanel();
+			DialogContainer<UISprite>("Common/Brisanix3DCharacterDialogContainer").AddComponent<BrisanixMonsterInfo_Container>();
+
+			BrisanixEnhancer_PlayerDialog dialog = new BrisanixEnhancer_PlayerDialog(null);
+
+			Assert.True(dialog.dialogGameObject.activeSelf);
+			Assert.False(dialog.dialogGameObject.GetComponent<BrisanixMonsterInfo_Container>().enabled);
+		}
+
+		[Fact]
+		public void ThePicBookDialogShowsOnlyTheEquipmentsElement()
+		{
+			LogicTests.LoadBase(0);
+			Program.SetArtPlaceholders();
+			NGUIBridge.CacheMainPanel();
+			GameObject container = DialogContainer<UILabel>("PicBookDialogContainer", "InfoWeaponAtkLabel", "InfoWeaponCrtLabel", "InfoWeaponEvaLabel",
+				"InfoWeaponAtkValueLabel", "InfoWeaponCrtValueLabel", "InfoWeaponEvaValueLabel", "SwordIconSprite_ele", "ShieldIconSprite_ele");
+			Transform info = Engine.CreateAsset("InfoSprite", container.transform).transform;
+			foreach (string element in new string[] { "Fire", "Water", "Forest", "Light", "Dark" })
+			{
+				Engine.CreateAsset("InfoItem" + element + "Sprite", info).AddComponent<UISprite>();
+			}
+			Worker.WorkerMasterData.instance.equipmentMaster[1001].attr = (int)CommonDefine.EquipAttribute.Water;
+
+			BrisanixPicBookDialog dialog = new BrisanixPicBookDialog(new UIAtlasCache("Atlas/Equipments/"), new EquipmentInfo(1001));
+
+			Transform shown = dialog.dialogGameObject.transform.Find("InfoSprite");
+			Assert.True(shown.Find("InfoItemWaterSprite").gameObject.activeSelf);
+			Assert.False(shown.Find("InfoItemFireSprite").gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void TheServersUnitListPutsEachUnitOnItsFloor()
 		{
 			LogicTests.LoadBase(1000);
