@@ -125,7 +125,8 @@ public class BattleRaidListViewController : PageControllerBase<BattleRaidListVie
 
 	public override void Open ()
 	{
-		OpenList(null);
+		// An empty member list rather than null, so the page still opens and shows the empty label.
+		OpenList(new RaidsMembers.Response { members = new List<USER_STATUS_BY_LIST_WITH_BATTLE_NUM>() });
 	}
 
 	public void OpenList(RaidsMembers.Response response)
