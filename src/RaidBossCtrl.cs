@@ -115,12 +115,11 @@ public class RaidBossCtrl : EnemyCtrl
 		this.paramLv =
 			Convert.ToInt32(this.photonView.instantiationData[(int)RaidBossInstantiationDataIndex.Level]);
 
-		// paramLv serves as the raid master key here and below, while myRaidID keys the stats in
-		// SetStatus.
+		// paramLv serves as the raid master key here, in SetStatus and below.
 		this.status.level = WorkerMasterData.instance.GetRaidSkinLv(this.paramLv);
 
 		// モンスターの内容はマスターデータから検索してきて初期化する。
-		this.SetStatus(this.myRaidID, raidCount);
+		this.SetStatus(this.paramLv, raidCount);
 
 		this.status._MaxHP = maxHP;
 		this.status._HP = currentHP;
