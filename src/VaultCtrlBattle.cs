@@ -26,13 +26,13 @@ public class VaultCtrlBattle : EnemyUnitCtrl
         base.Start();
         anim = GetComponentInChildren<Animation>();
         CheckUnit();
-        // Setup is skipped when the battle data for this unit is missing. CheckResource still
-        // expects resourceElement and anim to be present.
+        // Setup and the resource handler are skipped when the battle data or the animation for
+        // this unit is missing, as CheckResource needs resourceElement, anim and info.
         if (anim != null && info != null && resourceElement != null)
         {
             SetResource();
+            base.onGetResource += OnGetResourceFunc;
         }
-        base.onGetResource += OnGetResourceFunc;
     }
 
     protected void SetResource()
