@@ -195,6 +195,16 @@ public class SkillBase : Photon.MonoBehaviour
 		public float randomConditionEffect = 0;
 		public int knockBackType = 1;
 		public int infectNum = 0;
+
+		/// <summary>
+		/// A copy with its own conditionEffect, the one array the passive bonuses add into.
+		/// </summary>
+		public SkillParam Copy()
+		{
+			SkillParam copy = (SkillParam)MemberwiseClone ();
+			copy.conditionEffect = (float[])conditionEffect?.Clone ();
+			return copy;
+		}
 	}
 
 	[System.Serializable]
@@ -208,8 +218,8 @@ public class SkillBase : Photon.MonoBehaviour
 	{
 		// Without a shared cache, or when sharing is off, values come from master data. When the
 		// cache lacks the key, master data is loaded once here and again in the next block. A
-		// cache hit replaces the whole skills array with the cached one, so fighters sharing a key
-		// edit the same SkillParam objects.
+		// cache hit replaces the whole skills array with a copy of the cached one, so each fighter
+		// adds its own passive bonuses in Start to its own SkillParam objects.
 		if (!useShareSkillParams || DataCacher<SkillKind[]>.instance == null) {
 			GetSkillParamFromMasterData ();
 		}
@@ -217,17 +227,21 @@ public class SkillBase : Photon.MonoBehaviour
 		if (useShareSkillParams && DataCacher<SkillKind[]>.instance != null) {
 			var param = DataCacher<SkillKind[]>.instance.Get (skillParamsKey);
 			if (param != null) {
-				skills = param;
+				skills = CopySkills (param);
 			} else {
 				GetSkillParamFromMasterData ();
 			}
 		}
 
 		// Publishing happens after loading, so later fighters with the same key get these already
-		// loaded params.
+		// loaded params, as a copy that this fighter's passive bonuses do not reach.
 		if (shareSkillParams && DataCacher<SkillKind[]>.instance != null) {
-			DataCacher<SkillKind[]>.instance.Add (skillParamsKey, skills);
+			DataCacher<SkillKind[]>.instance.Add (skillParamsKey, CopySkills (skills));
 		}
+	}
+
+	private static SkillKind[] CopySkills(SkillKind[] kinds){
+		return System.Array.ConvertAll (kinds, kind => new SkillKind { id = kind.id, level = System.Array.ConvertAll (kind.level, param => param.Copy ()) });
 	}
 
 	protected void Start()
@@ -236,8 +250,8 @@ public class SkillBase : Photon.MonoBehaviour
 		clipChanger = GetComponent<ClipChanger>();
 
 		// Passive bonuses are added on top of the master values in Start, after Awake has loaded
-		// them. They need status, so the GetComponent calls must come first. On shared params they
-		// are added again for each fighter.
+		// them. They need status, so the GetComponent calls must come first. Shared params are
+		// copied for each fighter in Awake, so the bonuses stay with this fighter.
 		PassiveSkillPlus ();
 	}
 

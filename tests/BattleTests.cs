@@ -207,6 +207,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheRaidMemberListOpenedWithoutAListShowsItEmpty()
+		{
+			EnterMenu();
+			// The page's layout as far as the list looks into it.
+			GameObject page = new GameObject("BattleRaidListPage");
+			Func<string, GameObject> child = name => { GameObject go = new GameObject(name); go.transform.parent = page.transform; return go; };
+			GameObject empty = child("AttSubstituteBgSprite");
+			empty.SetActive(false);
+			UILabel count = child("RaidListCountLabel").AddComponent<UILabel>();
+			child("RaidListLoginButtonLabel").AddComponent<UILabel>();
+			GameObject scroll = child("+100_Scroll View_login");
+			scroll.AddComponent<UIScrollView>();
+			new GameObject("Grid").AddComponent<UIGrid>().transform.parent = scroll.transform;
+			page.AddComponent<BattleRaidListView_Container>();
+
+			BattleRaidListViewController.instance.Open();
+
+			Assert.True(empty.activeSelf);
+			Assert.Equal(TALDAREN.LocalizeManager.Get("Raid_017_002", 0, 0u), count.text);
+		}
+
+		[Fact]
 		public void TheDefenceTutorialsReplayLogIsReadToItsResultWithNoServerData()
 		{
 			Application.SetDataRoot(Path.Combine(Path.GetTempPath(), "game-tests-battle"));
@@ -268,6 +290,32 @@ namespace Game.Tests
 
 			// 5000 power less 4990 defence: the hit is small, so the guard's HP-1 does not apply.
 			Assert.InRange(DamageUtil.CalcDamage(new AttackInfo(), attacker, guarded).damage, 10, 12);
+		}
+
+		[Fact]
+		public void FightersSharingSkillParamsEachAddOnlyTheirOwnPassiveHits()
+		{
+			Worker.WorkerMasterData master = new GameObject("WorkerMasterData").AddComponent<Worker.WorkerMasterData>();
+			master.Setup(Newtonsoft.Json.JsonConvert.DeserializeObject<MasterDataResponse>(File.ReadAllText(Path.Combine(Application.dataPath, "masterdata.json"))));
+			master.skillMaster[98] = new SkillMaster { id = 98, passive_skill = new SkillMaster.PassiveSkill { type = (int)CommonDefine.PassiveSkillType.IncreaseHitCount, value = 1f } };
+			new GameObject("SkillParamManager").AddComponent<SkillParamManager>();
+			// A fighter prefab that shares its skill 1 params under one key.
+			GameObject prefab = Engine.CreateAsset("fighter");
+			prefab.AddComponent<CharacterStatus>();
+			SkillBase skill = prefab.AddComponent<SkillBase>();
+			skill.skills = new[] { new SkillBase.SkillKind { id = 1, level = new[] { new SkillBase.SkillParam() } } };
+			skill.shareSkillParams = skill.useShareSkillParams = true;
+			skill.skillParamsKey = "fighter";
+
+			SkillBase[] fighters = { UnityEngine.Object.Instantiate(prefab).GetComponent<SkillBase>(), UnityEngine.Object.Instantiate(prefab).GetComponent<SkillBase>() };
+			foreach (SkillBase fighter in fighters)
+			{
+				fighter.GetComponent<CharacterStatus>().SetupPassiveSkill(new[] { new TALDAREN.Network.CommonResponse.SubDescription.Skills { id = 98 } }, false);
+			}
+			Engine.Step();
+
+			// One hit of the skill and one of each fighter's own passive.
+			Assert.All(fighters, fighter => Assert.Equal(2, fighter.skills[0].level[0].hitNum));
 		}
 	}
 }
