@@ -275,13 +275,19 @@ namespace Game.Tests
 			Assert.InRange(weak, 60, 62);
 		}
 
+		// The shipped master data with one passive skill row added.
+		static void LoadMasterWithPassive(int skillID, CommonDefine.PassiveSkillType type, float value)
+		{
+			Worker.WorkerMasterData master = new GameObject("WorkerMasterData").AddComponent<Worker.WorkerMasterData>();
+			master.Setup(Newtonsoft.Json.JsonConvert.DeserializeObject<MasterDataResponse>(File.ReadAllText(Path.Combine(Application.dataPath, "masterdata.json"))));
+			master.skillMaster[skillID] = new SkillMaster { id = skillID, passive_skill = new SkillMaster.PassiveSkill { type = (int)type, value = value } };
+		}
+
 		[Fact]
 		public void AWeakHitOnATargetWithTheDyingGuardTakesOnlyItsOwnDamage()
 		{
 			new GameObject("glow").AddComponent<GlowSymbolTrapManager>();
-			Worker.WorkerMasterData master = new GameObject("WorkerMasterData").AddComponent<Worker.WorkerMasterData>();
-			master.Setup(Newtonsoft.Json.JsonConvert.DeserializeObject<MasterDataResponse>(File.ReadAllText(Path.Combine(Application.dataPath, "masterdata.json"))));
-			master.skillMaster[99] = new SkillMaster { id = 99, passive_skill = new SkillMaster.PassiveSkill { type = (int)CommonDefine.PassiveSkillType.DyingDamageGuard, value = 0.5f } };
+			LoadMasterWithPassive(99, CommonDefine.PassiveSkillType.DyingDamageGuard, 0.5f);
 			CharacterStatus attacker = MakeFighter("attacker", CommonDefine.EquipAttribute.NORMAL, 0);
 			attacker._Power = 5000;
 			CharacterStatus guarded = MakeFighter("guarded", CommonDefine.EquipAttribute.NORMAL, 0);
@@ -295,9 +301,7 @@ namespace Game.Tests
 		[Fact]
 		public void FightersSharingSkillParamsEachAddOnlyTheirOwnPassiveHits()
 		{
-			Worker.WorkerMasterData master = new GameObject("WorkerMasterData").AddComponent<Worker.WorkerMasterData>();
-			master.Setup(Newtonsoft.Json.JsonConvert.DeserializeObject<MasterDataResponse>(File.ReadAllText(Path.Combine(Application.dataPath, "masterdata.json"))));
-			master.skillMaster[98] = new SkillMaster { id = 98, passive_skill = new SkillMaster.PassiveSkill { type = (int)CommonDefine.PassiveSkillType.IncreaseHitCount, value = 1f } };
+			LoadMasterWithPassive(98, CommonDefine.PassiveSkillType.IncreaseHitCount, 1f);
 			new GameObject("SkillParamManager").AddComponent<SkillParamManager>();
 			// A fighter prefab that shares its skill 1 params under one key.
 			GameObject prefab = Engine.CreateAsset("fighter");
